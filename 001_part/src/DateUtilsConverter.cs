@@ -1,0 +1,366 @@
+	/// <summary>
+	/// Translates calls to routines of the DateUtils unit: table entries first, then the cases
+	/// below, else the call is kept and a warning is reported.
+	/// </summary>
+	public class DateUtilsConverter : IFunctionTranslator	{
+		private FunctionTableHandler functionTable = null;
+		public DateUtilsConverter() {
+			functionTable = new FunctionTableHandler( (TypeRegistry.LoadUnit( "DateUtils")));
+		}
+		/// <summary>
+		/// FunctionNames must stay sorted and lower-case for the binary search.
+		/// </summary>
+		public  bool IsSupportedFunction( string name ) {
+			int index = DesignerValueFormatter.BinarySearchIndex( FunctionNames, name);
+			 return  index != -1;
+		}
+		/// <summary>
+		/// Same operand hand-off as ClassesUnitConverter: the argument list is pushed, then popped
+		/// by count in TranslateFunction.
+		/// </summary>
+		public  void Translate( string name, UnitConverter unit, TokenNode node ) {
+			TokenNode first = node;
+			if( node != null)
+				unit.Converter.PushOperand( node);
+			if( first != null) {
+				this.TranslateFunction( name, unit, true);
+			}
+			else {
+				this.TranslateFunction( name, unit, false);
+			}
+		}
+		/// <summary>
+		/// Entries loaded from the "DateUtils" table override every case in the switch.
+		/// </summary>
+		public  void TranslateFunction( string name, UnitConverter unit, bool hasArguments ) {
+			if( functionTable != null && functionTable.TryInvoke( name, unit, hasArguments ) ) {
+				 return ;
+			}
+			int index = DesignerValueFormatter.BinarySearchIndex( FunctionNames, name);
+			string result = null;
+			string operand = null;
+			int argCount = 0;
+			TokenNode argument = null;
+			if( hasArguments) {
+				argCount = unit.Converter.GetOperandCount();
+				argument = unit.Converter.PopOperands( argCount );
+			}
+			TypeRef resultType = null;
+			// DateFunction must list its members in the same order as FunctionNames, since the
+			// search index is cast to it; -1 goes to default.
+			switch( (DateFunction)index)
+			{
+				// The Compare cases return the sign of CompareTo, e.g. a later first date gives a
+				// positive value; CompareDate drops the time part and CompareTime drops the date.
+				case DateFunction.CompareDate: operand = argument.GetText();
+					result = operand + ".Date.CompareTo(";
+					operand = argument.GetNext().GetText();
+					result = result + operand + ".Date)";
+					resultType = TypeRefs.Integer;
+					break;
+				case DateFunction.CompareDateTime: operand = argument.GetText();
+					result = operand + ".CompareTo(";
+					operand = argument.GetNext().GetText();
+					result = result + operand + ")";
+					resultType = TypeRefs.Integer;
+					break;
+				case DateFunction.CompareTime: operand = argument.GetText();
+					result = operand + ".TimeOfDay.CompareTo(";
+					operand = argument.GetNext().GetText();
+					result = result + operand + ".TimeOfDay)";
+					resultType = TypeRefs.Integer;
+					break;
+				case DateFunction.DateOf: operand = argument.GetText();
+					result = operand + ".Date";
+					resultType = TypeRefs.DateTime2;
+					break;
+				case DateFunction.DayOf:
+				// The first argument is converted to a date value before the member is read, so
+				// non-date expressions get a conversion applied.
+				case DateFunction.DayOfTheMonth: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+					result = operand + ".Day";
+					resultType = TypeRefs.Integer;
+					break;
+				case DateFunction.DayOfTheWeek: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+					result = operand + ".DayOfWeek";
+					resultType = new TypeRef( "System.DayOfWeek");
+					break;
+				case DateFunction.DayOfTheYear: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+					result = operand + ".DayOfYear";
+					resultType = TypeRefs.Integer;
+					break;
+				// DaysInAMonth takes year then month in that order, matching
+				// DateTime.DaysInMonth(year, month).
+				case DateFunction.DaysInAMonth: resultType = TypeRefs.Integer;
+					result = "DateTime.DaysInMonth(";
+					result += argument.GetText();
+					result += ", ";
+					result += argument.GetNext().GetText();
+					result += ")";
+					break;
+				// DaysInMonth takes one date and splits it, e.g. d becomes
+				// "DateTime.DaysInMonth(d.Year, d.Month)".
+				case DateFunction.DaysInMonth: resultType = TypeRefs.Integer;
+					operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+					result = "DateTime.DaysInMonth(";
+					result += operand;
+					result += ".Year, ";
+					result += operand;
+					result += ".Month)";
+					break;
+				// The Decode cases write one assignment per out argument straight to the output
+				// and push only the last one as the result. Each step moves argument on one node
+				// so GetNext() names the next out parameter: the first node is the date, the rest
+				// are the targets in order.
+				case DateFunction.DecodeDateDay: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+					result = argument.GetNext().GetText() + " = " + operand + ".Year";
+					unit.WriteLine( unit.Indent + result + ";");
+					argument = argument.GetNext();
+					result = argument.GetNext().GetText() + " = " + operand + ".DayOfYear";
+					break;
+				// The WeekOfMonth line is written with a trailing "Unsupport" comment so it stands
+				// out in the generated code.
+				case DateFunction.DecodeDateMonthWeek: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+					result = argument.GetNext().GetText() + " = " + operand + ".Year";
+					unit.WriteLine( unit.Indent + result + ";");
+					argument = argument.GetNext();
+					result = argument.GetNext().GetText() + " = " + operand + ".Month";
+					unit.WriteLine( unit.Indent + result + ";");
+					argument = argument.GetNext();
+					result = argument.GetNext().GetText() + " = " + operand + ".WeekOfMonth";
+					unit.WriteLine( unit.Indent + result + "; // Unsupport " );
+					argument = argument.GetNext();
+					result = argument.GetNext().GetText() + " = " + operand + ".DayOfWeek";
+					break;
+				// DecodeDateTime needs eight arguments: the date then year, month, day, hour,
+				// minute, second and millisecond targets.
+				case DateFunction.DecodeDateTime: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+					result = argument.GetNext().GetText() + " = " + operand + ".Year";
+					unit.WriteLine( unit.Indent + result + ";");
+					argument = argument.GetNext();
+					result = argument.GetNext().GetText() + " = " + operand + ".Month";
+					unit.WriteLine( unit.Indent + result + ";");
+					argument = argument.GetNext();
+					result = argument.GetNext().GetText() + " = " + operand + ".Day";
+					unit.WriteLine( unit.Indent + result + ";");
+					argument = argument.GetNext();
+					result = argument.GetNext().GetText() + " = " + operand + ".Hour";
+					unit.WriteLine( unit.Indent + result + ";");
+					argument = argument.GetNext();
+					result = argument.GetNext().GetText() + " = " + operand + ".Minute";
+					unit.WriteLine( unit.Indent + result + ";");
+					argument = argument.GetNext();
+					result = argument.GetNext().GetText() + " = " + operand + ".Second";
+					unit.WriteLine( unit.Indent + result + ";");
+					argument = argument.GetNext();
+					result = argument.GetNext().GetText() + " = " + operand + ".Millisecond";
+					break;
+				// The WeekOfYear line is marked "Unsupport" in the output, as in
+				// DecodeDateMonthWeek.
+				case DateFunction.DecodeDateWeek: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+					result = argument.GetNext().GetText() + " = " + operand + ".Year";
+					unit.WriteLine( unit.Indent + result + ";");
+					argument = argument.GetNext();
+					result = argument.GetNext().GetText() + " = " + operand + ".WeekOfYear";
+					unit.WriteLine( unit.Indent + result + "; //Unsupport " );
+					argument = argument.GetNext();
+					result = argument.GetNext().GetText() + " = " + operand + ".DayOfWeek";
+					break;
+				// All arguments pass through in order to the DateTime constructor, e.g. (y, m, d,
+				// h, n, s, ms).
+				case DateFunction.EncodeDateTime: result = "new DateTime(";
+					resultType = TypeRefs.DateTime2;
+					while( argument != null) {
+						result = result + argument.GetText();
+						argument = argument.GetNext();
+						if( argument != null)
+							result = result + ", ";
+					}
+					result = result + ")";
+					break;
+				case DateFunction.HourOf:
+				case DateFunction.HourOfTheDay: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+					result = operand + ".Hour";
+					resultType = TypeRefs.Integer;
+					break;
+				// The Inc cases take an optional count; with one argument the step defaults to 1,
+				// e.g. IncDay(d) becomes "d.AddDays(1)".
+				case DateFunction.IncDay: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+					result = operand + ".AddDays(";
+					if( argCount == 2)
+						result += AppPaths.ConvertOperand( argument.GetNext(), TypeKind.IntegerValue);
+					else result += "1";
+					result += ")";
+					resultType = TypeRefs.DateTime2;
+					break;
+				case DateFunction.IncHour: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+					result = operand + ".AddHours(";
+					if( argCount == 2)
+						result += AppPaths.ConvertOperand( argument.GetNext(), TypeKind.IntegerValue);
+					else result += "1";
+					result += ")";
+					resultType = TypeRefs.DateTime2;
+					break;
+				case DateFunction.IncMillisecond: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+					result = operand + ".AddMilliseconds(";
+					if( argCount == 2)
+						result += AppPaths.ConvertOperand( argument.GetNext(), TypeKind.IntegerValue);
+					else result += "1";
+					result += ")";
+					resultType = TypeRefs.DateTime2;
+					break;
+				case DateFunction.IncMinute: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+					result = operand + ".AddMinutes(";
+					if( argCount == 2)
+						result += AppPaths.ConvertOperand( argument.GetNext(), TypeKind.IntegerValue);
+					else result += "1";
+					result += ")";
+					resultType = TypeRefs.DateTime2;
+					break;
+				case DateFunction.IncSecond: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+					result = operand + ".AddSeconds(";
+					if( argCount == 2)
+						result += AppPaths.ConvertOperand( argument.GetNext(), TypeKind.IntegerValue);
+					else result += "1";
+					result += ")";
+					resultType = TypeRefs.DateTime2;
+					break;
+				// Weeks are turned into days: IncWeek(d, n) becomes "d.AddDays(n * 7)", and
+				// IncWeek(d) becomes "d.AddDays(7)".
+				case DateFunction.IncWeek: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+					result = operand + ".AddDays(";
+					if( argCount == 2)
+						result = result + AppPaths.ConvertOperand( argument.GetNext(), TypeKind.IntegerValue) + " * 7";
+					else result += "7";
+					result += ")";
+					resultType = TypeRefs.DateTime2;
+					break;
+				case DateFunction.IncYear: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+					result = operand + ".AddYears(";
+					if( argCount == 2)
+						result += AppPaths.ConvertOperand( argument.GetNext(), TypeKind.IntegerValue);
+					else result += "1";
+					result += ")";
+					resultType = TypeRefs.DateTime2;
+					break;
+				case DateFunction.IsInLeapYear: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+					result = "DateTime.IsLeapYear(" + operand + ".Year)";
+					resultType = TypeRefs.Boolean;
+					break;
+				// Noon counts as PM: an hour of 12 through 23 gives true.
+				case DateFunction.IsPM: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+					result = "(" + operand + ".Hour >= 12 )";
+					resultType = TypeRefs.Boolean;
+					break;
+				// IsSameDay and SameDate compare only the date part, so two times on the same day
+				// are equal.
+				case DateFunction.IsSameDay: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+					result = operand + ".Date.Equals(";
+					argument = argument.GetNext();
+					operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+					result = result + operand + ".Date)";
+					resultType = TypeRefs.Boolean;
+					break;
+				// Compares against DateTime.Today, which is evaluated when the generated code
+				// runs.
+				case DateFunction.IsToday: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+					result = operand + ".Date.Equals(";
+					result += "DateTime.Today)";
+					resultType = TypeRefs.Boolean;
+					break;
+				case DateFunction.MillisecondOf: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+					result = operand + ".Millisecond";
+					resultType = TypeRefs.Integer;
+					break;
+				case DateFunction.MinuteOf: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+					result = operand + ".Minute";
+					resultType = TypeRefs.Integer;
+					break;
+				case DateFunction.MinuteOfTheDay: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+					result = operand + ".TimeOfDay.Minutes";
+					resultType = TypeRefs.Integer;
+					break;
+				case DateFunction.MonthOf:
+				case DateFunction.MonthOfTheYear: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+					result = operand + ".Month";
+					resultType = TypeRefs.Integer;
+					break;
+				case DateFunction.SameDate: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+					result = operand + ".Date.Equals(";
+					argument = argument.GetNext();
+					operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+					result = result + operand + ".Date)";
+					resultType = TypeRefs.Boolean;
+					break;
+				// SameDateTime compares the full value, time included down to the tick.
+				case DateFunction.SameDateTime: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+					result = operand + ".Equals(";
+					argument = argument.GetNext();
+					operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+					result = result + operand + ")";
+					resultType = TypeRefs.Boolean;
+					break;
+				case DateFunction.SameTime: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+					result = operand + ".TimeOfDay.Equals(";
+					argument = argument.GetNext();
+					operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+					result = result + operand + ".TimeOfDay)";
+					resultType = TypeRefs.Boolean;
+					break;
+				case DateFunction.SecondOf: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+					result = operand + ".Second";
+					resultType = TypeRefs.Integer;
+					break;
+				case DateFunction.SecondOfTheDay: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+					result = operand + ".TimeOfDay.Seconds";
+					resultType = TypeRefs.Integer;
+					break;
+				// Only hour, minute and second are copied; milliseconds of the operand are not
+				// carried over.
+				case DateFunction.TimeOf: 
+					operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+					result = "new DateTime(0,0,0," +
+						operand + ".Hour, " +
+						operand + ".Minute, " +
+						operand + ".Second)";
+					resultType = TypeRefs.DateTime2;
+					break;
+				// Today, Tomorrow and Yesterday take no arguments and are relative to
+				// DateTime.Today, e.g. Yesterday becomes "DateTime.Today.AddDays(-1)".
+				case DateFunction.Today: result = "DateTime.Today";
+					resultType = TypeRefs.DateTime2;
+					break;
+				case DateFunction.Tomorrow: result = "DateTime.Today.AddDays(1)";
+					resultType = TypeRefs.DateTime2;
+					break;
+				case DateFunction.YearOf: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+					result = operand + ".Year";
+					resultType = TypeRefs.Integer;
+					break;
+				case DateFunction.Yesterday: result = "DateTime.Today.AddDays(-1)";
+					resultType = TypeRefs.DateTime2;
+					break;
+				// Unknown routines keep their name and arguments and are reported as warnings.
+				default :result = name;
+					if( argument != null) {
+						result += "(";
+						while( argument != null) {
+							result = result + argument.GetText();
+							argument = argument.GetNext();
+							if( argument != null)
+								result = result + ", ";
+						}
+						result = result + ")";
+					}
+					unit.ReportWarning("Unsupported function or procedure: '" + name + "'");
+					break;
+			}
+			// The Decode cases set no result type, so their last assignment is pushed as untyped
+			// text.
+			if( resultType == null) {
+				unit.Converter.PushResult( result );
+			}
+			else unit.Converter.PushResult( result, resultType );
+		}
+		private static string[] FunctionNames = new string[]{"comparedate", "comparedatetime", "comparetime", "dateof", "datetimetojuliandate", "datetimetomodifiedjuliandate", "datetimetounix", "dayof", "dayofthemonth", "dayoftheweek", "dayoftheyear", "daysbetween", "daysinamonth", "daysinayear", "daysinmonth", "daysinyear", "dayspan", "decodedateday", "decodedatemonthweek", "decodedatetime", "decodedateweek", "decodedayofweekinmonth", "encodedateday", "encodedatemonthweek", "encodedatetime", "encodedateweek", "encodedayofweekinmonth", "endofaday", "endofamonth", "endofaweek", "endofayear", "endoftheday", "endofthemonth", "endoftheweek", "endoftheyear", "hourof", "houroftheday", "hourofthemonth", "houroftheweek", "houroftheyear", "hoursbetween", "hourspan", "incday", "inchour", "incmillisecond", "incminute", "incsecond", "incweek", "incyear", "isinleapyear", "ispm", "issameday", "istoday", "isvaliddate", "isvaliddateday", "isvaliddatemonthweek", "isvaliddatetime", "isvaliddateweek", "isvalidtime", "juliandatetodatetime", "millisecondof", "millisecondoftheday", "millisecondofthehour", "millisecondoftheminute", "millisecondofthemonth", "millisecondofthesecond", "millisecondoftheweek", "millisecondoftheyear", "millisecondsbetween", "millisecondspan", "minuteof", "minuteoftheday", "minuteofthehour", "minuteofthemonth", "minuteoftheweek", "minuteoftheyear", "minutesbetween", "minutespan", "modifiedjuliandatetodatetime", "monthof", "monthoftheyear", "monthsbetween", "monthspan", "nthdayofweek", "onehour", "onemillisecond", "oneminute", "onesecond", "recodedate", "recodedatetime", "recodeday", "recodehour", "recodemillisecond", "recodeminute", "recodemonth", "recodesecond", "recodetime", "recodeyear", "samedate", "samedatetime", "sametime", "secondof", "secondoftheday", "secondofthehour", "secondoftheminute", "secondofthemonth", "secondoftheweek", "secondoftheyear", "secondsbetween", "secondspan", "startofaday", "startofamonth", "startofaweek", "startofayear", "startoftheday", "startofthemonth", "startoftheweek", "startoftheyear", "timeof", "today", "tomorrow", "tryencodedateday", "tryencodedatemonthweek", "tryencodedatetime", "tryencodedateweek", "tryencodedayofweekinmonth", "tryjuliandatetodatetime", "trymodifiedjuliandatetodatetime", "tryrecodedatetime", "unixtodatetime", "weekof", "weekofthemonth", "weekoftheyear", "weeksbetween", "weeksinayear", "weeksinyear", "weekspan", "withinpastdays", "withinpasthours", "withinpastmilliseconds", "withinpastminutes", "withinpastmonths", "withinpastseconds", "withinpastweeks", "withinpastyears", "yearof", "yearsbetween", "yearspan", "yesterday"};
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Selects how a message box call is formed.
+/// </summary>
+public enum MessageBoxMode
+{
+  Default,
+  Single,
+  Pair
+}
