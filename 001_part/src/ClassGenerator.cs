@@ -203,9 +203,9 @@ public class ClassGenerator : GeneratorBase {
         this.Bases.Add(baseType);
         if (baseType.resolved == null)
             return;
-        if (baseType.resolved.M == null)
+        if (baseType.resolved.WrappedType == null)
             return;
-        if (baseType.resolved.M.FullName.Equals("System.Windows.Forms.Form") || baseType.resolved.M.FullName.Equals("System.Windows.Forms.UserControl"))
+        if (baseType.resolved.WrappedType.FullName.Equals("System.Windows.Forms.Form") || baseType.resolved.WrappedType.FullName.Equals("System.Windows.Forms.UserControl"))
             this.isWinFormDerived = true;
     }
     public void AppendCode(string text) {
@@ -215,12 +215,12 @@ public class ClassGenerator : GeneratorBase {
     /// Bases are asked in order and the first non-null result wins. An exception from one base is
     /// swallowed and the next base is tried.
     /// </summary>
-    public ArrayList GetBaseMethods(string name, int count) {
+    public override ArrayList FindMethods(string name, int count) {
         ArrayList methods = null;
         foreach (TypeRef ad in this.Bases) {
             try {
                 if (ad.resolved != null) {
-                    methods = ad.resolved.C(name, count);
+                    methods = ad.resolved.FindMethods(name, count);
                     if (methods != null)
                         return methods;
                 }
@@ -255,14 +255,14 @@ public class ClassGenerator : GeneratorBase {
     /// A match is either a local child symbol, a member of a reflected base, or a member of a
     /// generated base found through its generator.
     /// </summary>
-    public bool HasMember(string name) {
+    public override bool HasMember(string name) {
         if (SymbolTable.FindNode(this.Symbol.FirstChild, name) != null)
             return true;
         bool flag = false;
         foreach (TypeRef ad in this.Bases) {
             try {
                 if (ad.resolved != null) {
-                    flag = ad.resolved.E(name);
+                    flag = ad.resolved.HasMember(name);
                     if (flag)
                         return true;
                 }
@@ -284,11 +284,11 @@ public class ClassGenerator : GeneratorBase {
     /// When a base has no resolved type, the call throws and the exception is caught, so that base
     /// is simply skipped.
     /// </summary>
-    public FieldInfo GetFieldInfo(string name) {
+    public override FieldInfo FindField(string name) {
         FieldInfo fieldInfo = null;
         foreach (TypeRef ad in this.Bases) {
             try {
-                fieldInfo = ad.resolved.A(name);
+                fieldInfo = ad.resolved.FindField(name);
                 if (fieldInfo != null)
                     return fieldInfo;
             }
@@ -297,11 +297,11 @@ public class ClassGenerator : GeneratorBase {
         }
         return null;
     }
-    public EventInfo GetEventInfo(string name) {
+    public override EventInfo FindEvent(string name) {
         EventInfo eventInfo = null;
         foreach (TypeRef ad in this.Bases) {
             try {
-                eventInfo = ad.resolved.J(name);
+                eventInfo = ad.resolved.FindEvent(name);
                 if (eventInfo != null)
                     return eventInfo;
             }
@@ -310,11 +310,11 @@ public class ClassGenerator : GeneratorBase {
         }
         return null;
     }
-    public PropertyInfo GetPropertyInfo(string name) {
+    public override PropertyInfo FindProperty(string name) {
         PropertyInfo propertyInfo = null;
         foreach (TypeRef ad in this.Bases) {
             try {
-                propertyInfo = ad.resolved.B(name);
+                propertyInfo = ad.resolved.FindProperty(name);
                 if (propertyInfo != null)
                     return propertyInfo;
             }
@@ -652,10 +652,10 @@ public class ClassGenerator : GeneratorBase {
                 }
             }
             else {
-                if (ad.resolved != null && !ad.resolved.sn) {
-                    if (ad.resolved.M != null) {
-                        if (ad.resolved.M.IsClass)
-                            this.AppendInheritedConstructors(ad.resolved.M, builder);
+                if (ad.resolved != null && !ad.resolved.IsLoaded) {
+                    if (ad.resolved.WrappedType != null) {
+                        if (ad.resolved.WrappedType.IsClass)
+                            this.AppendInheritedConstructors(ad.resolved.WrappedType, builder);
                     }
                     break;
                 }
@@ -804,7 +804,7 @@ public class ClassGenerator : GeneratorBase {
     /// Maps an accessor name to the name of the property declaring it. An unmatched name is
     /// returned as it was given.
     /// </summary>
-    public string ResolveName(string name) {
+    public override string ResolvePropertyName(string name) {
         if (this.propertyNodes != null) {
             foreach (PropertyNode cc in this.propertyNodes) {
                 if (cc.MatchesAccessor(name))
@@ -831,7 +831,7 @@ public class ClassGenerator : GeneratorBase {
                         return true;
                 }
                 else if (ad.resolved != null) {
-                    PropertyInfo property = ad.resolved.B(name);
+                    PropertyInfo property = ad.resolved.FindProperty(name);
                     if (property != null && property.CanWrite)
                         return true;
                 }
@@ -853,7 +853,7 @@ public class ClassGenerator : GeneratorBase {
                         return true;
                 }
                 else if (ad.resolved != null) {
-                    PropertyInfo property = ad.resolved.B(name);
+                    PropertyInfo property = ad.resolved.FindProperty(name);
                     if (property != null && property.CanRead)
                         return true;
                 }
@@ -899,7 +899,7 @@ public class ClassGenerator : GeneratorBase {
                     ad.owner.binder.CollectPropertyNodes(nodes);
             }
             else if (ad.resolved != null)
-                ad.resolved.VB(nodes);
+                ad.resolved.CollectProperties(nodes);
         }
     }
     private PropertyModel FindAccessorProperty(string name) {
@@ -970,20 +970,20 @@ public class ClassGenerator : GeneratorBase {
     /// <summary>
     /// Indexer property nodes are checked before the bases, so a local indexer takes precedence.
     /// </summary>
-    public bool NeedsWrapper() {
+    public override bool IsReflected() {
         foreach (PropertyNode cc in this.propertyNodes) {
             if (cc.IsIndexer)
                 return true;
         }
         if (this.Bases != null) {
             foreach (TypeRef ad in this.Bases) {
-                if (ad.resolved != null && ad.resolved.K())
+                if (ad.resolved != null && ad.resolved.IsReflected())
                     return true;
             }
         }
         return false;
     }
-    public bool HasLocalMember(string name) {
+    public override bool HasAlias(string name) {
         return this.HasMember(name);
     }
     public bool HasAnyMember(string name) {
@@ -992,15 +992,15 @@ public class ClassGenerator : GeneratorBase {
     /// <summary>
     /// Returns the name unchanged, with found left false, when no base resolves it.
     /// </summary>
-    public string ResolveFieldName(string name, ref bool found) {
+    public override string ResolveAlias(string name, ref bool found) {
         found = false;
         EntryInfo entry = null;
         foreach (TypeRef ad in this.Bases) {
             try {
                 if (ad.resolved != null) {
-                    entry = ad.resolved.TC(name);
+                    entry = ad.resolved.GetMemberAttribute(name);
                     if (entry != null)
-                        return ad.resolved.H(name, ref found);
+                        return ad.resolved.ResolveAlias(name, ref found);
                 }
             }
             catch {
@@ -1012,15 +1012,15 @@ public class ClassGenerator : GeneratorBase {
     /// Returns the value type of the first local indexer, otherwise the value type from the first
     /// qualifying base, and Object when neither exists.
     /// </summary>
-    public TypeRef GetPrimaryBase() {
+    public override TypeRef GetValueType() {
         foreach (PropertyNode cc in this.propertyNodes) {
             if (cc.IsIndexer)
                 return cc.ValueType;
         }
         if (this.Bases != null) {
             foreach (TypeRef ad in this.Bases) {
-                if (ad.resolved != null && ad.resolved.K())
-                    return ad.resolved.I();
+                if (ad.resolved != null && ad.resolved.IsReflected())
+                    return ad.resolved.GetValueType();
             }
         }
         return TypeRefs.ObjectType;

@@ -22,7 +22,7 @@
 		public  void Translate( string name, UnitConverter unit, TokenNode node ) {
 			TokenNode first = node;
 			if( node != null)
-				unit.Converter.PushOperand( node);
+				unit.Converter.AppendChainAndCount( node);
 			if( first != null) {
 				this.TranslateFunction( name, unit, true);
 			}
@@ -45,17 +45,17 @@
 			int argCount = 0;
 			TokenNode argument = null;
 			if( hasArguments) {
-				argCount = unit.Converter.GetOperandCount();
-				argument = unit.Converter.PopOperands( argCount );
+				argCount = unit.Converter.PopOperandCount();
+				argument = unit.Converter.RemoveNodeAt( argCount );
 			}
 			TypeRef resultType = null;
 			switch( function)
 			{
 				// EqualRect and PointsEqual need two arguments and become a plain == between them.
-				case ClassFunction.EqualRect: resultType = TypeRefs.Boolean;
+				case ClassFunction.EqualRect: resultType = TypeRefs.BoolType;
 					result = argument.GetText() + " == " + argument.GetNext().GetText();
 					break;
-				case ClassFunction.PointsEqual: resultType = TypeRefs.Boolean;
+				case ClassFunction.PointsEqual: resultType = TypeRefs.BoolType;
 					result = argument.GetText() + " == " + argument.GetNext().GetText();
 					break;
 				// Rect passes every argument through in order, e.g. Rect(a, b, c, d) becomes "new
@@ -101,9 +101,9 @@
 			}
 			// Only calls with a known result type pass it on; the rest are pushed as untyped text.
 			if( resultType == null) {
-				unit.Converter.PushResult( result );
+				unit.Converter.AppendName( result );
 			}
-			else unit.Converter.PushResult( result, resultType );
+			else unit.Converter.AppendTypedNode( result, resultType );
 		}
 		private static string[] FunctionNames = new string[]{"activateclassgroup", "allocatehwnd", "bintohex", "checksynchronize", "collectionsequal", "countgenerations", "createvclcomobjectproc", "currentgroup", "deallocatehwnd", "equalrect", "extractstrings", "findclass", "findglobalcomponent", "getclass", "groupdescendantswith", "hextobin", "identtoint", "initinheritedcomponent", "inttoident", "invalidpoint", "isuniqueglobalcomponentname", "linestart", "objectbinarytotext", "objectresourcetotext", "objecttexttobinary", "objecttexttoresource", "point", "pointsequal", "readcomponentres", "readcomponentresex", "readcomponentresfile", "rect", "registerclass", "registerclassalias", "registerclasses", "registercomponents", "registerintegerconsts", "registernoicon", "registernonactivex", "smallpoint", "startclassgroup", "teststreamformat", "unregisterclass", "unregisterclasses", "unregisterintegerconsts", "unregistermoduleclasses", "wakemainthread", "writecomponentresfile"};
 }

@@ -794,7 +794,7 @@ public class CodeEmitter {
                     argsType = new TypeRef(argsTypeName + "Args");
                     // If the "...Args" name fails to resolve, the name without the "Handler"
                     // suffix is kept instead, and argsTypeName gets no "Args" suffix in that case.
-                    if (argsType.resolved.sn) {
+                    if (argsType.resolved.IsLoaded) {
                         argsType = new TypeRef(argsTypeName);
                     } else {
                         argsTypeName += "Args";

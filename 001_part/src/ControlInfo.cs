@@ -78,7 +78,7 @@ using System.Text;
 				Component.ParentScope = parentSC;
 				if(parentSC.binder != null)
 				{
-					parentSC.binder.Append(Component);
+					parentSC.binder.AddField(Component);
 				}
 			}
 			Container = parentSC;
@@ -275,7 +275,7 @@ using System.Text;
 				opName = "text";
 			}
 			// The value is passed by reference and may be rewritten before it is stored.
-			Context.translateSpecialDelphiString(ref opValue);
+			Context.ResolveValue(ref opValue);
 			if(Properties.ContainsKey(opName))
 			{
 				Properties[opName] = opValue;

@@ -21,7 +21,7 @@
 		public  void Translate( string name, UnitConverter unit, TokenNode node ) {
 			TokenNode first = node;
 			if( node != null)
-				unit.Converter.PushOperand( node);
+				unit.Converter.AppendChainAndCount( node);
 			if( first != null) {
 				this.TranslateFunction( name, unit, true);
 			}
@@ -42,8 +42,8 @@
 			int argCount = 0;
 			TokenNode argument = null;
 			if( hasArguments) {
-				argCount = unit.Converter.GetOperandCount();
-				argument = unit.Converter.PopOperands( argCount );
+				argCount = unit.Converter.PopOperandCount();
+				argument = unit.Converter.RemoveNodeAt( argCount );
 			}
 			TypeRef resultType = null;
 			// DateFunction must list its members in the same order as FunctionNames, since the
@@ -56,42 +56,42 @@
 					result = operand + ".Date.CompareTo(";
 					operand = argument.GetNext().GetText();
 					result = result + operand + ".Date)";
-					resultType = TypeRefs.Integer;
+					resultType = TypeRefs.Int32Type;
 					break;
 				case DateFunction.CompareDateTime: operand = argument.GetText();
 					result = operand + ".CompareTo(";
 					operand = argument.GetNext().GetText();
 					result = result + operand + ")";
-					resultType = TypeRefs.Integer;
+					resultType = TypeRefs.Int32Type;
 					break;
 				case DateFunction.CompareTime: operand = argument.GetText();
 					result = operand + ".TimeOfDay.CompareTo(";
 					operand = argument.GetNext().GetText();
 					result = result + operand + ".TimeOfDay)";
-					resultType = TypeRefs.Integer;
+					resultType = TypeRefs.Int32Type;
 					break;
 				case DateFunction.DateOf: operand = argument.GetText();
 					result = operand + ".Date";
-					resultType = TypeRefs.DateTime2;
+					resultType = TypeRefs.DateTimeType;
 					break;
 				case DateFunction.DayOf:
 				// The first argument is converted to a date value before the member is read, so
 				// non-date expressions get a conversion applied.
-				case DateFunction.DayOfTheMonth: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+				case DateFunction.DayOfTheMonth: operand = DesignerValueFormatter.FormatConvertedValue( argument, TypeKind.DateValue);
 					result = operand + ".Day";
-					resultType = TypeRefs.Integer;
+					resultType = TypeRefs.Int32Type;
 					break;
-				case DateFunction.DayOfTheWeek: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+				case DateFunction.DayOfTheWeek: operand = DesignerValueFormatter.FormatConvertedValue( argument, TypeKind.DateValue);
 					result = operand + ".DayOfWeek";
 					resultType = new TypeRef( "System.DayOfWeek");
 					break;
-				case DateFunction.DayOfTheYear: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+				case DateFunction.DayOfTheYear: operand = DesignerValueFormatter.FormatConvertedValue( argument, TypeKind.DateValue);
 					result = operand + ".DayOfYear";
-					resultType = TypeRefs.Integer;
+					resultType = TypeRefs.Int32Type;
 					break;
 				// DaysInAMonth takes year then month in that order, matching
 				// DateTime.DaysInMonth(year, month).
-				case DateFunction.DaysInAMonth: resultType = TypeRefs.Integer;
+				case DateFunction.DaysInAMonth: resultType = TypeRefs.Int32Type;
 					result = "DateTime.DaysInMonth(";
 					result += argument.GetText();
 					result += ", ";
@@ -100,8 +100,8 @@
 					break;
 				// DaysInMonth takes one date and splits it, e.g. d becomes
 				// "DateTime.DaysInMonth(d.Year, d.Month)".
-				case DateFunction.DaysInMonth: resultType = TypeRefs.Integer;
-					operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+				case DateFunction.DaysInMonth: resultType = TypeRefs.Int32Type;
+					operand = DesignerValueFormatter.FormatConvertedValue( argument, TypeKind.DateValue);
 					result = "DateTime.DaysInMonth(";
 					result += operand;
 					result += ".Year, ";
@@ -112,64 +112,64 @@
 				// and push only the last one as the result. Each step moves argument on one node
 				// so GetNext() names the next out parameter: the first node is the date, the rest
 				// are the targets in order.
-				case DateFunction.DecodeDateDay: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+				case DateFunction.DecodeDateDay: operand = DesignerValueFormatter.FormatConvertedValue( argument, TypeKind.DateValue);
 					result = argument.GetNext().GetText() + " = " + operand + ".Year";
-					unit.WriteLine( unit.Indent + result + ";");
+					unit.AppendLine( unit.Indent + result + ";");
 					argument = argument.GetNext();
 					result = argument.GetNext().GetText() + " = " + operand + ".DayOfYear";
 					break;
 				// The WeekOfMonth line is written with a trailing "Unsupport" comment so it stands
 				// out in the generated code.
-				case DateFunction.DecodeDateMonthWeek: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+				case DateFunction.DecodeDateMonthWeek: operand = DesignerValueFormatter.FormatConvertedValue( argument, TypeKind.DateValue);
 					result = argument.GetNext().GetText() + " = " + operand + ".Year";
-					unit.WriteLine( unit.Indent + result + ";");
+					unit.AppendLine( unit.Indent + result + ";");
 					argument = argument.GetNext();
 					result = argument.GetNext().GetText() + " = " + operand + ".Month";
-					unit.WriteLine( unit.Indent + result + ";");
+					unit.AppendLine( unit.Indent + result + ";");
 					argument = argument.GetNext();
 					result = argument.GetNext().GetText() + " = " + operand + ".WeekOfMonth";
-					unit.WriteLine( unit.Indent + result + "; // Unsupport " );
+					unit.AppendLine( unit.Indent + result + "; // Unsupport " );
 					argument = argument.GetNext();
 					result = argument.GetNext().GetText() + " = " + operand + ".DayOfWeek";
 					break;
 				// DecodeDateTime needs eight arguments: the date then year, month, day, hour,
 				// minute, second and millisecond targets.
-				case DateFunction.DecodeDateTime: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+				case DateFunction.DecodeDateTime: operand = DesignerValueFormatter.FormatConvertedValue( argument, TypeKind.DateValue);
 					result = argument.GetNext().GetText() + " = " + operand + ".Year";
-					unit.WriteLine( unit.Indent + result + ";");
+					unit.AppendLine( unit.Indent + result + ";");
 					argument = argument.GetNext();
 					result = argument.GetNext().GetText() + " = " + operand + ".Month";
-					unit.WriteLine( unit.Indent + result + ";");
+					unit.AppendLine( unit.Indent + result + ";");
 					argument = argument.GetNext();
 					result = argument.GetNext().GetText() + " = " + operand + ".Day";
-					unit.WriteLine( unit.Indent + result + ";");
+					unit.AppendLine( unit.Indent + result + ";");
 					argument = argument.GetNext();
 					result = argument.GetNext().GetText() + " = " + operand + ".Hour";
-					unit.WriteLine( unit.Indent + result + ";");
+					unit.AppendLine( unit.Indent + result + ";");
 					argument = argument.GetNext();
 					result = argument.GetNext().GetText() + " = " + operand + ".Minute";
-					unit.WriteLine( unit.Indent + result + ";");
+					unit.AppendLine( unit.Indent + result + ";");
 					argument = argument.GetNext();
 					result = argument.GetNext().GetText() + " = " + operand + ".Second";
-					unit.WriteLine( unit.Indent + result + ";");
+					unit.AppendLine( unit.Indent + result + ";");
 					argument = argument.GetNext();
 					result = argument.GetNext().GetText() + " = " + operand + ".Millisecond";
 					break;
 				// The WeekOfYear line is marked "Unsupport" in the output, as in
 				// DecodeDateMonthWeek.
-				case DateFunction.DecodeDateWeek: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+				case DateFunction.DecodeDateWeek: operand = DesignerValueFormatter.FormatConvertedValue( argument, TypeKind.DateValue);
 					result = argument.GetNext().GetText() + " = " + operand + ".Year";
-					unit.WriteLine( unit.Indent + result + ";");
+					unit.AppendLine( unit.Indent + result + ";");
 					argument = argument.GetNext();
 					result = argument.GetNext().GetText() + " = " + operand + ".WeekOfYear";
-					unit.WriteLine( unit.Indent + result + "; //Unsupport " );
+					unit.AppendLine( unit.Indent + result + "; //Unsupport " );
 					argument = argument.GetNext();
 					result = argument.GetNext().GetText() + " = " + operand + ".DayOfWeek";
 					break;
 				// All arguments pass through in order to the DateTime constructor, e.g. (y, m, d,
 				// h, n, s, ms).
 				case DateFunction.EncodeDateTime: result = "new DateTime(";
-					resultType = TypeRefs.DateTime2;
+					resultType = TypeRefs.DateTimeType;
 					while( argument != null) {
 						result = result + argument.GetText();
 						argument = argument.GetNext();
@@ -179,166 +179,166 @@
 					result = result + ")";
 					break;
 				case DateFunction.HourOf:
-				case DateFunction.HourOfTheDay: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+				case DateFunction.HourOfTheDay: operand = DesignerValueFormatter.FormatConvertedValue( argument, TypeKind.DateValue);
 					result = operand + ".Hour";
-					resultType = TypeRefs.Integer;
+					resultType = TypeRefs.Int32Type;
 					break;
 				// The Inc cases take an optional count; with one argument the step defaults to 1,
 				// e.g. IncDay(d) becomes "d.AddDays(1)".
-				case DateFunction.IncDay: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+				case DateFunction.IncDay: operand = DesignerValueFormatter.FormatConvertedValue( argument, TypeKind.DateValue);
 					result = operand + ".AddDays(";
 					if( argCount == 2)
-						result += AppPaths.ConvertOperand( argument.GetNext(), TypeKind.IntegerValue);
+						result += DesignerValueFormatter.FormatConvertedValue( argument.GetNext(), TypeKind.IntegerValue);
 					else result += "1";
 					result += ")";
-					resultType = TypeRefs.DateTime2;
+					resultType = TypeRefs.DateTimeType;
 					break;
-				case DateFunction.IncHour: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+				case DateFunction.IncHour: operand = DesignerValueFormatter.FormatConvertedValue( argument, TypeKind.DateValue);
 					result = operand + ".AddHours(";
 					if( argCount == 2)
-						result += AppPaths.ConvertOperand( argument.GetNext(), TypeKind.IntegerValue);
+						result += DesignerValueFormatter.FormatConvertedValue( argument.GetNext(), TypeKind.IntegerValue);
 					else result += "1";
 					result += ")";
-					resultType = TypeRefs.DateTime2;
+					resultType = TypeRefs.DateTimeType;
 					break;
-				case DateFunction.IncMillisecond: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+				case DateFunction.IncMillisecond: operand = DesignerValueFormatter.FormatConvertedValue( argument, TypeKind.DateValue);
 					result = operand + ".AddMilliseconds(";
 					if( argCount == 2)
-						result += AppPaths.ConvertOperand( argument.GetNext(), TypeKind.IntegerValue);
+						result += DesignerValueFormatter.FormatConvertedValue( argument.GetNext(), TypeKind.IntegerValue);
 					else result += "1";
 					result += ")";
-					resultType = TypeRefs.DateTime2;
+					resultType = TypeRefs.DateTimeType;
 					break;
-				case DateFunction.IncMinute: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+				case DateFunction.IncMinute: operand = DesignerValueFormatter.FormatConvertedValue( argument, TypeKind.DateValue);
 					result = operand + ".AddMinutes(";
 					if( argCount == 2)
-						result += AppPaths.ConvertOperand( argument.GetNext(), TypeKind.IntegerValue);
+						result += DesignerValueFormatter.FormatConvertedValue( argument.GetNext(), TypeKind.IntegerValue);
 					else result += "1";
 					result += ")";
-					resultType = TypeRefs.DateTime2;
+					resultType = TypeRefs.DateTimeType;
 					break;
-				case DateFunction.IncSecond: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+				case DateFunction.IncSecond: operand = DesignerValueFormatter.FormatConvertedValue( argument, TypeKind.DateValue);
 					result = operand + ".AddSeconds(";
 					if( argCount == 2)
-						result += AppPaths.ConvertOperand( argument.GetNext(), TypeKind.IntegerValue);
+						result += DesignerValueFormatter.FormatConvertedValue( argument.GetNext(), TypeKind.IntegerValue);
 					else result += "1";
 					result += ")";
-					resultType = TypeRefs.DateTime2;
+					resultType = TypeRefs.DateTimeType;
 					break;
 				// Weeks are turned into days: IncWeek(d, n) becomes "d.AddDays(n * 7)", and
 				// IncWeek(d) becomes "d.AddDays(7)".
-				case DateFunction.IncWeek: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+				case DateFunction.IncWeek: operand = DesignerValueFormatter.FormatConvertedValue( argument, TypeKind.DateValue);
 					result = operand + ".AddDays(";
 					if( argCount == 2)
-						result = result + AppPaths.ConvertOperand( argument.GetNext(), TypeKind.IntegerValue) + " * 7";
+						result = result + DesignerValueFormatter.FormatConvertedValue( argument.GetNext(), TypeKind.IntegerValue) + " * 7";
 					else result += "7";
 					result += ")";
-					resultType = TypeRefs.DateTime2;
+					resultType = TypeRefs.DateTimeType;
 					break;
-				case DateFunction.IncYear: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+				case DateFunction.IncYear: operand = DesignerValueFormatter.FormatConvertedValue( argument, TypeKind.DateValue);
 					result = operand + ".AddYears(";
 					if( argCount == 2)
-						result += AppPaths.ConvertOperand( argument.GetNext(), TypeKind.IntegerValue);
+						result += DesignerValueFormatter.FormatConvertedValue( argument.GetNext(), TypeKind.IntegerValue);
 					else result += "1";
 					result += ")";
-					resultType = TypeRefs.DateTime2;
+					resultType = TypeRefs.DateTimeType;
 					break;
-				case DateFunction.IsInLeapYear: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+				case DateFunction.IsInLeapYear: operand = DesignerValueFormatter.FormatConvertedValue( argument, TypeKind.DateValue);
 					result = "DateTime.IsLeapYear(" + operand + ".Year)";
-					resultType = TypeRefs.Boolean;
+					resultType = TypeRefs.BoolType;
 					break;
 				// Noon counts as PM: an hour of 12 through 23 gives true.
-				case DateFunction.IsPM: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+				case DateFunction.IsPM: operand = DesignerValueFormatter.FormatConvertedValue( argument, TypeKind.DateValue);
 					result = "(" + operand + ".Hour >= 12 )";
-					resultType = TypeRefs.Boolean;
+					resultType = TypeRefs.BoolType;
 					break;
 				// IsSameDay and SameDate compare only the date part, so two times on the same day
 				// are equal.
-				case DateFunction.IsSameDay: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+				case DateFunction.IsSameDay: operand = DesignerValueFormatter.FormatConvertedValue( argument, TypeKind.DateValue);
 					result = operand + ".Date.Equals(";
 					argument = argument.GetNext();
-					operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+					operand = DesignerValueFormatter.FormatConvertedValue( argument, TypeKind.DateValue);
 					result = result + operand + ".Date)";
-					resultType = TypeRefs.Boolean;
+					resultType = TypeRefs.BoolType;
 					break;
 				// Compares against DateTime.Today, which is evaluated when the generated code
 				// runs.
-				case DateFunction.IsToday: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+				case DateFunction.IsToday: operand = DesignerValueFormatter.FormatConvertedValue( argument, TypeKind.DateValue);
 					result = operand + ".Date.Equals(";
 					result += "DateTime.Today)";
-					resultType = TypeRefs.Boolean;
+					resultType = TypeRefs.BoolType;
 					break;
-				case DateFunction.MillisecondOf: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+				case DateFunction.MillisecondOf: operand = DesignerValueFormatter.FormatConvertedValue( argument, TypeKind.DateValue);
 					result = operand + ".Millisecond";
-					resultType = TypeRefs.Integer;
+					resultType = TypeRefs.Int32Type;
 					break;
-				case DateFunction.MinuteOf: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+				case DateFunction.MinuteOf: operand = DesignerValueFormatter.FormatConvertedValue( argument, TypeKind.DateValue);
 					result = operand + ".Minute";
-					resultType = TypeRefs.Integer;
+					resultType = TypeRefs.Int32Type;
 					break;
-				case DateFunction.MinuteOfTheDay: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+				case DateFunction.MinuteOfTheDay: operand = DesignerValueFormatter.FormatConvertedValue( argument, TypeKind.DateValue);
 					result = operand + ".TimeOfDay.Minutes";
-					resultType = TypeRefs.Integer;
+					resultType = TypeRefs.Int32Type;
 					break;
 				case DateFunction.MonthOf:
-				case DateFunction.MonthOfTheYear: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+				case DateFunction.MonthOfTheYear: operand = DesignerValueFormatter.FormatConvertedValue( argument, TypeKind.DateValue);
 					result = operand + ".Month";
-					resultType = TypeRefs.Integer;
+					resultType = TypeRefs.Int32Type;
 					break;
-				case DateFunction.SameDate: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+				case DateFunction.SameDate: operand = DesignerValueFormatter.FormatConvertedValue( argument, TypeKind.DateValue);
 					result = operand + ".Date.Equals(";
 					argument = argument.GetNext();
-					operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+					operand = DesignerValueFormatter.FormatConvertedValue( argument, TypeKind.DateValue);
 					result = result + operand + ".Date)";
-					resultType = TypeRefs.Boolean;
+					resultType = TypeRefs.BoolType;
 					break;
 				// SameDateTime compares the full value, time included down to the tick.
-				case DateFunction.SameDateTime: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+				case DateFunction.SameDateTime: operand = DesignerValueFormatter.FormatConvertedValue( argument, TypeKind.DateValue);
 					result = operand + ".Equals(";
 					argument = argument.GetNext();
-					operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+					operand = DesignerValueFormatter.FormatConvertedValue( argument, TypeKind.DateValue);
 					result = result + operand + ")";
-					resultType = TypeRefs.Boolean;
+					resultType = TypeRefs.BoolType;
 					break;
-				case DateFunction.SameTime: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+				case DateFunction.SameTime: operand = DesignerValueFormatter.FormatConvertedValue( argument, TypeKind.DateValue);
 					result = operand + ".TimeOfDay.Equals(";
 					argument = argument.GetNext();
-					operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+					operand = DesignerValueFormatter.FormatConvertedValue( argument, TypeKind.DateValue);
 					result = result + operand + ".TimeOfDay)";
-					resultType = TypeRefs.Boolean;
+					resultType = TypeRefs.BoolType;
 					break;
-				case DateFunction.SecondOf: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+				case DateFunction.SecondOf: operand = DesignerValueFormatter.FormatConvertedValue( argument, TypeKind.DateValue);
 					result = operand + ".Second";
-					resultType = TypeRefs.Integer;
+					resultType = TypeRefs.Int32Type;
 					break;
-				case DateFunction.SecondOfTheDay: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+				case DateFunction.SecondOfTheDay: operand = DesignerValueFormatter.FormatConvertedValue( argument, TypeKind.DateValue);
 					result = operand + ".TimeOfDay.Seconds";
-					resultType = TypeRefs.Integer;
+					resultType = TypeRefs.Int32Type;
 					break;
 				// Only hour, minute and second are copied; milliseconds of the operand are not
 				// carried over.
 				case DateFunction.TimeOf: 
-					operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+					operand = DesignerValueFormatter.FormatConvertedValue( argument, TypeKind.DateValue);
 					result = "new DateTime(0,0,0," +
 						operand + ".Hour, " +
 						operand + ".Minute, " +
 						operand + ".Second)";
-					resultType = TypeRefs.DateTime2;
+					resultType = TypeRefs.DateTimeType;
 					break;
 				// Today, Tomorrow and Yesterday take no arguments and are relative to
 				// DateTime.Today, e.g. Yesterday becomes "DateTime.Today.AddDays(-1)".
 				case DateFunction.Today: result = "DateTime.Today";
-					resultType = TypeRefs.DateTime2;
+					resultType = TypeRefs.DateTimeType;
 					break;
 				case DateFunction.Tomorrow: result = "DateTime.Today.AddDays(1)";
-					resultType = TypeRefs.DateTime2;
+					resultType = TypeRefs.DateTimeType;
 					break;
-				case DateFunction.YearOf: operand = AppPaths.ConvertOperand( argument, TypeKind.DateValue);
+				case DateFunction.YearOf: operand = DesignerValueFormatter.FormatConvertedValue( argument, TypeKind.DateValue);
 					result = operand + ".Year";
-					resultType = TypeRefs.Integer;
+					resultType = TypeRefs.Int32Type;
 					break;
 				case DateFunction.Yesterday: result = "DateTime.Today.AddDays(-1)";
-					resultType = TypeRefs.DateTime2;
+					resultType = TypeRefs.DateTimeType;
 					break;
 				// Unknown routines keep their name and arguments and are reported as warnings.
 				default :result = name;
@@ -358,9 +358,9 @@
 			// The Decode cases set no result type, so their last assignment is pushed as untyped
 			// text.
 			if( resultType == null) {
-				unit.Converter.PushResult( result );
+				unit.Converter.AppendName( result );
 			}
-			else unit.Converter.PushResult( result, resultType );
+			else unit.Converter.AppendTypedNode( result, resultType );
 		}
 		private static string[] FunctionNames = new string[]{"comparedate", "comparedatetime", "comparetime", "dateof", "datetimetojuliandate", "datetimetomodifiedjuliandate", "datetimetounix", "dayof", "dayofthemonth", "dayoftheweek", "dayoftheyear", "daysbetween", "daysinamonth", "daysinayear", "daysinmonth", "daysinyear", "dayspan", "decodedateday", "decodedatemonthweek", "decodedatetime", "decodedateweek", "decodedayofweekinmonth", "encodedateday", "encodedatemonthweek", "encodedatetime", "encodedateweek", "encodedayofweekinmonth", "endofaday", "endofamonth", "endofaweek", "endofayear", "endoftheday", "endofthemonth", "endoftheweek", "endoftheyear", "hourof", "houroftheday", "hourofthemonth", "houroftheweek", "houroftheyear", "hoursbetween", "hourspan", "incday", "inchour", "incmillisecond", "incminute", "incsecond", "incweek", "incyear", "isinleapyear", "ispm", "issameday", "istoday", "isvaliddate", "isvaliddateday", "isvaliddatemonthweek", "isvaliddatetime", "isvaliddateweek", "isvalidtime", "juliandatetodatetime", "millisecondof", "millisecondoftheday", "millisecondofthehour", "millisecondoftheminute", "millisecondofthemonth", "millisecondofthesecond", "millisecondoftheweek", "millisecondoftheyear", "millisecondsbetween", "millisecondspan", "minuteof", "minuteoftheday", "minuteofthehour", "minuteofthemonth", "minuteoftheweek", "minuteoftheyear", "minutesbetween", "minutespan", "modifiedjuliandatetodatetime", "monthof", "monthoftheyear", "monthsbetween", "monthspan", "nthdayofweek", "onehour", "onemillisecond", "oneminute", "onesecond", "recodedate", "recodedatetime", "recodeday", "recodehour", "recodemillisecond", "recodeminute", "recodemonth", "recodesecond", "recodetime", "recodeyear", "samedate", "samedatetime", "sametime", "secondof", "secondoftheday", "secondofthehour", "secondoftheminute", "secondofthemonth", "secondoftheweek", "secondoftheyear", "secondsbetween", "secondspan", "startofaday", "startofamonth", "startofaweek", "startofayear", "startoftheday", "startofthemonth", "startoftheweek", "startoftheyear", "timeof", "today", "tomorrow", "tryencodedateday", "tryencodedatemonthweek", "tryencodedatetime", "tryencodedateweek", "tryencodedayofweekinmonth", "tryjuliandatetodatetime", "trymodifiedjuliandatetodatetime", "tryrecodedatetime", "unixtodatetime", "weekof", "weekofthemonth", "weekoftheyear", "weeksbetween", "weeksinayear", "weeksinyear", "weekspan", "withinpastdays", "withinpasthours", "withinpastmilliseconds", "withinpastminutes", "withinpastmonths", "withinpastseconds", "withinpastweeks", "withinpastyears", "yearof", "yearsbetween", "yearspan", "yesterday"};
 }

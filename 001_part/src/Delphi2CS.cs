@@ -537,7 +537,7 @@ public SymbolEntry Resolve(string name) {
 SymbolEntry found;
 found = this.FindInEnclosingScopes(name);
 if(found == null){
-found = host.A(name);
+found = host.FindReferencedSymbol(name);
 }
 return found;
 }
@@ -612,7 +612,7 @@ return genericSuffix;
 /// The accessor key is lower-cased, but accessor names are compared case-sensitively, so only
 /// accessors with all-lowercase names can match. With no match the input comes back unchanged.
 /// </summary>
-public string ResolvePropertyName(string accessorName) {
+public override string ResolvePropertyName(string accessorName) {
 System.Reflection.MethodInfo[] accessors;
 accessors = null;
 string key;
@@ -707,7 +707,7 @@ return memberName;
 /// Own events are compared by exact name. Declared types compare against lower-cased names. Derived
 /// wrappers are searched with the renamed name, which can be renamed again.
 /// </summary>
-public System.Reflection.EventInfo FindEvent(string eventName) {
+public override System.Reflection.EventInfo FindEvent(string eventName) {
 eventName = ApplyRename(eventName);
 if(events != null){
 foreach(System.Reflection.EventInfo eventInfo in events){
@@ -743,7 +743,7 @@ typeFullName = fullName;
 name = fullName;
 IncludesMembers = true;
 }
-public bool HasMember(string memberName) {
+public override bool HasMember(string memberName) {
 try{
 System.Reflection.FieldInfo field;
 field = this.FindField(memberName);
@@ -857,7 +857,7 @@ return true;
 }
 return false;
 }
-public System.Reflection.FieldInfo FindField(string fieldName){
+public override System.Reflection.FieldInfo FindField(string fieldName){
 bool required;
 required = false;
 fieldName = this.ResolveAlias(fieldName, ref required);
@@ -901,7 +901,7 @@ return null;
 /// Returns the type of the first default member. It gives null when there is none, or when the
 /// member is another kind. Lookup failures fall back to Object.
 /// </summary>
-public TypeRef GetValueType() {
+public override TypeRef GetValueType() {
 if(WrappedType == null){
 return TypeRefs.ObjectType;
 }
@@ -952,7 +952,7 @@ return true;
 known = HasMember(memberName);
 return known;
 }
-public bool HasAlias(string memberName) {
+public override bool HasAlias(string memberName) {
 string key;
 key = memberName.ToLower();
 if(memberAttributes != null && memberAttributes.Contains(key)){
@@ -1012,7 +1012,7 @@ return (EntryInfo)memberAttributes[key];
 }
 return null;
 }
-public string ResolveAlias(string memberName, ref bool required) {
+public override string ResolveAlias(string memberName, ref bool required) {
 string key;
 key = memberName.ToLower();
 if(memberAttributes != null && memberAttributes.Contains(key)){
@@ -1025,7 +1025,7 @@ required = entry.IsRequired;
 }
 return memberName;
 }
-public bool IsReflected() {
+public override bool IsReflected() {
 if(WrappedType == null){
 return false;
 }
@@ -1075,7 +1075,7 @@ return null;
 }
 return defaults;
 }
-public System.Reflection.PropertyInfo FindProperty(string propertyName) {
+public override System.Reflection.PropertyInfo FindProperty(string propertyName) {
 bool required;
 required = false;
 propertyName = this.ResolveAlias(propertyName, ref required);
@@ -1116,7 +1116,7 @@ return null;
 /// searched only when this type found none. Without an own methods array it returns null at once,
 /// before checking declared types.
 /// </summary>
-public ArrayList FindMethods(string methodName, int minArguments){
+public override ArrayList FindMethods(string methodName, int minArguments){
 bool required;
 required = false;
 methodName = this.ResolveAlias(methodName, ref required);
@@ -1370,7 +1370,7 @@ return host.ResolveType(typeName);
 }
 public static TypeRef ResolveSymbolType(IConversionHost host, string name) {
 SymbolEntry symbol;
-symbol = host.B().Resolve(name);
+symbol = host.GetSymbolTable().Resolve(name);
 TypeRef dataType;
 dataType = null;
 if(symbol != null){

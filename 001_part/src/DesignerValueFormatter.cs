@@ -808,14 +808,14 @@ public class DesignerValueFormatter
                     result = result + "((int)(" + v.ToString() + "))";
                 }
                 else
-                    result += AppPaths.C(el, TypeKind.I);
+                    result += DesignerValueFormatter.FormatConvertedValue(el, TypeKind.I);
                 return result;
             }
-            return AppPaths.B(el, DataTypeMap.GetTypeDataType(type));
+            return AppPaths.getTypedExpressionString(el, DataTypeMap.GetTypeDataType(type));
         }catch(Exception ex)
         {
         }
-        return AppPaths.B(el, DataTypeMap.GetTypeDataType(type));
+        return AppPaths.getTypedExpressionString(el, DataTypeMap.GetTypeDataType(type));
     }
 
     /// <summary>
@@ -942,7 +942,7 @@ public class DesignerValueFormatter
     ////////////////////////    
     public static string GetDefaultInitializer(SymbolEntry sc)
     {        
-        if ( sc.ParentScope != null && sc.ParentScope.binder != null && sc.ParentScope.binder.kh == 5) return null;
+        if ( sc.ParentScope != null && sc.ParentScope.binder != null && sc.ParentScope.binder.Kind == 5) return null;
         if ( sc.ParentScope != null && (sc.ParentScope.kind == SymbolTable.KindFunction ||  sc.ParentScope.kind == SymbolTable.KindGeneric) ) return null;
         if (sc.dataType.owner != null && sc.dataType.owner.isDefault) return null ;
         if ( sc.dataType.IsEnumType() ) return null ;

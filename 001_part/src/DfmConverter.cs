@@ -196,6 +196,12 @@ using System.Text;
 			dfmtxt.Write(rws);
 		} 
 
+		// Binary data as a text form writes it: upper-case hex digits, no separators
+		private string	outToPos(byte[]	data)
+		{
+			return BitConverter.ToString(data).Replace("-", "");
+		}
+
 		private void	CRLFln()
 		{
 			dfmtxt.WriteLine("");

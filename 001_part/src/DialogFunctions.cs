@@ -22,7 +22,7 @@ public class DialogFunctions : IFunctionTranslator {
     if(args != null) {
       // Arguments arrive in reverse order, so they are flipped before the count and pop in
       // TranslateFunction read them left to right.
-      converter.Converter.ReverseArguments( args);
+      converter.Converter.AppendChainAndCount( args);
     }
     if(first != null) {
       this.TranslateFunction(name, converter, true);
@@ -41,8 +41,8 @@ public class DialogFunctions : IFunctionTranslator {
     int argCount = 0;
     TokenNode arg = null;
     if(hasArguments) {
-      argCount = converter.Converter.ArgumentCount();
-      arg = converter.Converter.PopArguments( argCount);
+      argCount = converter.Converter.PopOperandCount();
+      arg = converter.Converter.RemoveNodeAt( argCount);
     }
     TypeRef resultType = null;
     // The switch relies on DialogKind numbering matching the positions in functionNames. A name
@@ -57,7 +57,7 @@ public class DialogFunctions : IFunctionTranslator {
         code = "MessageBox.Show(";
         // The message text becomes the only argument to MessageBox.Show. This holds for all three
         // ShowMessage forms, so any format arguments or position that follow are dropped.
-        code += AppPaths.ConvertArgument( arg,  TypeKind.String);
+        code += DesignerValueFormatter.FormatConvertedValue( arg,  TypeKind.String);
         code += ")";
         resultType = new TypeRef("System.Windows.Forms.DialogResult");
       }
@@ -75,7 +75,7 @@ public class DialogFunctions : IFunctionTranslator {
         // to it. A count with no case below leaves code as the unclosed "MessageBox.Show(".
         switch(argCount) {
         case 4: {
-            text = AppPaths.ConvertArgument( arg,  TypeKind.String);
+            text = DesignerValueFormatter.FormatConvertedValue( arg,  TypeKind.String);
             arg = arg.GetNext();
             dialogType = arg.GetText();
             arg = arg.GetNext();
@@ -93,7 +93,7 @@ public class DialogFunctions : IFunctionTranslator {
           break;
         case 6: {
             caption = "Application.ProductName";
-            text = AppPaths.ConvertArgument( arg,  TypeKind.String);
+            text = DesignerValueFormatter.FormatConvertedValue( arg,  TypeKind.String);
             arg = arg.GetNext();
             dialogType = arg.GetText();
             arg = arg.GetNext();
@@ -110,9 +110,9 @@ public class DialogFunctions : IFunctionTranslator {
         case 7: {
             // When seven tokens are present, the first is taken as the caption and the second as
             // the text.
-            caption = AppPaths.ConvertArgument( arg,  TypeKind.String);
+            caption = DesignerValueFormatter.FormatConvertedValue( arg,  TypeKind.String);
             arg = arg.GetNext();
-            text = AppPaths.ConvertArgument( arg,  TypeKind.String);
+            text = DesignerValueFormatter.FormatConvertedValue( arg,  TypeKind.String);
             arg = arg.GetNext();
             dialogType = arg.GetText();
             arg = arg.GetNext();
@@ -127,9 +127,9 @@ public class DialogFunctions : IFunctionTranslator {
           }
           break;
         case 9: {
-            caption = AppPaths.ConvertArgument( arg,  TypeKind.String);
+            caption = DesignerValueFormatter.FormatConvertedValue( arg,  TypeKind.String);
             arg = arg.GetNext();
-            text = AppPaths.ConvertArgument( arg,  TypeKind.String);
+            text = DesignerValueFormatter.FormatConvertedValue( arg,  TypeKind.String);
             arg = arg.GetNext();
             dialogType = arg.GetText();
             arg = arg.GetNext();
@@ -167,7 +167,7 @@ public class DialogFunctions : IFunctionTranslator {
         code = "MessageBox.Show(";
         switch(argCount) {
         case 6: {
-            text = AppPaths.ConvertArgument( arg,  TypeKind.String);
+            text = DesignerValueFormatter.FormatConvertedValue( arg,  TypeKind.String);
             arg = arg.GetNext();
             dialogType = arg.GetText();
             arg = arg.GetNext();
@@ -182,7 +182,7 @@ public class DialogFunctions : IFunctionTranslator {
           break;
         case 8: {
             caption = "Application.ProductName";
-            text = AppPaths.ConvertArgument( arg,  TypeKind.String);
+            text = DesignerValueFormatter.FormatConvertedValue( arg,  TypeKind.String);
             arg = arg.GetNext();
             dialogType = arg.GetText();
             arg = arg.GetNext();
@@ -208,7 +208,7 @@ public class DialogFunctions : IFunctionTranslator {
         string text = null;
         converter.AddAssemblyReference("System.Windows.Forms", null);
         code = "MessageBox.Show(";
-        text = AppPaths.ConvertArgument( arg,  TypeKind.String);
+        text = DesignerValueFormatter.FormatConvertedValue( arg,  TypeKind.String);
         arg = arg.GetNext();
         // The dialog type is skipped here; only the text and the options token reach the call.
         arg.GetText();
@@ -235,16 +235,16 @@ public class DialogFunctions : IFunctionTranslator {
           }
           code += ")";
         }
-        converter.AddWarning( "Unsupported function or procedure: '" + name + "'");
+        converter.ReportNote( "Unsupported function or procedure: '" + name + "'");
         break;
       }
     }
     // Only the mapped message-box calls carry a result type; pass-through code is pushed untyped.
     if(resultType == null) {
-      converter.Converter.PushExpression(code);
+      converter.Converter.AppendName(code);
       return;
     }
-    converter.Converter.PushExpression(code, resultType);
+    converter.Converter.AppendTypedNode(code, resultType);
   }
   /// <summary>
   /// This turns a set literal such as "new System.Windows.Forms.MessageBoxButtons[] { a, b }" into

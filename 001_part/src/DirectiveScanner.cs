@@ -380,7 +380,7 @@ public class DirectiveScanner : IArgument
         // caller.
         if (FCurrent.Position == Parser2.ErrorToken)
         {
-            FileManager.DB(FCurrent.Descriptor.Name);
+            FileManager.AppendUnknownLines(FCurrent.Descriptor.Name);
             return FCurrent.Position;
         }
         // '<' becomes a different kind only when FileManager.H() is 0 and the buffer lookahead
@@ -388,7 +388,7 @@ public class DirectiveScanner : IArgument
         if (FCurrent.Position == '<')
         {
             if (
-                FileManager.H() == 0
+                FileManager.GetPhase() == 0
                 && FTokens.Lookahead())
             {
                 FCurrent.Position = Parser2.TableValueTF;
@@ -405,7 +405,7 @@ public class DirectiveScanner : IArgument
                 !s.EndsWith("}"))
             {
                 s = s.Trim();
-                FileManager.DB(s);
+                FileManager.AppendUnknownLines(s);
                 return ProcessToken();
             }
             // The trailing space is part of the match, so "{$include}" without an argument falls
@@ -423,12 +423,12 @@ public class DirectiveScanner : IArgument
             }
             // Resource names and conditional compilation are only translated when FileManager.H()
             // is 2.
-            if (FileManager.H() == 2)
+            if (FileManager.GetPhase() == 2)
             {
                 if (s.ToLower().StartsWith("{$r ") ||
                 s.ToLower().StartsWith("{$resource "))
                 { // resource file 
-                    FileManager.QC(s);
+                    FileManager.ProcessDirective(s);
                     return ProcessToken();
                 }
                 String nextWord = s;
@@ -449,7 +449,7 @@ public class DirectiveScanner : IArgument
             // Directives that are not translated are dropped; only ordinary comment text is passed
             // on.
             if (!s.StartsWith("$"))
-                FileManager.DB(s);
+                FileManager.AppendUnknownLines(s);
             return ProcessToken();
 
         }
@@ -569,7 +569,7 @@ public class DirectiveScanner : IArgument
                 to = conv[i, 1];
                 if (lowerS.Equals(from))
                 { // exact match (no parameters) 
-                    FileManager.CB(to);
+                    FileManager.AppendCommentLine(to);
                     return;
                 }
                 else
@@ -583,7 +583,7 @@ public class DirectiveScanner : IArgument
                     // The rest is taken from the original-case string, so symbol names keep their
                     // case even though matching was done on lower case.
                     to += s.Substring(from.Length).Trim();
-                    FileManager.CB(to);
+                    FileManager.AppendCommentLine(to);
                     return;
 
                 }

@@ -35,18 +35,18 @@ public class ExpressionEmitter
 	{
 		try
 		{
-			context.Converter.O(token.Name, double.Parse(token.Name), new TypeRef(token.Kind));
+			context.Converter.AppendNumericLiteral(token.Name, double.Parse(token.Name), new TypeRef(token.Kind));
 		}
 		catch
 		{
-			context.Converter.O(token.Name, 0, new TypeRef(token.Kind));
+			context.Converter.AppendNumericLiteral(token.Name, 0, new TypeRef(token.Kind));
 		}
 	}
 
 
 	public void EmitValue(TypeDetails token)
 	{
-		context.Converter.O(token.Name, 0, new TypeRef(token.Kind));
+		context.Converter.AppendNumericLiteral(token.Name, 0, new TypeRef(token.Kind));
 	}
 
 
@@ -60,11 +60,11 @@ public class ExpressionEmitter
 		{
 			// The numeric value paired with true is -1, not 1. Code that reads this value back
 			// must treat any nonzero value as true.
-			context.Converter.O("true", -1, TypeRefs.BoolType);
+			context.Converter.AppendNumericLiteral("true", -1, TypeRefs.BoolType);
 		}
 		else
 		{
-			context.Converter.O("false", 0, TypeRefs.BoolType);
+			context.Converter.AppendNumericLiteral("false", 0, TypeRefs.BoolType);
 		}
 	}
 
@@ -75,7 +75,7 @@ public class ExpressionEmitter
 	/// </summary>
 	public void EmitNull()
 	{
-		context.Converter.M("null", TypeRefs.DbNullType);
+		context.Converter.AppendTypedNode("null", TypeRefs.DbNullType);
 	}
 
 	/// <summary>
@@ -83,7 +83,7 @@ public class ExpressionEmitter
 	/// </summary>
 	public void EmitNullTyped()
 	{
-		context.Converter.M("null", TypeRefs.DefaultObjectType);
+		context.Converter.AppendTypedNode("null", TypeRefs.DefaultObjectType);
 	}
 
 
@@ -95,7 +95,7 @@ public class ExpressionEmitter
 	{
 		// T(n) hands back the last n pushed operands as a linked chain, and M pushes the result.
 		// So each Emit method consumes its inputs and leaves exactly one item.
-		TokenNode expr = context.Converter.T(1);
+		TokenNode expr = context.Converter.RemoveNodeAt(1);
 		TypeKind type = expr.GetDataKind();
 		string result = null;
 		switch (type)
@@ -106,7 +106,7 @@ public class ExpressionEmitter
 
 			case TypeKind.Boolean:
 				result = "!" + expr.GetText();
-				context.Converter.M(result, TypeRefs.BoolType);
+				context.Converter.AppendTypedNode(result, TypeRefs.BoolType);
 				return;
 
 			default:
@@ -117,7 +117,7 @@ public class ExpressionEmitter
 					result = "~";
 					TypeRef temp_type = TypeRefs.Int32Type.Clone();
 					result += expr.GetText();
-					context.Converter.M(result, temp_type);
+					context.Converter.AppendTypedNode(result, temp_type);
 					return;
 				}
 				else
@@ -125,7 +125,7 @@ public class ExpressionEmitter
 					result = "!";
 					TypeRef temp_type = TypeRefs.BoolType.Clone();
 					result += expr.GetText();
-					context.Converter.M(result, temp_type);
+					context.Converter.AppendTypedNode(result, temp_type);
 					return;
 				}
 		}
@@ -154,11 +154,11 @@ public class ExpressionEmitter
 	/// </summary>
 	public void EmitUnaryPlus()
 	{
-		TokenNode expr = context.Converter.T(1);
+		TokenNode expr = context.Converter.RemoveNodeAt(1);
 		// The leading space keeps "-" followed by "-x" from merging into "--x", which C# would
 		// read as a decrement.
 		string result = " +" + expr.GetText();
-		context.Converter.M(result, expr.GetDescriptor());
+		context.Converter.AppendTypedNode(result, expr.GetDescriptor());
 	}
 
 
@@ -167,9 +167,9 @@ public class ExpressionEmitter
 	/// </summary>
 	public void EmitUnaryMinus()
 	{
-		TokenNode expr = context.Converter.T(1);
+		TokenNode expr = context.Converter.RemoveNodeAt(1);
 		string result = " -" + expr.GetText();
-		context.Converter.M(result, expr.GetDescriptor());
+		context.Converter.AppendTypedNode(result, expr.GetDescriptor());
 	}
 
 
@@ -191,10 +191,10 @@ public class ExpressionEmitter
 	/// <param name="num">要处理的 表达式元素的个数</param>
 	public void EmitStackItem(int num)
 	{
-		TokenNode expr = context.Converter.T(num);
+		TokenNode expr = context.Converter.RemoveNodeAt(num);
 		// Cutting the chain makes GetText and GetDescriptor see only the first of the num items.
 		expr.Next = null;
-		context.Converter.M(expr.GetText(), expr.GetDescriptor());
+		context.Converter.AppendTypedNode(expr.GetText(), expr.GetDescriptor());
 	}
 
 	/// <summary>
@@ -202,7 +202,7 @@ public class ExpressionEmitter
 	/// </summary>
 	private void EmitOperator(char Sign)
 	{
-		TokenNode r = context.Converter.T(2);
+		TokenNode r = context.Converter.RemoveNodeAt(2);
 		string result = null;
 		TypeRef type = null;
 		TypeKind l_type = r.GetDataKind();
@@ -228,14 +228,14 @@ public class ExpressionEmitter
 
 			case '+':
 				result = r.GetText() + " + " + r.GetNext().GetText();
-				context.Converter.M(result, TypeRefs.GetByKind(v_bigtype));
+				context.Converter.AppendTypedNode(result, TypeRefs.GetByKind(v_bigtype));
 				return;
 
 			case '-':
 				result = r.GetText();
 				result += " - ";
 				result += r.GetNext().GetText();
-				context.Converter.M(result, TypeRefs.GetByKind(v_bigtype));
+				context.Converter.AppendTypedNode(result, TypeRefs.GetByKind(v_bigtype));
 				return;
 
 			case '*':
@@ -244,7 +244,7 @@ public class ExpressionEmitter
 				result = r.GetText();
 				result += " * ";
 				result += r.GetNext().GetText();
-				context.Converter.M(result, TypeRefs.GetByKind(v_bigtype));
+				context.Converter.AppendTypedNode(result, TypeRefs.GetByKind(v_bigtype));
 				return;
 
 			case 'M':
@@ -252,7 +252,7 @@ public class ExpressionEmitter
 				result = r.GetText();
 				result += " % ";
 				result += r.GetNext().GetText();
-				context.Converter.M(result, TypeRefs.Int32Type.Clone());
+				context.Converter.AppendTypedNode(result, TypeRefs.Int32Type.Clone());
 				return;
 
 			// Both 'D' and '/' emit C# "/". The only difference is that 'D' builds a fresh
@@ -261,56 +261,56 @@ public class ExpressionEmitter
 				result = r.GetText();
 				result += " / ";
 				result += r.GetNext().GetText();
-				context.Converter.M(result, new TypeRef(v_bigtype));
+				context.Converter.AppendTypedNode(result, new TypeRef(v_bigtype));
 				return;
 
 			case '/':
 				result = r.GetText();
 				result += " / ";
 				result += r.GetNext().GetText();
-				context.Converter.M(result, TypeRefs.GetByKind(v_bigtype));
+				context.Converter.AppendTypedNode(result, TypeRefs.GetByKind(v_bigtype));
 				return;
 
 			case '>':
 				result = r.GetText();
 				result += " > ";
 				result += r.GetNext().GetText();
-				context.Converter.M(result, TypeRefs.BoolType);
+				context.Converter.AppendTypedNode(result, TypeRefs.BoolType);
 				return;
 
 			case '<':
 				result = r.GetText();
 				result += " < ";
 				result += r.GetNext().GetText();
-				context.Converter.M(result, TypeRefs.BoolType);
+				context.Converter.AppendTypedNode(result, TypeRefs.BoolType);
 				return;
 
 			case '=':
 				result = r.GetText();
 				result += " == ";
 				result += r.GetNext().GetText();
-				context.Converter.M(result, TypeRefs.BoolType);
+				context.Converter.AppendTypedNode(result, TypeRefs.BoolType);
 				return;
 
 			case 'N':
 				result = r.GetText();
 				result += " != ";
 				result += r.GetNext().GetText();
-				context.Converter.M(result, TypeRefs.BoolType);
+				context.Converter.AppendTypedNode(result, TypeRefs.BoolType);
 				return;
 
 			case 'L':
 				result = r.GetText();
 				result += " <= ";
 				result += r.GetNext().GetText();
-				context.Converter.M(result, TypeRefs.BoolType);
+				context.Converter.AppendTypedNode(result, TypeRefs.BoolType);
 				return;
 
 			case 'G':
 				result = r.GetText();
 				result += " >= ";
 				result += r.GetNext().GetText();
-				context.Converter.M(result, TypeRefs.BoolType);
+				context.Converter.AppendTypedNode(result, TypeRefs.BoolType);
 				return;
 
 			case 'A':
@@ -321,7 +321,7 @@ public class ExpressionEmitter
 					result += r.GetText();
 					result += " && ";
 					result += r.GetNext().GetText();
-					context.Converter.M(result, TypeRefs.BoolType);
+					context.Converter.AppendTypedNode(result, TypeRefs.BoolType);
 				}
 				else
 				{
@@ -332,14 +332,14 @@ public class ExpressionEmitter
 						result += r.GetText();
 						result += " & ";
 						result += r.GetNext().GetText();
-						context.Converter.M(result, TypeRefs.Int32Type.Clone());
+						context.Converter.AppendTypedNode(result, TypeRefs.Int32Type.Clone());
 					}
 					else
 					{
 						result += r.GetText();
 						result += " && ";
 						result += r.GetNext().GetText();
-						context.Converter.M(result, TypeRefs.BoolType);
+						context.Converter.AppendTypedNode(result, TypeRefs.BoolType);
 					}
 				}
 				return;
@@ -350,7 +350,7 @@ public class ExpressionEmitter
 					result += r.GetText();
 					result += " || ";
 					result += r.GetNext().GetText();
-					context.Converter.M(result, TypeRefs.BoolType);
+					context.Converter.AppendTypedNode(result, TypeRefs.BoolType);
 				}
 				else
 				{
@@ -359,14 +359,14 @@ public class ExpressionEmitter
 						result += r.GetText();
 						result += " | ";
 						result += r.GetNext().GetText();
-						context.Converter.M(result, TypeRefs.Int32Type.Clone());
+						context.Converter.AppendTypedNode(result, TypeRefs.Int32Type.Clone());
 					}
 					else
 					{
 						result += r.GetText();
 						result += " || ";
 						result += r.GetNext().GetText();
-						context.Converter.M(result, TypeRefs.BoolType);
+						context.Converter.AppendTypedNode(result, TypeRefs.BoolType);
 					}
 				}
 				return;
@@ -376,14 +376,14 @@ public class ExpressionEmitter
 				result = r.GetText();
 				result += " ^ ";
 				result += r.GetNext().GetText();
-				context.Converter.M(result, TypeRefs.GetByKind(v_bigtype));
+				context.Converter.AppendTypedNode(result, TypeRefs.GetByKind(v_bigtype));
 				return;
 
 			case 'S':
 				result = r.GetText();
 				result += " is ";
 				result += r.GetNext().GetText();
-				context.Converter.M(result, TypeRefs.BoolType);
+				context.Converter.AppendTypedNode(result, TypeRefs.BoolType);
 				return;
 
 			//强制类型转换 (类型) 值
@@ -391,7 +391,7 @@ public class ExpressionEmitter
 				// The right operand is the target type, so "x as T" comes out as "(T)x" and takes
 				// T's descriptor as its type.
 				result = "(" + r.GetNext().GetText() + ")" + r.GetText();
-				context.Converter.M(result, r.GetNext().GetDescriptor());
+				context.Converter.AppendTypedNode(result, r.GetNext().GetDescriptor());
 				return;
 
 
@@ -405,7 +405,7 @@ public class ExpressionEmitter
 					result = answer + " >= " + t.Qualifier;
 					result += " && ";
 					result += answer + "<= " + t.Alias;
-					context.Converter.M(result, TypeRefs.BoolType);
+					context.Converter.AppendTypedNode(result, TypeRefs.BoolType);
 				}
 				else
 				{
@@ -416,7 +416,7 @@ public class ExpressionEmitter
 					result = "new ArrayList(" + result + ")";
 					result += ".Contains(";
 					result = result + r.GetText() + ")";
-					context.Converter.M(result, TypeRefs.BoolType);
+					context.Converter.AppendTypedNode(result, TypeRefs.BoolType);
 				}
 				return;
 
@@ -424,14 +424,14 @@ public class ExpressionEmitter
 				result = r.GetText();
 				result += " << ";
 				result += r.GetNext().GetText();
-				context.Converter.M(result, TypeRefs.Int32Type);
+				context.Converter.AppendTypedNode(result, TypeRefs.Int32Type);
 				return;
 
 			case 'R':
 				result = r.GetText();
 				result += " >> ";
 				result += r.GetNext().GetText();
-				context.Converter.M(result, TypeRefs.Int32Type);
+				context.Converter.AppendTypedNode(result, TypeRefs.Int32Type);
 				return;
 
 		}
@@ -442,7 +442,7 @@ public class ExpressionEmitter
 	/// </summary>
 	public void EmitParenthesized()
 	{
-		TokenNode expr = context.Converter.T(1);
+		TokenNode expr = context.Converter.RemoveNodeAt(1);
 		string result = null;
 		// Parentheses are skipped only for numbers, declared symbols, and text with no space, "("
 		// or ".".
@@ -454,7 +454,7 @@ public class ExpressionEmitter
 		{
 			result = "(" + expr.GetText() + ")";
 		}
-		context.Converter.M(result, expr.GetDescriptor());
+		context.Converter.AppendTypedNode(result, expr.GetDescriptor());
 	}
 
 
@@ -525,7 +525,7 @@ public class ExpressionEmitter
 	/// </summary>
 	public void SwapOperands()
 	{
-		TokenNode r = context.Converter.T(2);
+		TokenNode r = context.Converter.RemoveNodeAt(2);
 		TokenNode c = r.GetNext();
 		// The pair is unlinked and then re-linked with c first and r hanging off c.Link. The
 		// single pushed item then carries both operands in reverse order.
@@ -533,7 +533,7 @@ public class ExpressionEmitter
 		r.Previous = null;
 		c.Previous = null;
 		c.Link = r;
-		context.Converter.M(c);
+		context.Converter.AppendNode(c);
 	}
 
 

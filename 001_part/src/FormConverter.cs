@@ -91,7 +91,7 @@ public class FormConverter
 
 	public FormConverter(UnitConverter csObj, String dfmFile)
 	{
-		csObj.NoticeWrite("Converting " + System.IO.Path.GetFileName(dfmFile));
+		csObj.ReportStatus("Converting " + System.IO.Path.GetFileName(dfmFile));
 		TypeRef ABC = new TypeRef("System.ComponentModel.Container");
 		csObj.AddAssembly(ABC.resolved.WrappedType.Assembly);
 
@@ -119,8 +119,8 @@ public class FormConverter
 			}
 			catch(System.Exception ex)
 			{
-				csObj.Debug(ex.ToString());
-				csObj.NeedException("Unable to convert " + dfmFile + " : " + ex.Message);
+				csObj.Log(ex.ToString());
+				csObj.ReportError("Unable to convert " + dfmFile + " : " + ex.Message);
 			}
 		}
 
@@ -132,8 +132,8 @@ public class FormConverter
 		}
 		catch(System.Exception ex)
 		{
-			csObj.Debug(ex.ToString());
-			csObj.NeedException(ex.Message);
+			csObj.Log(ex.ToString());
+			csObj.ReportError(ex.Message);
 		}
 	}
 
@@ -526,7 +526,7 @@ public class FormConverter
 			return;
 		}
 		// Later assignments to the same property overwrite earlier ones.
-		FormFile.RevertSpecialTreatment(ref PropertyValue);
+		FormFile.ResolveValue(ref PropertyValue);
 		if (!Properties.ContainsKey(PropertyName))
 			Properties.Add(PropertyName, PropertyValue);
 		else
@@ -711,7 +711,7 @@ public class FormConverter
 			// dropped.
 			foreach (String Key in Keys)
 			{
-				PropInfo = Type.GetPropertyInfo(Key);
+				PropInfo = Type.FindProperty(Key);
 				if (PropInfo != null && PropInfo.CanWrite)
 				{
 					TypeRef ABT = new TypeRef(PropInfo.PropertyType.FullName);
@@ -748,7 +748,7 @@ public class FormConverter
 				}
 				else
 				{
-					EventInfo PropInfo1 = Type.GetEventInfo(Key);
+					EventInfo PropInfo1 = Type.FindEvent(Key);
 					if(PropInfo1 != null)
 					{
 						Result.Append(this.GetEventInit(PropInfo1, Properties[Key].ToString()));	
@@ -1025,7 +1025,7 @@ public class FormConverter
 			if (FormFile.ResourceWriter == null)
 			{
 				String Name = Path.GetFileNameWithoutExtension(FormFile.SourcePath) + ".resx";
-				FormFile.ResourceFile = FormFile.DestPath() + Name;
+				FormFile.ResourceFile = FormFile.GetOutputDirectory() + Name;
 				FormFile.ResourceWriter = new ResXResourceWriter(FormFile.ResourceFile);
 				ResxWriter = FormFile.ResourceWriter;
 			}
@@ -1039,7 +1039,7 @@ public class FormConverter
 		if (ResxWriter != null)
 		{
 			ResxWriter.Close();
-			FormFile.NoticeWrite(FormFile.DestPath() + this.RootComponent.qualifiedName + ".resx");
+			FormFile.ReportStatus(FormFile.GetOutputDirectory() + this.RootComponent.qualifiedName + ".resx");
 			ResxWritten = true;
 		}
 	}
@@ -1109,7 +1109,7 @@ public class FormConverter
 		// The first member's type decides how every member is resolved. If that type is unknown,
 		// the raw "[...]" text is returned unchanged.
 		String listValue = list[0];
-		ResolvedReference TypeInfo = FormFile.TypeInfo(listValue);
+		ResolvedReference TypeInfo = FormFile.LookupReference(listValue);
 		String Val = "";
 		if (TypeInfo != null)
 		{

@@ -18,7 +18,7 @@ public class FormsFunctions : IFunctionTranslator {
   public void Translate(string name, UnitConverter converter, TokenNode args) {
     TokenNode first = args;
     if(args != null) {
-      converter.Converter.ReverseArguments( args);
+      converter.Converter.AppendChainAndCount( args);
     }
     if(first != null) {
       this.TranslateFunction(name, converter, true);
@@ -35,8 +35,8 @@ public class FormsFunctions : IFunctionTranslator {
     int argCount = 0;
     TokenNode arg = null;
     if(hasArguments) {
-      argCount = converter.Converter.ArgumentCount();
-      arg = converter.Converter.PopArguments( argCount);
+      argCount = converter.Converter.PopOperandCount();
+      arg = converter.Converter.RemoveNodeAt( argCount);
     }
     TypeRef resultType = null;
     // FormsKind values must line up with the positions in the sorted functionNames. Only
@@ -71,15 +71,15 @@ public class FormsFunctions : IFunctionTranslator {
           }
           code += ")";
         }
-        converter.AddWarning( "Unsupported function or procedure: '" + name + "'");
+        converter.ReportNote( "Unsupported function or procedure: '" + name + "'");
         break;
       }
     }
     if(resultType == null) {
-      converter.Converter.PushExpression(code);
+      converter.Converter.AppendName(code);
       return;
     }
-    converter.Converter.PushExpression(code, resultType);
+    converter.Converter.AppendTypedNode(code, resultType);
   }
   /// <summary>
   /// This list must stay sorted for BinarySearchIndex, and its order also fixes the FormsKind

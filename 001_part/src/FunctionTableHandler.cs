@@ -27,8 +27,8 @@ public class FunctionTableHandler : IFunctionTranslator {
         }
         code +=  entry.Name;
         if(hasArguments) {
-          argCount = converter.Converter.ArgumentCount();
-          arg = converter.Converter.PopArguments( argCount);
+          argCount = converter.Converter.PopOperandCount();
+          arg = converter.Converter.RemoveNodeAt( argCount);
           // Without an annotation, the arguments are emitted in plain call form. With one, the
           // annotation serves as a format string, so "{1}, {0}" swaps two arguments.
           if(entry.Annotation == null) {
@@ -62,13 +62,13 @@ public class FunctionTableHandler : IFunctionTranslator {
             }
             code += ")";
           }
-          converter.Converter.PushExpression(code);
+          converter.Converter.AppendName(code);
           return true;
         }
         // A call with no arguments always gets empty parentheses here, unlike the pass-through
         // path.
         code += "()";
-        converter.Converter.PushExpression(code);
+        converter.Converter.AppendName(code);
         return true;
       }
     }
@@ -94,8 +94,8 @@ public class FunctionTableHandler : IFunctionTranslator {
     int argCount = 0;
     TokenNode arg = null;
     if(hasArguments) {
-      argCount = converter.Converter.ArgumentCount();
-      arg = converter.Converter.PopArguments( argCount);
+      argCount = converter.Converter.PopOperandCount();
+      arg = converter.Converter.RemoveNodeAt( argCount);
     }
     if(arg != null) {
       code += "(";
@@ -110,15 +110,15 @@ public class FunctionTableHandler : IFunctionTranslator {
     }
     // An unknown name is still emitted as called; only a warning marks it.
     if(!found) {
-      converter.AddWarning( "Unsupported function or procedure: '" + name + "'");
+      converter.ReportNote( "Unsupported function or procedure: '" + name + "'");
     }
-    converter.Converter.PushExpression(code);
+    converter.Converter.AppendName(code);
   }
   public void Translate(string name, UnitConverter converter, TokenNode args) {
     TokenNode first = args;
     // The arguments are reversed once here, so a later pop returns them in source order.
     if(args != null) {
-      converter.Converter.ReverseArguments( args);
+      converter.Converter.AppendChainAndCount( args);
     }
     if(first != null) {
       this.TranslateFunction(name, converter, true);

@@ -79,7 +79,7 @@ public class FunctionTranslator : IFunctionTranslator
         // follows it in the output.
         TokenNode newReturn = result;
         if(result != null)
-            unit.Converter.W(result);
+            unit.Converter.AppendChainAndCount(result);
         // Only whether a result node was given is passed on, not the node itself.
         this.TranslateFunction(s, unit, newReturn != null);
         return;
@@ -109,8 +109,8 @@ public class FunctionTranslator : IFunctionTranslator
         {
             // B() gives the argument count and T(paramCount) the first of that many argument
             // nodes, linked through GetNext in source order.
-            paramCount = unit.Converter.B();
-            getG = unit.Converter.T(paramCount);
+            paramCount = unit.Converter.PopOperandCount();
+            getG = unit.Converter.RemoveNodeAt(paramCount);
         }
         string arg1 = null;
         TypeRef direction = null;
@@ -120,13 +120,13 @@ public class FunctionTranslator : IFunctionTranslator
             case FunctionKind.C:
                 arg1 = getG.GetText();
                 arg = "("+arg1+".IndexOf("+getG.GetNext().GetText()+") != -1)";
-                direction = TypeRefs.Boolean;
+                direction = TypeRefs.BoolType;
                 break;
             case FunctionKind.D:
             case FunctionKind.E:
                 arg1 = getG.GetText();
                 arg = arg1 + ".EndsWith("+getG.GetNext().GetText()+") ";
-                direction = TypeRefs.Boolean;
+                direction = TypeRefs.BoolType;
                 break;
             case FunctionKind.F:
             case FunctionKind.G:
@@ -136,12 +136,12 @@ public class FunctionTranslator : IFunctionTranslator
                 // The first source argument is the value being looked up and the second is the
                 // array searched, so their order is swapped for Array.IndexOf.
                 arg = "Array.IndexOf("+getG.GetNext().GetText()+", "+arg1+")";
-                direction = TypeRefs.Integer;
+                direction = TypeRefs.Int32Type;
                 break;
             case FunctionKind.H:
                 arg1 = getG.GetText();
                 arg = arg1 + ".Substring(0," + getG.GetNext().GetText() + ")";
-                direction = TypeRefs.String;
+                direction = TypeRefs.StringType;
                 break;
             case FunctionKind.K:
                 arg1 = getG.GetText();
@@ -152,7 +152,7 @@ public class FunctionTranslator : IFunctionTranslator
                 getG = getG.GetNext();
                 arg1 = getG.GetText();
                 arg = arg + arg1 + ")";
-                direction = TypeRefs.String;
+                direction = TypeRefs.StringType;
                 break;
             case FunctionKind.L:
             case FunctionKind.M:
@@ -165,7 +165,7 @@ public class FunctionTranslator : IFunctionTranslator
                 getG = getG.GetNext();
                 arg1 = getG.GetText();
                 arg = arg + arg1 + ")";
-                direction = TypeRefs.String;
+                direction = TypeRefs.StringType;
                 break;
             case FunctionKind.O:
                 arg1 = getG.GetText();
@@ -173,7 +173,7 @@ public class FunctionTranslator : IFunctionTranslator
                 getG = getG.GetNext();
                 arg1 = getG.GetText();
                 arg = arg + arg1 + ")";
-                direction = TypeRefs.Boolean;
+                direction = TypeRefs.BoolType;
                 break;
             case FunctionKind.Q:
                 arg1 = getG.GetText();
@@ -183,7 +183,7 @@ public class FunctionTranslator : IFunctionTranslator
                 getG = getG.GetNext();
                 arg1 = getG.GetText();
                 arg = arg + arg1 + ")";
-                direction = TypeRefs.String;
+                direction = TypeRefs.StringType;
                 break;
             case FunctionKind.R:
             case FunctionKind.S:
@@ -192,7 +192,7 @@ public class FunctionTranslator : IFunctionTranslator
                 getG = getG.GetNext();
                 arg1 = getG.GetText();
                 arg = arg + arg1 + ")";
-                direction = TypeRefs.Boolean;
+                direction = TypeRefs.BoolType;
                 break;
             case FunctionKind.V:
                 arg1 = getG.GetText();
@@ -200,7 +200,7 @@ public class FunctionTranslator : IFunctionTranslator
                 getG = getG.GetNext();
                 arg1 = getG.GetText();
                 arg = arg + arg1 + ")";
-                direction = TypeRefs.String;
+                direction = TypeRefs.StringType;
                 break;
             case FunctionKind.W:
                 arg1 = getG.GetText();
@@ -210,7 +210,7 @@ public class FunctionTranslator : IFunctionTranslator
                 // The count is halved in the emitted code, so a count of 6 becomes a Substring
                 // length of 3.
                 arg = arg + "(" + arg1 + ") / 2 )";
-                direction = TypeRefs.String;
+                direction = TypeRefs.StringType;
                 break;
             case FunctionKind.X:
                 arg1 = getG.GetText();
@@ -218,7 +218,7 @@ public class FunctionTranslator : IFunctionTranslator
                 getG = getG.GetNext();
                 arg1 = getG.GetText();
                 arg = arg + arg1 + ")";
-                direction = TypeRefs.String;
+                direction = TypeRefs.StringType;
                 break;
             case FunctionKind.Y:
                 arg1 = getG.GetText();
@@ -231,7 +231,7 @@ public class FunctionTranslator : IFunctionTranslator
                 getG = getG.GetNext();
                 arg1 = getG.GetText();
                 arg = arg + "(" + arg1 + ") / 2 )";
-                direction = TypeRefs.String;
+                direction = TypeRefs.StringType;
                 break;
             case FunctionKind.AB:
                 arg1 = getG.GetText();
@@ -242,7 +242,7 @@ public class FunctionTranslator : IFunctionTranslator
                 getG = getG.GetNext();
                 arg1 = getG.GetText();
                 arg = arg + arg1 + ")";
-                direction = TypeRefs.String;
+                direction = TypeRefs.StringType;
                 break;
             case FunctionKind.BB:
                 // The second source argument is the string searched and the first is the text
@@ -252,7 +252,7 @@ public class FunctionTranslator : IFunctionTranslator
                 getG = getG.GetNext();
                 getG = getG.GetNext();
                 arg = arg + getG.GetText() + ")";
-                direction = TypeRefs.Integer;
+                direction = TypeRefs.Int32Type;
                 break;
             case FunctionKind.EB:
                 arg1 = getG.GetText();
@@ -261,7 +261,7 @@ public class FunctionTranslator : IFunctionTranslator
                 getG = getG.GetNext();
                 arg1 = getG.GetText();
                 arg = arg + "(" + arg1 + ") / 2 )";
-                direction = TypeRefs.String;
+                direction = TypeRefs.StringType;
                 break;
             case FunctionKind.FB:
                 arg1 = getG.GetText();
@@ -269,7 +269,7 @@ public class FunctionTranslator : IFunctionTranslator
                 getG = getG.GetNext();
                 arg1 = getG.GetText();
                 arg = arg + arg1 + ")";
-                direction = TypeRefs.String;
+                direction = TypeRefs.StringType;
                 break;
             default:
                 // An unmapped call is kept by name with its arguments joined by ", ", and a
@@ -289,14 +289,14 @@ public class FunctionTranslator : IFunctionTranslator
                     }
                     arg += ")";
                 }
-                unit.FD("Unsupported function or procedure: '" + s + "'");
+                unit.ReportNote("Unsupported function or procedure: '" + s + "'");
                 break;
         }
         // Only mapped cases set a result type; an unsupported call is emitted without one.
         if (direction != null)
-            unit.Converter.M(arg, direction);
+            unit.Converter.AppendTypedNode(arg, direction);
         else
-            unit.Converter.M(arg);
+            unit.Converter.AppendName(arg);
         return;
     }
 }

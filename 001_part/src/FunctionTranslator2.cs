@@ -23,7 +23,7 @@ public class FunctionTranslator2: IFunctionTranslator
     {
     // Parameters are pushed onto the converter here and later read back in TranslateFunction
     // through SaveCount and Top, so these two steps must stay in this order.
-    ABuild.Converter.Add(AParams);
+    ABuild.Converter.AppendChainAndCount(AParams);
     }
     if (LParams != null)
     {
@@ -57,8 +57,8 @@ public class FunctionTranslator2: IFunctionTranslator
     {
       // Only when parameters were pushed is the top of the converter read; without them LParams
       // stays null, and every case that reads it would throw.
-      LSaveCount = ABuild.Converter.SaveCount();
-      LParams = ABuild.Converter.Top(LSaveCount);
+      LSaveCount = ABuild.Converter.PopOperandCount();
+      LParams = ABuild.Converter.RemoveNodeAt(LSaveCount);
     }
     TypeRef LType = null;
     // case handlers
@@ -66,14 +66,14 @@ public class FunctionTranslator2: IFunctionTranslator
     {
       case MathFunctionKind.mfArcCos: 
         {
-        string anglePlain = AppPaths.AsString(LParams, TypeKind.Single);
+        string anglePlain = DesignerValueFormatter.FormatConvertedValue(LParams, TypeKind.Single);
         LFuncName = "Math.Acos(" + anglePlain + ")";
         LType = TypeRefs.DoubleType.Clone();
         }
       break;
       case MathFunctionKind.mfArcCosh: 
         {  
-        string alpha2 = AppPaths.AsString(LParams, TypeKind.Single);
+        string alpha2 = DesignerValueFormatter.FormatConvertedValue(LParams, TypeKind.Single);
         // The argument text is inserted three times, so an argument with side effects will be
         // evaluated three times in the generated code.
         LFuncName = "(Math.Log(" + alpha2 + 
@@ -83,7 +83,7 @@ public class FunctionTranslator2: IFunctionTranslator
       break;
       case MathFunctionKind.mfArcCot:
         {
-        string argAngle = AppPaths.AsString(LParams, TypeKind.Single);
+        string argAngle = DesignerValueFormatter.FormatConvertedValue(LParams, TypeKind.Single);
         LFuncName = 
         "(2  * Math.Atan(1) - Math.Atan(" + argAngle + "))";
         LType = TypeRefs.DoubleType.Clone();
@@ -91,7 +91,7 @@ public class FunctionTranslator2: IFunctionTranslator
       break;
       case MathFunctionKind.mfArcCoth:
         {
-        string argAngle = AppPaths.AsString(LParams, TypeKind.Single);
+        string argAngle = DesignerValueFormatter.FormatConvertedValue(LParams, TypeKind.Single);
         // When x is 1 the divisor is zero, which gives an infinite result and not an exception,
         // because the expression is evaluated in double.
         LFuncName = 
@@ -101,7 +101,7 @@ public class FunctionTranslator2: IFunctionTranslator
       break;
       case MathFunctionKind.mfArcCsc:
         {
-        string argAngle = AppPaths.AsString(LParams, TypeKind.Single);
+        string argAngle = DesignerValueFormatter.FormatConvertedValue(LParams, TypeKind.Single);
         LFuncName = 
         "(Math.Atan((Math.Sign(" + argAngle + ") / " + 
         "Math.Sqrt(" + argAngle + " * " + argAngle + " - 1))))";
@@ -110,7 +110,7 @@ public class FunctionTranslator2: IFunctionTranslator
       break;
       case MathFunctionKind.mfArcCsch: 
         {
-        string argAngle = AppPaths.AsString(LParams, TypeKind.Single);
+        string argAngle = DesignerValueFormatter.FormatConvertedValue(LParams, TypeKind.Single);
         LFuncName = 
         "(Math.Log((Math.Sign(" + argAngle + ") * " + 
         "Math.Sqrt(" + argAngle + " * " + argAngle + " + 1) + 1) / " + 
@@ -120,7 +120,7 @@ public class FunctionTranslator2: IFunctionTranslator
       break;
       case MathFunctionKind.mfArcSec: 
         {
-        string argAngle = AppPaths.AsString(LParams, TypeKind.Single);
+        string argAngle = DesignerValueFormatter.FormatConvertedValue(LParams, TypeKind.Single);
         LFuncName = 
         "(2 * Math.Atan(1) - Math.Atan(Math.Sign(" + argAngle + ") / " + 
         "Math.Sqrt(" + argAngle + " * " + argAngle + " -1 )))";
@@ -129,7 +129,7 @@ public class FunctionTranslator2: IFunctionTranslator
       break;
       case MathFunctionKind.mfArcSech: 
         {
-        string argAngle = AppPaths.AsString(LParams, TypeKind.Single);
+        string argAngle = DesignerValueFormatter.FormatConvertedValue(LParams, TypeKind.Single);
         LFuncName = 
         "Math.Log((Math.Sqrt( - " + argAngle + " * " + argAngle + 
         " + 1 ) + 1) / " + argAngle + ")";
@@ -138,12 +138,12 @@ public class FunctionTranslator2: IFunctionTranslator
       break;
       case MathFunctionKind.mfArcSin:
         LFuncName = 
-          "Math.Asin(" + AppPaths.AsString(LParams, TypeKind.Single) + ")";
+          "Math.Asin(" + DesignerValueFormatter.FormatConvertedValue(LParams, TypeKind.Single) + ")";
         LType = TypeRefs.DoubleType.Clone();
       break;
       case MathFunctionKind.mfArcSinh:
         {
-        string argAngle = AppPaths.AsString(LParams, TypeKind.Single);
+        string argAngle = DesignerValueFormatter.FormatConvertedValue(LParams, TypeKind.Single);
         LFuncName = 
           "Math.Log(" + argAngle + " + Math.Sqrt(" + 
           argAngle + " * " + argAngle + " + 1 ))";
@@ -154,13 +154,13 @@ public class FunctionTranslator2: IFunctionTranslator
       // leaves GetNext null and fails here.
       case MathFunctionKind.mfArcTan2:
         LFuncName = 
-          "Math.Atan2(" + AppPaths.AsString(LParams, TypeKind.Single) + ", " + 
-          AppPaths.AsString(LParams.GetNext(), TypeKind.Single) + ")";
+          "Math.Atan2(" + DesignerValueFormatter.FormatConvertedValue(LParams, TypeKind.Single) + ", " + 
+          DesignerValueFormatter.FormatConvertedValue(LParams.GetNext(), TypeKind.Single) + ")";
         LType = TypeRefs.DoubleType.Clone();
       break;
       case MathFunctionKind.mfArcTanH:
         {
-        string argAngle = AppPaths.AsString(LParams, TypeKind.Single);
+        string argAngle = DesignerValueFormatter.FormatConvertedValue(LParams, TypeKind.Single);
         LFuncName = 
           "(Math.Log(( 1 + " + argAngle + ") / (1 - " + 
           argAngle + ")) / 2)";
@@ -169,14 +169,14 @@ public class FunctionTranslator2: IFunctionTranslator
       break;
       case MathFunctionKind.mfCeil:
         {
-        string argValue = AppPaths.AsString(LParams, TypeKind.Single);
+        string argValue = DesignerValueFormatter.FormatConvertedValue(LParams, TypeKind.Single);
         LFuncName = "Math.Ceiling(" + argValue + ")";
         LType = TypeRefs.DoubleType.Clone();
         }
       break;
       case MathFunctionKind.mfCosecant:
         {
-        string argAngle = AppPaths.AsString(LParams, TypeKind.Single);
+        string argAngle = DesignerValueFormatter.FormatConvertedValue(LParams, TypeKind.Single);
         LFuncName = 
         "(1 / Math.Sin(" + argAngle + "))";
         LType = TypeRefs.DoubleType.Clone();
@@ -184,7 +184,7 @@ public class FunctionTranslator2: IFunctionTranslator
       break;
       case MathFunctionKind.mfCosH:
         {
-        string argAngle = AppPaths.AsString(LParams, TypeKind.Single);
+        string argAngle = DesignerValueFormatter.FormatConvertedValue(LParams, TypeKind.Single);
         LFuncName = "Math.Cosh(" + argAngle + ")";
         LType = TypeRefs.DoubleType.Clone();
         }
@@ -192,7 +192,7 @@ public class FunctionTranslator2: IFunctionTranslator
       case MathFunctionKind.mfCot: 
       case MathFunctionKind.mfCotan: 
       {
-        string argAngle = AppPaths.AsString(LParams, TypeKind.Single);
+        string argAngle = DesignerValueFormatter.FormatConvertedValue(LParams, TypeKind.Single);
         LFuncName = 
           "( 1  / Math.Tan(" + argAngle + "))";
         LType = TypeRefs.DoubleType.Clone();
@@ -200,7 +200,7 @@ public class FunctionTranslator2: IFunctionTranslator
       break;
       case MathFunctionKind.mfCoth: 
       {
-        string argAngle = AppPaths.AsString(LParams, TypeKind.Single);
+        string argAngle = DesignerValueFormatter.FormatConvertedValue(LParams, TypeKind.Single);
         // The identity used is (e^x + e^-x) / (e^x - e^-x), so each exponential is computed twice.
         LFuncName = "((Math.Exp(" + argAngle + ") + Math.Exp( - " + 
           argAngle + ")) / (Math.Exp(" + 
@@ -210,14 +210,14 @@ public class FunctionTranslator2: IFunctionTranslator
       break;
       case MathFunctionKind.mfCsc: 
       {
-        string argAngle = AppPaths.AsString(LParams, TypeKind.Single);
+        string argAngle = DesignerValueFormatter.FormatConvertedValue(LParams, TypeKind.Single);
         LFuncName = "(1 / Math.Sin(" + argAngle + "))";
         LType = TypeRefs.DoubleType.Clone();
       }
       break;
       case MathFunctionKind.mfCsch:
       {
-        string argAngle = AppPaths.AsString(LParams, TypeKind.Single);
+        string argAngle = DesignerValueFormatter.FormatConvertedValue(LParams, TypeKind.Single);
         LFuncName = 
           "(2 / (Math.Exp(" + argAngle + ") - Math.Exp(-" + 
           argAngle + ")))";
@@ -226,14 +226,14 @@ public class FunctionTranslator2: IFunctionTranslator
       break;
       case MathFunctionKind.mfCycleToDeg: 
       {
-        string argAngle = AppPaths.AsString(LParams, TypeKind.Single);
+        string argAngle = DesignerValueFormatter.FormatConvertedValue(LParams, TypeKind.Single);
         LFuncName = "( 360 *  " + argAngle + ")";
         LType = TypeRefs.DoubleType.Clone();
       }
       break;
       case MathFunctionKind.mfCycleToRad: 
       {
-        string argAngle = AppPaths.AsString(LParams, TypeKind.Single);
+        string argAngle = DesignerValueFormatter.FormatConvertedValue(LParams, TypeKind.Single);
         // A value in cycles is turned into radians by multiplying by 2*pi: 0.5 cycle gives pi.
         LFuncName = "( 2 * Math.PI * " + argAngle + ")";
         LType = TypeRefs.DoubleType.Clone();
@@ -241,14 +241,14 @@ public class FunctionTranslator2: IFunctionTranslator
       break;
       case MathFunctionKind.mfDegToCycle: 
       {
-        string argAngle = AppPaths.AsString(LParams, TypeKind.Single);
+        string argAngle = DesignerValueFormatter.FormatConvertedValue(LParams, TypeKind.Single);
         LFuncName = "(" + argAngle + " / 360)";
         LType = TypeRefs.DoubleType.Clone();
       }
       break;
       case MathFunctionKind.mfDegToRad: 
       {
-        string argAngle = AppPaths.AsString(LParams, TypeKind.Single);
+        string argAngle = DesignerValueFormatter.FormatConvertedValue(LParams, TypeKind.Single);
         LFuncName = "(" + argAngle + 
         " * ( Math.PI  / 180 ))";
         LType = TypeRefs.DoubleType.Clone();
@@ -256,14 +256,14 @@ public class FunctionTranslator2: IFunctionTranslator
       break;
       case MathFunctionKind.mfFloor: 
       {
-        string argAngle = AppPaths.AsString(LParams, TypeKind.Single);
+        string argAngle = DesignerValueFormatter.FormatConvertedValue(LParams, TypeKind.Single);
         LFuncName = "Math.Floor(" + argAngle + ")";
         LType = TypeRefs.DoubleType.Clone();
       }
       break;
       case MathFunctionKind.mfGradToRad: 
       {
-        string argAngle = AppPaths.AsString(LParams, TypeKind.Single);
+        string argAngle = DesignerValueFormatter.FormatConvertedValue(LParams, TypeKind.Single);
         // A full circle is 400 grads, so the factor is pi/200: 200 grads gives pi.
         LFuncName = "(" + argAngle + " * ( Math.PI / 200 ))";
         LType = TypeRefs.DoubleType.Clone();
@@ -278,21 +278,21 @@ public class FunctionTranslator2: IFunctionTranslator
       break;
       case MathFunctionKind.mfIsInfinite: 
         {
-        string arg = AppPaths.AsString(LParams, TypeKind.Single);
+        string arg = DesignerValueFormatter.FormatConvertedValue(LParams, TypeKind.Single);
         LFuncName = "Double.IsInfinity(" + arg + ")";
         LType = TypeRefs.BoolType.Clone();
         }
       break;
       case MathFunctionKind.mfIsNan: 
         {
-          string argValue = AppPaths.AsString(LParams, TypeKind.Single);
+          string argValue = DesignerValueFormatter.FormatConvertedValue(LParams, TypeKind.Single);
           LFuncName = "Double.IsNaN(" + argValue + ")";
           LType = TypeRefs.BoolType.Clone();
         }
       break;
       case MathFunctionKind.mfLnXP1: 
         {
-          string argValue = AppPaths.AsString(LParams, TypeKind.Single);
+          string argValue = DesignerValueFormatter.FormatConvertedValue(LParams, TypeKind.Single);
           // Math.Log(a, b) takes the value first and the base second, so this calls Log with
           // Math.E as the value and the argument as the base.
           LFuncName = "Math.Log(Math.E, " + argValue + ")";
@@ -301,14 +301,14 @@ public class FunctionTranslator2: IFunctionTranslator
       break;
       case MathFunctionKind.mfLog10: 
         {
-        string argValue = AppPaths.AsString(LParams, TypeKind.Single);
+        string argValue = DesignerValueFormatter.FormatConvertedValue(LParams, TypeKind.Single);
         LFuncName = "Math.Log10(" + argValue + ")";
         LType = TypeRefs.DoubleType.Clone();
         }
       break;
       case MathFunctionKind.mfLog2: 
         {
-        string argValue = AppPaths.AsString(LParams, TypeKind.Single);
+        string argValue = DesignerValueFormatter.FormatConvertedValue(LParams, TypeKind.Single);
         // The base comes second: Log2(8) becomes Math.Log(8, 2), which is 3.
         LFuncName = "Math.Log(" + argValue + ", 2)";
         LType = TypeRefs.DoubleType.Clone();
@@ -372,11 +372,11 @@ public class FunctionTranslator2: IFunctionTranslator
       break;
       case MathFunctionKind.mfPower: 
         {
-          string baseValue = AppPaths.AsString(LParams, TypeKind.Single);
+          string baseValue = DesignerValueFormatter.FormatConvertedValue(LParams, TypeKind.Single);
           LFuncName = "Math.Pow(" + baseValue + ", ";
           // The exponent is read from the second parameter node after the base, so the order of
           // the arguments is kept.
-          string power = AppPaths.AsString(LParams.GetNext(), TypeKind.Single);
+          string power = DesignerValueFormatter.FormatConvertedValue(LParams.GetNext(), TypeKind.Single);
           LFuncName = LFuncName + power + ")";
           LType = TypeRefs.DoubleType.Clone();
         }
@@ -399,7 +399,7 @@ public class FunctionTranslator2: IFunctionTranslator
       case MathFunctionKind.mfSec: 
       case MathFunctionKind.mfSecant: 
         {
-          string argAngle = AppPaths.AsString(LParams, TypeKind.Single);
+          string argAngle = DesignerValueFormatter.FormatConvertedValue(LParams, TypeKind.Single);
           LFuncName = "(1 / Math.Cos(" + 
           argAngle + "))";
           LType = TypeRefs.DoubleType.Clone();
@@ -407,7 +407,7 @@ public class FunctionTranslator2: IFunctionTranslator
       break;
       case MathFunctionKind.mfSech: 
         {
-          string argAngle = AppPaths.AsString(LParams, TypeKind.Single);
+          string argAngle = DesignerValueFormatter.FormatConvertedValue(LParams, TypeKind.Single);
           LFuncName = "(2 / (Math.Exp(" + argAngle + ") + " + 
           "Math.Exp(-" + argAngle + ")))";
           LType = TypeRefs.DoubleType.Clone();
@@ -421,21 +421,21 @@ public class FunctionTranslator2: IFunctionTranslator
       break;
       case MathFunctionKind.mfSinH: 
         {
-          string argAngle = AppPaths.AsString(LParams, TypeKind.Single);
+          string argAngle = DesignerValueFormatter.FormatConvertedValue(LParams, TypeKind.Single);
           LFuncName = "Math.Sinh(" + argAngle + ")";
           LType = TypeRefs.DoubleType.Clone();
         }
       break;
       case MathFunctionKind.mfTan: 
         {
-          string argAngle = AppPaths.AsString(LParams, TypeKind.Single);
+          string argAngle = DesignerValueFormatter.FormatConvertedValue(LParams, TypeKind.Single);
           LFuncName = "Math.Tan(" + argAngle + ")";
           LType = TypeRefs.DoubleType.Clone();
         }
       break;
       case MathFunctionKind.mfTanH: 
         {
-          string argAngle = AppPaths.AsString(LParams, TypeKind.Single);
+          string argAngle = DesignerValueFormatter.FormatConvertedValue(LParams, TypeKind.Single);
           LFuncName = "Math.Tanh(" + argAngle + ")";
           LType = TypeRefs.DoubleType.Clone();
         }
@@ -472,11 +472,11 @@ public class FunctionTranslator2: IFunctionTranslator
     // mapped case sets a type.
     if (LType == null)
     {
-      ABuild.Converter.SetAs(LFuncName);
+      ABuild.Converter.AppendName(LFuncName);
     }
     else
     {
-      ABuild.Converter.SetAs(LFuncName, LType);
+      ABuild.Converter.AppendTypedNode(LFuncName, LType);
     }
   }
 

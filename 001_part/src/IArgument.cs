@@ -13,4 +13,6 @@ public interface IArgument
   int GetDepth();
 
   int GetStart();
+
+  string FileName { get; }
 }

@@ -14,4 +14,34 @@ public interface IConversionHost
   bool HasNamespace(string name);
 
   string MapName(string name);
+
+  SymbolEntry FindReferencedSymbol(string name);
+
+  SymbolTable GetSymbolTable();
+
+  void Load();
+
+  void Analyze();
+
+  void Convert();
+
+  void WriteOutput();
+
+  void Finish();
+
+  string UnitKind { get; set; }
+
+  string UnitName { get; set; }
+
+  string Namespace { get; }
+
+  string UnitsQualifiedName { get; }
+
+  string RelativeOutputPath { get; }
+
+  string OutputPathName { get; }
+
+  string FileName { get; }
+
+  bool IsNamespaceRoot { get; }
 }

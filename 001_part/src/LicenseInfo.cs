@@ -147,6 +147,18 @@ public partial class LicenseInfo
 		}
 	}
 	/// <summary>
+	/// Validates the licence file beside the program when there is one; without it the state
+	/// stays Invalid.
+	/// </summary>
+	private static void LoadLicense()
+	{
+		string path = AppPaths.BaseDirectory + productName + ".lic";
+		if (System.IO.File.Exists(path))
+		{
+			ReadLicenseFile(path);
+		}
+	}
+	/// <summary>
 	/// Reads the first line. If it is blank after trimming, the second line is read instead, so
 	/// only one blank leading line is skipped. A missing line skips validation. An exception before
 	/// Close leaves the reader open.

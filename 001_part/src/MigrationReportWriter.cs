@@ -113,14 +113,14 @@ public class MigrationReportWriter
 		ArrayList tempCache = new ArrayList();
 		// These messages are cleared at the end, so writing the same converter twice gives an
 		// empty second entry.
-		ArrayList infos = fileInfo.Messages.B;
+		ArrayList infos = fileInfo.Messages.Records;
 		string fileName = this.GetRelativePath(fileInfo.SourcePath);
 		string fileNameNew = fileInfo.OutputPathName;
 		if (fileInfo.RelativeOutputPath != null)
 		{
 			fileNameNew += "<BR>" + fileInfo.RelativeOutputPath;
 		}
-		this.totalLines+=fileInfo.Messages.hb;
+		this.totalLines+=fileInfo.Messages.Version;
 
 		System.Text.StringBuilder output = new StringBuilder();
 
@@ -196,7 +196,7 @@ public class MigrationReportWriter
 			}
 
 			reportWriter.WriteLine("<td>"+index+"</td>");
-			reportWriter.WriteLine("<td>" + fileInfo.Messages.hb + "</td>");
+			reportWriter.WriteLine("<td>" + fileInfo.Messages.Version + "</td>");
 			reportWriter.WriteLine("</tr>");
 			reportWriter.WriteLine("<tr class=collapsed id=file" + fileCount + "  bgcolor=\"#ffffff\"><td colspan=4>");
 			this.WriteTableHeader();
@@ -212,7 +212,7 @@ public class MigrationReportWriter
 			reportWriter.WriteLine("<td><IMG src=\"delphi2cs/minus.gif\" width=9>&nbsp;" + fileName + "</td>");
 			reportWriter.WriteLine(" <td>" + fileNameNew + "</td>");
 			reportWriter.WriteLine(" <td>0</td>");
-			reportWriter.WriteLine(" <td>" + fileInfo.Messages.hb + " </td>");
+			reportWriter.WriteLine(" <td>" + fileInfo.Messages.Version + " </td>");
 			reportWriter.WriteLine("</tr>");
 		}
 		// Clearing empties the message list the caller passed in.

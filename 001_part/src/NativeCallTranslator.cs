@@ -113,10 +113,10 @@ public class NativeCallTranslator : IFunctionTranslator
                 // The first argument, the window handle, is skipped because MessageBox.Show takes
                 // no owner handle here.
                 node = node.GetNext();
-                text = text + AppPaths.C(node, TypeKind.Q);
+                text = text + DesignerValueFormatter.FormatConvertedValue(node, TypeKind.Q);
                 node = node.GetNext();
                 text = text + ", ";
-                text = text + AppPaths.C(node, TypeKind.Q);
+                text = text + DesignerValueFormatter.FormatConvertedValue(node, TypeKind.Q);
                 node = node.GetNext();
                 // The fourth argument, the style flags, is turned into buttons, icon and options
                 // parameters when it is already in .NET form.
@@ -178,7 +178,7 @@ public class NativeCallTranslator : IFunctionTranslator
                 // there.
                 if (isNet2 == false)
                 {
-                    unit.FD("Warning: See System.IO.DriveInfo.DriveType in .NET 2.0");
+                    unit.ReportNote("Warning: See System.IO.DriveInfo.DriveType in .NET 2.0");
                     text = "GetDriveType(" + node.GetText() + ")";
                 }
                 else
@@ -213,7 +213,7 @@ public class NativeCallTranslator : IFunctionTranslator
                         text = text + ")";
                     }
                     
-                    unit.FD("Warning: See System.IO.DriveInfo.AvailableFreeSpace in .NET 2.0");
+                    unit.ReportNote("Warning: See System.IO.DriveInfo.AvailableFreeSpace in .NET 2.0");
                 }
                 else
                 {
@@ -232,7 +232,7 @@ public class NativeCallTranslator : IFunctionTranslator
               {
                 // No rewrite exists here, so the call is re-emitted as written with a pointer to
                 // the .NET replacement.
-                unit.FD("Warning: See System.IO.Directory.GetLogicalDrives() in .NET 2.0");
+                unit.ReportNote("Warning: See System.IO.Directory.GetLogicalDrives() in .NET 2.0");
                 text = name;
                 if (node != null)
                 {
@@ -277,7 +277,7 @@ public class NativeCallTranslator : IFunctionTranslator
                     text = text + ")";
                 }
                 
-                unit.FD("Unsupported function or procedure: '" + name + "'");
+                unit.ReportNote("Unsupported function or procedure: '" + name + "'");
                 break;
                 
             }

@@ -5,6 +5,15 @@
 	public class ParseSession
 	{
 		public const int InitialCapacity = 600;
+
+		/// <summary>
+		/// The CodeEmitter.Kind codes of routine headings.
+		/// </summary>
+		public class JHdrTyp
+		{
+			public const int Function = 1;
+			public const int Constructor = 3;
+		}
 		public UnitConverter context;
 		public TypeDetails currentToken;
 		public TypeDetails lookahead;

@@ -253,7 +253,7 @@ public class ParseStack
     {
       lastA = dummy.Next;
       
-      strParamFinal = strParamFinal +  AppPaths.getExpressionString(dummy, TypeKind.I) + " + 1";
+      strParamFinal = strParamFinal +  DesignerValueFormatter.FormatConvertedValue(dummy, TypeKind.I) + " + 1";
       if(i != count-1)
       {
         strParamFinal += ", ";

@@ -313,10 +313,10 @@ while (true)
 						{
 						if (CheckTable[NextState[expected]] == expected - action && expected - action != ErrorToken)
 							{
-							context.CD(expected - action," required");
+							context.Log(expected - action," required");
 							}
 						}
-					context.DD();
+					context.ReportSyntaxError();
 					}
 				errorCount++;
 				// Three clean shifts must follow before another error is reported, which keeps one
@@ -659,8 +659,8 @@ while (true)
 		{
 		// An exception thrown inside an action or a table lookup is reported and the loop goes on,
 		// so one failing action does not abort the whole unit.
-		context.CD(ex.ToString());
-		context.ED(ex.Message);
+		context.Log(ex.ToString());
+		context.ReportError(ex.Message);
 		}
 	}
 }
@@ -669,6 +669,6 @@ while (true)
 /// </summary>
 public void ReportError(string message,string detail,Preprocessor preprocessor)
 {
-context.CD(message + detail);
+context.Log(message + detail);
 }
 }

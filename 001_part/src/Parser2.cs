@@ -504,13 +504,13 @@ public class Parser2 : ParseSession
             
             // Operand counters are pushed at the start of a list and the count is popped and
             // pushed back when it closes, so each nested list keeps its own count.
-            context.Formatter.PushOperandCount(1);
+            context.Formatter.PushIndex(1);
             break;
           }
           case 195:
           {
             
-            context.Formatter.PushOperandCount(context.Formatter.PopOperandCount());
+            context.Formatter.PushIndex(context.Formatter.PopIndex());
             break;
           }
           case 196:
@@ -540,14 +540,14 @@ public class Parser2 : ParseSession
           }
           case 209:
           {
-            base.builder.argumentCounter.PushOperandCount(0 );
+            base.builder.argumentCounter.PushIndex(0 );
             break;
           }
           case 210:
           {
             // These rules pass table values as visibility arguments; their meaning comes from the
             // field lists, not the names.
-            base.builder.argumentCounter.PushOperandCount(base.builder.argumentCounter.PopOperandCount());
+            base.builder.argumentCounter.PushIndex(base.builder.argumentCounter.PopIndex());
             break;
           }
           case 211:
@@ -714,12 +714,12 @@ public class Parser2 : ParseSession
           }
           case 298:
           {
-            context.Formatter.PushOperandCount(0);
+            context.Formatter.PushIndex(0);
             break;
           }
           case 299:
           {
-            context.Formatter.PushOperandCount(context.Formatter.PopOperandCount());
+            context.Formatter.PushIndex(context.Formatter.PopIndex());
             break;
           }
           case 300:
@@ -788,12 +788,12 @@ public class Parser2 : ParseSession
           }
           case 338:
           {
-            context.Formatter.PushOperandCount(0);
+            context.Formatter.PushIndex(0);
             break;
           }
           case 339:
           {
-            context.Formatter.PushOperandCount(context.Formatter.PopOperandCount());
+            context.Formatter.PushIndex(context.Formatter.PopIndex());
             break;
           }
           case 340:
@@ -833,12 +833,12 @@ public class Parser2 : ParseSession
           }
           case 396:
           {
-            context.Formatter.PushOperandCount(0);
+            context.Formatter.PushIndex(0);
             break;
           }
           case 397:
           {
-            context.Formatter.PushOperandCount(context.Formatter.PopOperandCount());
+            context.Formatter.PushIndex(context.Formatter.PopIndex());
             break;
           }
           case 398:
@@ -953,12 +953,12 @@ public class Parser2 : ParseSession
           }
           case 512:
           {
-            context.Formatter.PushOperandCount(0);
+            context.Formatter.PushIndex(0);
             break;
           }
           case 513:
           {
-            context.Formatter.PushOperandCount(context.Formatter.PopOperandCount());
+            context.Formatter.PushIndex(context.Formatter.PopIndex());
             break;
           }
           case 514:
@@ -994,7 +994,7 @@ public class Parser2 : ParseSession
           case 585:
           {
             base.builder.RegisterTypeArgument(valueStack[ reduceTop]);
-            context.Formatter.PushOperandCount(0);
+            context.Formatter.PushIndex(0);
             break;
           }
           case 604:
@@ -1050,7 +1050,7 @@ public class Parser2 : ParseSession
         }
       }
       catch(System.Exception exception) {
-      context.ED(exception.Message);}
+      context.ReportError(exception.Message);}
       } // for principal
   }
   /// <summary>
@@ -1058,7 +1058,7 @@ public class Parser2 : ParseSession
   /// </summary>
   public void ReportError( string message, string detail, Preprocessor source)
   {
-    context.CD(message+detail);
+    context.Log(message+detail);
   }
 
 }

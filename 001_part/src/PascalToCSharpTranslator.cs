@@ -29,7 +29,7 @@ public class PascalToCSharpTranslator : IFunctionTranslator
         {
             // The arguments are pushed here and popped again in TranslateFunction. The two steps
             // must stay paired or the converter's stack will be unbalanced.
-            converter.Converter.PushArguments(arguments);
+            converter.Converter.AppendChainAndCount(arguments);
         }
         if (firstArgument != null)
         {
@@ -66,8 +66,8 @@ public class PascalToCSharpTranslator : IFunctionTranslator
         // list that is walked with GetNext.
         if (hasArguments)
         {
-            argCount = converter.Converter.GetArgumentCount();
-            arg = converter.Converter.PopArguments(argCount);
+            argCount = converter.Converter.PopOperandCount();
+            arg = converter.Converter.RemoveNodeAt(argCount);
         }
         int count = 0;
         // firstArg keeps the head of the list because many cases advance arg. The catch block
@@ -109,7 +109,7 @@ public class PascalToCSharpTranslator : IFunctionTranslator
                     break;
                 case ApiFunctionId.ArcTan:
                     resultType = TypeRefs.DoubleType;
-                    argText = AppPaths.ConvertOperand(arg, TypeKind.Double);
+                    argText = DesignerValueFormatter.FormatConvertedValue(arg, TypeKind.Double);
                     result = "Math.Atan(" + argText + ")";
                     break;
                 case ApiFunctionId.Assert:
@@ -158,7 +158,7 @@ public class PascalToCSharpTranslator : IFunctionTranslator
                     // comment.
                     if (!this.streamWriters.ContainsKey(argText) && !this.streamReaders.ContainsKey(argText))
                     {
-                        converter.WriteLine(converter.Indent + "//Warning: unsupport Close");
+                        converter.AppendLine(converter.Indent + "//Warning: unsupport Close");
                         result = name + "(" + arg.GetText() + ")";
                         break;
                     }
@@ -219,7 +219,7 @@ public class PascalToCSharpTranslator : IFunctionTranslator
                     result = "Copy(" + arg.GetText() + ", " + arg.GetNext().GetText();
                     arg = arg.GetNext();
                     result = result + ", " + arg.GetNext().GetText() + ")";
-                    converter.AddWarning("Unsupported function or procedure: '" + name + "'");
+                    converter.ReportNote("Unsupported function or procedure: '" + name + "'");
                     break;
                 case ApiFunctionId.Dec:
                     // When the argument count is neither 1 nor 2, result stays null.
@@ -243,7 +243,7 @@ public class PascalToCSharpTranslator : IFunctionTranslator
                     break;
                 case ApiFunctionId.Cos:
                     resultType = TypeRefs.DoubleType;
-                    argText = AppPaths.ConvertOperand(arg, TypeKind.Double);
+                    argText = DesignerValueFormatter.FormatConvertedValue(arg, TypeKind.Double);
                     result = "Math.Cos(" + argText + ")";
                     break;
                 case ApiFunctionId.Default:
@@ -381,7 +381,7 @@ public class PascalToCSharpTranslator : IFunctionTranslator
                     break;
                 case ApiFunctionId.Exp:
                     resultType = TypeRefs.DoubleType;
-                    argText = AppPaths.ConvertOperand(arg, TypeKind.Double);
+                    argText = DesignerValueFormatter.FormatConvertedValue(arg, TypeKind.Double);
                     result = "Math.Exp(" + argText + ")";
                     break;
                 case ApiFunctionId.ErrOutput:
@@ -495,7 +495,7 @@ public class PascalToCSharpTranslator : IFunctionTranslator
                         resultType = TypeRefs.ByteType;
                         break;
                     }
-                    converter.AddWarning("Unsupported function: 'High'");
+                    converter.ReportNote("Unsupported function: 'High'");
                     result = "High(" + arg.GetText() + ")";
                     break;
                 case ApiFunctionId.Inc:
@@ -607,7 +607,7 @@ public class PascalToCSharpTranslator : IFunctionTranslator
                     break;
                 case ApiFunctionId.Ln:
                     resultType = TypeRefs.DoubleType;
-                    argText = AppPaths.ConvertOperand(arg, TypeKind.Double);
+                    argText = DesignerValueFormatter.FormatConvertedValue(arg, TypeKind.Double);
                     result = "Math.Log(" + argText + ")";
                     break;
                 case ApiFunctionId.Low:
@@ -645,7 +645,7 @@ public class PascalToCSharpTranslator : IFunctionTranslator
                         resultType = TypeRefs.ByteType;
                         break;
                     }
-                    converter.AddWarning("Unsupported function: 'Low'");
+                    converter.ReportNote("Unsupported function: 'Low'");
                     result = "Low(" + arg.GetText() + ")";
                     break;
                 case ApiFunctionId.MaxInt:
@@ -740,7 +740,7 @@ public class PascalToCSharpTranslator : IFunctionTranslator
                             arg = arg.GetNext();
                             if (arg != null)
                             {
-                                converter.WriteLine(converter.Indent + result + ";");
+                                converter.AppendLine(converter.Indent + result + ";");
                                 result = "";
                             }
                         }
@@ -786,7 +786,7 @@ public class PascalToCSharpTranslator : IFunctionTranslator
                             arg = arg.GetNext();
                             if (arg != null)
                             {
-                                converter.WriteLine(converter.Indent + result + ";");
+                                converter.AppendLine(converter.Indent + result + ";");
                                 result = "";
                             }
                         }
@@ -845,7 +845,7 @@ public class PascalToCSharpTranslator : IFunctionTranslator
                     result = "Directory.Delete(" + arg.GetText() + ")";
                     break;
                 case ApiFunctionId.Round:
-                    argText = AppPaths.ConvertOperand(arg, TypeKind.Double);
+                    argText = DesignerValueFormatter.FormatConvertedValue(arg, TypeKind.Double);
                     result = "Math.Round(" + argText + ")";
                     resultType = TypeRefs.DoubleType;
                     break;
@@ -869,7 +869,7 @@ public class PascalToCSharpTranslator : IFunctionTranslator
                     break;
                 case ApiFunctionId.Sin:
                     resultType = TypeRefs.DoubleType;
-                    argText = AppPaths.ConvertOperand(arg, TypeKind.Double);
+                    argText = DesignerValueFormatter.FormatConvertedValue(arg, TypeKind.Double);
                     result = "Math.Sin(" + argText + ")";
                     break;
                 case ApiFunctionId.SizeOf:
@@ -886,12 +886,12 @@ public class PascalToCSharpTranslator : IFunctionTranslator
                     break;
                 case ApiFunctionId.Sqr:
                     resultType = TypeRefs.DoubleType;
-                    argText = AppPaths.ConvertOperand(arg, TypeKind.Double);
+                    argText = DesignerValueFormatter.FormatConvertedValue(arg, TypeKind.Double);
                     result = "Math.Pow(" + argText + ", 2)";
                     break;
                 case ApiFunctionId.Sqrt:
                     resultType = TypeRefs.DoubleType;
-                    argText = AppPaths.ConvertOperand(arg, TypeKind.Double);
+                    argText = DesignerValueFormatter.FormatConvertedValue(arg, TypeKind.Double);
                     result = "Math.Sqrt(" + argText + ")";
                     break;
                 case ApiFunctionId.Str:
@@ -904,11 +904,11 @@ public class PascalToCSharpTranslator : IFunctionTranslator
                     resultType = TypeRefs.StringType;
                     break;
                 case ApiFunctionId.StringToOleStr:
-                    result = AppPaths.ConvertOperand(arg, TypeKind.String);
+                    result = DesignerValueFormatter.FormatConvertedValue(arg, TypeKind.String);
                     resultType = TypeRefs.StringType;
                     break;
                 case ApiFunctionId.StringToWideChar:
-                    argText = AppPaths.ConvertOperand(arg, TypeKind.String);
+                    argText = DesignerValueFormatter.FormatConvertedValue(arg, TypeKind.String);
                     result = argText;
                     resultType = TypeRefs.StringType;
                     break;
@@ -939,7 +939,7 @@ public class PascalToCSharpTranslator : IFunctionTranslator
                         break;
                     }
                     result = arg.GetText() + ".Length = " + arg.GetNext().GetText();
-                    converter.AddWarning("Unsupported function or procedure: '" + name + "'");
+                    converter.ReportNote("Unsupported function or procedure: '" + name + "'");
                     break;
                 case ApiFunctionId.ParamCount:
                     resultType = TypeRefs.Int32Type;
@@ -989,7 +989,7 @@ public class PascalToCSharpTranslator : IFunctionTranslator
                         arg = arg.GetNext();
                         if (arg != null)
                         {
-                            converter.WriteLine(converter.Indent + result + ";");
+                            converter.AppendLine(converter.Indent + result + ";");
                             result = "";
                         }
                     }
@@ -1025,7 +1025,7 @@ public class PascalToCSharpTranslator : IFunctionTranslator
                         arg = arg.GetNext();
                         if (arg != null)
                         {
-                            converter.WriteLine(converter.Indent + result + ";");
+                            converter.AppendLine(converter.Indent + result + ";");
                             result = "";
                         }
                     }
@@ -1048,16 +1048,16 @@ public class PascalToCSharpTranslator : IFunctionTranslator
                         }
                         result += ")";
                     }
-                    converter.AddWarning("Unsupported function or procedure: '" + name + "'");
+                    converter.ReportNote("Unsupported function or procedure: '" + name + "'");
                     break;
             }
             if (resultType == null)
             {
-                converter.Converter.PushResult(result);
+                converter.Converter.AppendName(result);
             }
             else
             {
-                converter.Converter.PushResult(result, resultType);
+                converter.Converter.AppendTypedNode(result, resultType);
             }
         }
         catch
@@ -1078,14 +1078,14 @@ public class PascalToCSharpTranslator : IFunctionTranslator
                 }
                 result += ")";
             }
-            converter.AddWarning("Unsupported function or procedure: '" + name + "'");
+            converter.ReportNote("Unsupported function or procedure: '" + name + "'");
             if (resultType == null)
             {
-                converter.Converter.PushResult(result);
+                converter.Converter.AppendName(result);
             }
             else
             {
-                converter.Converter.PushResult(result, resultType);
+                converter.Converter.AppendTypedNode(result, resultType);
             }
         }
     }

@@ -188,16 +188,16 @@ public class Preprocessor
         // different spellings of one file share one ProgramUnit.
         String fileName = System.IO.Path.GetFullPath(newFile).ToLower();
 
-        ProgramUnit P = FileManager.ha(fileName);
+        ProgramUnit P = FileManager.FindType(fileName);
 
         if (P == null)
         {
             P = new ProgramUnit(fileName);
-            FileManager.AB(P);
+            FileManager.RegisterType(P);
         }
 
         DirectiveScanner DL = new DirectiveScanner(P.Unit, this);
-        FileManager.CD("Parsing " + P.Name);  // Display Progress
+        FileManager.Log("Parsing " + P.Name);  // Display Progress
         DL.AttachUnit(FParserTool);
         DL.FileName = P.Name;
 

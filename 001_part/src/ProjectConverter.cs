@@ -114,7 +114,7 @@ public class ProjectConverter
                     if (mainUnit == null)
                     {
                         mainUnit = new UnitConverter(this, pasFile);
-                        mainUnit.C();
+                        mainUnit.Load();
                     }
                 }
                 if (units != null)
@@ -164,7 +164,7 @@ public class ProjectConverter
                 mainUnit = new UnitConverter(this, ProjectPath);
                 try
                 {
-                    mainUnit.C();
+                    mainUnit.Load();
                     // ProgressMaximum is only known after the main unit has discovered its
                     // dependencies, so the bar maximum is set here rather than up front.
                     ConversionForm.progressBar.Maximum = ProgressMaximum;
@@ -186,8 +186,8 @@ public class ProjectConverter
                 }
                 catch (Exception exception)
                 {
-                    ErrorReporter.CD(exception.ToString());
-                    ErrorReporter.ED(exception.Message);
+                    ErrorReporter.Log(exception.ToString());
+                    ErrorReporter.ReportError(exception.Message);
                 }
             }
             try
@@ -565,7 +565,7 @@ public class ProjectConverter
         // OutputDirectory already ends in a separator, so this doubles it ("out\\app.csproj").
         // Path.GetFullPath below collapses the doubled separator.
         string projectFile = OutputDirectory + Path.DirectorySeparatorChar + Path.GetFileNameWithoutExtension(ProjectPath) + ".csproj";
-        string mainAssemblyName = mainUnit.B;
+        string mainAssemblyName = mainUnit.UnitName;
         StringBuilder builder = new StringBuilder();
         builder.Append("<?xml version=\"1.0\" encoding=\"utf-8\" ?> \r\n");
         builder.Append("<Project ToolsVersion=\"4.0\" DefaultTargets=\"Build\" xmlns=\"http://schemas.microsoft.com/developer/msbuild/2003\">\r\n");
@@ -576,18 +576,18 @@ public class ProjectConverter
         builder.Append("      <SchemaVersion>2.0</SchemaVersion>\r\n");
         string projectGuid = Guid.NewGuid().ToString("B");
         builder.Append("      <ProjectGuid>").Append(projectGuid.ToUpper()).Append("</ProjectGuid>\r\n");
-        if (mainUnit.A.Equals("program"))
+        if (mainUnit.UnitKind.Equals("program"))
         {
             builder.Append("      <OutputType>WinExe</OutputType>\r\n");
-            builder.Append("      <StartupObject>").Append(mainUnit.D).Append("</StartupObject>\r\n");
+            builder.Append("      <StartupObject>").Append(mainUnit.UnitsQualifiedName).Append("</StartupObject>\r\n");
         }
         else
         {
             builder.Append("      <OutputType>Library</OutputType>\r\n");
         }
         builder.Append("      <AppDesignerFolder>Properties</AppDesignerFolder>\r\n");
-        builder.Append("      <RootNamespace>").Append(mainUnit.C).Append("</RootNamespace>\r\n");
-        builder.Append("      <AssemblyName>").Append(mainUnit.C).Append("</AssemblyName>\r\n");
+        builder.Append("      <RootNamespace>").Append(mainUnit.Namespace).Append("</RootNamespace>\r\n");
+        builder.Append("      <AssemblyName>").Append(mainUnit.Namespace).Append("</AssemblyName>\r\n");
         builder.Append("      <TargetFrameworkVersion>v4.0</TargetFrameworkVersion>\r\n");
         builder.Append("      <TargetFrameworkProfile>Client</TargetFrameworkProfile>\r\n");
         builder.Append("      <FileAlignment>512</FileAlignment>\r\n");
@@ -651,10 +651,10 @@ public class ProjectConverter
                     // Units without an output file name are skipped. A unit with a designer file
                     // (H) gets a second Compile entry that depends on the main file, which lets
                     // Visual Studio nest it under the form.
-                    if (((unit != null) && (unit.I != null)) && (unit.I.Trim().Length != 0))
+                    if (((unit != null) && (unit.OutputPathName != null)) && (unit.OutputPathName.Trim().Length != 0))
                     {
-                        builder.Append("      <Compile Include= \"").Append(unit.I).Append("\">\r\n");
-                        if (unit.H != null)
+                        builder.Append("      <Compile Include= \"").Append(unit.OutputPathName).Append("\">\r\n");
+                        if (unit.RelativeOutputPath != null)
                         {
                             builder.Append("            <SubType>Form</SubType>\r\n");
                         }
@@ -663,10 +663,10 @@ public class ProjectConverter
                             builder.Append("            <SubType>Code</SubType>\r\n");
                         }
                         builder.Append("      </Compile> ").Append("\r\n");
-                        if (unit.H != null)
+                        if (unit.RelativeOutputPath != null)
                         {
-                            builder.Append("      <Compile Include= \"").Append(unit.H).Append("\">\r\n");
-                            builder.Append("             <DependentUpon>").Append(unit.I).Append("</DependentUpon>\r\n");
+                            builder.Append("      <Compile Include= \"").Append(unit.RelativeOutputPath).Append("\">\r\n");
+                            builder.Append("             <DependentUpon>").Append(unit.OutputPathName).Append("</DependentUpon>\r\n");
                             builder.Append("      </Compile> ").Append("\r\n");
                         }
                     }
@@ -732,7 +732,7 @@ public class ProjectConverter
     private void WriteVs2008Project()
     {
         string projectFile = OutputDirectory + Path.DirectorySeparatorChar + Path.GetFileNameWithoutExtension(ProjectPath) + ".csproj";
-        string mainAssemblyName = mainUnit.B;
+        string mainAssemblyName = mainUnit.UnitName;
         StringBuilder builder = new StringBuilder();
         builder.Append("<?xml version=\"1.0\" encoding=\"utf-8\" ?> \r\n");
         builder.Append("<Project ToolsVersion=\"3.5\" DefaultTargets=\"Build\" xmlns=\"http://schemas.microsoft.com/developer/msbuild/2003\">\r\n");
@@ -743,18 +743,18 @@ public class ProjectConverter
         builder.Append("      <SchemaVersion>2.0</SchemaVersion>\r\n");
         string projectGuid = Guid.NewGuid().ToString("B");
         builder.Append("      <ProjectGuid>").Append(projectGuid.ToUpper()).Append("</ProjectGuid>\r\n");
-        if (mainUnit.A.Equals("program"))
+        if (mainUnit.UnitKind.Equals("program"))
         {
             builder.Append("      <OutputType>WinExe</OutputType>\r\n");
-            builder.Append("      <StartupObject>").Append(mainUnit.D).Append("</StartupObject>\r\n");
+            builder.Append("      <StartupObject>").Append(mainUnit.UnitsQualifiedName).Append("</StartupObject>\r\n");
         }
         else
         {
             builder.Append("      <OutputType>Library</OutputType>\r\n");
         }
         builder.Append("      <AppDesignerFolder>Properties</AppDesignerFolder>\r\n");
-        builder.Append("      <RootNamespace>").Append(mainUnit.C).Append("</RootNamespace>\r\n");
-        builder.Append("      <AssemblyName>").Append(mainUnit.C).Append("</AssemblyName>\r\n");
+        builder.Append("      <RootNamespace>").Append(mainUnit.Namespace).Append("</RootNamespace>\r\n");
+        builder.Append("      <AssemblyName>").Append(mainUnit.Namespace).Append("</AssemblyName>\r\n");
         builder.Append("      <TargetFrameworkVersion>v3.5</TargetFrameworkVersion>\r\n");
         builder.Append("      <FileAlignment>512</FileAlignment>\r\n");
         builder.Append("</PropertyGroup>\r\n");
@@ -809,10 +809,10 @@ public class ProjectConverter
                 foreach (string unitName in sortedUnitNames)
                 {
                     unit = this.FindUnit(unitName);
-                    if (((unit != null) && (unit.I != null)) && (unit.I.Trim().Length != 0))
+                    if (((unit != null) && (unit.OutputPathName != null)) && (unit.OutputPathName.Trim().Length != 0))
                     {
-                        builder.Append("      <Compile Include= \"").Append(unit.I).Append("\">\r\n");
-                        if (unit.H != null)
+                        builder.Append("      <Compile Include= \"").Append(unit.OutputPathName).Append("\">\r\n");
+                        if (unit.RelativeOutputPath != null)
                         {
                             builder.Append("            <SubType>Form</SubType>\r\n");
                         }
@@ -821,10 +821,10 @@ public class ProjectConverter
                             builder.Append("            <SubType>Code</SubType>\r\n");
                         }
                         builder.Append("      </Compile> ").Append("\r\n");
-                        if (unit.H != null)
+                        if (unit.RelativeOutputPath != null)
                         {
-                            builder.Append("      <Compile Include= \"").Append(unit.H).Append("\">\r\n");
-                            builder.Append("             <DependentUpon>").Append(unit.I).Append("</DependentUpon>\r\n");
+                            builder.Append("      <Compile Include= \"").Append(unit.RelativeOutputPath).Append("\">\r\n");
+                            builder.Append("             <DependentUpon>").Append(unit.OutputPathName).Append("</DependentUpon>\r\n");
                             builder.Append("      </Compile> ").Append("\r\n");
                         }
                     }
@@ -882,7 +882,7 @@ public class ProjectConverter
     private void WriteVs2005Project()
     {
         string projectFile = OutputDirectory + Path.DirectorySeparatorChar + Path.GetFileNameWithoutExtension(ProjectPath) + ".csproj";
-        string assemblyName = mainUnit.B;
+        string assemblyName = mainUnit.UnitName;
         StringBuilder builder = new StringBuilder();
         builder.Append("<Project DefaultTargets=\"Build\" xmlns=\"http://schemas.microsoft.com/developer/msbuild/2003\">").Append("\r\n");
         builder.Append("<PropertyGroup>").Append("\r\n");
@@ -897,10 +897,10 @@ public class ProjectConverter
         builder.Append("<DefaultTargetSchema>IE50</DefaultTargetSchema>").Append("\r\n");
         builder.Append("<DelaySign>false</DelaySign>").Append("\r\n");
         builder.Append("<RootNamespace>").Append(assemblyName).Append("</RootNamespace>").Append("\r\n");
-        if (mainUnit.A.Equals("program"))
+        if (mainUnit.UnitKind.Equals("program"))
         {
             builder.Append("<OutputType>WinExe</OutputType>").Append("\r\n");
-            builder.Append("<StartupObject>").Append(mainUnit.D).Append("</StartupObject>").Append("\r\n");
+            builder.Append("<StartupObject>").Append(mainUnit.UnitsQualifiedName).Append("</StartupObject>").Append("\r\n");
         }
         else
         {
@@ -956,17 +956,17 @@ public class ProjectConverter
                 foreach (string unitName in sortedUnitNames)
                 {
                     unit = this.FindUnit(unitName);
-                    if (((unit != null) && (unit.I != null)) && (unit.I.Trim().Length != 0))
+                    if (((unit != null) && (unit.OutputPathName != null)) && (unit.OutputPathName.Trim().Length != 0))
                     {
-                        builder.Append("<Compile Include= \"").Append(unit.I).Append("\">\r\n");
+                        builder.Append("<Compile Include= \"").Append(unit.OutputPathName).Append("\">\r\n");
                         // Unlike the 2008/2010 writers, every unit is tagged as Code, even when it
                         // has a designer file.
                         builder.Append("       <SubType>Code</SubType>\r\n");
                         builder.Append("</Compile> ").Append("\r\n");
-                        if (unit.H != null)
+                        if (unit.RelativeOutputPath != null)
                         {
-                            builder.Append("<Compile Include= \"").Append(unit.H).Append("\">\r\n");
-                            builder.Append("       <DependentUpon>").Append(unit.I).Append("</DependentUpon>\r\n");
+                            builder.Append("<Compile Include= \"").Append(unit.RelativeOutputPath).Append("\">\r\n");
+                            builder.Append("       <DependentUpon>").Append(unit.OutputPathName).Append("</DependentUpon>\r\n");
                             builder.Append("</Compile> ").Append("\r\n");
                         }
                     }
@@ -1027,7 +1027,7 @@ public class ProjectConverter
     private void WriteVs2003Project()
     {
         string projectFile = OutputDirectory + Path.DirectorySeparatorChar + Path.GetFileNameWithoutExtension(ProjectPath) + ".csproj";
-        string assemblyName = mainUnit.B;
+        string assemblyName = mainUnit.UnitName;
         StringBuilder builder = new StringBuilder();
         builder.Append("<VisualStudioProject>").Append("\r\n");
         builder.Append("<CSHARP>").Append("\r\n");
@@ -1042,10 +1042,10 @@ public class ProjectConverter
         builder.Append("    DefaultTargetSchema = \"IE50\" ").Append("\r\n");
         builder.Append("    DelaySign = \"false\" ").Append("\r\n");
         builder.Append("    RootNamespace = \"").Append(assemblyName).Append("\" \r\n");
-        if (mainUnit.A.Equals("program"))
+        if (mainUnit.UnitKind.Equals("program"))
         {
             builder.Append("    OutputType = \"").Append("WinExe").Append("\" \r\n");
-            builder.Append("    StartupObject = \"").Append(mainUnit.D).Append("\" \r\n");
+            builder.Append("    StartupObject = \"").Append(mainUnit.UnitsQualifiedName).Append("\" \r\n");
         }
         else
         {
@@ -1320,7 +1320,7 @@ public class ProjectConverter
             unit = this.FindUnit(unitName);
             if (unit != null)
             {
-                unit.D();
+                unit.Analyze();
             }
         }
     }
@@ -1333,7 +1333,7 @@ public class ProjectConverter
             unit = this.FindUnit(unitName);
             if (unit != null)
             {
-                unit.G();
+                unit.Convert();
             }
         }
     }
@@ -1346,7 +1346,7 @@ public class ProjectConverter
             unit = this.FindUnit(unitName);
             if (unit != null)
             {
-                unit.E();
+                unit.WriteOutput();
             }
         }
     }
@@ -1359,7 +1359,7 @@ public class ProjectConverter
             unit = this.FindUnit(unitName);
             if (unit != null)
             {
-                unit.F();
+                unit.Finish();
             }
         }
     }
@@ -1409,7 +1409,7 @@ public class ProjectConverter
         TypeRef typeRef = new TypeRef("System.Xml.XmlNode");
         if ((typeRef != null) && (typeRef.resolved != null))
         {
-            Assembly assembly = typeRef.resolved.M.Assembly;
+            Assembly assembly = typeRef.resolved.WrappedType.Assembly;
             if (!Assemblies.Contains(assembly))
             {
                 Assemblies.Add(assembly);

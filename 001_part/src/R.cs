@@ -42,7 +42,7 @@ public class DesignerNode : ControlInfo {
     else if (var.Equals("caption")) {
 	  var = "text";
     }
-    Context.ConvertValue(ref val);
+    Context.ResolveValue(ref val);
     if (Properties.ContainsKey(var))
       Properties[var] = val;
     else
@@ -57,7 +57,7 @@ public class DesignerNode : ControlInfo {
     if (this.FontProps != null) 
       {
         sb.Append(nl).Append("this."+Component.qualifiedName+".Font"+"  = ");
-        sb.Append(FontProps.GenerateInitCode()).Append(";\r\n");
+        sb.Append(FontProps.ToFontCode()).Append(";\r\n");
       }
 
       if (this.Properties != null && Properties.Count > 0)

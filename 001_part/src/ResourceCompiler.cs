@@ -1222,11 +1222,11 @@ internal class ResourceCompiler {
         }else{
             string eightVC=proc.StandardError.ReadToEnd();
 
-            ProjectConverter.ErrorReporter.CD("Error: " + eightVC);
+            ProjectConverter.ErrorReporter.Log("Error: " + eightVC);
 
             eightVC=proc.StandardOutput.ReadToEnd();
 
-            ProjectConverter.ErrorReporter.CD("Output: " + eightVC);
+            ProjectConverter.ErrorReporter.Log("Output: " + eightVC);
 
             // This distinguishes a missing input from a linker failure, so the error message
             // points at the real cause.
@@ -1275,8 +1275,8 @@ internal class ResourceCompiler {
                 // static fields. EnvLinkExePath is filled through the ref argument as a side
                 // effect of the same search.
                 LinkExeLocation = GetLinkerLocation(ref EnvLinkExePath);
-                WarpedProject.CD("LINK : " + LinkExeLocation);
-                WarpedProject.CD("ENV : " + EnvLinkExePath);
+                WarpedProject.Log("LINK : " + LinkExeLocation);
+                WarpedProject.Log("ENV : " + EnvLinkExePath);
             }
 
             // link the .res file into a temporary dll and read its resources

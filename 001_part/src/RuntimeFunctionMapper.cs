@@ -23,7 +23,7 @@ public class RuntimeFunctionMapper : IFunctionTranslator
         TokenNode X = context;
 
         if (context != null)
-            eas.Converter.InsertBefore(context);
+            eas.Converter.AppendChainAndCount(context);
 
         if (X != null)
             this.TranslateFunction(name, eas, true);
@@ -52,8 +52,8 @@ public class RuntimeFunctionMapper : IFunctionTranslator
         TokenNode exparg = null;
         if (hasContext)
         {
-            count = eas.Converter.Count();
-            exparg = eas.Converter.Exp(count);
+            count = eas.Converter.PopOperandCount();
+            exparg = eas.Converter.RemoveNodeAt(count);
         }
 
         string call = result;
@@ -73,9 +73,9 @@ public class RuntimeFunctionMapper : IFunctionTranslator
         }
 
         if (dependency != null)
-            eas.Converter.AddText(call, dependency);
+            eas.Converter.AppendTypedNode(call, dependency);
         else
-            eas.Converter.AddText(call);
+            eas.Converter.AppendName(call);
     }
 
 

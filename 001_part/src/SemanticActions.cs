@@ -195,7 +195,7 @@ public class SemanticActions
         {
             d = new TypeRef(S);
         }
-        else if ((unit.H() == 2) && (pendingEmitter == null))
+        else if ((unit.GetPhase() == 2) && (pendingEmitter == null))
         { //we are parsing and we got an undeclared identifier
             //it could be a variable we cannot resolve yet... for example in the convert phase
             d = TypeRefs.UntypedType.Clone();
@@ -214,8 +214,8 @@ public class SemanticActions
         // meaning it came from metadata.
         if (d != null)//so that we can add a "using" for the stuff that is declared below
             if (d.resolved != null)
-                if (d.resolved.M != null)
-                    unit.AddAssemblyReference(d.resolved.KC(), d.resolved.M.Assembly);
+                if (d.resolved.WrappedType != null)
+                    unit.AddAssemblyReference(d.resolved.GetNamespace(), d.resolved.WrappedType.Assembly);
 
         return d;
     }
@@ -284,7 +284,7 @@ void DropCountedValues()
     {
         // The count comes from the converter and not from the count stack, so the count stack is
         // left unchanged.
-        int count = unit.Converter.D();
+        int count = unit.Converter.PeekOperandCount();
         if (typeStack == null) return;
         for (int j = 0; j < count; j++)
         {
@@ -392,7 +392,7 @@ int PopCount()
             string name = "Enum_" + tempName + anonymousCounter;
             SymbolEntry sc = new SymbolEntry(name);
             ClassGenerator gc = new ClassGenerator(sc);
-            unit.LB(gc);
+            unit.AddClassGenerator(gc);
             // Depth 2 is set directly instead of being taken from a parent scope.
             sc.depth = 2;
             sc.kind = SymbolTable.KindEnum;
@@ -445,10 +445,10 @@ int PopCount()
         X = X.Clone();
         // The clone is never null, so X != null always holds here; only symbols with the sn flag
         // get a fresh declaration under the name in so.
-        if ((X != null) && (X.resolved != null) && X.resolved.sn)
+        if ((X != null) && (X.resolved != null) && X.resolved.IsLoaded)
         {
             //we need to do a little more work with these
-            SymbolEntry B = unit.TypeContext.Declare(X.resolved.so);
+            SymbolEntry B = unit.TypeContext.Declare(X.resolved.typeFullName);
             B.owner = unit;
             X = new TypeRef(B);
         }
@@ -460,8 +460,8 @@ int PopCount()
         {
             X.isReference = true;
             if (X.resolved != null)
-                if (X.resolved.M != null)
-                    unit.AddAssemblyReference(X.resolved.KC(), X.resolved.M.Assembly);
+                if (X.resolved.WrappedType != null)
+                    unit.AddAssemblyReference(X.resolved.GetNamespace(), X.resolved.WrappedType.Assembly);
         }
     }
 
@@ -485,13 +485,13 @@ int PopCount()
         S.StripNamespace();
         unit.TypeContext.PushScope(S);
         // A leading comment, if there is one, becomes the prologue of the generated file.
-        string comment = unit.HB();
+        string comment = unit.TakeComment();
         if (comment != null) unit.Prologue = comment;
         ClassGenerator G;
         G = new ClassGenerator(S);
         G.IsFrozen = true;
-        unit.F = A.Name;
-        unit.E = "program";
+        unit.UnitName = A.Name;
+        unit.UnitKind = "program";
     }
 
     public
@@ -504,10 +504,10 @@ int PopCount()
         unit.TypeContext.PushScope(S);
         ClassGenerator G = new ClassGenerator(S);
         G.IsFrozen = true;
-        string comment = unit.HB();
+        string comment = unit.TakeComment();
         if (comment != null) unit.Prologue = comment;
-        unit.F = A.Name;
-        unit.E = "unit";
+        unit.UnitName = A.Name;
+        unit.UnitKind = "unit";
     }
     public
     void BeginPackage(TypeDetails A)
@@ -518,12 +518,12 @@ int PopCount()
         S.owner = unit;
 
         unit.TypeContext.PushScope(S);
-        unit.F = A.Name;
-        string comment = unit.HB();
+        unit.UnitName = A.Name;
+        string comment = unit.TakeComment();
         if (comment != null) unit.Prologue = comment;
         ClassGenerator G = new ClassGenerator(S);
         G.IsFrozen = true;
-        unit.E = "package";
+        unit.UnitKind = "package";
     }
     public
     void BeginLibrary(TypeDetails A)
@@ -534,13 +534,13 @@ int PopCount()
         S.owner = unit;
 
         unit.TypeContext.PushScope(S);
-        string comment = unit.HB();
+        string comment = unit.TakeComment();
         if (comment != null) unit.Prologue = comment;
 
-        unit.F = A.Name;
+        unit.UnitName = A.Name;
         ClassGenerator G = new ClassGenerator(S);
         G.IsFrozen = true;
-        unit.E = "library";
+        unit.UnitKind = "library";
     }
 
     public
@@ -563,11 +563,11 @@ int PopCount()
             // node without one goes through FC by its name alone.
             if (B.PairedItem != null)
             {
-                unit.EC(B.Data.Name, B.PairedItem.Data.Name);
+                unit.AddIncludeFile(B.Data.Name, B.PairedItem.Data.Name);
             }
             else
             {
-                unit.FC(B.Data.Name);
+                unit.AddUsedUnit(B.Data.Name);
             }
             B = B.Next;
         }
@@ -611,7 +611,7 @@ int PopCount()
         symbol.owner = unit;
         unit.TypeContext.PushScope(symbol); //this is now the current scope
 
-        string comment = unit.HB();
+        string comment = unit.TakeComment();
         if (comment != null) symbol.suffix = comment;
 
         // IsPrivate marks a generic declaration here: the type parameters are collected from the
@@ -675,7 +675,7 @@ int PopCount()
 
     private void CompleteReferenceDeclaration()
     {
-        unit.HB();
+        unit.TakeComment();
         TypeRef B = (TypeRef)typeStack.Pop();
         SymbolEntry S = unit.TypeContext.currentScope;
 
@@ -689,11 +689,11 @@ int PopCount()
         }
         else if (B.resolved != null)
         {
-            S.qualifiedName = B.resolved.LC();
+            S.qualifiedName = B.resolved.GetFullTypeName();
         }
         else if (B.owner != null)
         {
-            S.qualifiedName = unit.JD(B.owner);
+            S.qualifiedName = unit.GetAccessName(B.owner);
         }
 
         //basic type info
@@ -709,7 +709,7 @@ int PopCount()
     //enumeration type definitions
     private void CompleteEnumDeclaration()
     {
-        unit.HB();
+        unit.TakeComment();
 
         int enumNamesIndex = unit.Formatter.PopIndex(); //pop just enum names and create type
         ChainNode _enumNames = unit.Formatter.DetachItemAt(enumNamesIndex);
@@ -721,7 +721,7 @@ int PopCount()
         B.Name = S.qualifiedName;
 
         ClassGenerator G = new ClassGenerator(S);
-        unit.LB(G);
+        unit.AddClassGenerator(G);
         S.kind = SymbolTable.KindEnum;
 
         S.dataType = B;
@@ -755,7 +755,7 @@ int PopCount()
     public
     void CompleteSetDeclaration()
     {
-        unit.HB();
+        unit.TakeComment();
 
         TypeRef B = (TypeRef)typeStack.Pop();
         // A popped type with no resolution, name or owner leaves no class behind, but the scope is
@@ -765,7 +765,7 @@ int PopCount()
             SymbolEntry S = unit.TypeContext.currentScope;
 
             ClassGenerator G = new ClassGenerator(S);
-            unit.LB(G);
+            unit.AddClassGenerator(G);
 
             S.kind = SymbolTable.KindStruct; //a method...
             S.dataType = new TypeRef();
@@ -791,7 +791,7 @@ int PopCount()
     public
 void CompleteAliasDeclaration()
     {
-        unit.HB();
+        unit.TakeComment();
         TypeRef B = (TypeRef)typeStack.Pop();
         // As with sets, an empty type is not recorded on the symbol, but the scope is still left.
         if ((B.resolved != null) || (B.Name != null) || (B.owner != null))
@@ -812,7 +812,7 @@ void CompleteAliasDeclaration()
     void ResetDeclarationState()
     {
         //Normally a comment - but used for types that have assignments (uninitialized variables)
-        unit.HB();
+        unit.TakeComment();
         unit.TypeContext.LeaveScope();//return the symbol table to the current scope
         if (typeStack != null) typeStack.Clear(); //clean up the type stack   
 
@@ -846,7 +846,7 @@ void CompleteAliasDeclaration()
         if (B.kind == SymbolTable.KindStruct)  //currently in a method
         {
             Z = new ClassGenerator(B);
-            unit.LB(Z);
+            unit.AddClassGenerator(Z);
             B.kind = SymbolTable.KindEnum;
             Z.Kind = 5;
             return;
@@ -862,10 +862,10 @@ void CompleteAliasDeclaration()
         S.kind = SymbolTable.KindStruct; //officially is an anonymous method so we can snip it off later...
         S.owner = unit;
         S.binder = new ClassGenerator(S);
-        unit.LB(S.binder);
+        unit.AddClassGenerator(S.binder);
         S.binder.Kind = 5; //define it as a record...
         unit.TypeContext.PushScope(S);
-        unit.NB(unit.Parser.B(), S);
+        unit.CacheSymbol(unit.Parser.ToText(), S);
     }
 
     /*A yet to be determined record type (name)*/
@@ -876,7 +876,7 @@ void CompleteAliasDeclaration()
         if (S.binder == null)
         {
             ClassGenerator Z = new ClassGenerator(S);
-            unit.LB(Z);
+            unit.AddClassGenerator(Z);
             S.kind = SymbolTable.KindEnum;
             // pendingKind is used only here and is reset right after, so a value set for one class
             // body cannot reach the next one.
@@ -952,7 +952,7 @@ void CompleteAliasDeclaration()
             string name = "Enum_" + B.Data.Name + anonymousCounter;
             SymbolEntry sc = new SymbolEntry(name);
             ClassGenerator gc = new ClassGenerator(sc);
-            unit.LB(gc);
+            unit.AddClassGenerator(gc);
             sc.depth = 2;
             sc.kind = SymbolTable.KindEnum;
             gc.Kind = 4; //set as enum type.
@@ -999,7 +999,7 @@ void CompleteAliasDeclaration()
 
                 if (gc3 != null)
                 {
-                    string comment = unit.HB();
+                    string comment = unit.TakeComment();
                     if (comment != null) S.suffix = comment;
 
                     //adds within the same context as record privacy flags...
@@ -1039,7 +1039,7 @@ void CompleteAliasDeclaration()
 
                 if (pw != null)
                 {
-                    string comment = unit.HB();
+                    string comment = unit.TakeComment();
                     if (comment != null) S.suffix = comment;
 
                     pw.AddField(S);
@@ -1050,7 +1050,7 @@ void CompleteAliasDeclaration()
         }
         // This collects a trailing comment on the same line so that it does not attach to the next
         // declaration.
-        unit.HB();//if there is a comment on the same line...
+        unit.TakeComment();//if there is a comment on the same line...
     }//list
 
     //constructors
@@ -1137,7 +1137,7 @@ void CompleteAliasDeclaration()
         if (scope.binder != null)
             scope.binder.AddMember(currentProperty);
 
-        string comment = unit.HB();
+        string comment = unit.TakeComment();
         if (comment != null) S.suffix = comment;
     }
 
@@ -1242,7 +1242,7 @@ void CompleteAliasDeclaration()
     public
     void SetPropertyIndex(TypeDetails A)
     {
-        TokenNode D = unit.Converter.T(1);
+        TokenNode D = unit.Converter.RemoveNodeAt(1);
 
         // Only an "index" specifier is recorded; the name test ignores case.
         if (A.Name.ToLower().Equals("index"))
@@ -1254,7 +1254,7 @@ void CompleteAliasDeclaration()
     public
     void SetPropertyDefaultValue()
     {
-        TokenNode D = unit.Converter.T(1);
+        TokenNode D = unit.Converter.RemoveNodeAt(1);
         if (currentProperty != null) currentProperty.CachedText = D.GetText(); //the data type for the default
     }
 
@@ -1321,7 +1321,7 @@ void CompleteAliasDeclaration()
         SymbolEntry B = unit.TypeContext.currentScope;
 
         CodeEmitter D = new CodeEmitter(B); //will do the output for the code inside the property...
-        D.Suffix = unit.Parser.B();
+        D.Suffix = unit.Parser.ToText();
 
         // A function scope gets emitter kind 2; every other kind, including generic, gets kind 1.
         if (B.kind == SymbolTable.KindFunction)
@@ -1335,7 +1335,7 @@ void CompleteAliasDeclaration()
 
         D.IsNewSlot = false;
         emitterStack.Push(D);
-        unit.TB(D);//push the processor thread onto the currently active queue...
+        unit.AddEmitter(D);//push the processor thread onto the currently active queue...
     }
 
     public
@@ -1388,7 +1388,7 @@ void CompleteAliasDeclaration()
     void LoadSymbolDeclaration(TypeDetails A, int B)
     {
         if (typeStack != null) typeStack.Clear(); //first clean out the type stack
-        unit.KC("Loading " + A.Name);
+        unit.AdvanceStatus("Loading " + A.Name);
 
         SymbolEntry S = null;
 
@@ -1437,7 +1437,7 @@ void CompleteAliasDeclaration()
             unit.TypeContext.PushScope(S); //this is now the current scope - add to the system...
 
             CodeEmitter D = new CodeEmitter(S);
-            D.Suffix = unit.Parser.B();
+            D.Suffix = unit.Parser.ToText();
             D.Kind = B; //it's a set, read or write etc...
             D.IsNewSlot = false;
             // Exactly one emitter is pushed for each scope pushed, and the closing handlers pop
@@ -1500,7 +1500,7 @@ void CompleteAliasDeclaration()
                 S.arguments = new System.Collections.ArrayList();
                 CodeEmitter D = new CodeEmitter(S);
                 D.IsNewSlot = true;
-                D.Suffix = unit.Parser.B();
+                D.Suffix = unit.Parser.ToText();
 
                 if (B2.binder != null) B2.binder.OnMemberAdded(S);
 
@@ -1576,11 +1576,11 @@ void CompleteAliasDeclaration()
                 //this also happens with improperly declared local files
                 //that are never actually written...
 
-                unit.GD("Undeclared identifier(1): '" + A.Name + "'");
+                unit.ReportWarning("Undeclared identifier(1): '" + A.Name + "'");
             }
         }
 
-        unit.HB();
+        unit.TakeComment();
     }
 
     public SymbolEntry ResolveSymbolPath(string A) //find symbol by name...
@@ -1684,7 +1684,7 @@ void CompleteAliasDeclaration()
         }
         else
         {
-            unit.QB(B);
+            unit.AddDeclaredMethod(B);
         }
     }
 
@@ -1741,7 +1741,7 @@ void CompleteAliasDeclaration()
 
         if ((S != null) && (S.binder != null)) S.binder.PushBlock(A);
 
-        unit.TB(A);
+        unit.AddEmitter(A);
     }
 
 
@@ -1754,7 +1754,7 @@ void CompleteAliasDeclaration()
         {
             emitterStack.Pop();
             unit.TypeContext.LeaveScope();
-            unit.AC(); //write  the stub!
+            unit.DecreaseIndent(); //write  the stub!
         }
         pendingEmitter = null;
         if (typeStack != null) typeStack.Clear();
@@ -1924,7 +1924,7 @@ void CompleteAliasDeclaration()
         S.visibility = visibility;
         S.kind = SymbolTable.KindClass;
 
-        string comment = unit.HB();
+        string comment = unit.TakeComment();
         S.suffix = comment;
         S.owner = unit;
         if (D != null) S.dataType = D.Clone(); //bind to the type too...
@@ -1953,7 +1953,7 @@ void CompleteAliasDeclaration()
             string name = "Enum_" + C.Data.Name + anonymousCounter;
             SymbolEntry sc = new SymbolEntry(name);
             ClassGenerator gc = new ClassGenerator(sc);
-            unit.LB(gc);
+            unit.AddClassGenerator(gc);
             sc.depth = 2;
             sc.kind = SymbolTable.KindEnum;
             gc.Kind = 4; //set as enum type.
@@ -2000,7 +2000,7 @@ void CompleteAliasDeclaration()
         C = unit.Formatter.DetachItemAt(i);
 
         SymbolEntry S = null;
-        unit.HB(); //print out the initializer comment if it exists...
+        unit.TakeComment(); //print out the initializer comment if it exists...
         while (C != null)
         {
             S = unit.TypeContext.Declare(C.Data.Name);
@@ -2021,7 +2021,7 @@ void CompleteAliasDeclaration()
             // Setting the visibility always clears the readonly modifier, so EnableExportFlag
             // applies only until the next visibility section.
             readOnlyModifier = false;
-            unit.HB();
+            unit.TakeComment();
         }
         get
         {
@@ -2032,7 +2032,7 @@ void CompleteAliasDeclaration()
     public void FinishClassHeader(TypeDetails A)
     {
         //nothing to do here...
-        unit.HB();
+        unit.TakeComment();
         // The scope is reset and then set to global, so nothing from the header stays active
         // afterward.
         unit.TypeContext.ResetScope(); //discard private flag
@@ -2041,14 +2041,14 @@ void CompleteAliasDeclaration()
     public void FinishInterfaceHeader(TypeDetails A)
     {
         //nothing to do here...
-        unit.HB();
+        unit.TakeComment();
         unit.TypeContext.ResetScope(); //discard public flag
         unit.TypeContext.PushScope(unit.TypeContext.GlobalScope); //set scope to global scope
     }
 
     public void FinishObjectHeader(TypeDetails A)
     {
-        unit.HB();
+        unit.TakeComment();
         unit.TypeContext.ResetScope(); //discard published flag
         unit.TypeContext.PushScope(unit.TypeContext.GlobalScope); //set scope to global scope
 
@@ -2058,7 +2058,7 @@ void CompleteAliasDeclaration()
     public void FinishDispatchHeader(TypeDetails A)
     {
         //nothing to do here...
-        unit.HB();
+        unit.TakeComment();
         unit.TypeContext.ResetScope();//discard the protected scope
         unit.TypeContext.PushScope(unit.TypeContext.GlobalScope); //back to the global scope
     }
@@ -2075,7 +2075,7 @@ void CompleteAliasDeclaration()
     //type is the record type with record reference...  record A? = record B;
     public void CompleteTypeHeritage(TypeDetails A)
     {
-        unit.HB();
+        unit.TakeComment();
         SymbolEntry S = unit.TypeContext.FindInEnclosingScopes(A.Name); //the scope of the record...
         // The isVirtual flag marks a generic type, and its constraint names are resolved here only
         // after the whole declaration has been parsed.
@@ -2107,7 +2107,7 @@ void CompleteAliasDeclaration()
     public
     void CompleteTypeStatement()
     {
-        unit.HB();
+        unit.TakeComment();
         Visibility = 0; //private...
 
         //need to check for aliasing in here...
@@ -2159,7 +2159,7 @@ void CompleteAliasDeclaration()
     public void BeginImplementation(TypeDetails A)//procedure or function one first case
     { //for forward refs...
         if (typeStack != null) typeStack.Clear(); //first clean out the type stack 
-        unit.HB();//print out the comment before adding the definition
+        unit.TakeComment();//print out the comment before adding the definition
 
         SymbolEntry S;
 
@@ -2168,7 +2168,7 @@ void CompleteAliasDeclaration()
 
         if (unit.UseExtendedUnits)
         {
-            string comment = unit.GB();
+            string comment = unit.TakeDataSource();
             if (comment != null) S.suffix = comment;
         }
     }
@@ -2176,9 +2176,9 @@ void CompleteAliasDeclaration()
     public
     void EndImplementation()
     {
-        unit.HB();
+        unit.TakeComment();
 
-        if (unit.UseExtendedUnits) unit.GB();
+        if (unit.UseExtendedUnits) unit.TakeDataSource();
 
         unit.TypeContext.LeaveScope(); //reset the scope to the last scoped state...
         if (typeStack != null) typeStack.Clear();
@@ -2202,7 +2202,7 @@ void CompleteAliasDeclaration()
         {
             if (unit.UseExtendedUnits)
             {
-                string docComment = unit.GB();
+                string docComment = unit.TakeDataSource();
                 if (docComment != null) S.suffix = docComment;
             }
 
@@ -2253,7 +2253,7 @@ void CompleteAliasDeclaration()
     {
         SymbolEntry S = unit.TypeContext.FindInEnclosingScopes(A.Name); //variable...
 
-        TokenNode D = unit.Converter.T(1);//the variable declaration...
+        TokenNode D = unit.Converter.RemoveNodeAt(1);//the variable declaration...
         // The initializer type is dropped; its text is read from the converter token instead.
         PopValue();//can throw away the initializer -should be initialized here
         if (S != null)
@@ -2266,14 +2266,14 @@ void CompleteAliasDeclaration()
 
             if (unit.UseExtendedUnits)
             {
-                string comment = unit.GB();
+                string comment = unit.TakeDataSource();
                 if (comment != null) S.suffix = comment;
             }
         }
         // S is dereferenced here without the null check used above.
         if (S.ParentScope.binder != null)
         {
-            string comment = unit.HB();
+            string comment = unit.TakeComment();
             if (comment != null) S.suffix = comment;
 
             S.ParentScope.binder.AddField(S);
@@ -2284,14 +2284,14 @@ void CompleteAliasDeclaration()
             //typing information about the variable is stored in the assignment for the variable
             if (!S.IsEffectivelyStatic())
             {
-                unit.HD(unit.Indent + "const " + DesignerValueFormatter.GetTypeExpression(S.dataType) + " " + S.qualifiedName + " = "
+                unit.AppendLine(unit.Indent + "const " + DesignerValueFormatter.GetTypeExpression(S.dataType) + " " + S.qualifiedName + " = "
                     + D.GetText() + ";");
 
             }
             else
             {
                 String arr = DesignerValueFormatter.BuildArrayRank(S.dataType.rank);
-                unit.HD(unit.Indent + DesignerValueFormatter.GetTypeExpression(S.dataType) + arr + " " + S.qualifiedName + " = "
+                unit.AppendLine(unit.Indent + DesignerValueFormatter.GetTypeExpression(S.dataType) + arr + " " + S.qualifiedName + " = "
                     + D.GetText() + ";");
             }
         }//else
@@ -2300,7 +2300,7 @@ void CompleteAliasDeclaration()
     public void DeclareInlineConstant(TypeDetails A)
     {
         SymbolEntry S = unit.TypeContext.FindInEnclosingScopes(A.Name); //variable...
-        TokenNode D = unit.Converter.T(1);//the variable declaration...
+        TokenNode D = unit.Converter.RemoveNodeAt(1);//the variable declaration...
 
         if (S != null)
         {
@@ -2311,7 +2311,7 @@ void CompleteAliasDeclaration()
             S.prefix = D.GetText();
             if (unit.UseExtendedUnits)
             {
-                string comment = unit.GB();
+                string comment = unit.TakeDataSource();
                 if (comment != null) S.suffix = comment;
 
             }
@@ -2319,12 +2319,12 @@ void CompleteAliasDeclaration()
 
         if (S.ParentScope.binder != null)
         {
-            unit.HB(); //just in case...
+            unit.TakeComment(); //just in case...
             S.ParentScope.binder.AddField(S);
         }
         else
         {
-            unit.HD(unit.Indent + "const " + DesignerValueFormatter.GetTypeExpression(S.dataType) + " " + S.qualifiedName + " = "
+            unit.AppendLine(unit.Indent + "const " + DesignerValueFormatter.GetTypeExpression(S.dataType) + " " + S.qualifiedName + " = "
                 + D.GetText() + ";");
         }
     }
@@ -2345,13 +2345,13 @@ void CompleteAliasDeclaration()
     public void DeclareStaticVariables(TypeDetails A)
     {
         //stackup the variables that were found...
-        if (unit.UseExtendedUnits) unit.GB();//get any comment about this variable...
+        if (unit.UseExtendedUnits) unit.TakeDataSource();//get any comment about this variable...
 
         int j = unit.Formatter.PopIndex();
         ChainNode D = unit.Formatter.DetachItemAt(j);
 
 
-        TokenNode E = unit.Converter.T(1);
+        TokenNode E = unit.Converter.RemoveNodeAt(1);
         String k = null;
 
         bool interArray = false;
@@ -2366,7 +2366,7 @@ void CompleteAliasDeclaration()
         else
             if (A.IsHidden && A.IsResolved)
             { //we are processing an array list
-                k = unit.Converter.J();
+                k = unit.Converter.FormatArrayBounds();
                 interArray = true;
             }
 
@@ -2430,7 +2430,7 @@ void CompleteAliasDeclaration()
                         j2 = j2 + " = " + k;
                 }
                 j2 = j2 + ";";
-                unit.HD(j2);
+                unit.AppendLine(j2);
             }
             D = D.Next;
         }
@@ -2441,10 +2441,10 @@ void CompleteAliasDeclaration()
     public
     void FinishImplementationUnit()
     { // the comment from the function
-        string comment = unit.HB();
-        if (comment != null) unit.HD(comment.Replace("U_K_N_O_W_N ", unit.Indent));
-        unit.AC(); //do the comments for the properties and globals
-        unit.YB("        ");
+        string comment = unit.TakeComment();
+        if (comment != null) unit.AppendLine(comment.Replace("U_K_N_O_W_N ", unit.Indent));
+        unit.DecreaseIndent(); //do the comments for the properties and globals
+        unit.SetIndent("        ");
         // pendingEmitter is dereferenced before the empty-stack check, so it must be set when this
         // runs.
         unit.CurrentBlock = pendingEmitter.Member; //reset the defining scope
@@ -2466,7 +2466,7 @@ void CompleteAliasDeclaration()
                 {
                     S.binder.SelectBlockBySymbol(A.Member);
                     pendingEmitter = S.binder.CurrentBlock; //need to fill this hole later on...
-                    unit.YB(pendingEmitter.ClosingIndent);
+                    unit.SetIndent(pendingEmitter.ClosingIndent);
                     unit.TypeContext.SetCurrentScope(A.Member);//reset...
                     return;
                 }
@@ -2482,7 +2482,7 @@ void CompleteAliasDeclaration()
     public
     void FinishImplementationSection()
     {//same for read and write
-        unit.HB();
+        unit.TakeComment();
         CodeEmitter A = (CodeEmitter)emitterStack.Pop();
         unit.TypeContext.LeaveScope();
         if (emitterStack.Count > 0)
@@ -2513,12 +2513,12 @@ void CompleteAliasDeclaration()
         if (typeStack != null) typeStack.Clear(); //first clean out the type stack 
         readOnlyModifier = false; //always turn off the modifier
 
-        unit.LC("Parsing " + A.Name);
-        string C = unit.Parser.B();
+        unit.StepStatus("Parsing " + A.Name);
+        string C = unit.Parser.ToText();
 
         // A routine that was already declared is found by its parser key and reused, so its
         // declaration and body share one emitter.
-        CodeEmitter D = unit.OB(C); //find it from the last time...
+        CodeEmitter D = unit.FindEmitter(C); //find it from the last time...
         SymbolEntry S; //variable scoping...
 
         if (D != null)
@@ -2528,7 +2528,7 @@ void CompleteAliasDeclaration()
         }
         else
         {
-            D = unit.PB(C);
+            D = unit.FindDeclaredMethod(C);
             S = null;
             if (D == null)
             {
@@ -2554,7 +2554,7 @@ void CompleteAliasDeclaration()
             unit.TypeContext.PushScope(S); //this is now the current scope...
         }
 
-        string comment = unit.HB();
+        string comment = unit.TakeComment();
 
         D.Member.suffix = comment;
 
@@ -2563,16 +2563,16 @@ void CompleteAliasDeclaration()
     public
     void FinishProcedureBody()
     {
-        string comment = unit.HB();
-        if (comment != null) unit.HD(comment.Replace("U_K_N_O_W_N ", unit.Indent));
-        unit.AC(); //do the comments for the properties and globals
+        string comment = unit.TakeComment();
+        if (comment != null) unit.AppendLine(comment.Replace("U_K_N_O_W_N ", unit.Indent));
+        unit.DecreaseIndent(); //do the comments for the properties and globals
         unit.CurrentBlock = pendingEmitter.Member; //reset the defining scope
         if (emitterStack.Count == 0) return;
 
         pendingEmitter = null;
         CodeEmitter A = (CodeEmitter)emitterStack.Pop();
 
-        unit.AC(); //reset the scope before we go on... Also returns the existing comments
+        unit.DecreaseIndent(); //reset the scope before we go on... Also returns the existing comments
 
 
         unit.TypeContext.LeaveScope(); //done with the scope of the method and the symbols defined into it...
@@ -2587,7 +2587,7 @@ void CompleteAliasDeclaration()
                 {
                     S.binder.SelectBlockBySymbol(B.Member);
                     pendingEmitter = S.binder.CurrentBlock; //need to fill this hole later on...
-                    unit.YB(pendingEmitter.ClosingIndent);
+                    unit.SetIndent(pendingEmitter.ClosingIndent);
                     unit.TypeContext.SetCurrentScope(B.Member);
                 }
             }
@@ -2598,7 +2598,7 @@ void CompleteAliasDeclaration()
         }
 
         // The finished body is handed back to the converter as an anonymous delegate.
-        unit.Converter.M(A.BuildAnonymousDelegate());
+        unit.Converter.AppendName(A.BuildAnonymousDelegate());
     }
     /*after the parameter list...*/
     public
@@ -2615,11 +2615,11 @@ void CompleteAliasDeclaration()
             return;
         }
 
-        string comment = unit.HB();
+        string comment = unit.TakeComment();
 
 
-        string name = unit.Parser.B();
-        CodeEmitter A = unit.OB(name); //find it from the last time...
+        string name = unit.Parser.ToText();
+        CodeEmitter A = unit.FindEmitter(name); //find it from the last time...
         SymbolEntry T = null;
         if (A != null)
         {
@@ -2634,7 +2634,7 @@ void CompleteAliasDeclaration()
             {
                 T.binder.SelectBlock(A);
             }
-            unit.XB();
+            unit.IncreaseIndent();
             unit.TypeContext.PushScope(A.Member);
         }
     }
@@ -2644,10 +2644,10 @@ void CompleteAliasDeclaration()
     public
     void BeginConversion(TypeDetails A, bool B)
     {
-        string comm = unit.HB();
+        string comm = unit.TakeComment();
 
         if (typeStack != null) typeStack.Clear(); //first clean out the type stack 
-        unit.LC("Converting " + A.Name);
+        unit.StepStatus("Converting " + A.Name);
         CodeEmitter D;
         // The current emitter's indent is saved first, so an outer body can be resumed at the
         // right indent.
@@ -2656,10 +2656,10 @@ void CompleteAliasDeclaration()
             D = (CodeEmitter)emitterStack.Peek();
             D.ClosingIndent = unit.Indent;
         }
-        string C = unit.Parser.B();
+        string C = unit.Parser.ToText();
 
 
-        CodeEmitter RR = unit.OB(C); //find it from the last time...
+        CodeEmitter RR = unit.FindEmitter(C); //find it from the last time...
 
         SymbolEntry T = null;
         if (RR != null)
@@ -2669,11 +2669,11 @@ void CompleteAliasDeclaration()
                 RR.Member.suffix = comm;
             }
             
-            unit.SB(RR); //for sub-properties
+            unit.MergeDeclaration(RR); //for sub-properties
 
             if (unit.UseExtendedUnits)
             {
-                string comment = unit.GB();
+                string comment = unit.TakeDataSource();
                 if (comment != null)
                 {
                     if (RR.Member.suffix != null)
@@ -2695,13 +2695,13 @@ void CompleteAliasDeclaration()
             }
             else
             {
-                unit.GD("Undeclared identifier(2): '" + A.Name + "'");
+                unit.ReportWarning("Undeclared identifier(2): '" + A.Name + "'");
             }
 
 
             //knock off the return type for the function...
-            unit.YB(RR.BaseIndent);
-            unit.XB(); //ret type
+            unit.SetIndent(RR.BaseIndent);
+            unit.IncreaseIndent(); //ret type
             unit.TypeContext.PushScope(RR.Member);
             pendingEmitter = RR;
             // Type parameter constraints are resolved here, where the types they refer to are all
@@ -2731,7 +2731,7 @@ void CompleteAliasDeclaration()
         }
 
         // The identifier reader is reset whether or not an emitter was found.
-        session.identifierReader.T(); //return everything back to the current scope...
+        session.identifierReader.ResetState(); //return everything back to the current scope...
     }
 
     /*here the next parameter list was read
@@ -2757,7 +2757,7 @@ void CompleteAliasDeclaration()
         if (S.sub != null)
         {
             S.sub.IsExtern = true;
-            TokenNode A = unit.Converter.T(1);
+            TokenNode A = unit.Converter.RemoveNodeAt(1);
             S.sub.LibraryName = A.GetText();
         }
     }
@@ -2770,7 +2770,7 @@ void CompleteAliasDeclaration()
         if (S.sub != null)
         {
             S.sub.IsExtern = true;
-            TokenNode A = unit.Converter.T(2);
+            TokenNode A = unit.Converter.RemoveNodeAt(2);
             S.sub.LibraryName = A.GetText();
             // With an ordinal, the token after the library name holds the attribute text.
             S.sub.Attributes = A.GetNext().GetText();
@@ -2788,7 +2788,7 @@ void CompleteAliasDeclaration()
 
         if ((S != null) && (unit.UseExtendedUnits))//save off any variable docs
         {
-            string r = unit.GB();
+            string r = unit.TakeDataSource();
             if (r != null)
             {
                 S.suffix = r;
@@ -2807,7 +2807,7 @@ void CompleteAliasDeclaration()
     public
     void SetCallingConvention()
     {
-        TokenNode A = unit.Converter.T(1);
+        TokenNode A = unit.Converter.RemoveNodeAt(1);
         if (currentProperty != null) currentProperty.ValueOverride = A.GetText();
     }
 
@@ -2839,7 +2839,7 @@ void CompleteAliasDeclaration()
             return;
         }
         SymbolEntry S = unit.TypeContext.currentScope; //get the latest type...
-        TokenNode A1 = unit.Converter.T(1); //only a simple assignment...
+        TokenNode A1 = unit.Converter.RemoveNodeAt(1); //only a simple assignment...
         int i = unit.Formatter.PopIndex();
         ChainNode B = unit.Formatter.DetachItemAt(i); //returns the variable...
 
@@ -2862,13 +2862,13 @@ void CompleteAliasDeclaration()
     public
     void ReportBegin(TypeDetails A)
     { //overload
-        session.identifierReader.A(A);
+        session.identifierReader.TranslateDotted(A);
     }
 
     public
     void ReportEnd(TypeDetails A)
     { //forward
-        session.identifierReader.A(A);
+        session.identifierReader.TranslateDotted(A);
     }
 
      
@@ -2878,14 +2878,14 @@ void CompleteAliasDeclaration()
         // An abstract declaration is flagged hidden and then reported in the same way as the
         // others.
         A.IsHidden = true;
-        session.identifierReader.A(A);
+        session.identifierReader.TranslateDotted(A);
     }
 
     /*initialization and finalization*/
     public
     void BeginProgramInitializer()
     {//write the stub to the end of the file...
-        SymbolEntry S = new SymbolEntry(unit.F); //name of the Unit as defined by the parser.
+        SymbolEntry S = new SymbolEntry(unit.UnitName); //name of the Unit as defined by the parser.
         S.ParentScope = unit.TypeContext.GlobalScope;
         S.kind = SymbolTable.KindFunction;
         S.isReadOnly = true;
@@ -2899,8 +2899,8 @@ void CompleteAliasDeclaration()
         S.ParentScope.binder.PushBlock(RR);//this is now the current scope
         unit.TypeContext.PushScope(S);//sets the current scoping for these things as we move forward...
 
-        unit.YB("        "); //push an indent
-        unit.XB(); //get indexes based on previous back2 expressions
+        unit.SetIndent("        "); //push an indent
+        unit.IncreaseIndent(); //get indexes based on previous back2 expressions
 
     }
 
@@ -2915,8 +2915,8 @@ void CompleteAliasDeclaration()
         S.ParentScope.binder.PushBlock(RR);//this is now the current scope
         unit.TypeContext.PushScope(S);//sets the current scoping for these things as we move forward...
 
-        unit.YB("        "); //push an indent
-        unit.XB(); //get indexes based on previous back2 expressions
+        unit.SetIndent("        "); //push an indent
+        unit.IncreaseIndent(); //get indexes based on previous back2 expressions
     }
 
     public
@@ -2924,7 +2924,7 @@ void CompleteAliasDeclaration()
     {
         // The initialization scope is left before the finalization section begins.
         unit.TypeContext.LeaveScope(); //set it to the global scope...
-        unit.AC(); //dumps the global, definitely not start...
+        unit.DecreaseIndent(); //dumps the global, definitely not start...
 
         SymbolEntry S = new SymbolEntry("finalization");
         S.ParentScope = unit.TypeContext.GlobalScope;
@@ -2934,9 +2934,9 @@ void CompleteAliasDeclaration()
         S.ParentScope.binder.PushBlock(RR);//this is now the current scope
         unit.TypeContext.PushScope(S);//sets the current scoping for these things as we move forward...
 
-        unit.YB("        "); //push an indent
+        unit.SetIndent("        "); //push an indent
 
-        unit.XB(); //get indexes based on previous back2 expressions
+        unit.IncreaseIndent(); //get indexes based on previous back2 expressions
 
     }
 
@@ -2944,7 +2944,7 @@ void CompleteAliasDeclaration()
     void EndUnitAfterSection()
     {
         //flush the comments out...    
-        unit.AC();
+        unit.DecreaseIndent();
         unit.TypeContext.LeaveScope();//restore the original symbol table here...
     }
 
@@ -2986,7 +2986,7 @@ void CompleteAliasDeclaration()
         // Inside a struct scope no unit symbol is pushed.
         if (S.kind == SymbolTable.KindStruct) return;
 
-        SymbolEntry S1 = unit.MB(unit.Parser.B());
+        SymbolEntry S1 = unit.GetCachedSymbol(unit.Parser.ToText());
 
         if (S1 == null) return;//most likely a system symbol...
         unit.TypeContext.PushScope(S1); //put it on top of the stack...
@@ -3008,11 +3008,11 @@ void CompleteAliasDeclaration()
         SymbolEntry S = unit.TypeContext.currentScope;
         if (S.kind == SymbolTable.KindStruct) return;
 
-        SymbolEntry S1 = unit.MB(unit.Parser.B());
+        SymbolEntry S1 = unit.GetCachedSymbol(unit.Parser.ToText());
         if (S1 == null) return;//most likely a system symbol...
         if (unit.UseExtendedUnits)
         {
-            string comment = unit.GB();
+            string comment = unit.TakeDataSource();
             if (comment != null) S1.suffix = comment;
         }
         unit.TypeContext.PushScope(S1); //put it on top of the stack...        

@@ -90,21 +90,21 @@ public class StatementEmitter
 	public void EmitStatementText()
 	{
 		constructorPending = false;
-		if (unitConverter.TypeContext.sj == null)
+		if (unitConverter.TypeContext.currentScope == null)
 		{
-			unitConverter.VB();			
+			unitConverter.BeginUnit();			
 		}
-		else if (unitConverter.TypeContext.sj == unitConverter.TypeContext.sg)
+		else if (unitConverter.TypeContext.currentScope == unitConverter.TypeContext.GlobalScope)
 		{
-			unitConverter.VB();
+			unitConverter.BeginUnit();
 		} 
 
-		string text = unitConverter.HB();
+		string text = unitConverter.TakeComment();
 		if (text != null)
 		{
 			// The marker must be swapped here, because the indent is only known at emit time.
 			text = text.Replace("U_K_N_O_W_N ", unitConverter.Indent);			
-			unitConverter.ID(text);
+			unitConverter.Append(text);
 		}
 	}
 
@@ -114,16 +114,16 @@ public class StatementEmitter
 	public void EmitEntryPointStatement()
 	{
 		constructorPending = false;
-		if (unitConverter.TypeContext.sj != null)
+		if (unitConverter.TypeContext.currentScope != null)
 		{
-			if (unitConverter.TypeContext.sj.qualifiedName.Equals("Main") || unitConverter.TypeContext.sj.qualifiedName.Equals("MainEntry"))
+			if (unitConverter.TypeContext.currentScope.qualifiedName.Equals("Main") || unitConverter.TypeContext.currentScope.qualifiedName.Equals("MainEntry"))
 			{
-				unitConverter.WB();
-				string text = unitConverter.HB();
+				unitConverter.EndUnit();
+				string text = unitConverter.TakeComment();
 				if (text != null)
 				{
 					text = text.Replace("U_K_N_O_W_N ", unitConverter.Indent);
-					unitConverter.HD(text);
+					unitConverter.AppendLine(text);
 				}
 			}
 		}
@@ -182,10 +182,10 @@ public class StatementEmitter
             * If it is, there is no need to assign; only the create 
             * must be replaced with base() in the constructor body.
             */
-            SymbolEntry current = unitConverter.TypeContext.sj;
+            SymbolEntry current = unitConverter.TypeContext.currentScope;
             // Only a procedure already marked by MarkConstructorPending qualifies, and the
             // statement is stored on the routine in place of being emitted.
-            if ( current != null && current.sub != null && current.sub.qz == ParseSession.JHdrTyp.Procedure && current.sub.rb ) // is constructor call
+            if ( current != null && current.sub != null && current.sub.Kind == ParseSession.JHdrTyp.Constructor && current.sub.HasInitializer ) // is constructor call
             {
                 string lowered = text.ToLower();
                 if (lowered.Equals("create") || lowered.StartsWith("create("))
@@ -202,12 +202,12 @@ public class StatementEmitter
                         baseCall = text.Substring("Create".Length);
                         baseCall = "base" + baseCall;
                     }
-                    current.sub.rc = baseCall;
+                    current.sub.Initializer = baseCall;
                     return;
                 }
                 else if (lowered.StartsWith("this(") || lowered.StartsWith("base("))
                 {
-                    current.sub.rc = text;
+                    current.sub.Initializer = text;
                     return;
                 }
 
@@ -215,7 +215,7 @@ public class StatementEmitter
         }
         code += node.GetText();
         code += ";";
-        unitConverter.HD(code);
+        unitConverter.AppendLine(code);
         constructorPending = false;
 	}
 
@@ -248,7 +248,7 @@ public class StatementEmitter
 	public void AssignVariableValue(TypeDetails variable)
 	{
 		TokenNode value = unitConverter.Converter.RemoveNodeAt(1);
-		SymbolEntry symbol = unitConverter.TypeContext.Q(variable.Name);
+		SymbolEntry symbol = unitConverter.TypeContext.FindInEnclosingScopes(variable.Name);
 		if (symbol != null)
 		{
 			symbol.prefix = value.GetText();
@@ -304,36 +304,36 @@ public class StatementEmitter
 		}
 		code = code + " (" + condition.GetText() + ")\r\n" + unitConverter.Indent + "{\r\n";
 		// Pending text is written before the "if" header so comments and attributes stay above it.
-		string pending = unitConverter.HB();
+		string pending = unitConverter.TakeComment();
 	
 		if (pending != null)
 		{
 			pending = pending.Replace("U_K_N_O_W_N ", unitConverter.Indent);
-			unitConverter.ID(pending);
+			unitConverter.Append(pending);
 		}
 
-		unitConverter.ID(code);
-		unitConverter.XB();
+		unitConverter.Append(code);
+		unitConverter.IncreaseIndent();
 	}
 
 	public void EmitElse()
 	{
 		constructorPending = false;
-		unitConverter.AC();
+		unitConverter.DecreaseIndent();
 		string code = unitConverter.Indent;
 		code += "}\r\n";
 		// When the next token begins another "if", no "else {" is written and an order 12 scope is
 		// pushed, which EmitIf then turns into "else if".
-		int next = unitConverter.Parser.E();
+		int next = unitConverter.Parser.GetDepth();
 		if(next == Parser2.TableValueIB)
 		{
-			string pending = unitConverter.HB();
+			string pending = unitConverter.TakeComment();
 			if (pending != null)
 			{
 				pending = pending.Replace("U_K_N_O_W_N ", unitConverter.Indent);
-				unitConverter.ID(pending);
+				unitConverter.Append(pending);
 			}
-			unitConverter.ID(code);		
+			unitConverter.Append(code);		
 			PendingValue scope = new PendingValue();
 			scope.Order = 12; // 12 means "else"
 			unitConverter.ScopeStack.Push(scope); 
@@ -341,14 +341,14 @@ public class StatementEmitter
 		}
 
 		code = code + unitConverter.Indent + "else\r\n" + unitConverter.Indent + "{\r\n";
-		string text = unitConverter.HB();
+		string text = unitConverter.TakeComment();
 		if (text != null)
 		{
 			text = text.Replace("U_K_N_O_W_N ", unitConverter.Indent);
-			unitConverter.ID(text);
+			unitConverter.Append(text);
 		}
-		unitConverter.ID(code);	
-		unitConverter.XB();
+		unitConverter.Append(code);	
+		unitConverter.IncreaseIndent();
 	}
 
 	public void EmitEndIf()
@@ -360,15 +360,15 @@ public class StatementEmitter
 	   {
 		   return;
 	   }
-		unitConverter.AC();
+		unitConverter.DecreaseIndent();
 		string code = unitConverter.Indent + "}\r\n";
-		string pending = unitConverter.HB();
+		string pending = unitConverter.TakeComment();
 		if (pending != null)
 		{
 			pending = pending.Replace("U_K_N_O_W_N ", unitConverter.Indent);
-			unitConverter.ID(pending);
+			unitConverter.Append(pending);
 		}
-		unitConverter.ID(code);	 
+		unitConverter.Append(code);	 
 	}
 
 	public void EmitDoStart()
@@ -378,15 +378,15 @@ public class StatementEmitter
 		scope.Order = 4; // 4 Repeat Loop Start
 		unitConverter.ScopeStack.Push( scope );
 		string code = unitConverter.Indent + "do\r\n" + unitConverter.Indent + "{\r\n";
-		unitConverter.ID(code); 
-		string pending = unitConverter.HB();
+		unitConverter.Append(code); 
+		string pending = unitConverter.TakeComment();
 	
 		if (pending != null)
 		{
 			pending = pending.Replace("U_K_N_O_W_N ", unitConverter.Indent);
-			unitConverter.ID(pending);
+			unitConverter.Append(pending);
 		}
-		unitConverter.XB();
+		unitConverter.IncreaseIndent();
 
 	}
 
@@ -395,7 +395,7 @@ public class StatementEmitter
 
 		unitConverter.ScopeStack.Pop();
 
-		unitConverter.AC();
+		unitConverter.DecreaseIndent();
 
 		string code = unitConverter.Indent;
 		
@@ -405,7 +405,7 @@ public class StatementEmitter
 		TokenNode condition = unitConverter.Converter.RemoveNodeAt(1);
 		code += condition.GetText();
 		code += "));";
-		unitConverter.HD( code );	
+		unitConverter.AppendLine( code );	
 	}
 
 	public void EmitWhileStart()
@@ -419,25 +419,25 @@ public class StatementEmitter
 
 		TokenNode condition = unitConverter.Converter.RemoveNodeAt(1);
 		code = code + "while (" + condition.GetText() + ")\r\n" + unitConverter.Indent + "{\r\n";
-		string pending = unitConverter.HB();
+		string pending = unitConverter.TakeComment();
 	
 		if (pending != null)
 		{
 			pending = pending.Replace("U_K_N_O_W_N ", unitConverter.Indent);
-			unitConverter.ID(pending);
+			unitConverter.Append(pending);
 		}
 
-		unitConverter.ID(code);	
-		unitConverter.XB();
+		unitConverter.Append(code);	
+		unitConverter.IncreaseIndent();
 	}
 
 	public void EmitWhileEnd()
 	{
 		unitConverter.ScopeStack.Pop(); 
-		unitConverter.AC();
+		unitConverter.DecreaseIndent();
 		string code = unitConverter.Indent;
 		code += "}";
-		unitConverter.HD( code );
+		unitConverter.AppendLine( code );
 	}
 
 	public void DiscardExpressionUnless(bool keep)
@@ -462,14 +462,14 @@ public class StatementEmitter
 		for(index = 0; index < 300; index++)
 		{
 			candidate = name + "_" + index;
-			symbol = unitConverter.TypeContext.Q(candidate);
+			symbol = unitConverter.TypeContext.FindInEnclosingScopes(candidate);
 			if (symbol == null) 
 			{
 				break;
 			}
 		}
 
-		symbol = unitConverter.TypeContext.K(candidate);
+		symbol = unitConverter.TypeContext.Declare(candidate);
 
 		return symbol;
  
@@ -481,17 +481,17 @@ public class StatementEmitter
 		scope.Order = 2; // 2 means "for in"
 		unitConverter.ScopeStack.Push (scope);
  
-		SymbolEntry symbol = unitConverter.TypeContext.Q(variable.Name);
+		SymbolEntry symbol = unitConverter.TypeContext.FindInEnclosingScopes(variable.Name);
 		string code = unitConverter.Indent;
 		string variableName = null;
 		if (symbol == null)
 		{
-		    unitConverter.FD("Undeclared identifier(5): '" + variable.Name + "'");
+		    unitConverter.ReportNote("Undeclared identifier(5): '" + variable.Name + "'");
 			variableName = variable.Name;
 		}
 		else
 		{
-			variableName = unitConverter.JD(symbol);
+			variableName = unitConverter.GetAccessName(symbol);
 		}
 
 		// The loop variable gets a fresh name, and each pass copies it into the Pascal variable so
@@ -504,7 +504,7 @@ public class StatementEmitter
 
 		code += "  ";
 
-		code += unitConverter.JD(loopVariable);
+		code += unitConverter.GetAccessName(loopVariable);
 
 		code += " in ";
 
@@ -516,19 +516,19 @@ public class StatementEmitter
 		code += "\r\n";
 	
 		code = code + unitConverter.Indent + "{\r\n";
-		string pending = unitConverter.HB();
+		string pending = unitConverter.TakeComment();
 		if (pending != null)
 		{
 			pending = pending.Replace("U_K_N_O_W_N ", unitConverter.Indent);
-			unitConverter.ID(pending);
+			unitConverter.Append(pending);
 		}
 
-		unitConverter.XB();
+		unitConverter.IncreaseIndent();
 		 
 		// The copy from the loop variable is the first statement inside the loop body.
-		code = code + unitConverter.Indent + variableName + " = " + unitConverter.JD(loopVariable) + ";\r\n";  
+		code = code + unitConverter.Indent + variableName + " = " + unitConverter.GetAccessName(loopVariable) + ";\r\n";  
 
-		unitConverter.ID(code);	
+		unitConverter.Append(code);	
 
 	}
 
@@ -537,17 +537,17 @@ public class StatementEmitter
 		PendingValue scope = new PendingValue();
 		scope.Order = 2; // 2 means a for loop
 		unitConverter.ScopeStack.Push (scope);
-		SymbolEntry symbol = unitConverter.TypeContext.Q(variable.Name);
+		SymbolEntry symbol = unitConverter.TypeContext.FindInEnclosingScopes(variable.Name);
 		string code = unitConverter.Indent;
 		string variableName = null;
 		if (symbol == null)
 		{
-			unitConverter.FD("Undeclared identifier(6): '" + variable.Name + "'");
+			unitConverter.ReportNote("Undeclared identifier(6): '" + variable.Name + "'");
 			variableName = variable.Name;
 		}
 		else
 		{
-			variableName = unitConverter.JD(symbol);
+			variableName = unitConverter.GetAccessName(symbol);
 		}
 		code += "for (";
 
@@ -598,24 +598,24 @@ public class StatementEmitter
 		code += "\r\n";
 		code = code + unitConverter.Indent + "{\r\n";
  
-		string pending = unitConverter.HB();
+		string pending = unitConverter.TakeComment();
 		if (pending != null)
 		{
 			pending = pending.Replace("U_K_N_O_W_N ", unitConverter.Indent);
-			unitConverter.ID(pending);
+			unitConverter.Append(pending);
 		}
-		unitConverter.ID(code);	
+		unitConverter.Append(code);	
 
-		unitConverter.XB();
+		unitConverter.IncreaseIndent();
 	}
 
 	public void EmitForEnd()
 	{
 		unitConverter.ScopeStack.Pop();
-		unitConverter.AC();
+		unitConverter.DecreaseIndent();
 		string code = unitConverter.Indent;
 		code += "}";
-		unitConverter.HD(code);
+		unitConverter.AppendLine(code);
 	}
 
 	public void EmitSwitchStart()
@@ -637,8 +637,8 @@ public class StatementEmitter
 			code = code + "switch(" + selector.GetText() + ")";
 			code += "\r\n";
 			code = code + unitConverter.Indent + "{\r\n";
-			unitConverter.ID(code);   
-			unitConverter.XB();
+			unitConverter.Append(code);   
+			unitConverter.IncreaseIndent();
 			return;
 		}
 		scope.Expression = selector;
@@ -708,8 +708,8 @@ public class StatementEmitter
 	 
 		code += ")\r\n";
 		code = code + unitConverter.Indent + "{\r\n";
-		unitConverter.ID(code);  
-		unitConverter.XB();
+		unitConverter.Append(code);  
+		unitConverter.IncreaseIndent();
 	}
 
 	public void EmitCaseLabels()
@@ -774,9 +774,9 @@ public class StatementEmitter
 			}
 		}
 		if (hasRange == true)
-			unitConverter.HD(rangeNote);
-		unitConverter.ID(labels); 
-		unitConverter.XB();
+			unitConverter.AppendLine(rangeNote);
+		unitConverter.Append(labels); 
+		unitConverter.IncreaseIndent();
 	}
 
 	public void EmitDefaultCase()
@@ -796,14 +796,14 @@ public class StatementEmitter
 			{
 				code += "else \r\n";
 				code = code + unitConverter.Indent + "{\r\n";
-				unitConverter.ID(code);  
-				unitConverter.XB();
+				unitConverter.Append(code);  
+				unitConverter.IncreaseIndent();
 				return;
 			}
 		}
 		code += "default:\r\n";
-		unitConverter.ID(code);  
-		unitConverter.XB();
+		unitConverter.Append(code);  
+		unitConverter.IncreaseIndent();
 
 
 	}
@@ -823,18 +823,18 @@ public class StatementEmitter
 
 		if (scope.IsResolved)
 		{
-			unitConverter.AC();
+			unitConverter.DecreaseIndent();
 			code = unitConverter.Indent;
 			code += "}\r\n";
-			unitConverter.ID(code);
+			unitConverter.Append(code);
 			return;
 		}
 
 		code = unitConverter.Indent;
 		code += "break;\r\n";
-		unitConverter.ID(code);
+		unitConverter.Append(code);
 
-		unitConverter.AC();
+		unitConverter.DecreaseIndent();
 	}
 
 	public void EmitSwitchEnd(bool flag)
@@ -849,10 +849,10 @@ public class StatementEmitter
 		if (scope != null && scope.IsResolved)
 			return;
 
-		unitConverter.AC();
+		unitConverter.DecreaseIndent();
 
 		string code = unitConverter.Indent + "}";
-		unitConverter.HD(code );
+		unitConverter.AppendLine(code );
 
 	}
 	
@@ -861,8 +861,8 @@ public class StatementEmitter
 		scope.Order = 7; //try
 		unitConverter.ScopeStack.Push(scope);
 
-		unitConverter.HD(unitConverter.Indent + "try {");
-		unitConverter.XB();
+		unitConverter.AppendLine(unitConverter.Indent + "try {");
+		unitConverter.IncreaseIndent();
 	}
 
 	/// <summary>
@@ -874,15 +874,15 @@ public class StatementEmitter
 		PendingValue scope = new PendingValue();
 		scope.Order = 8; //try stat2
 		unitConverter.ScopeStack.Push(scope);
-		unitConverter.AC();
-		unitConverter.HD(unitConverter.Indent + "}");
-		int next = unitConverter.Parser.E();
+		unitConverter.DecreaseIndent();
+		unitConverter.AppendLine(unitConverter.Indent + "}");
+		int next = unitConverter.Parser.GetDepth();
 		if (next == Parser2.TableValueXB)
 		{
 			return;
 		}
-		unitConverter.HD(unitConverter.Indent + "catch {");
-		unitConverter.XB();
+		unitConverter.AppendLine(unitConverter.Indent + "catch {");
+		unitConverter.IncreaseIndent();
 	}
 
 
@@ -897,20 +897,20 @@ public class StatementEmitter
 		scope.Order = 9; 
 		unitConverter.ScopeStack.Push(scope);
 
-		TypeRef type = session.builder.I(exceptionType.Name);
+		TypeRef type = session.builder.LookupType(exceptionType.Name);
 		catchCounter ++;
 		string code = unitConverter.Indent + "catch(" + type.Name + " ex" + catchCounter + ") {";
 		currentExceptionName = "ex" + catchCounter;
 		exceptionNames.Push(currentExceptionName);
-		unitConverter.HD(code);
-		unitConverter.XB();
+		unitConverter.AppendLine(code);
+		unitConverter.IncreaseIndent();
 	}
 
 	public void EmitCatchEnd()
 	{
-		unitConverter.AC();
+		unitConverter.DecreaseIndent();
 		string code = unitConverter.Indent + "}";
-		unitConverter.HD(code); 
+		unitConverter.AppendLine(code); 
 		if (exceptionNames != null && exceptionNames.Count > 0)
 		{
 			// Restores the name on top of the stack, which is the one just closed, not the
@@ -930,19 +930,19 @@ public class StatementEmitter
 		scope.Order = 9; 
 		unitConverter.ScopeStack.Push(scope);
 
-		SymbolEntry symbol = unitConverter.TypeContext.Q(variable.Name); 
+		SymbolEntry symbol = unitConverter.TypeContext.FindInEnclosingScopes(variable.Name); 
 		string variableName = variable.Name;
 		if (symbol != null)
 		{
 			variableName = symbol.qualifiedName;
 		}
 		
-		TypeRef type = session.builder.I(exceptionType.Name);
+		TypeRef type = session.builder.LookupType(exceptionType.Name);
 		string code = unitConverter.Indent + "catch(" + type.Name + " " + variableName + ") {";
 		currentExceptionName = variableName;
 		exceptionNames.Push(currentExceptionName);
-		unitConverter.HD(code);
-		unitConverter.XB();
+		unitConverter.AppendLine(code);
+		unitConverter.IncreaseIndent();
 	}
 
 	public void EmitCatchAll()
@@ -953,8 +953,8 @@ public class StatementEmitter
 		unitConverter.ScopeStack.Push(scope);
 		string code = unitConverter.Indent + "catch {";
 
-		unitConverter.HD( code);
-		unitConverter.XB();
+		unitConverter.AppendLine( code);
+		unitConverter.IncreaseIndent();
 	}
 
 	/// <summary>
@@ -970,23 +970,23 @@ public class StatementEmitter
 
 		if (scope.Order == 8)
 		{
-			unitConverter.AC();
-			unitConverter.HD(unitConverter.Indent + "}");
+			unitConverter.DecreaseIndent();
+			unitConverter.AppendLine(unitConverter.Indent + "}");
 		}
 	}
 
 	public void EmitEndBlock()
 	{
-		unitConverter.AC();
+		unitConverter.DecreaseIndent();
 		unitConverter.ScopeStack.Pop();
-		unitConverter.HD(unitConverter.Indent + "}");
+		unitConverter.AppendLine(unitConverter.Indent + "}");
 	}
 
 	public void EmitFinallyStart()
 	{
-		unitConverter.AC();
-		unitConverter.HD(unitConverter.Indent + "} finally {");
-		unitConverter.XB();
+		unitConverter.DecreaseIndent();
+		unitConverter.AppendLine(unitConverter.Indent + "} finally {");
+		unitConverter.IncreaseIndent();
 	}
 
 	public void EmitThrow(bool hasExpression)
@@ -1001,7 +1001,7 @@ public class StatementEmitter
 
 			code += ";";
 
-			unitConverter.HD(code);
+			unitConverter.AppendLine(code);
 			return;
 		}
 
@@ -1017,22 +1017,22 @@ public class StatementEmitter
         {
             rethrow += "new Exception();";
         }
-        unitConverter.HD(rethrow);
+        unitConverter.AppendLine(rethrow);
 	}
 
 	public void EmitGotoUnsupported(string label)
 	{
-		unitConverter.GD("Unsupported statement: 'Goto'");
+		unitConverter.ReportWarning("Unsupported statement: 'Goto'");
 
 		string code = unitConverter.Indent + "goto " + label + "; //@ Unsupport goto ";
 
-		unitConverter.HD(code); 
+		unitConverter.AppendLine(code); 
 	}
 
 	public void EmitFieldAssignment(TypeDetails target, TypeDetails value)
 	{	// target is the name of the object, value is the name of the value.
 		string code = target.Name + " = " + value.Name;		 
-		unitConverter.HD(unitConverter.Indent + code);
+		unitConverter.AppendLine(unitConverter.Indent + code);
 	}
 	
 	/// <summary>
@@ -1040,12 +1040,12 @@ public class StatementEmitter
 	/// </summary>
 	public void MarkConstructorPending() 
 	{
-		SymbolEntry current = unitConverter.TypeContext.sj;
+		SymbolEntry current = unitConverter.TypeContext.currentScope;
 
 		// Make sure the class constructor is not empty.
-		if (current != null && current.sub != null && current.sub.qz == ParseSession.JHdrTyp.Procedure)
+		if (current != null && current.sub != null && current.sub.Kind == ParseSession.JHdrTyp.Constructor)
 		{
-			current.sub.rb = true;
+			current.sub.HasInitializer = true;
 		}
 
 		constructorPending = true;
@@ -1055,7 +1055,7 @@ public class StatementEmitter
 	{
 		constructorPending = false;
 
-		SymbolEntry current  = unitConverter.TypeContext.sj;
+		SymbolEntry current  = unitConverter.TypeContext.currentScope;
 
 		if (current != null)
 		{
@@ -1081,20 +1081,20 @@ public class StatementEmitter
 			// inline.
 			if (current.isReadOnly) 
 			{
-				current.sub.rb = true;
-				current.sub.rc = "base" + arguments;
+				current.sub.HasInitializer = true;
+				current.sub.Initializer = "base" + arguments;
 				return;
 			}
 
 			// A base call from a function is written only as a comment.
-			if (current.sub != null && current.sub.qz == ParseSession.JHdrTyp.Function)
+			if (current.sub != null && current.sub.Kind == ParseSession.JHdrTyp.Function)
 			{
 		string commented = unitConverter.Indent + "// base." + current.qualifiedName + arguments +";";
-				unitConverter.HD(commented); 
+				unitConverter.AppendLine(commented); 
 				return;
 			}
 		string code = unitConverter.Indent + "base." + current.qualifiedName + arguments +";"; 
-			unitConverter.HD(code);
+			unitConverter.AppendLine(code);
 		}
 		
 		
@@ -1170,7 +1170,7 @@ public class StatementEmitter
 
 	public void EmitLabel(TypeDetails label)
 	{
-		unitConverter.HD(label.Name + ":");
+		unitConverter.AppendLine(label.Name + ":");
 	}
 
 	public void DiscardTopExpression()
@@ -1180,12 +1180,12 @@ public class StatementEmitter
 
 	public void Diagnostics()
 	{
-		unitConverter.HB();
+		unitConverter.TakeComment();
 	}
 
 	public void FlushPendingStatement()
 	{
-		unitConverter.HB();
+		unitConverter.TakeComment();
 
 	}
 	
@@ -1254,7 +1254,7 @@ public class StatementEmitter
 	/// </summary>
 	public void EmitAttribute(TypeDetails attributeName, TypeDetails arguments, TypeDetails extra)
 	{
-		string pending = unitConverter.HB();
+		string pending = unitConverter.TakeComment();
 		  
 		string code = "[" + attributeName.Name;
 		if (arguments != null)
@@ -1275,16 +1275,16 @@ public class StatementEmitter
 		if (pending != null)
 			code = pending + code;
 
-		SymbolEntry current = unitConverter.TypeContext.sj;
+		SymbolEntry current = unitConverter.TypeContext.currentScope;
 		if (current != null)
 		{
 			if(current.sub != null)
 			{
-				unitConverter.EB(code);
+				unitConverter.AppendComment(code);
 			}
 			else
 			{
-				unitConverter.FB(code);
+				unitConverter.AppendDataSource(code);
 			}
 		} 
 
@@ -1317,11 +1317,11 @@ public class StatementEmitter
 	
 	public void EmitUnsupportedInline()  //  INLINE IS NOT SUPPORTED BY C#.
 	{
-		unitConverter.FD("Unsupported 'inline'");
+		unitConverter.ReportNote("Unsupported 'inline'");
 		TokenNode node = unitConverter.Converter.RemoveNodeAt(1);
 		string code = unitConverter.Indent + "// inline(";
 		code = code + node.GetText() + ")";
-		unitConverter.HD(code);
+		unitConverter.AppendLine(code);
 	}
 	 
 }

@@ -179,7 +179,7 @@ public class StatementTranslator {
 		}
 		
 		sb.Append("new ");
-		TypeRef csType = parseSession.builder.GetTypeRef(clsName);
+		TypeRef csType = parseSession.builder.LookupType(clsName);
 		// For a COM object type the Pascal class name is kept, since the full name would only name
 		// the generic COM wrapper.
 		if (csType.Name.Equals("System.__ComObject")){
@@ -324,7 +324,7 @@ public class StatementTranslator {
 				if (paramText != null){
 					sb.Append(paramText);
 				}
-				target_context.LogMessage("Unsupported property or method(A): '" + funcName + "'");
+				target_context.ReportNote("Unsupported property or method(A): '" + funcName + "'");
 			}
 			// Aliased or unresolved members have no known type, so the result is typed as object.
 			target_context.Converter.AppendTypedNode(sb.ToString(), TypeRefs.ObjectType);
@@ -337,7 +337,7 @@ public class StatementTranslator {
 			sb.Append(paramText);
 		}
 		target_context.Converter.AppendTypedNode(sb.ToString(), TypeRefs.ObjectType);
-		target_context.LogMessage("Unsupported property or method(B): '" + funcName + "'" );
+		target_context.ReportNote("Unsupported property or method(B): '" + funcName + "'" );
 	}
 	
 	/// <summary>
@@ -437,7 +437,7 @@ public class StatementTranslator {
 				// A dotted alias result counts as resolved, so only undotted names are logged as
 				// unsupported.
 				if (funcName.IndexOf(".") == -1){
-					target_context.LogMessage("Unsupported property or method(C): '" + funcName + "'");
+					target_context.ReportNote("Unsupported property or method(C): '" + funcName + "'");
 				}
 			}
 			target_context.Converter.AppendTypedNode(sb.ToString(), TypeRefs.ObjectType);
@@ -447,7 +447,7 @@ public class StatementTranslator {
 		sb.Append(lastVar.GetText());
 		sb.Append(".").Append(funcName);
 		target_context.Converter.AppendTypedNode(sb.ToString(), TypeRefs.ObjectType);
-		target_context.LogMessage("Unsupported property or method(D): '" + funcName + "'");
+		target_context.ReportNote("Unsupported property or method(D): '" + funcName + "'");
 	}
 	
 	/// <summary>
@@ -550,20 +550,20 @@ public class StatementTranslator {
 									target_context.Converter.AppendTypedNode("this()", symbol.dataType);
 									return;
 								}
-								target_context.Converter.AppendTypedNode(target_context.GetSymbolName(symbol) + "()", symbol.dataType);
+								target_context.Converter.AppendTypedNode(target_context.GetAccessName(symbol) + "()", symbol.dataType);
 								return;
 							}
 							target_context.Converter.AppendTypedNode("this()", symbol.dataType);
 							return;
 						}
-						target_context.Converter.AppendTypedNode(target_context.GetSymbolName(symbol) + "()", symbol.dataType);
+						target_context.Converter.AppendTypedNode(target_context.GetAccessName(symbol) + "()", symbol.dataType);
 						return;
 					}
 					// Marking UsesResult tells the routine writer to declare the result variable.
 					if (target_context.TypeContext.currentScope.sub != null){
-						target_context.TypeContext.currentScope.sub.UsesResult = true;
+						target_context.TypeContext.currentScope.sub.NoBody = true;
 					}
-					target_context.Converter.AppendTypedNode(target_context.GetSymbolName(resultSymbol), resultSymbol.dataType);
+					target_context.Converter.AppendTypedNode(target_context.GetAccessName(resultSymbol), resultSymbol.dataType);
 					return;
 				}
 				if (symbol.kind == SymbolTable.KindGeneric || symbol.kind == SymbolTable.KindFunction){
@@ -574,7 +574,7 @@ public class StatementTranslator {
 						callText = symbol.modifiers.declaration.qualifiedName;
 					}
 					else{
-						callText = target_context.GetSymbolName(symbol);
+						callText = target_context.GetAccessName(symbol);
 						// Only functions with no declared arguments get "()"; others keep the bare
 						// name.
 						if (symbol.arguments == null || symbol.arguments.Count <= 0){
@@ -595,9 +595,9 @@ public class StatementTranslator {
 					return;
 				}
 				if (target_context.TypeContext.currentScope != null && target_context.TypeContext.currentScope.kind == SymbolTable.KindGeneric && symbol.originalName.ToLower().Equals("result") && target_context.TypeContext.currentScope.sub != null){
-					target_context.TypeContext.currentScope.sub.UsesResult = true;
+					target_context.TypeContext.currentScope.sub.NoBody = true;
 				}
-				target_context.Converter.AppendTypedNode(target_context.GetSymbolName(symbol), symbol.dataType);
+				target_context.Converter.AppendTypedNode(target_context.GetAccessName(symbol), symbol.dataType);
 				return;
 			}
 			
@@ -625,15 +625,15 @@ public class StatementTranslator {
 						if (ctorOwner.TryGetThisOrBaseCall(symbol, parameterTypes, ref callTarget)){
 							// Both flags are set so the routine writer does not add a second base
 							// call and later members emit with the right form.
-							parseSession.charReader.BaseCallEmitted = true;
-							target_context.TypeContext.currentScope.sub.CallsBase = true;
+							parseSession.charReader.IsConstructorPending = true;
+							target_context.TypeContext.currentScope.sub.HasInitializer = true;
 							target_context.Converter.AppendTypedNode(callTarget + paramText, symbol.dataType);
 							return;
 						}
-						target_context.Converter.AppendTypedNode(target_context.GetSymbolName(symbol) + paramText, symbol.dataType);
+						target_context.Converter.AppendTypedNode(target_context.GetAccessName(symbol) + paramText, symbol.dataType);
 						return;
 					}
-					target_context.Converter.AppendTypedNode(target_context.GetSymbolName(symbol) + paramText, symbol.dataType);
+					target_context.Converter.AppendTypedNode(target_context.GetAccessName(symbol) + paramText, symbol.dataType);
 					return;
 				}
 				if (symbol.isSealed){
@@ -645,7 +645,7 @@ public class StatementTranslator {
 					return;
 				}
 				paramText = target_context.Converter.FormatSignature(symbol, is_bracket);
-				target_context.Converter.AppendTypedNode(target_context.GetSymbolName(symbol) + paramText, symbol.dataType);
+				target_context.Converter.AppendTypedNode(target_context.GetAccessName(symbol) + paramText, symbol.dataType);
 				return;
 			}
 			
@@ -657,10 +657,10 @@ public class StatementTranslator {
 						paramText = this.GetParamsTextWithValue(indexArgs, parentCall.Template);
 						SymbolEntry setter = symbol.modifiers.Setter;
 						if (setter == null){
-							target_context.Converter.AppendName(target_context.GetSymbolName(symbol) + paramText);
+							target_context.Converter.AppendName(target_context.GetAccessName(symbol) + paramText);
 						}
 						else{
-							target_context.Converter.AppendName(target_context.GetSymbolName(setter) + paramText);
+							target_context.Converter.AppendName(target_context.GetAccessName(setter) + paramText);
 						}
 						// Clearing IsChecked tells TranslateDeferred the assigned value was
 						// already used in the setter call.
@@ -670,10 +670,10 @@ public class StatementTranslator {
 					paramText = this.GetParamsText(indexArgs, false);
 					SymbolEntry getter = symbol.modifiers.Getter;
 					if (getter == null){
-						target_context.Converter.AppendName(target_context.GetSymbolName(symbol) + paramText);
+						target_context.Converter.AppendName(target_context.GetAccessName(symbol) + paramText);
 						return;
 					}
-					target_context.Converter.AppendName(target_context.GetSymbolName(getter) + paramText);
+					target_context.Converter.AppendName(target_context.GetAccessName(getter) + paramText);
 					return;
 				}
 			}
@@ -714,7 +714,7 @@ public class StatementTranslator {
 				}
 			}
 			paramText = target_context.Converter.FormatSignature(symbol, is_bracket);
-			string memberName = target_context.GetSymbolName(symbol);
+			string memberName = target_context.GetAccessName(symbol);
 			// For a generic call, the caption holds the generic argument text and follows the
 			// name.
 			if (parentCall.IsPrivate){
@@ -744,11 +744,11 @@ public class StatementTranslator {
 		}
 		
 		// GLOBAL SYMBOLS
-		symbol = target_context.FindGlobalSymbol(functionId);
+		symbol = target_context.FindReferencedSymbol(functionId);
 		if (symbol != null){
 			if (!has_params){
 				if (symbol.kind == SymbolTable.KindGeneric || symbol.kind == SymbolTable.KindFunction){
-					string globalCallText = target_context.GetSymbolName(symbol);
+					string globalCallText = target_context.GetAccessName(symbol);
 					globalCallText += "()";
 					target_context.Converter.AppendTypedNode(globalCallText, symbol.dataType);
 					return;
@@ -757,7 +757,7 @@ public class StatementTranslator {
 					target_context.Converter.AppendTypedNode(functionId, new TypeRef(symbol));
 					return;
 				}
-				target_context.Converter.AppendTypedNode(target_context.GetSymbolName(symbol), symbol.dataType);
+				target_context.Converter.AppendTypedNode(target_context.GetAccessName(symbol), symbol.dataType);
 				return;
 			}
 			// Global type casts use the C-style "((T)x)" form, unlike the "as" form of local
@@ -774,7 +774,7 @@ public class StatementTranslator {
 				return;
 			}
 			paramText = target_context.Converter.FormatSignature(symbol, is_bracket);
-			target_context.Converter.AppendTypedNode(target_context.GetSymbolName(symbol) + paramText, symbol.dataType);
+			target_context.Converter.AppendTypedNode(target_context.GetAccessName(symbol) + paramText, symbol.dataType);
 			return;
 		}
 		
@@ -828,8 +828,8 @@ public class StatementTranslator {
 			}
 			
 			// KNOWN TYPE
-			if (target_context.IsKnownType(functionId)){
-				TypeRef knownType = parseSession.builder.GetTypeRef(functionId);
+			if (target_context.HasScopeSymbol(functionId)){
+				TypeRef knownType = parseSession.builder.LookupType(functionId);
 				if (parentCall.Caption != null && knownType != null){
 					knownType.SetRawName(parentCall.Caption);
 				}
@@ -847,7 +847,7 @@ public class StatementTranslator {
 			}
 			
 			// UNIT
-			if (target_context.IsUnitName(functionId)){
+			if (target_context.HasScopeNamed(functionId)){
 				TypeRef unitType = new TypeRef();
 				unitType.Name = functionId;
 				unitType.isFlagged = true;
@@ -857,13 +857,13 @@ public class StatementTranslator {
 			
 			// NAMESPACE
 			if (target_context.HasNamespace(functionId)){
-				TypeRef namespaceType = parseSession.builder.GetTypeRef(functionId);
+				TypeRef namespaceType = parseSession.builder.LookupType(functionId);
 				target_context.Converter.AppendFlaggedNode(namespaceType.ToFullString(), namespaceType);
 				return;
 			}
 			
 			bool aliased = false;
-			ResolvedReference staticReference = target_context.FindTypeReference(functionId);
+			ResolvedReference staticReference = target_context.LookupReference(functionId);
 			if (staticReference != null){
 				ReflectedType wrapper = staticReference.Wrapper;
 				if (wrapper != null){
@@ -898,7 +898,7 @@ public class StatementTranslator {
 				}
 			}
 			
-			target_context.LogMessage("Undeclared identifier(3): '" + functionId + "'");
+			target_context.ReportNote("Undeclared identifier(3): '" + functionId + "'");
 			// Undeclared names are still written out as object-typed text so output keeps going.
 			if (!has_params){
 				target_context.Converter.AppendTypedNode(functionId, TypeRefs.ObjectType);
@@ -975,7 +975,7 @@ public class StatementTranslator {
 				}
 				resultType = new TypeRef(ownerName);
 				if (resultType.resolved != null && resultType.resolved.WrappedType != null){
-					target_context.RegisterAssembly(resultType.resolved.WrappedType.Assembly);
+					target_context.AddAssembly(resultType.resolved.WrappedType.Assembly);
 				}
 			}
 		}
@@ -1167,7 +1167,7 @@ public class StatementTranslator {
 			string paramText = null;
 			if (member == null){
 				paramText = this.GetParamsText(firstArg, is_bracket);
-				target_context.LogMessage("Undeclared identifier(4): '" + memberName + "'");
+				target_context.ReportNote("Undeclared identifier(4): '" + memberName + "'");
 				if (paramText != null){
 					// The space after the dot makes the unresolved member stand out in the output.
 					target_context.Converter.AppendName(target.GetText() + ". " + memberName + paramText);
@@ -1260,7 +1260,7 @@ public class StatementTranslator {
 				SymbolEntry current = target_context.TypeContext.currentScope;
 				// Inside a constructor after its base call, a call to another constructor becomes
 				// "this(...)".
-				if (current.isReadOnly && parseSession.charReader.BaseCallEmitted){
+				if (current.isReadOnly && parseSession.charReader.IsConstructorPending){
 					paramText = this.GetParamsText(firstArg, is_bracket, member);
 					if (member.isReadOnly){
 						text = "this";
@@ -1343,7 +1343,7 @@ public class StatementTranslator {
 			target_context.Converter.AppendTypedNode(text, member.dataType);
 		}
 		catch (Exception ex){
-			target_context.LogError(ex.Message);
+			target_context.ReportError(ex.Message);
 		}
 	}
 	
@@ -1362,7 +1362,7 @@ public class StatementTranslator {
 			string tempName = "_wvar" + local_count;
 			string typeName = withNode.GetDescriptor().Name;
 			string declaration = target_context.Indent + typeName + " " + tempName + " = " + withText + ";";
-			target_context.EmitLine(declaration);
+			target_context.AppendLine(declaration);
 			withStack.AppendTypedNode(tempName, withNode.GetDescriptor().Clone());
 			return;
 		}
@@ -1379,7 +1379,7 @@ public class StatementTranslator {
 			string tempName = "_wvar" + local_count;
 			string typeName = withNode.GetDescriptor().Name;
 			string declaration = target_context.Indent + typeName + " " + tempName + " = " + withText + ";";
-			target_context.EmitLine(declaration);
+			target_context.AppendLine(declaration);
 			withStack.AppendTypedNode(tempName, withNode.GetDescriptor().Clone());
 			return;
 		}
@@ -1592,11 +1592,11 @@ public class StatementTranslator {
 		command.Template = valueNode;
 		this.TranslateCommand(command);
 		if (!command.IsChecked){
-			parseSession.charReader.Discard();
+			parseSession.charReader.DiscardExpression();
 			return;
 		}
 		target_context.Converter.AppendNode(valueNode);
-		parseSession.charReader.Accept();
+		parseSession.charReader.EmitAssignment();
 	}
 	
 	/// <summary>
@@ -1609,7 +1609,7 @@ public class StatementTranslator {
 			if (next.IsPrivate){
 				// A generic call reads its argument text now and keeps it as the caption for the
 				// later name.
-				string genericArguments = parseSession.builder.ReadGenericArguments();
+				string genericArguments = parseSession.builder.BuildGenericSuffix();
 				result = (TypeDetails)chain.Copy();
 				result.IsRequired = false;
 				result.IsResolved = false;

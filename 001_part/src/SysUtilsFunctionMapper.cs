@@ -43,7 +43,7 @@ public class SysUtilsFunctionMapper : IFunctionTranslator
         TokenNode tmp = context;
 
         if (context != null)
-            eas.Converter.InsertBefore(context);
+            eas.Converter.AppendChainAndCount(context);
 
         if (tmp != null)
             this.TranslateFunction(name, eas, true);
@@ -104,8 +104,8 @@ public class SysUtilsFunctionMapper : IFunctionTranslator
         {
             // Count() gives the number of arguments that were collected, and Exp(count) returns
             // the first of them. Later arguments are reached through GetNext().
-            count = eas.Converter.Count();
-            exparg = eas.Converter.Exp(count);
+            count = eas.Converter.PopOperandCount();
+            exparg = eas.Converter.RemoveNodeAt(count);
         }
 
 
@@ -356,7 +356,7 @@ public class SysUtilsFunctionMapper : IFunctionTranslator
                 string arg2 = exparg.GetNext().GetText();
 
                 result = arg2 + " = " + arg1 + ".Year";
-                eas.AddCode(eas.Indent + result + ";");
+                eas.AppendLine(eas.Indent + result + ";");
 
                 // Each step moves exparg forward one node and then reads the node after it. With
                 // the date at position 0, the targets are taken from positions 1, 2 and 3.
@@ -364,7 +364,7 @@ public class SysUtilsFunctionMapper : IFunctionTranslator
                 arg2 = exparg.GetNext().GetText();
 
                 result = arg2 + " = " + arg1 + ".Month";
-                eas.AddCode(eas.Indent + result + ";");
+                eas.AppendLine(eas.Indent + result + ";");
 
                 exparg = exparg.GetNext();
                 arg2 = exparg.GetNext().GetText();
@@ -377,17 +377,17 @@ public class SysUtilsFunctionMapper : IFunctionTranslator
                 arg2 = exparg.GetNext().GetText();
 
                 result = arg2 + " = " + arg1 + ".Hour";
-                eas.AddCode(eas.Indent + result + ";");
+                eas.AppendLine(eas.Indent + result + ";");
 
                 exparg = exparg.GetNext();
                 arg2 = exparg.GetNext().GetText();
                 result = arg2 + " = " + arg1 + ".Minute";
-                eas.AddCode(eas.Indent + result + ";");
+                eas.AppendLine(eas.Indent + result + ";");
 
                 exparg = exparg.GetNext();
                 arg2 = exparg.GetNext().GetText();
                 result = arg2 + " = " + arg1 + ".Second";
-                eas.AddCode(eas.Indent + result + ";");
+                eas.AppendLine(eas.Indent + result + ";");
 
                 exparg = exparg.GetNext();
                 arg2 = exparg.GetNext().GetText();
@@ -555,7 +555,7 @@ public class SysUtilsFunctionMapper : IFunctionTranslator
             case ApiFunctionIdExtended.AddMonths:
                 dependency = TypeRefs.DateTimeType;
                 // Turns the first argument into a date expression before .AddMonths is appended.
-                result = AppPaths.MakeIntoAnExpression(exparg, TypeKind.DateValue);
+                result = DesignerValueFormatter.FormatConvertedValue(exparg, TypeKind.DateValue);
                 result += ".AddMonths(";
                 // A second argument supplies the month count. With only one argument, the count
                 // defaults to 1.
@@ -874,7 +874,7 @@ public class SysUtilsFunctionMapper : IFunctionTranslator
                     }
                     result += ")";
                 }
-                eas.LogIssue("Unsupported function or procedure: '" + name + "'");
+                eas.ReportNote("Unsupported function or procedure: '" + name + "'");
                 break;
         }
 
@@ -882,9 +882,9 @@ public class SysUtilsFunctionMapper : IFunctionTranslator
         // The result type is passed on only when a case set one. Statement-like mappings such as
         // assignments and deletes leave it null.
         if (dependency == null)
-             eas.Converter.AddText(result);
+             eas.Converter.AppendName(result);
         else
-            eas.Converter.AddText(result, dependency);
+            eas.Converter.AppendTypedNode(result, dependency);
     }
 
 

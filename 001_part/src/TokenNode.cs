@@ -159,7 +159,7 @@ public class TokenNode
 
   public void SetDataKind(TypeKind kind)
   {
-    this.text = AppPaths.getExpressionString(this, kind);
+    this.text = DesignerValueFormatter.FormatConvertedValue(this, kind);
     this.descriptor = new TypeRef(kind);
     this.Declaration = null;
   }

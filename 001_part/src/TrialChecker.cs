@@ -99,6 +99,13 @@ public class TrialChecker
         }
         return (trialStatus == 100);
     }
+    /// <summary>
+    /// Points the check at the trial file beside the program; the file itself is not created.
+    /// </summary>
+    public static void A()
+    {
+        trialFilePath = AppPaths.WorkDir + "Delphi2CS.dat";
+    }
     private static string trialFilePath = null;
     public static int trialStatus = 100;
 }

@@ -205,17 +205,17 @@ public class TypeLibraryImporter {
     // Utility funtion to display messages.
     //
     internal static void WriteMessage(string message) { 
-		ProjectConverter.ErrorReporter.CD(message);
+		ProjectConverter.ErrorReporter.Log(message);
     }
 
     internal static void LogError(string message) {
-		ProjectConverter.ErrorReporter.CD(string.Format("Error: {0} ", message));
+		ProjectConverter.ErrorReporter.Log(string.Format("Error: {0} ", message));
     }
 
     internal static void LogWarning(string message) {
         // A warning is printed only when ShowWarnings is false.
         if (currentOptions != null && !currentOptions.ShowWarnings) {
-			ProjectConverter.ErrorReporter.CD(string.Format("Warning: {0} ", message));
+			ProjectConverter.ErrorReporter.Log(string.Format("Warning: {0} ", message));
         }
     }
 	

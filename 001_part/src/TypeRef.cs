@@ -690,7 +690,7 @@ public class TypeRef
 		{
 			if (ProjectConverter.ErrorReporter != null)
 			{
-				ProjectConverter.ErrorReporter.GD("Unsupported class '" + originalName + "'.");
+				ProjectConverter.ErrorReporter.ReportWarning("Unsupported class '" + originalName + "'.");
 			}
 			Name = originalName;
 			return ;

@@ -427,7 +427,7 @@ public class TypeRegistry
         {
             // A malformed or unreadable file is reported and leaves the node with whatever members
             // were added before the failure.
-            ProjectConverter.ErrorReporter.CD(exc.ToString());
+            ProjectConverter.ErrorReporter.Log(exc.ToString());
         }
     }
 
@@ -1327,7 +1327,7 @@ public class TypeRegistry
                     // library is registered.
                     if (retValue != 0)
                     {
-                        ProjectConverter.ErrorReporter.GD("Unable to load typelib:" + inputValue);
+                        ProjectConverter.ErrorReporter.ReportWarning("Unable to load typelib:" + inputValue);
                         return false;
                     }
 
@@ -1338,8 +1338,8 @@ public class TypeRegistry
                         ///out the symbol console
                         if (ProjectConverter.ErrorReporter != null)
                         {
-                            ProjectConverter.ErrorReporter.IC("Importing " + System.IO.Path.GetFullPath(file));
-                            ProjectConverter.ErrorReporter.KB(t);
+                            ProjectConverter.ErrorReporter.SetStatus("Importing " + System.IO.Path.GetFullPath(file));
+                            ProjectConverter.ErrorReporter.AddAssembly(t);
                         }
                         System.Reflection.Module[] modules = t.GetModules();
 

@@ -30,7 +30,7 @@ public class TypesFunctionMapper : IFunctionTranslator
         TokenNode X = context;
 
         if (context != null)
-            eas.Converter.InsertBefore(context);
+            eas.Converter.AppendChainAndCount(context);
 
         if (X != null)
             this.TranslateFunction(name, eas, true);
@@ -53,8 +53,8 @@ public class TypesFunctionMapper : IFunctionTranslator
         TokenNode exparg = null;
         if (hasContext)
         {
-            count = eas.Converter.Count();
-            exparg = eas.Converter.Exp(count);
+            count = eas.Converter.PopOperandCount();
+            exparg = eas.Converter.RemoveNodeAt(count);
         }
 
         TypeRef dependency = null;
@@ -129,15 +129,15 @@ public class TypesFunctionMapper : IFunctionTranslator
                     }
                     result += ")";
                 }
-                eas.LogIssue("Unsupported function or procedure: '" + name + "'");
+                eas.ReportNote("Unsupported function or procedure: '" + name + "'");
                 break;
         }
 
 
         if (dependency != null)
-            eas.Converter.AddText(result, dependency);
+            eas.Converter.AppendTypedNode(result, dependency);
         else
-            eas.Converter.AddText(result);
+            eas.Converter.AppendName(result);
     }
 
 

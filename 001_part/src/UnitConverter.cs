@@ -828,14 +828,14 @@ public class UnitConverter : IConversionHost
 
 	private void ReportLoading()
 	{
-		this.project.ConversionForm.J.Text = "Loading " + this.FileName;
-		this.project.LogLine( this.project.ConversionForm.J.Text );
+		this.project.ConversionForm.titleLabel.Text = "Loading " + this.FileName;
+		this.project.LogLine( this.project.ConversionForm.titleLabel.Text );
 		this.project.ProgressMaximum += 3;
 	}
 
 	public void SetStatus( string msg )
 	{
-		this.project.ConversionForm.J.Text = msg;
+		this.project.ConversionForm.titleLabel.Text = msg;
 	}
 
 	/// <summary>
@@ -845,53 +845,53 @@ public class UnitConverter : IConversionHost
 	public void ReportStatus( string msg )
 	{
 		this.project.LogLine( msg );
-		this.project.ConversionForm.J.Text = msg;
+		this.project.ConversionForm.titleLabel.Text = msg;
 	}
 
 	public void AdvanceStatus( string msg )
 	{
-		this.project.ConversionForm.J.Text = msg;
+		this.project.ConversionForm.titleLabel.Text = msg;
 		this.project.ProgressMaximum += 2;
 	}
 
 	public void StepStatus( string msg )
 	{
-		this.project.ConversionForm.J.Text = msg;
+		this.project.ConversionForm.titleLabel.Text = msg;
 		this.StepProgress();
 	}
 
 	private void ReportParsing()
 	{
-		this.project.ConversionForm.J.Text = "Parsing " + this.FileName;
-		this.project.LogLine( this.project.ConversionForm.J.Text );
+		this.project.ConversionForm.titleLabel.Text = "Parsing " + this.FileName;
+		this.project.LogLine( this.project.ConversionForm.titleLabel.Text );
 		this.StepProgress();
 	}
 
 	private void ReportConverting()
 	{
-		this.project.ConversionForm.J.Text = "Converting " + this.FileName;
-		this.project.LogLine( this.project.ConversionForm.J.Text );
+		this.project.ConversionForm.titleLabel.Text = "Converting " + this.FileName;
+		this.project.LogLine( this.project.ConversionForm.titleLabel.Text );
 		this.StepProgress();
 	}
 
 	private void StepProgress()
 	{
 		// The progress bar wraps back to 1 instead of passing its maximum.
-		if( this.project.ConversionForm.D.Value + 1 > this.project.ConversionForm.D.Maximum )
+		if( this.project.ConversionForm.progressBar.Value + 1 > this.project.ConversionForm.progressBar.Maximum )
 		{
-			this.project.ConversionForm.D.Value = 1;
+			this.project.ConversionForm.progressBar.Value = 1;
 		}
 		else
 		{
-			this.project.ConversionForm.D.Value = this.project.ConversionForm.D.Value + 1;
+			this.project.ConversionForm.progressBar.Value = this.project.ConversionForm.progressBar.Value + 1;
 		}
 	}
 
 	private void ReportCreating()
 	{
-		this.project.ConversionForm.J.Text = "Creating " + this.OutputPathName;
+		this.project.ConversionForm.titleLabel.Text = "Creating " + this.OutputPathName;
 		this.StepProgress();
-		this.project.LogLine( this.project.ConversionForm.J.Text );
+		this.project.LogLine( this.project.ConversionForm.titleLabel.Text );
 	}
 
 	// 转换源代码单元

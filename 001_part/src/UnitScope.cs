@@ -127,7 +127,7 @@ public class UnitScope
 				{
 					if (ProjectConverter.ErrorReporter != null && !typeName.StartsWith("_"))
 					{
-						ProjectConverter.ErrorReporter.IC("Loading " + typeName + ".xml");
+						ProjectConverter.ErrorReporter.SetStatus("Loading " + typeName + ".xml");
 					}
 					// Each member file loads once, because IncludesMembers is cleared right after.
 					TypeRegistry.LoadMemberFile(name, typeName, type);
@@ -329,7 +329,7 @@ public class UnitScope
 		}
 		if (type.IsLoaded)
 		{
-			ProjectConverter.ErrorReporter.GD("Unsupported class '" + type.typeFullName + "'.");
+			ProjectConverter.ErrorReporter.ReportWarning("Unsupported class '" + type.typeFullName + "'.");
 		}
 		return result;
 	}

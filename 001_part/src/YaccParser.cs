@@ -577,13 +577,13 @@ public class YaccParser : ParseSession
 				case 298:
 				case 396:
 				case 513:
-					context.Formatter.A(0);
+					context.Formatter.PushIndex(0);
 					break;
 				case 39:
 				case 299:
 				case 397:
 				case 514:
-					context.Formatter.A(context.Formatter.B());
+					context.Formatter.PushIndex(context.Formatter.PopIndex());
 					break;
 				case 40:
 				case 300:
@@ -707,7 +707,7 @@ public class YaccParser : ParseSession
 				case 210:
 				case 629:
 				case 671:
-					context.Converter.A(0);
+					context.Converter.PushOperandCount(0);
 					break;
 				case 145:
 				case 147:
@@ -717,7 +717,7 @@ public class YaccParser : ParseSession
 				case 211:
 				case 630:
 				case 672:
-					context.Converter.A(context.Converter.B());
+					context.Converter.PushOperandCount(context.Converter.PopOperandCount());
 					break;
 				case 148:
 				case 627:
@@ -1263,8 +1263,8 @@ public class YaccParser : ParseSession
 			}
 			catch (Exception ex)
 			{
-				context.CD(ex.ToString());
-				context.ED(ex.Message);
+				context.Log(ex.ToString());
+				context.ReportError(ex.Message);
 			}
 		}
 	}
@@ -1274,6 +1274,6 @@ public class YaccParser : ParseSession
 	/// </summary>
 	public void ReportError(string message, string detail, Preprocessor preprocessor)
 	{
-		context.CD(message + detail);
+		context.Log(message + detail);
 	}
 }
