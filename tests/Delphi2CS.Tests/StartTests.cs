@@ -1,0 +1,92 @@
+using System;
+using System.IO;
+using System.Reflection;
+using Xunit;
+
+// Form load, the trial check in front of Convert, and Options writing what a conversion reads.
+[Collection("program folder")]
+public class StartTests
+{
+    static void Call(object target, string handler)
+    {
+        target.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic)
+            .Invoke(target, new object[] { target, EventArgs.Empty });
+    }
+
+    [Fact]
+    public void FormLoadLoadsTypesAndShowsTheTrialExpiredWithoutATrialFile()
+    {
+        ConverterForm form = new ConverterForm();
+        TypeRegistry.LoadAssemblies(form);
+        Assert.False(File.Exists(AppPaths.WorkDir + "Delphi2CS.dat"));
+        Assert.NotEqual(100, TrialChecker.trialStatus);
+        Assert.Equal(" Expired", form.EvalStatusPanel.Text);
+        Assert.NotNull(TypeRegistry.UnitFolders);
+    }
+
+    [Theory]
+    [InlineData(0, 0)]     // an empty file
+    [InlineData(-40, 0)]   // started over 30 days ago
+    [InlineData(-2, 5)]    // the clock set back before the last run
+    public void TrialRefusesAnInvalidTrialFile(int startOffset, int lastRunOffset)
+    {
+        string path = AppPaths.WorkDir + "Delphi2CS.dat";
+        int today = (int)DateTime.Today.ToOADate();
+        using (BinaryWriter w = new BinaryWriter(File.Create(path)))
+        {
+            if (startOffset != 0)
+            {
+                foreach (int v in new int[] { 0, today + startOffset, 0, 0, 2026, 1, 1, today + lastRunOffset })
+                    w.Write(v);
+            }
+        }
+        try
+        {
+            ConverterForm form = new ConverterForm();
+            TrialChecker.A();
+            Assert.False(TrialChecker.CheckTrial(form));
+            Assert.Equal(" Expired", form.EvalStatusPanel.Text);
+        }
+        finally
+        {
+            File.Delete(path);
+        }
+    }
+
+    [Fact]
+    public void OptionsApplySavesWhatTheConverterReads()
+    {
+        string config = AppPaths.WorkDir + "Config.xml", rules = AppPaths.WorkDir + "DynRules.xml";
+        string oldConfig = File.ReadAllText(config), oldRules = File.ReadAllText(rules);
+        File.WriteAllText(rules, "<D2C><Rules><rule d='ShowMessage' c='MessageBox.Show' /></Rules></D2C>");
+        try
+        {
+            OptionsForm options = new OptionsForm();
+            Call(options, "OptionsForm_Load");
+            Field<System.Windows.Forms.TextBox>(options, "txtFieldsPrefix").Text = "m_";
+            Field<System.Windows.Forms.CheckBox>(options, "ckDestroy").Checked = true;
+            Field<System.Windows.Forms.RadioButton>(options, "ckIndexer2").Checked = true;
+            Field<System.Windows.Forms.RadioButton>(options, "rbVS2003").Checked = true;
+            Call(options, "bnOK_Click");
+
+            ConfigLoader.LoadConfig();
+            Assert.Equal("m_", ConfigLoader.FieldsPrefix);
+            Assert.True(ConfigLoader.DestroyToDestructor);
+            Assert.True(ConfigLoader.IsIndexerPropertiesMode);
+            Assert.True(ConfigLoader.TargetsLegacyRuntime);
+            Assert.True(File.Exists(config + ".bak"));
+            Assert.Equal("MessageBox.Show", ConfigLoader.TranslateName("showmessage"));
+        }
+        finally
+        {
+            File.WriteAllText(config, oldConfig);
+            File.WriteAllText(rules, oldRules);
+            ConfigLoader.LoadConfig();
+        }
+    }
+
+    static T Field<T>(object target, string name)
+    {
+        return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+    }
+}
