@@ -638,6 +638,8 @@ public class ConverterForm : Form
 			{
 				splashThread.Abort();
 				splashThread = null;
+				// The aborted splash's form is left modal, so About builds a new one.
+				aboutForm = null;
 			}
 			catch
 			{

@@ -201,6 +201,7 @@ public class DatabaseConverter
 			oItem.Header.Records.Clear();
 			oItem.Header.Records = null;
 			oItem.Header = null;
+			oItem.IsLoaded = false;
 		}
 		cLog.Close();
 		oConnection.Close();
