@@ -692,7 +692,7 @@ public class ConverterForm : Form
 			process = new System.Diagnostics.Process();
 		}
 		process.EnableRaisingEvents = false;
-		process.StartInfo.FileName = AppPaths.BaseDirectory + "pdx2mdb\\pdx2mdb.exe";
+		process.StartInfo.FileName = AppPaths.BaseDirectory + "pdx2mdb" + System.IO.Path.DirectorySeparatorChar + "pdx2mdb.exe";
 		process.StartInfo.Arguments = null;
 		process.Start();
 		Refresh();
