@@ -1,6 +1,6 @@
 using System;
 using System.Windows.Forms;
-public class Parser: ParseSession
+public partial class Parser: ParseSession
 {
 public static int[] LookaheadPairs;
 public static int[] NextState;

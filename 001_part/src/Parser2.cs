@@ -1,4 +1,4 @@
-public class Parser2 : ParseSession
+public partial class Parser2 : ParseSession
 {
   public static int[] ActionCheck;
   public static int[] StateNext;

@@ -1,6 +1,6 @@
 using System;
 using System.IO;
-public class YaccParser : ParseSession
+public partial class YaccParser : ParseSession
 {
 	public static int[] LookaheadPairs;
 
