@@ -192,11 +192,11 @@ public class ConversionProgressForm : System.Windows.Forms.Form	{
 	}
 
 	/// <summary>
-	/// Once the button reads "Done" the conversion has finished, so only the window is closed;
+	/// Once the button reads "Close" the conversion has finished, so only the window is closed;
 	/// otherwise the owner's conversion is stopped first.
 	/// </summary>
 	void OnCancelClick( object sender, System.EventArgs e) {
-		if( ! cancelButton.Text.Equals( "Done" ) ) {
+		if( ! cancelButton.Text.Equals( "Close" ) ) {
 			converterForm.StopConversion();
 		}
 		Dispose();
