@@ -412,246 +412,246 @@ while (true)
 		{
 		case 1:builder.EndUnitScope();
 			break;
-		case 6:preprocessor.ConditionalsEnabled = true;
+		case 13:preprocessor.ConditionalsEnabled = true;
 			break;
-		case 7:builder.BeginPackage(values[valueBase - 1]);
+		case 14:builder.BeginPackage(values[valueBase - 1]);
 			break;
-		case 8:preprocessor.ConditionalsEnabled = false;
+		case 12:preprocessor.ConditionalsEnabled = false;
 			break;
-		case 11:builder.ProcessUsesClauses();
+		case 16:builder.ProcessUsesClauses();
 			break;
-		case 13:builder.ProcessUsesClauses();
+		case 18:builder.ProcessUsesClauses();
 			break;
-		case 15:builder.BeginLibrary(values[valueBase - 1]);
+		case 11:builder.BeginLibrary(values[valueBase - 1]);
 			break;
-		case 20:preprocessor.ExpectingDirective = false;
+		case 62:preprocessor.ExpectingDirective = false;
 			break;
-		case 21:preprocessor.ExpectingDirective = true;
+		case 61:preprocessor.ExpectingDirective = true;
 			break;
-		case 36:builder.BeginProgram(values[valueBase - 2],true);
+		case 7:builder.BeginProgram(values[valueBase - 2],true);
 			break;
-		case 37:builder.BeginProgram(values[valueBase - 1],false);
+		case 8:builder.BeginProgram(values[valueBase - 1],false);
 			break;
-		case 40:context.Formatter.PushIndex(0);
+		case 37:context.Formatter.PushIndex(0);
 			break;
 		// Popping and pushing the same index keeps the formatter's index stack balanced at this
 		// point in the grammar without changing its value.
-		case 41:context.Formatter.PushIndex(context.Formatter.PopIndex());
+		case 38:context.Formatter.PushIndex(context.Formatter.PopIndex());
 			break;
-		case 42:builder.RegisterTypeArgument(values[valueBase]);
+		case 39:builder.RegisterTypeArgument(values[valueBase]);
 			break;
-		case 49:builder.ProcessUsesClauses();
+		case 29:builder.ProcessUsesClauses();
 			break;
-		case 50:context.Formatter.PushIndex(context.Formatter.PopIndex());
+		case 31:context.Formatter.PushIndex(context.Formatter.PopIndex());
 			break;
-		case 51:context.Formatter.PushIndex(0);
+		case 30:context.Formatter.PushIndex(0);
 			break;
-		case 52:builder.RegisterTypeArgument(values[valueBase]);
+		case 32:builder.RegisterTypeArgument(values[valueBase]);
 			break;
-		case 54:builder.ProcessUsesClauses();
+		case 27:builder.ProcessUsesClauses();
 			break;
-		case 55:context.Formatter.PushIndex(context.Formatter.PopIndex());
+		case 34:context.Formatter.PushIndex(context.Formatter.PopIndex());
 			break;
-		case 56:context.Formatter.PushIndex(0);
+		case 33:context.Formatter.PushIndex(0);
 			break;
-		case 57:builder.RegisterTypeArgument(values[valueBase]);
+		case 35:builder.RegisterTypeArgument(values[valueBase]);
 			break;
-		case 58:builder.RegisterTypePair(values[valueBase - 2],values[valueBase]);
+		case 36:builder.RegisterTypePair(values[valueBase - 2],values[valueBase]);
 			break;
-		case 60:builder.BeginUnit(values[valueBase - 1]);
+		case 20:builder.BeginUnit(values[valueBase - 1]);
 			break;
-		case 61:builder.BeginUnit(values[valueBase - 2]);
+		case 21:builder.BeginUnit(values[valueBase - 2]);
 			break;
-		case 112:builder.CloseFrame();preprocessor.ExpectingDirective = false;
+		case 311:builder.CloseFrame();preprocessor.ExpectingDirective = false;
 			break;
 		// Rules 177 and 178 push a skip state of false and 179 pushes true; a rule elsewhere is
 		// expected to pop it, so the pushes stay paired with later pops.
-		case 177:builder.parseMode = -1;builder.ResetDeclarationState();preprocessor.PushSkipState(false);
+		case 105:builder.parseMode = -1;builder.ResetDeclarationState();preprocessor.PushSkipState(false);
 			break;
-		case 178:builder.parseMode = -1;builder.ResetDeclarationState();preprocessor.PushSkipState(false);
+		case 106:builder.parseMode = -1;builder.ResetDeclarationState();preprocessor.PushSkipState(false);
 			break;
-		case 179:builder.BeginTypeDeclaration(values[valueBase - 1]);preprocessor.PushSkipState(true);
+		case 107:builder.BeginTypeDeclaration(values[valueBase - 1]);preprocessor.PushSkipState(true);
 			break;
-		case 214:builder.parseMode = 1;builder.pendingKind = 5;builder.BeginRecord();
+		case 142:builder.parseMode = 1;builder.pendingKind = 5;builder.BeginRecord();
 			break;
-		case 215:builder.PushCurrentSymbol();
+		case 141:builder.PushCurrentSymbol();
 			break;
-		case 234:preprocessor.ExpectingDirective = false;
+		case 331:preprocessor.ExpectingDirective = false;
 			break;
-		case 235:preprocessor.ExpectingDirective = false;
+		case 333:preprocessor.ExpectingDirective = false;
 			break;
 		// Sets token to -1 when the preprocessor reports it has inserted a ';', so the parser
 		// rereads from the adjusted input stream.
-		case 236:if (preprocessor.InsertToken(';'))
+		case 332:if (preprocessor.InsertToken(';'))
 			{
 			token = - 1;
 			}
 			break;
-		case 237:if (preprocessor.TryReadDirective())
+		case 324:if (preprocessor.TryReadDirective())
 			{
 			token = - 1;
 			}
 			break;
-		case 250:builder.LoadSymbolDeclaration(values[valueBase],3);
+		case 247:builder.LoadSymbolDeclaration(values[valueBase],3);
 			break;
-		case 253:builder.LoadSymbolDeclaration(values[valueBase],4);
+		case 248:builder.LoadSymbolDeclaration(values[valueBase],4);
 			break;
-		case 263:builder.parseMode = 1;builder.pendingKind = 1;builder.BeginClassBody();
+		case 157:builder.parseMode = 1;builder.pendingKind = 1;builder.BeginClassBody();
 			break;
-		case 264:builder.parseMode = 1;builder.pendingKind = 1;builder.BeginClassBody();
+		case 159:builder.parseMode = 1;builder.pendingKind = 1;builder.BeginClassBody();
 			break;
-		case 265:builder.parseMode = 1;builder.pendingKind = 2;builder.BeginClassBody();
+		case 168:builder.parseMode = 1;builder.pendingKind = 2;builder.BeginClassBody();
 			break;
-		case 266:builder.parseMode = 1;builder.pendingKind = 2;builder.BeginClassBody();
+		case 169:builder.parseMode = 1;builder.pendingKind = 2;builder.BeginClassBody();
 			break;
-		case 270:builder.parseMode = 1;builder.pendingKind = 1;builder.BeginClassBody();
+		case 165:builder.parseMode = 1;builder.pendingKind = 1;builder.BeginClassBody();
 			break;
-		case 271:builder.parseMode = 1;builder.pendingKind = 5;builder.BeginRecord();
+		case 143:builder.parseMode = 1;builder.pendingKind = 5;builder.BeginRecord();
 			break;
-		case 278:builder.ApplyRecordVisibility(NameToken);
+		case 161:builder.ApplyRecordVisibility(NameToken);
 			break;
-		case 279:builder.ApplyRecordVisibility(LiteralToken);
+		case 162:builder.ApplyRecordVisibility(LiteralToken);
 			break;
-		case 280:builder.Visibility = (8);
+		case 193:builder.Visibility = (8);
 			break;
-		case 281:builder.Visibility = (1);
+		case 194:builder.Visibility = (1);
 			break;
-		case 282:builder.Visibility = (4);
+		case 195:builder.Visibility = (4);
 			break;
-		case 283:builder.Visibility = (4);
+		case 196:builder.Visibility = (4);
 			break;
-		case 284:builder.Visibility = (2);
+		case 197:builder.Visibility = (2);
 			break;
-		case 285:builder.Visibility = (2);
+		case 198:builder.Visibility = (2);
 			break;
-		case 286:builder.Visibility = (16);
+		case 199:builder.Visibility = (16);
 			break;
-		case 298:preprocessor.ExpectingSpecifier = false;
+		case 208:preprocessor.ExpectingSpecifier = false;
 			break;
-		case 300:if (preprocessor.EnsureToken(';'))
+		case 207:if (preprocessor.EnsureToken(';'))
 			{
 			token = - 1;
 			}
 			break;
-		case 301:if (preprocessor.EnsureToken(';'))
+		case 200:if (preprocessor.EnsureToken(';'))
 			{
 			token = - 1;
 			}
 			break;
-		case 305:builder.CloseFrame();preprocessor.ExpectingDirective = false;
+		case 184:builder.CloseFrame();preprocessor.ExpectingDirective = false;
 			break;
-		case 313:if (preprocessor.TryReadDirective())
+		case 204:if (preprocessor.TryReadDirective())
 			{
 			token = - 1;
 			}
+			break;
+		case 310:if (preprocessor.TryReadDirective())
+			{
+			token = - 1;
+			}
+			break;
+		case 206:if (preprocessor.TryReadSpecifier())
+			{
+			token = - 1;
+			}
+			break;
+		case 172:builder.parseMode = 2;builder.pendingKind = 3;builder.BeginClassBody();
+			break;
+		case 173:builder.parseMode = 2;builder.pendingKind = 3;builder.BeginClassBody();
+			break;
+		case 178:builder.CloseFrame();preprocessor.ExpectingDirective = false;
+			break;
+		case 155:preprocessor.ExpectingDirective = false;
+			break;
+		case 202:builder.BindMethodImplementation(values[valueBase - 2],values[valueBase]);
+			break;
+		case 203:builder.BindMethodImplementation(values[valueBase - 2],values[valueBase]);
+			break;
+		case 312:builder.CompleteFrameAndContinue();
+			break;
+		case 314:builder.CompleteFrameAndContinue();
+			break;
+		case 313:builder.CompleteFrameAndContinue();
+			break;
+		case 315:builder.CompleteFrameAndContinue();
+			break;
+		case 320:preprocessor.ExpectingDirective = false;
+			break;
+		case 321:preprocessor.ExpectingDirective = false;
+			break;
+		// When the frame is aborted, the lookahead is dropped so the next token is read again
+		// after the builder has acted.
+		case 317:if (builder.ShouldAbortFrame(preprocessor))
+			{
+			token = - 1;
+			}
+			break;
+		case 319:if (builder.ShouldAbortFrame(preprocessor))
+			{
+			token = - 1;
+			}
+			break;
+		case 316:if (preprocessor.TryReadDirective())
+			{
+			token = - 1;
+			}
+			break;
+		case 246:builder.LoadSymbolDeclaration(values[valueBase],2);
+			break;
+		case 245:builder.LoadSymbolDeclaration(values[valueBase],1);
+			break;
+		case 249:builder.LoadSymbolDeclaration(values[valueBase],5);
 			break;
 		case 318:if (preprocessor.TryReadDirective())
 			{
 			token = - 1;
 			}
 			break;
-		case 326:if (preprocessor.TryReadSpecifier())
-			{
-			token = - 1;
-			}
+		case 273:builder.MarkFrameBreak();
 			break;
-		case 379:builder.parseMode = 2;builder.pendingKind = 3;builder.BeginClassBody();
+		case 274:builder.MarkFrameReturned();
 			break;
-		case 386:builder.parseMode = 2;builder.pendingKind = 3;builder.BeginClassBody();
+		case 275:builder.MarkFrameContinue();
 			break;
-		case 389:builder.CloseFrame();preprocessor.ExpectingDirective = false;
+		case 276:builder.MarkFrameRaised();
 			break;
-		case 392:preprocessor.ExpectingDirective = false;
+		case 277:builder.MarkFrameExited();
 			break;
-		case 393:builder.BindMethodImplementation(values[valueBase - 2],values[valueBase]);
+		case 380:preprocessor.IsInterfaceSection = false;
 			break;
-		case 394:builder.BindMethodImplementation(values[valueBase - 2],values[valueBase]);
+		case 379:preprocessor.IsInterfaceSection = true;
 			break;
-		case 413:builder.CompleteFrameAndContinue();
+		case 337:charReader.Diagnostics();
 			break;
-		case 414:builder.CompleteFrameAndContinue();
+		case 230:context.Formatter.PushCount(0);
 			break;
-		case 420:builder.CompleteFrameAndContinue();
+		case 231:context.Formatter.PushCount(context.Formatter.PopCount());
 			break;
-		case 421:builder.CompleteFrameAndContinue();
-			break;
-		case 422:preprocessor.ExpectingDirective = false;
-			break;
-		case 423:preprocessor.ExpectingDirective = false;
-			break;
-		// When the frame is aborted, the lookahead is dropped so the next token is read again
-		// after the builder has acted.
-		case 424:if (builder.ShouldAbortFrame(preprocessor))
-			{
-			token = - 1;
-			}
-			break;
-		case 425:if (builder.ShouldAbortFrame(preprocessor))
-			{
-			token = - 1;
-			}
-			break;
-		case 430:if (preprocessor.TryReadDirective())
-			{
-			token = - 1;
-			}
-			break;
-		case 435:builder.LoadSymbolDeclaration(values[valueBase],2);
-			break;
-		case 438:builder.LoadSymbolDeclaration(values[valueBase],1);
-			break;
-		case 439:builder.LoadSymbolDeclaration(values[valueBase],5);
-			break;
-		case 440:if (preprocessor.TryReadDirective())
-			{
-			token = - 1;
-			}
-			break;
-		case 461:builder.MarkFrameBreak();
-			break;
-		case 465:builder.MarkFrameReturned();
-			break;
-		case 466:builder.MarkFrameContinue();
-			break;
-		case 490:builder.MarkFrameRaised();
-			break;
-		case 494:builder.MarkFrameExited();
-			break;
-		case 553:preprocessor.IsInterfaceSection = false;
-			break;
-		case 606:preprocessor.IsInterfaceSection = true;
-			break;
-		case 680:charReader.Diagnostics();
-			break;
-		case 708:context.Formatter.PushCount(0);
-			break;
-		case 709:context.Formatter.PushCount(context.Formatter.PopCount());
-			break;
-		case 711:builder.SetTypeAncestor(values[valueBase]);
+		case 233:builder.SetTypeAncestor(values[valueBase]);
 			break;
 		// Synthesised result values; "class" and "struct" become the name handed up to the
 		// enclosing rule.
-		case 712:lookahead = new TypeDetails();lookahead.Name = "class";
+		case 236:lookahead = new TypeDetails();lookahead.Name = "class";
 			break;
-		case 713:lookahead = new TypeDetails();lookahead.Name = "struct";
+		case 237:lookahead = new TypeDetails();lookahead.Name = "struct";
 			break;
-		case 714:lookahead = values[valueBase];
+		case 238:lookahead = values[valueBase];
 			break;
-		case 715:context.Formatter.PushIndex(0);
+		case 240:context.Formatter.PushIndex(0);
 			break;
-		case 716:context.Formatter.PushIndex(context.Formatter.PopIndex());
+		case 241:context.Formatter.PushIndex(context.Formatter.PopIndex());
 			break;
-		case 717:builder.RegisterTypeArgument(values[valueBase]);
+		case 242:builder.RegisterTypeArgument(values[valueBase]);
 			break;
-		case 718:lookahead = values[valueBase];
+		case 227:lookahead = values[valueBase];
 			break;
 		// Marks the passed-on value itself rather than a copy, so the flag stays visible to anyone
 		// who holds values[valueBase - 1].
-		case 719:lookahead = values[valueBase - 1];lookahead.IsPrivate = true;
+		case 228:lookahead = values[valueBase - 1];lookahead.IsPrivate = true;
 			break;
-		case 720:lookahead = values[valueBase];
+		case 243:lookahead = values[valueBase];
 			break;
-		case 721:lookahead = builder.ComposeGenericTypeName(values[valueBase - 2],values[valueBase]);
+		case 244:lookahead = builder.ComposeGenericTypeName(values[valueBase - 2],values[valueBase]);
 			break;
 		}
 		}
