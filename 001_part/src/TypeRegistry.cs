@@ -909,7 +909,9 @@ public class TypeRegistry
 
             // The last resort treats the full name as a COM ProgID. A COM match never expects
             // members from definition files.
-            Type comType = Type.GetTypeFromProgID(reflected.typeFullName);
+            Type comType = null;
+            // Mono has no COM: it throws here where Windows returns null for an unknown name.
+            try { comType = Type.GetTypeFromProgID(reflected.typeFullName); } catch (NotImplementedException) { }
             if (comType != null)
             {
                 if (reflected.IncludesMembers)
