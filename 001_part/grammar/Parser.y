@@ -77,7 +77,15 @@ unit_file
 
 unit_head
 	: UNIT IDENT ';'		{ /*@60 builder.BeginUnit($2)*/ }
-	| UNIT IDENT hint_list ';'	{ /*@61 builder.BeginUnit($2)*/ }
+	| UNIT IDENT unit_hints ';'	{ /*@61 builder.BeginUnit($2)*/ }
+	;
+
+/* "platform" etc. after the unit name are plain names here */
+unit_hints
+	: hint
+	| IDENT
+	| unit_hints hint
+	| unit_hints IDENT
 	;
 
 unit_end

@@ -424,234 +424,234 @@ while (true)
 			break;
 		case 11:builder.BeginLibrary(values[valueBase - 1]);
 			break;
-		case 62:preprocessor.ExpectingDirective = false;
+		case 66:preprocessor.ExpectingDirective = false;
 			break;
-		case 61:preprocessor.ExpectingDirective = true;
+		case 65:preprocessor.ExpectingDirective = true;
 			break;
 		case 7:builder.BeginProgram(values[valueBase - 2],true);
 			break;
 		case 8:builder.BeginProgram(values[valueBase - 1],false);
 			break;
-		case 37:context.Formatter.PushIndex(0);
+		case 41:context.Formatter.PushIndex(0);
 			break;
 		// Popping and pushing the same index keeps the formatter's index stack balanced at this
 		// point in the grammar without changing its value.
+		case 42:context.Formatter.PushIndex(context.Formatter.PopIndex());
+			break;
+		case 43:builder.RegisterTypeArgument(values[valueBase]);
+			break;
+		case 33:builder.ProcessUsesClauses();
+			break;
+		case 35:context.Formatter.PushIndex(context.Formatter.PopIndex());
+			break;
+		case 34:context.Formatter.PushIndex(0);
+			break;
+		case 36:builder.RegisterTypeArgument(values[valueBase]);
+			break;
+		case 31:builder.ProcessUsesClauses();
+			break;
 		case 38:context.Formatter.PushIndex(context.Formatter.PopIndex());
+			break;
+		case 37:context.Formatter.PushIndex(0);
 			break;
 		case 39:builder.RegisterTypeArgument(values[valueBase]);
 			break;
-		case 29:builder.ProcessUsesClauses();
-			break;
-		case 31:context.Formatter.PushIndex(context.Formatter.PopIndex());
-			break;
-		case 30:context.Formatter.PushIndex(0);
-			break;
-		case 32:builder.RegisterTypeArgument(values[valueBase]);
-			break;
-		case 27:builder.ProcessUsesClauses();
-			break;
-		case 34:context.Formatter.PushIndex(context.Formatter.PopIndex());
-			break;
-		case 33:context.Formatter.PushIndex(0);
-			break;
-		case 35:builder.RegisterTypeArgument(values[valueBase]);
-			break;
-		case 36:builder.RegisterTypePair(values[valueBase - 2],values[valueBase]);
+		case 40:builder.RegisterTypePair(values[valueBase - 2],values[valueBase]);
 			break;
 		case 20:builder.BeginUnit(values[valueBase - 1]);
 			break;
 		case 21:builder.BeginUnit(values[valueBase - 2]);
 			break;
-		case 311:builder.CloseFrame();preprocessor.ExpectingDirective = false;
+		case 315:builder.CloseFrame();preprocessor.ExpectingDirective = false;
 			break;
 		// Rules 177 and 178 push a skip state of false and 179 pushes true; a rule elsewhere is
 		// expected to pop it, so the pushes stay paired with later pops.
-		case 105:builder.parseMode = -1;builder.ResetDeclarationState();preprocessor.PushSkipState(false);
+		case 109:builder.parseMode = -1;builder.ResetDeclarationState();preprocessor.PushSkipState(false);
 			break;
-		case 106:builder.parseMode = -1;builder.ResetDeclarationState();preprocessor.PushSkipState(false);
+		case 110:builder.parseMode = -1;builder.ResetDeclarationState();preprocessor.PushSkipState(false);
 			break;
-		case 107:builder.BeginTypeDeclaration(values[valueBase - 1]);preprocessor.PushSkipState(true);
+		case 111:builder.BeginTypeDeclaration(values[valueBase - 1]);preprocessor.PushSkipState(true);
 			break;
-		case 142:builder.parseMode = 1;builder.pendingKind = 5;builder.BeginRecord();
+		case 146:builder.parseMode = 1;builder.pendingKind = 5;builder.BeginRecord();
 			break;
-		case 141:builder.PushCurrentSymbol();
+		case 145:builder.PushCurrentSymbol();
 			break;
-		case 331:preprocessor.ExpectingDirective = false;
+		case 335:preprocessor.ExpectingDirective = false;
 			break;
-		case 333:preprocessor.ExpectingDirective = false;
+		case 337:preprocessor.ExpectingDirective = false;
 			break;
 		// Sets token to -1 when the preprocessor reports it has inserted a ';', so the parser
 		// rereads from the adjusted input stream.
-		case 332:if (preprocessor.InsertToken(';'))
+		case 336:if (preprocessor.InsertToken(';'))
 			{
 			token = - 1;
 			}
 			break;
-		case 324:if (preprocessor.TryReadDirective())
+		case 328:if (preprocessor.TryReadDirective())
 			{
 			token = - 1;
 			}
 			break;
-		case 247:builder.LoadSymbolDeclaration(values[valueBase],3);
+		case 251:builder.LoadSymbolDeclaration(values[valueBase],3);
 			break;
-		case 248:builder.LoadSymbolDeclaration(values[valueBase],4);
+		case 252:builder.LoadSymbolDeclaration(values[valueBase],4);
 			break;
-		case 157:builder.parseMode = 1;builder.pendingKind = 1;builder.BeginClassBody();
+		case 161:builder.parseMode = 1;builder.pendingKind = 1;builder.BeginClassBody();
 			break;
-		case 159:builder.parseMode = 1;builder.pendingKind = 1;builder.BeginClassBody();
+		case 163:builder.parseMode = 1;builder.pendingKind = 1;builder.BeginClassBody();
 			break;
-		case 168:builder.parseMode = 1;builder.pendingKind = 2;builder.BeginClassBody();
+		case 172:builder.parseMode = 1;builder.pendingKind = 2;builder.BeginClassBody();
 			break;
-		case 169:builder.parseMode = 1;builder.pendingKind = 2;builder.BeginClassBody();
+		case 173:builder.parseMode = 1;builder.pendingKind = 2;builder.BeginClassBody();
 			break;
-		case 165:builder.parseMode = 1;builder.pendingKind = 1;builder.BeginClassBody();
+		case 169:builder.parseMode = 1;builder.pendingKind = 1;builder.BeginClassBody();
 			break;
-		case 143:builder.parseMode = 1;builder.pendingKind = 5;builder.BeginRecord();
+		case 147:builder.parseMode = 1;builder.pendingKind = 5;builder.BeginRecord();
 			break;
-		case 161:builder.ApplyRecordVisibility(NameToken);
+		case 165:builder.ApplyRecordVisibility(NameToken);
 			break;
-		case 162:builder.ApplyRecordVisibility(LiteralToken);
+		case 166:builder.ApplyRecordVisibility(LiteralToken);
 			break;
-		case 193:builder.Visibility = (8);
+		case 197:builder.Visibility = (8);
 			break;
-		case 194:builder.Visibility = (1);
+		case 198:builder.Visibility = (1);
 			break;
-		case 195:builder.Visibility = (4);
+		case 199:builder.Visibility = (4);
 			break;
-		case 196:builder.Visibility = (4);
+		case 200:builder.Visibility = (4);
 			break;
-		case 197:builder.Visibility = (2);
+		case 201:builder.Visibility = (2);
 			break;
-		case 198:builder.Visibility = (2);
+		case 202:builder.Visibility = (2);
 			break;
-		case 199:builder.Visibility = (16);
+		case 203:builder.Visibility = (16);
 			break;
-		case 208:preprocessor.ExpectingSpecifier = false;
+		case 212:preprocessor.ExpectingSpecifier = false;
 			break;
-		case 207:if (preprocessor.EnsureToken(';'))
+		case 211:if (preprocessor.EnsureToken(';'))
 			{
 			token = - 1;
 			}
 			break;
-		case 200:if (preprocessor.EnsureToken(';'))
+		case 204:if (preprocessor.EnsureToken(';'))
 			{
 			token = - 1;
 			}
 			break;
-		case 184:builder.CloseFrame();preprocessor.ExpectingDirective = false;
+		case 188:builder.CloseFrame();preprocessor.ExpectingDirective = false;
 			break;
-		case 204:if (preprocessor.TryReadDirective())
+		case 208:if (preprocessor.TryReadDirective())
 			{
 			token = - 1;
 			}
 			break;
-		case 310:if (preprocessor.TryReadDirective())
+		case 314:if (preprocessor.TryReadDirective())
 			{
 			token = - 1;
 			}
 			break;
-		case 206:if (preprocessor.TryReadSpecifier())
+		case 210:if (preprocessor.TryReadSpecifier())
 			{
 			token = - 1;
 			}
 			break;
-		case 172:builder.parseMode = 2;builder.pendingKind = 3;builder.BeginClassBody();
+		case 176:builder.parseMode = 2;builder.pendingKind = 3;builder.BeginClassBody();
 			break;
-		case 173:builder.parseMode = 2;builder.pendingKind = 3;builder.BeginClassBody();
+		case 177:builder.parseMode = 2;builder.pendingKind = 3;builder.BeginClassBody();
 			break;
-		case 178:builder.CloseFrame();preprocessor.ExpectingDirective = false;
+		case 182:builder.CloseFrame();preprocessor.ExpectingDirective = false;
 			break;
-		case 155:preprocessor.ExpectingDirective = false;
+		case 159:preprocessor.ExpectingDirective = false;
 			break;
-		case 202:builder.BindMethodImplementation(values[valueBase - 2],values[valueBase]);
+		case 206:builder.BindMethodImplementation(values[valueBase - 2],values[valueBase]);
 			break;
-		case 203:builder.BindMethodImplementation(values[valueBase - 2],values[valueBase]);
+		case 207:builder.BindMethodImplementation(values[valueBase - 2],values[valueBase]);
 			break;
-		case 312:builder.CompleteFrameAndContinue();
+		case 316:builder.CompleteFrameAndContinue();
 			break;
-		case 314:builder.CompleteFrameAndContinue();
+		case 318:builder.CompleteFrameAndContinue();
 			break;
-		case 313:builder.CompleteFrameAndContinue();
+		case 317:builder.CompleteFrameAndContinue();
 			break;
-		case 315:builder.CompleteFrameAndContinue();
+		case 319:builder.CompleteFrameAndContinue();
 			break;
-		case 320:preprocessor.ExpectingDirective = false;
+		case 324:preprocessor.ExpectingDirective = false;
 			break;
-		case 321:preprocessor.ExpectingDirective = false;
+		case 325:preprocessor.ExpectingDirective = false;
 			break;
 		// When the frame is aborted, the lookahead is dropped so the next token is read again
 		// after the builder has acted.
-		case 317:if (builder.ShouldAbortFrame(preprocessor))
+		case 321:if (builder.ShouldAbortFrame(preprocessor))
 			{
 			token = - 1;
 			}
 			break;
-		case 319:if (builder.ShouldAbortFrame(preprocessor))
+		case 323:if (builder.ShouldAbortFrame(preprocessor))
 			{
 			token = - 1;
 			}
 			break;
-		case 316:if (preprocessor.TryReadDirective())
+		case 320:if (preprocessor.TryReadDirective())
 			{
 			token = - 1;
 			}
 			break;
-		case 246:builder.LoadSymbolDeclaration(values[valueBase],2);
+		case 250:builder.LoadSymbolDeclaration(values[valueBase],2);
 			break;
-		case 245:builder.LoadSymbolDeclaration(values[valueBase],1);
+		case 249:builder.LoadSymbolDeclaration(values[valueBase],1);
 			break;
-		case 249:builder.LoadSymbolDeclaration(values[valueBase],5);
+		case 253:builder.LoadSymbolDeclaration(values[valueBase],5);
 			break;
-		case 318:if (preprocessor.TryReadDirective())
+		case 322:if (preprocessor.TryReadDirective())
 			{
 			token = - 1;
 			}
 			break;
-		case 273:builder.MarkFrameBreak();
+		case 277:builder.MarkFrameBreak();
 			break;
-		case 274:builder.MarkFrameReturned();
+		case 278:builder.MarkFrameReturned();
 			break;
-		case 275:builder.MarkFrameContinue();
+		case 279:builder.MarkFrameContinue();
 			break;
-		case 276:builder.MarkFrameRaised();
+		case 280:builder.MarkFrameRaised();
 			break;
-		case 277:builder.MarkFrameExited();
+		case 281:builder.MarkFrameExited();
 			break;
-		case 380:preprocessor.IsInterfaceSection = false;
+		case 384:preprocessor.IsInterfaceSection = false;
 			break;
-		case 379:preprocessor.IsInterfaceSection = true;
+		case 383:preprocessor.IsInterfaceSection = true;
 			break;
-		case 337:charReader.Diagnostics();
+		case 341:charReader.Diagnostics();
 			break;
-		case 230:context.Formatter.PushCount(0);
+		case 234:context.Formatter.PushCount(0);
 			break;
-		case 231:context.Formatter.PushCount(context.Formatter.PopCount());
+		case 235:context.Formatter.PushCount(context.Formatter.PopCount());
 			break;
-		case 233:builder.SetTypeAncestor(values[valueBase]);
+		case 237:builder.SetTypeAncestor(values[valueBase]);
 			break;
 		// Synthesised result values; "class" and "struct" become the name handed up to the
 		// enclosing rule.
-		case 236:lookahead = new TypeDetails();lookahead.Name = "class";
+		case 240:lookahead = new TypeDetails();lookahead.Name = "class";
 			break;
-		case 237:lookahead = new TypeDetails();lookahead.Name = "struct";
+		case 241:lookahead = new TypeDetails();lookahead.Name = "struct";
 			break;
-		case 238:lookahead = values[valueBase];
+		case 242:lookahead = values[valueBase];
 			break;
-		case 240:context.Formatter.PushIndex(0);
+		case 244:context.Formatter.PushIndex(0);
 			break;
-		case 241:context.Formatter.PushIndex(context.Formatter.PopIndex());
+		case 245:context.Formatter.PushIndex(context.Formatter.PopIndex());
 			break;
-		case 242:builder.RegisterTypeArgument(values[valueBase]);
+		case 246:builder.RegisterTypeArgument(values[valueBase]);
 			break;
-		case 227:lookahead = values[valueBase];
+		case 231:lookahead = values[valueBase];
 			break;
 		// Marks the passed-on value itself rather than a copy, so the flag stays visible to anyone
 		// who holds values[valueBase - 1].
-		case 228:lookahead = values[valueBase - 1];lookahead.IsPrivate = true;
+		case 232:lookahead = values[valueBase - 1];lookahead.IsPrivate = true;
 			break;
-		case 243:lookahead = values[valueBase];
+		case 247:lookahead = values[valueBase];
 			break;
-		case 244:lookahead = builder.ComposeGenericTypeName(values[valueBase - 2],values[valueBase]);
+		case 248:lookahead = builder.ComposeGenericTypeName(values[valueBase - 2],values[valueBase]);
 			break;
 		}
 		}
