@@ -20,7 +20,7 @@
 /* ---- files: program, library, package, unit ---- */
 
 goal
-	: module		{ /*@1 builder.EndUnitScope()*/ }
+	: module		{ /* builder.EndUnitScope()*/ }
 	;
 
 module
@@ -35,8 +35,8 @@ program_file
 	;
 
 program_head
-	: PROGRAM IDENT prog_params ';'	{ /*@36 builder.BeginProgram($2, true)*/ }
-	| PROGRAM IDENT ';'		{ /*@37 builder.BeginProgram($2, false)*/ }
+	: PROGRAM IDENT prog_params ';'	{ /* builder.BeginProgram($2, true)*/ }
+	| PROGRAM IDENT ';'		{ /* builder.BeginProgram($2, false)*/ }
 	;
 
 prog_params
@@ -48,27 +48,27 @@ library_file
 	;
 
 library_head
-	: LIBRARY IDENT ';'		{ /*@15 builder.BeginLibrary($2)*/ }
+	: LIBRARY IDENT ';'		{ /* builder.BeginLibrary($2)*/ }
 	;
 
 /* package: requires and contains lists; conditionals are off while they are read */
 package_file
-	: package_head { /*@8 preprocessor.ConditionalsEnabled = false*/ } requires_opt contains_opt END DOT
-				{ /*@6 preprocessor.ConditionalsEnabled = true*/ }
+	: package_head { /* preprocessor.ConditionalsEnabled = false*/ } requires_opt contains_opt END DOT
+				{ /* preprocessor.ConditionalsEnabled = true*/ }
 	;
 
 package_head
-	: PACKAGE IDENT ';'		{ /*@7 builder.BeginPackage($2)*/ }
+	: PACKAGE IDENT ';'		{ /* builder.BeginPackage($2)*/ }
 	;
 
 requires_opt
 	: /* empty */
-	| REQUIRES name_list ';'	{ /*@11 builder.ProcessUsesClauses()*/ }
+	| REQUIRES name_list ';'	{ /* builder.ProcessUsesClauses()*/ }
 	;
 
 contains_opt
 	: /* empty */
-	| CONTAINS path_list ';'	{ /*@13 builder.ProcessUsesClauses()*/ }
+	| CONTAINS path_list ';'	{ /* builder.ProcessUsesClauses()*/ }
 	;
 
 unit_file
@@ -76,8 +76,8 @@ unit_file
 	;
 
 unit_head
-	: UNIT IDENT ';'		{ /*@60 builder.BeginUnit($2)*/ }
-	| UNIT IDENT unit_hints ';'	{ /*@61 builder.BeginUnit($2)*/ }
+	: UNIT IDENT ';'		{ /* builder.BeginUnit($2)*/ }
+	| UNIT IDENT unit_hints ';'	{ /* builder.BeginUnit($2)*/ }
 	;
 
 /* "platform" etc. after the unit name are plain names here */
@@ -99,43 +99,43 @@ unit_end
 
 program_uses
 	: /* empty */
-	| USES path_list ';'		{ /*@54 builder.ProcessUsesClauses()*/ }
+	| USES path_list ';'		{ /* builder.ProcessUsesClauses()*/ }
 	;
 
 unit_uses
 	: /* empty */
-	| USES name_list ';'		{ /*@49 builder.ProcessUsesClauses()*/ }
+	| USES name_list ';'		{ /* builder.ProcessUsesClauses()*/ }
 	;
 
 /* unit names */
 name_list
-	: name_item			{ /*@51 PushIndex(0)*/ }
-	| name_list ',' name_item	{ /*@50 PushIndex(PopIndex())*/ }
+	: name_item			{ /* PushIndex(0)*/ }
+	| name_list ',' name_item	{ /* PushIndex(PopIndex())*/ }
 	;
 
 name_item
-	: IDENT				{ /*@52 builder.RegisterTypeArgument($1)*/ }
+	: IDENT				{ /* builder.RegisterTypeArgument($1)*/ }
 	;
 
 /* unit names with optional "in 'path'" */
 path_list
-	: path_item			{ /*@56 PushIndex(0)*/ }
-	| path_list ',' path_item	{ /*@55 PushIndex(PopIndex())*/ }
+	: path_item			{ /* PushIndex(0)*/ }
+	| path_list ',' path_item	{ /* PushIndex(PopIndex())*/ }
 	;
 
 path_item
-	: IDENT				{ /*@57 builder.RegisterTypeArgument($1)*/ }
-	| IDENT IN STRINGCONST		{ /*@58 builder.RegisterTypePair($1, $3)*/ }
+	: IDENT				{ /* builder.RegisterTypeArgument($1)*/ }
+	| IDENT IN STRINGCONST		{ /* builder.RegisterTypePair($1, $3)*/ }
 	;
 
 /* a counted list of names (program parameters) */
 ident_list
-	: ident_item			{ /*@40 PushIndex(0)*/ }
-	| ident_list ',' ident_item	{ /*@41 PushIndex(PopIndex())*/ }
+	: ident_item			{ /* PushIndex(0)*/ }
+	| ident_list ',' ident_item	{ /* PushIndex(PopIndex())*/ }
 	;
 
 ident_item
-	: IDENT				{ /*@42 builder.RegisterTypeArgument($1)*/ }
+	: IDENT				{ /* builder.RegisterTypeArgument($1)*/ }
 	;
 
 /* plain name lists, not counted */
@@ -188,8 +188,8 @@ label
 
 /* library exports: the words name, index and resident are directives here */
 exports_section
-	: EXPORTS { /*@21 preprocessor.ExpectingDirective = true*/ } export_list ';'
-				{ /*@20 preprocessor.ExpectingDirective = false*/ }
+	: EXPORTS { /* preprocessor.ExpectingDirective = true*/ } export_list ';'
+				{ /* preprocessor.ExpectingDirective = false*/ }
 	;
 
 export_list
@@ -294,13 +294,13 @@ type_decls
 
 type_decl
 	: type_decl_head type_spec hints ';'
-		{ /*@177 builder.parseMode = -1; builder.ResetDeclarationState(); preprocessor.PushSkipState(false)*/ }
+		{ /* builder.parseMode = -1; builder.ResetDeclarationState(); preprocessor.PushSkipState(false)*/ }
 	| type_decl_head TYPE type_spec ';'
-		{ /*@178 builder.parseMode = -1; builder.ResetDeclarationState(); preprocessor.PushSkipState(false)*/ }
+		{ /* builder.parseMode = -1; builder.ResetDeclarationState(); preprocessor.PushSkipState(false)*/ }
 	;
 
 type_decl_head
-	: gen_name '='			{ /*@179 builder.BeginTypeDeclaration($1); preprocessor.PushSkipState(true)*/ }
+	: gen_name '='			{ /* builder.BeginTypeDeclaration($1); preprocessor.PushSkipState(true)*/ }
 	;
 
 /* a type reference */
@@ -363,12 +363,12 @@ index_list
 
 /* records: fields, methods and a variant part; 215 leaves an anonymous record's scope */
 record_type
-	: record_key members variant_opt END	{ /*@215 builder.PushCurrentSymbol()*/ }
+	: record_key members variant_opt END	{ /* builder.PushCurrentSymbol()*/ }
 	;
 
 record_key
-	: RECORD			{ /*@214 builder.parseMode = 1; builder.pendingKind = 5; builder.BeginRecord()*/ }
-	| PACKED RECORD			{ /*@271 builder.parseMode = 1; builder.pendingKind = 5; builder.BeginRecord()*/ }
+	: RECORD			{ /* builder.parseMode = 1; builder.pendingKind = 5; builder.BeginRecord()*/ }
+	| PACKED RECORD			{ /* builder.parseMode = 1; builder.pendingKind = 5; builder.BeginRecord()*/ }
 	;
 
 variant_opt
@@ -399,20 +399,20 @@ variant_fields
 
 /* classes: "class", "class abstract/sealed", "class helper for", heritage, members */
 class_type
-	: class_key heritage_opt members END	{ /*@392 preprocessor.ExpectingDirective = false*/ }
+	: class_key heritage_opt members END	{ /* preprocessor.ExpectingDirective = false*/ }
 	| class_key heritage_opt
 	;
 
 class_key
-	: CLASS { /*@263 builder.parseMode = 1; builder.pendingKind = 1; builder.BeginClassBody()*/ } class_mod
+	: CLASS { /* builder.parseMode = 1; builder.pendingKind = 1; builder.BeginClassBody()*/ } class_mod
 	| CLASS HELPER heritage_opt FOR type_ref
-		{ /*@264 builder.parseMode = 1; builder.pendingKind = 1; builder.BeginClassBody()*/ }
+		{ /* builder.parseMode = 1; builder.pendingKind = 1; builder.BeginClassBody()*/ }
 	;
 
 class_mod
 	: /* empty */
-	| ABSTRACT			{ /*@278 builder.ApplyRecordVisibility(NameToken)*/ }
-	| SEALED			{ /*@279 builder.ApplyRecordVisibility(LiteralToken)*/ }
+	| ABSTRACT			{ /* builder.ApplyRecordVisibility(NameToken)*/ }
+	| SEALED			{ /* builder.ApplyRecordVisibility(LiteralToken)*/ }
 	;
 
 heritage_opt
@@ -422,7 +422,7 @@ heritage_opt
 
 helper_type
 	: RECORD HELPER FOR type_ref
-		{ /*@270 builder.parseMode = 1; builder.pendingKind = 1; builder.BeginClassBody()*/ }
+		{ /* builder.parseMode = 1; builder.pendingKind = 1; builder.BeginClassBody()*/ }
 	  members END
 	;
 
@@ -431,8 +431,8 @@ object_type
 	;
 
 object_key
-	: OBJECT			{ /*@265 builder.parseMode = 1; builder.pendingKind = 2; builder.BeginClassBody()*/ }
-	| PACKED OBJECT			{ /*@266 builder.parseMode = 1; builder.pendingKind = 2; builder.BeginClassBody()*/ }
+	: OBJECT			{ /* builder.parseMode = 1; builder.pendingKind = 2; builder.BeginClassBody()*/ }
+	| PACKED OBJECT			{ /* builder.parseMode = 1; builder.pendingKind = 2; builder.BeginClassBody()*/ }
 	;
 
 /* interface and dispinterface types */
@@ -442,8 +442,8 @@ intf_type
 	;
 
 intf_key
-	: INTERFACE			{ /*@379 builder.parseMode = 2; builder.pendingKind = 3; builder.BeginClassBody()*/ }
-	| DISPINTERFACE			{ /*@386 builder.parseMode = 2; builder.pendingKind = 3; builder.BeginClassBody()*/ }
+	: INTERFACE			{ /* builder.parseMode = 2; builder.pendingKind = 3; builder.BeginClassBody()*/ }
+	| DISPINTERFACE			{ /* builder.parseMode = 2; builder.pendingKind = 3; builder.BeginClassBody()*/ }
 	;
 
 guid_opt
@@ -457,7 +457,7 @@ intf_members
 	;
 
 intf_member
-	: member_head			{ /*@389 builder.CloseFrame(); preprocessor.ExpectingDirective = false*/ }
+	: member_head			{ /* builder.CloseFrame(); preprocessor.ExpectingDirective = false*/ }
 	| property_decl
 	;
 
@@ -470,7 +470,7 @@ members
 member
 	: visibility
 	| field_decl
-	| class_opt member_head		{ /*@305 builder.CloseFrame(); preprocessor.ExpectingDirective = false*/ }
+	| class_opt member_head		{ /* builder.CloseFrame(); preprocessor.ExpectingDirective = false*/ }
 	| class_opt property_decl
 	| class_opt method_resolution ';'
 	| VAR
@@ -485,36 +485,36 @@ class_opt
 	;
 
 visibility
-	: PUBLISHED			{ /*@280 builder.Visibility = 8*/ }
-	| PUBLIC			{ /*@281 builder.Visibility = 1*/ }
-	| PROTECTED			{ /*@282 builder.Visibility = 4*/ }
-	| STRICT PROTECTED		{ /*@283 builder.Visibility = 4*/ }
-	| PRIVATE			{ /*@284 builder.Visibility = 2*/ }
-	| STRICT PRIVATE		{ /*@285 builder.Visibility = 2*/ }
-	| AUTOMATED			{ /*@286 builder.Visibility = 16*/ }
+	: PUBLISHED			{ /* builder.Visibility = 8*/ }
+	| PUBLIC			{ /* builder.Visibility = 1*/ }
+	| PROTECTED			{ /* builder.Visibility = 4*/ }
+	| STRICT PROTECTED		{ /* builder.Visibility = 4*/ }
+	| PRIVATE			{ /* builder.Visibility = 2*/ }
+	| STRICT PRIVATE		{ /* builder.Visibility = 2*/ }
+	| AUTOMATED			{ /* builder.Visibility = 16*/ }
 	;
 
 /* a field; a missing ';' before "end" or ")" is put in */
 field_decl
-	: names ':' type_spec hints { /*@301 if (preprocessor.EnsureToken(';')) token = -1*/ } ';'
+	: names ':' type_spec hints { /* if (preprocessor.EnsureToken(';')) token = -1*/ } ';'
 	;
 
 /* procedure IFoo.Bar = Baz */
 method_resolution
-	: PROCEDURE IDENT '=' IDENT	{ /*@393 builder.BindMethodImplementation($2, $4)*/ }
-	| FUNCTION IDENT '=' IDENT	{ /*@394 builder.BindMethodImplementation($2, $4)*/ }
+	: PROCEDURE IDENT '=' IDENT	{ /* builder.BindMethodImplementation($2, $4)*/ }
+	| FUNCTION IDENT '=' IDENT	{ /* builder.BindMethodImplementation($2, $4)*/ }
 	;
 
 /* a method heading with its directives, in a class or an interface type */
 member_head
-	: routine_heading { /*@313 if (preprocessor.TryReadDirective()) token = -1*/ } dir_tail
+	: routine_heading { /* if (preprocessor.TryReadDirective()) token = -1*/ } dir_tail
 	;
 
 /* properties: read, write etc. are specifiers after the type */
 property_decl
-	: PROPERTY IDENT prop_params prop_type { /*@326 if (preprocessor.TryReadSpecifier()) token = -1*/ }
-	  prop_specs { /*@300 if (preprocessor.EnsureToken(';')) token = -1*/ } ';' prop_default
-				{ /*@298 preprocessor.ExpectingSpecifier = false*/ }
+	: PROPERTY IDENT prop_params prop_type { /* if (preprocessor.TryReadSpecifier()) token = -1*/ }
+	  prop_specs { /* if (preprocessor.EnsureToken(';')) token = -1*/ } ';' prop_default
+				{ /* preprocessor.ExpectingSpecifier = false*/ }
 	;
 
 prop_params
@@ -554,8 +554,8 @@ prop_default
 
 /* generic parameters of a declared name: <T; K, V: class> */
 gen_name
-	: IDENT				{ /*@718 lookahead = $1*/ }
-	| IDENT gen_part		{ /*@719 lookahead = $1; lookahead.IsPrivate = true*/ }
+	: IDENT				{ /* lookahead = $1*/ }
+	| IDENT gen_part		{ /* lookahead = $1; lookahead.IsPrivate = true*/ }
 	;
 
 gen_part
@@ -563,13 +563,13 @@ gen_part
 	;
 
 gen_groups
-	: gen_group			{ /*@708 PushCount(0)*/ }
-	| gen_groups ';' gen_group	{ /*@709 PushCount(PopCount())*/ }
+	: gen_group			{ /* PushCount(0)*/ }
+	| gen_groups ';' gen_group	{ /* PushCount(PopCount())*/ }
 	;
 
 gen_group
 	: gen_ids
-	| gen_ids ':' constraints	{ /*@711 builder.SetTypeAncestor($3)*/ }
+	| gen_ids ':' constraints	{ /* builder.SetTypeAncestor($3)*/ }
 	;
 
 constraints
@@ -578,34 +578,34 @@ constraints
 	;
 
 constraint
-	: CLASS				{ /*@712 lookahead.Name = "class"*/ }
-	| RECORD			{ /*@713 lookahead.Name = "struct"*/ }
-	| IDENT				{ /*@714 lookahead = $1*/ }
+	: CLASS				{ /* lookahead.Name = "class"*/ }
+	| RECORD			{ /* lookahead.Name = "struct"*/ }
+	| IDENT				{ /* lookahead = $1*/ }
 	| CONSTRUCTOR
 	;
 
 gen_ids
-	: gen_id			{ /*@715 PushIndex(0)*/ }
-	| gen_ids ',' gen_id		{ /*@716 PushIndex(PopIndex())*/ }
+	: gen_id			{ /* PushIndex(0)*/ }
+	| gen_ids ',' gen_id		{ /* PushIndex(PopIndex())*/ }
 	;
 
 gen_id
-	: IDENT				{ /*@717 builder.RegisterTypeArgument($1)*/ }
+	: IDENT				{ /* builder.RegisterTypeArgument($1)*/ }
 	;
 
 routine_name
-	: gen_name			{ /*@720 lookahead = $1*/ }
-	| routine_name DOT gen_name	{ /*@721 lookahead = builder.ComposeGenericTypeName($1, $3)*/ }
+	: gen_name			{ /* lookahead = $1*/ }
+	| routine_name DOT gen_name	{ /* lookahead = builder.ComposeGenericTypeName($1, $3)*/ }
 	;
 
 /* the kind given to LoadSymbolDeclaration: 1 procedure, 2 function, 3 constructor,
    4 destructor, 5 operator */
 routine_start
-	: PROCEDURE routine_name	{ /*@438 builder.LoadSymbolDeclaration($2, 1)*/ }
-	| FUNCTION routine_name		{ /*@435 builder.LoadSymbolDeclaration($2, 2)*/ }
-	| CONSTRUCTOR routine_name	{ /*@250 builder.LoadSymbolDeclaration($2, 3)*/ }
-	| DESTRUCTOR routine_name	{ /*@253 builder.LoadSymbolDeclaration($2, 4)*/ }
-	| OPERATOR routine_name		{ /*@439 builder.LoadSymbolDeclaration($2, 5)*/ }
+	: PROCEDURE routine_name	{ /* builder.LoadSymbolDeclaration($2, 1)*/ }
+	| FUNCTION routine_name		{ /* builder.LoadSymbolDeclaration($2, 2)*/ }
+	| CONSTRUCTOR routine_name	{ /* builder.LoadSymbolDeclaration($2, 3)*/ }
+	| DESTRUCTOR routine_name	{ /* builder.LoadSymbolDeclaration($2, 4)*/ }
+	| OPERATOR routine_name		{ /* builder.LoadSymbolDeclaration($2, 5)*/ }
 	;
 
 routine_heading
@@ -658,11 +658,11 @@ dir_tail
 
 directive
 	: plain_directive
-	| OVERRIDE			{ /*@461 builder.MarkFrameBreak()*/ }
-	| ABSTRACT			{ /*@465 builder.MarkFrameReturned()*/ }
-	| virtual			{ /*@466 builder.MarkFrameContinue()*/ }
-	| FORWARD			{ /*@490 builder.MarkFrameRaised()*/ }
-	| EXTERNAL external_opts	{ /*@494 builder.MarkFrameExited()*/ }
+	| OVERRIDE			{ /* builder.MarkFrameBreak()*/ }
+	| ABSTRACT			{ /* builder.MarkFrameReturned()*/ }
+	| virtual			{ /* builder.MarkFrameContinue()*/ }
+	| FORWARD			{ /* builder.MarkFrameRaised()*/ }
+	| EXTERNAL external_opts	{ /* builder.MarkFrameExited()*/ }
 	| MESSAGE expr
 	| DISPID expr
 	| INLINE
@@ -709,34 +709,34 @@ external_opts
 
 /* a routine declared in an interface section */
 intf_routine
-	: routine_heading { /*@318 if (preprocessor.TryReadDirective()) token = -1*/ } dir_tail
-				{ /*@112 builder.CloseFrame(); preprocessor.ExpectingDirective = false*/ }
+	: routine_heading { /* if (preprocessor.TryReadDirective()) token = -1*/ } dir_tail
+				{ /* builder.CloseFrame(); preprocessor.ExpectingDirective = false*/ }
 	;
 
 /* a routine with its body; an external or forward one gets (* NOBODY *) in place of it */
 routine_decl
-	: impl_head body_start block ';'		{ /*@413 builder.CompleteFrameAndContinue()*/ }
-	| impl_head body_start NOBODY			{ /*@420 builder.CompleteFrameAndContinue()*/ }
-	| class_impl_head class_body_start block ';'	{ /*@414 builder.CompleteFrameAndContinue()*/ }
-	| class_impl_head class_body_start NOBODY	{ /*@421 builder.CompleteFrameAndContinue()*/ }
+	: impl_head body_start block ';'		{ /* builder.CompleteFrameAndContinue()*/ }
+	| impl_head body_start NOBODY			{ /* builder.CompleteFrameAndContinue()*/ }
+	| class_impl_head class_body_start block ';'	{ /* builder.CompleteFrameAndContinue()*/ }
+	| class_impl_head class_body_start NOBODY	{ /* builder.CompleteFrameAndContinue()*/ }
 	;
 
 impl_head
-	: routine_heading { /*@430 if (preprocessor.TryReadDirective()) token = -1*/ } dir_tail
-				{ /*@424 if (builder.ShouldAbortFrame(preprocessor)) token = -1*/ }
+	: routine_heading { /* if (preprocessor.TryReadDirective()) token = -1*/ } dir_tail
+				{ /* if (builder.ShouldAbortFrame(preprocessor)) token = -1*/ }
 	;
 
 class_impl_head
-	: CLASS routine_heading { /*@440 if (preprocessor.TryReadDirective()) token = -1*/ } dir_tail
-				{ /*@425 if (builder.ShouldAbortFrame(preprocessor)) token = -1*/ }
+	: CLASS routine_heading { /* if (preprocessor.TryReadDirective()) token = -1*/ } dir_tail
+				{ /* if (builder.ShouldAbortFrame(preprocessor)) token = -1*/ }
 	;
 
 body_start
-	: /* empty */			{ /*@422 preprocessor.ExpectingDirective = false*/ }
+	: /* empty */			{ /* preprocessor.ExpectingDirective = false*/ }
 	;
 
 class_body_start
-	: /* empty */			{ /*@423 preprocessor.ExpectingDirective = false*/ }
+	: /* empty */			{ /* preprocessor.ExpectingDirective = false*/ }
 	;
 
 block
@@ -746,7 +746,7 @@ block
 
 /* procedural types: directives after them take the ';' of the declaration, which is put back */
 proc_type
-	: proc_type_head { /*@237 if (preprocessor.TryReadDirective()) token = -1*/ } proc_type_tail
+	: proc_type_head { /* if (preprocessor.TryReadDirective()) token = -1*/ } proc_type_tail
 	;
 
 proc_type_head
@@ -758,12 +758,12 @@ proc_type_head
 	;
 
 proc_type_tail
-	: /* empty */			{ /*@234 preprocessor.ExpectingDirective = false*/ }
-	| proc_type_dirs_end		{ /*@236 if (preprocessor.InsertToken(';')) token = -1*/ }
+	: /* empty */			{ /* preprocessor.ExpectingDirective = false*/ }
+	| proc_type_dirs_end		{ /* if (preprocessor.InsertToken(';')) token = -1*/ }
 	;
 
 proc_type_dirs_end
-	: proc_type_dirs		{ /*@235 preprocessor.ExpectingDirective = false*/ }
+	: proc_type_dirs		{ /* preprocessor.ExpectingDirective = false*/ }
 	;
 
 proc_type_dirs
@@ -778,7 +778,7 @@ compound_stmt
 	;
 
 stmt_list
-	: stmt				{ /*@680 charReader.Diagnostics()*/ }
+	: stmt				{ /* charReader.Diagnostics()*/ }
 	| stmt_list ';' stmt
 	;
 
@@ -851,8 +851,8 @@ handler
 
 /* "at" is a keyword only while a raise statement is read */
 raise_stmt
-	: RAISE { /*@606 preprocessor.IsInterfaceSection = true*/ } raise_tail
-				{ /*@553 preprocessor.IsInterfaceSection = false*/ }
+	: RAISE { /* preprocessor.IsInterfaceSection = true*/ } raise_tail
+				{ /* preprocessor.IsInterfaceSection = false*/ }
 	;
 
 raise_tail

@@ -1,0 +1,67 @@
+using System;
+using System.IO;
+using Xunit;
+
+// Phase 0 (Parser, run by UnitConverter.Load) on a small project: the program, a form unit and a
+// plain unit with an include file and an {$IFDEF} block parse and declare their symbols; a unit
+// with a syntax error gets it reported with its line.
+[Collection("program folder")]
+public class ParserTests
+{
+    static ProjectConverter Load(string dpr, out string dir)
+    {
+        // The converter lower-cases folders, so the samples are read from a lower-case copy.
+        dir = Path.Combine(Path.GetTempPath(), "d2cs-parser-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        foreach (string f in Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Samples", "parser")))
+            File.Copy(f, Path.Combine(dir, Path.GetFileName(f)));
+        TypeRegistry.LoadAssemblies(new ConverterForm());
+        TrialChecker.trialStatus = 100;
+        ProjectConverter project = new ProjectConverter(Path.Combine(dir, dpr), Path.Combine(dir, "out"), new ConversionProgressForm(null));
+        new UnitConverter(project, Path.Combine(dir, dpr)).Load();
+        return project;
+    }
+
+    static SymbolEntry Find(SymbolEntry s, string name)
+    {
+        if (s == null || s.qualifiedName == name) return s;
+        return Find(s.SmallerSibling, name) ?? Find(s.LargerSibling, name);
+    }
+
+    [Fact]
+    public void SampleProjectParsesAndDeclaresItsSymbols()
+    {
+        string dir;
+        ProjectConverter project = Load("project1.dpr", out dir);
+        UnitConverter form = (UnitConverter)project.FindUnit(Path.Combine(dir, "unit1.pas"));
+        UnitConverter utils = (UnitConverter)project.FindUnit(Path.Combine(dir, "utils.pas"));
+        Assert.Equal("Unit1", form.UnitName);
+        Assert.Equal("Utils", utils.UnitName);
+        Assert.Equal(0, form.Messages.Count);
+        Assert.Equal(0, utils.Messages.Count);
+
+        SymbolEntry form1 = Find(form.TypeContext.GlobalScope.FirstChild, "TForm1");
+        Assert.Equal(1, form1.binder.Kind);
+        Assert.NotNull(Find(form1.FirstChild, "Button1Click"));
+        Assert.NotNull(Find(form1.FirstChild, "GetTitle"));
+        Assert.NotNull(Find(form1.FirstChild, "DoIt"));  // abstract: bound in the class at once
+        SymbolEntry decls = utils.TypeContext.GlobalScope.FirstChild;
+        Assert.Equal(5, Find(decls, "TPoint2").binder.Kind);
+        Assert.NotNull(Find(decls, "TCompare"));
+        Assert.NotNull(Find(decls, "AddNumbers"));
+        Assert.NotNull(Find(decls, "Distance"));
+        Directory.Delete(dir, true);
+    }
+
+    [Fact]
+    public void SyntaxErrorIsReportedWithItsLine()
+    {
+        string dir;
+        ProjectConverter project = Load("broken.pas", out dir);
+        UnitConverter broken = (UnitConverter)project.FindUnit(Path.Combine(dir, "broken.pas"));
+        Record error = (Record)broken.Messages.Records[0];
+        Assert.StartsWith("Syntax Error", error.Title);
+        Assert.Equal(11, error.Id);
+        Directory.Delete(dir, true);
+    }
+}
