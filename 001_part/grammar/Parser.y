@@ -598,11 +598,11 @@ routine_name
 	| routine_name DOT gen_name	{ /* lookahead = builder.ComposeGenericTypeName($1, $3)*/ }
 	;
 
-/* the kind given to LoadSymbolDeclaration: 1 procedure, 2 function, 3 constructor,
+/* the kind given to LoadSymbolDeclaration: 1 function, 2 procedure, 3 constructor,
    4 destructor, 5 operator */
 routine_start
-	: PROCEDURE routine_name	{ /* builder.LoadSymbolDeclaration($2, 1)*/ }
-	| FUNCTION routine_name		{ /* builder.LoadSymbolDeclaration($2, 2)*/ }
+	: FUNCTION routine_name		{ /* builder.LoadSymbolDeclaration($2, 1)*/ }
+	| PROCEDURE routine_name	{ /* builder.LoadSymbolDeclaration($2, 2)*/ }
 	| CONSTRUCTOR routine_name	{ /* builder.LoadSymbolDeclaration($2, 3)*/ }
 	| DESTRUCTOR routine_name	{ /* builder.LoadSymbolDeclaration($2, 4)*/ }
 	| OPERATOR routine_name		{ /* builder.LoadSymbolDeclaration($2, 5)*/ }
