@@ -629,8 +629,9 @@ public class TypeRegistry
     {
         ArrayList names = new ArrayList();
         ArrayList result;
-        // For example, unit "Forms" reads lg + "Forms" + separator + "_Forms_.xml".
-        string fullPath = AppPaths.lg + unitName + System.IO.Path.DirectorySeparatorChar + "_" + unitName + "_.xml";
+        // For example, unit "Forms" reads lg + "forms" + separator + "_forms_.xml" (lower case,
+        // like LoadUnit and LoadMemberFile).
+        string fullPath = AppPaths.lg + unitName.ToLower() + System.IO.Path.DirectorySeparatorChar + "_" + unitName.ToLower() + "_.xml";
 
         try
         {
@@ -691,7 +692,7 @@ public class TypeRegistry
             }
         }
 
-        string folder = AppPaths.lg + unitName;
+        string folder = AppPaths.lg + unitName.ToLower();
 
         if (Directory.Exists(folder))
         {
