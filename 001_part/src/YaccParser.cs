@@ -557,706 +557,719 @@ public partial class YaccParser : ParseSession
 				case 1:
 					base.builder.EndSymbolScope();
 					break;
-				case 7:
+				case 18:
 					base.builder.FinishObjectHeader(valueStack[reducedTop - 1]);
 					break;
-				case 14:
+				case 16:
 					base.builder.FinishDispatchHeader(valueStack[reducedTop - 1]);
 					break;
-				case 15:
-				case 41:
+				case 14:
+				case 6:
 					base.charReader.EmitEntryPointStatement();
 					break;
-				case 34:
+				case 7:
 					base.builder.FinishClassHeader(valueStack[reducedTop - 2]);
 					break;
-				case 35:
+				case 8:
 					base.builder.FinishClassHeader(valueStack[reducedTop - 1]);
 					break;
-				case 38:
-				case 298:
-				case 396:
-				case 513:
+				case 9:
+				case 245:
+				case 182:
+				case 277:
 					context.Formatter.PushIndex(0);
 					break;
-				case 39:
-				case 299:
-				case 397:
-				case 514:
+				case 10:
+				case 246:
+				case 183:
+				case 278:
 					context.Formatter.PushIndex(context.Formatter.PopIndex());
 					break;
-				case 40:
-				case 300:
-				case 398:
-				case 515:
+				case 11:
+				case 95:
+				case 247:
+				case 184:
+				case 279:
 					base.builder.RegisterTypeArgument(valueStack[reducedTop]);
 					break;
-				case 58:
+				case 26:
 					base.builder.FinishInterfaceHeader(valueStack[reducedTop - 1]);
 					break;
-				case 59:
+				case 27:
 					base.builder.FinishInterfaceHeader(valueStack[reducedTop - 2]);
 					break;
-				case 65:
-				case 66:
-				case 67:
+				case 31:
+				case 32:
+				case 33:
 					base.builder.EndUnitAfterSection();
 					break;
-				case 69:
+				case 34:
 					base.builder.BeginProgramInitializer();
 					break;
-				case 70:
+				case 35:
 					base.builder.BeginInitializationSection();
 					break;
-				case 71:
+				case 36:
 					base.builder.BeginFinalizationSection();
 					break;
-				case 98:
-				case 118:
+				case 80:
+				case 75:
 					base.builder.DeclareInlineConstant(valueStack[reducedTop - 2]);
 					break;
-				case 111:
-				case 302:
-				case 303:
-				case 305:
-				case 306:
+				case 48:
+				case 250:
+				case 251:
+				case 200:
+				case 49:
+				case 201:
 					base.builder.EndDeclarationScope();
 					break;
-				case 119:
+				case 76:
 					base.builder.DeclareConstant(valueStack[reducedTop - 4]);
 					break;
-				case 122:
-				case 124:
-				case 126:
-				case 633:
-				case 658:
-				case 660:
+				case 338:
+				case 340:
+				case 342:
+				case 451:
+				case 473:
+				case 475:
 					stringReader.EmitBinary(valueStack[reducedTop - 1]);
 					break;
-				case 127:
-				case 661:
+				case 343:
+				case 476:
 					base.identifierReader.TranslateCommand(valueStack[reducedTop]);
 					break;
-				case 130:
-				case 131:
-				case 665:
-				case 666:
+				case 344:
+				case 10131:
+				case 480:
+				case 10666:
 					stringReader.EmitNull();
 					break;
-				case 134:
-				case 667:
+				case 345:
+				case 481:
 					stringReader.EmitNot();
 					break;
-				case 135:
-				case 668:
+				case 346:
+				case 482:
 					stringReader.EmitSign(valueStack[reducedTop - 1]);
 					break;
-				case 136:
+				case 351:
 					base.charReader.EmitNestedBlock();
 					break;
-				case 137:
-				case 138:
-				case 141:
-				case 142:
-				case 183:
-				case 201:
-				case 202:
-				case 203:
-				case 605:
-				case 606:
-				case 613:
-				case 614:
-				case 617:
-				case 619:
-				case 623:
-				case 624:
-				case 689:
-				case 692:
-				case 695:
-				case 697:
-				case 699:
-				case 702:
-				case 722:
-				case 724:
+				case 356:
+				case 358:
+				case 61:
+				case 62:
+				case 10183:
+				case 10201:
+				case 10202:
+				case 10203:
+				case 10605:
+				case 10606:
+				case 10613:
+				case 10614:
+				case 492:
+				case 493:
+				case 496:
+				case 10624:
+				case 10689:
+				case 10692:
+				case 10695:
+				case 10697:
+				case 10699:
+				case 10702:
+				case 508:
+				case 10724:
 					// These pass-through rules take the last symbol's value, not the first, as
 					// their result.
 					lookahead = valueStack[reducedTop];
 					break;
-				case 139:
-				case 620:
+				case 357:
+				case 490:
 					lookahead = base.identifierReader.MergeCallChain(valueStack[reducedTop - 1], valueStack[reducedTop]);
 					break;
-				case 140:
-				case 622:
+				case 360:
+				case 497:
 					// Assigning to lookahead.Name or to its flags here changes the copied first
 					// value, never the stored stack entry. Cases that assign a stack entry to
 					// lookahead share that entry, so their changes also affect the stack.
 					lookahead.IsResolved = true;
 					lookahead.IsHidden = true;
 					break;
-				case 143:
-				case 625:
+				case 361:
+				case 498:
+				case 499:
 					lookahead.IsResolved = true;
 					lookahead.IsHidden = false;
 					break;
-				case 144:
-				case 146:
-				case 150:
-				case 164:
-				case 168:
-				case 210:
-				case 629:
-				case 671:
+				case 363:
+				case 352:
+				case 10150:
+				case 332:
+				case 334:
+				case 140:
+				case 503:
+				case 485:
 					context.Converter.PushOperandCount(0);
 					break;
-				case 145:
-				case 147:
-				case 151:
-				case 165:
-				case 169:
-				case 211:
-				case 630:
-				case 672:
+				case 364:
+				case 353:
+				case 10151:
+				case 333:
+				case 335:
+				case 141:
+				case 504:
+				case 486:
 					context.Converter.PushOperandCount(context.Converter.PopOperandCount());
 					break;
-				case 148:
-				case 627:
-				case 669:
+				case 350:
+				case 502:
+				case 483:
 					base.charReader.DiscardExpressionUnless(false);
 					break;
-				case 149:
+				case 10149:
 					base.charReader.DiscardExpressionUnless(true);
 					break;
-				case 153:
-				case 566:
-				case 674:
+				case 355:
+				case 413:
+				case 488:
 					base.charReader.EmitRangeCaseLabel();
 					break;
-				case 154:
+				case 347:
 					stringReader.EmitNumber(valueStack[reducedTop]);
 					break;
-				case 155:
+				case 348:
+				case 478:
 					stringReader.EmitBool(true);
 					break;
-				case 156:
+				case 349:
+				case 479:
 					stringReader.EmitBool(false);
 					break;
-				case 157:
+				case 366:
 					// The attribute form with three parts reads the three symbols before the last.
 					// The two-part form in the next case passes null for the third part.
 					lookahead.Name = "+";
 					break;
-				case 158:
+				case 367:
 					lookahead.Name = "-";
 					break;
-				case 162:
+				case 328:
 					base.charReader.EmitEmptyBlock();
 					break;
-				case 163:
+				case 329:
 					base.charReader.EmitBlockWrap();
 					break;
-				case 166:
-				case 167:
+				case 330:
+				case 331:
 					base.charReader.EmitCompoundBlock();
 					break;
-				case 175:
-				case 176:
+				case 93:
+				case 94:
 					// parseMode -1 marks the end of an implementation part. Cases 260-268, 373 and
 					// 380 set it to 1 or 2 for the builder's declaration handling.
 					base.builder.parseMode = -1;
 					base.builder.EndImplementation();
 					break;
-				case 177:
+				case 96:
 					base.builder.BeginImplementation(valueStack[reducedTop - 1]);
 					break;
-				case 178:
-				case 179:
-				case 327:
-				case 334:
-				case 516:
-				case 517:
+				case 164:
+				case 165:
+				case 321:
+				case 280:
+				case 281:
+				case 320:
 					base.builder.PopValue();
 					break;
-				case 181:
+				case 67:
+				case 68:
 					lookahead = new TypeDetails();
 					lookahead.IsResolved = false;
 					base.charReader.DiscardExpressions(1);
 					break;
-				case 182:
-				case 184:
-				case 205:
-				case 206:
-				case 208:
+				case 118:
+				case 119:
+				case 138:
+				case 139:
+				case 144:
 					lookahead = new TypeDetails();
 					lookahead.IsResolved = false;
 					break;
-				case 185:
-				case 204:
+				case 136:
+				case 145:
 					lookahead = new TypeDetails();
 					lookahead.IsResolved = false;
 					base.builder.PushSystemType();
 					break;
-				case 187:
+				case 121:
 					base.builder.ApplyArgumentsToTop();
 					break;
-				case 188:
+				case 10188:
 					base.charReader.DiscardExpression();
 					break;
-				case 189:
+				case 130:
 					base.builder.PushSystemType();
 					base.charReader.SwapTopTwoExpressions();
 					break;
-				case 190:
-				case 192:
+				case 135:
+				case 134:
 					base.builder.PushSystemType();
 					base.charReader.DiscardExpression();
 					break;
-				case 191:
+				case 131:
 					base.builder.PushSystemType();
 					break;
-				case 193:
+				case 122:
 					base.builder.LookupType(valueStack[reducedTop].Name);
 					break;
-				case 194:
+				case 129:
 					base.builder.LookupPointerType(valueStack[reducedTop].Name);
 					break;
-				case 199:
+				case 10199:
 					base.charReader.AssignVariableValue(valueStack[reducedTop - 2]);
 					break;
-				case 207:
+				case 137:
 					lookahead = new TypeDetails();
 					lookahead.IsResolved = true;
 					lookahead.IsHidden = true;
 					break;
-				case 209:
+				case 10209:
 					base.builder.DropCountedValues();
 					break;
-				case 212:
+				case 175:
 					base.builder.DeclareUnitSymbolWithComment();
 					break;
-				case 213:
+				case 173:
+				case 174:
 					base.builder.PopRecordMarker();
 					break;
-				case 228:
+				case 127:
 					base.charReader.DiscardExpressions(1);
 					break;
-				case 229:
+				case 128:
 					base.builder.DiscardLookup("file");
 					break;
-				case 230:
+				case 124:
 					base.builder.LookupType("File");
 					break;
-				case 231:
+				case 123:
 					base.builder.LookupType("String");
 					break;
-				case 247:
-				case 250:
-				case 423:
+				case 259:
+				case 260:
+				case 258:
 					base.builder.BeginConversion(valueStack[reducedTop], false);
 					break;
-				case 260:
-				case 261:
-				case 262:
-				case 263:
-				case 267:
-				case 268:
+				case 157:
+				case 158:
+				case 159:
+				case 160:
+				case 167:
+				case 169:
 					base.builder.parseMode = 1;
 					break;
-				case 274:
-				case 375:
+				case 10274:
+				case 10375:
 					base.builder.PopAnonymousValues();
 					break;
-				case 295:
+				case 215:
 					base.builder.ClearRoutine();
 					break;
-				case 296:
-				case 297:
+				case 199:
+				case 181:
 					base.builder.BuildConstantValue();
 					break;
-				case 321:
-				case 322:
+				case 216:
+				case 217:
 					base.builder.RegisterTypeArgument(valueStack[reducedTop]);
 					base.builder.BeginInheritedCall();
 					break;
-				case 328:
+				case 225:
+				case 226:
 					base.builder.SetPropertyIndex(valueStack[reducedTop - 1]);
 					break;
-				case 351:
+				case 230:
 					base.builder.OnNoOpStart();
 					break;
-				case 352:
+				case 228:
 					base.builder.SetCallingConvention();
 					break;
-				case 353:
+				case 231:
 					base.builder.OnNoOpEnd();
 					break;
-				case 354:
+				case 229:
 					base.builder.OnNoOpStatement();
 					break;
-				case 355:
+				case 232:
 					base.builder.OnNoOpClose();
 					break;
-				case 356:
+				case 227:
 					base.builder.SetPropertyDefaultValue();
 					break;
-				case 359:
+				case 224:
 					base.builder.AttachDestructor(valueStack[reducedTop].Name);
 					break;
-				case 364:
+				case 223:
 					base.builder.OnNoOpLabel(valueStack[reducedTop].Name);
 					break;
-				case 373:
-				case 380:
+				case 170:
+				case 10380:
 					base.builder.parseMode = 2;
 					break;
-				case 390:
+				case 239:
 					base.builder.DeclareStaticVariables(valueStack[reducedTop - 2]);
 					break;
-				case 391:
+				case 240:
 					base.builder.DeclareStaticVariables(valueStack[reducedTop - 3]);
 					break;
-				case 392:
+				case 241:
 					base.charReader.DiscardExpression();
 					base.builder.DeclareStaticVariables(valueStack[reducedTop - 1]);
 					break;
-				case 393:
+				case 242:
 					base.charReader.DiscardExpression();
 					base.builder.DeclareStaticVariables(valueStack[reducedTop]);
 					break;
-				case 394:
+				case 243:
 					lookahead = valueStack[reducedTop];
 					base.builder.PopValue();
 					break;
-				case 399:
+				case 172:
 					base.charReader.DiscardTopExpression();
 					break;
-				case 406:
-				case 407:
-				case 413:
-				case 414:
+				case 248:
+				case 249:
+				case 10413:
+				case 10414:
 					base.builder.FinishImplementationUnit();
 					break;
-				case 426:
-				case 427:
+				case 261:
+				case 262:
 					base.builder.BeginConversion(valueStack[reducedTop], true);
 					break;
-				case 477:
+				case 323:
 					base.builder.MarkInteropImport();
 					break;
-				case 478:
+				case 324:
 					base.builder.MarkInteropImportWithName();
 					break;
-				case 479:
+				case 325:
+				case 326:
 					base.builder.MarkInteropImportWithOrdinal();
 					break;
-				case 483:
+				case 393:
 					base.charReader.EmitUnsupportedInline();
 					break;
-				case 485:
+				case 397:
 					base.charReader.EmitDivision();
 					break;
-				case 488:
+				case 10488:
 					base.charReader.EmitBinaryOperator(valueStack[reducedTop - 1]);
 					break;
-				case 493:
+				case 15:
 					base.charReader.EmitEntryPointStatement();
 					break;
-				case 499:
-				case 507:
+				case 268:
+				case 274:
 					base.builder.AssignFieldValues(valueStack[reducedTop].IsVisible);
 					break;
-				case 500:
-				case 501:
+				case 269:
+				case 270:
 					base.builder.DiscardArgumentsFirst();
 					break;
-				case 502:
-				case 503:
-				case 506:
+				case 271:
+				case 272:
+				case 273:
 					base.builder.DiscardArgumentsSecond();
 					break;
-				case 511:
+				case 275:
 					lookahead = new TypeDetails();
 					lookahead.IsVisible = true;
 					break;
-				case 512:
+				case 276:
 					lookahead = new TypeDetails();
 					lookahead.IsVisible = false;
 					break;
-				case 523:
+				case 377:
+				case 378:
 					base.charReader.EmitLabel(valueStack[reducedTop - 1]);
 					break;
-				case 525:
+				case 379:
 					base.charReader.EmitExpressionStatement();
 					break;
-				case 529:
+				case 398:
+				case 399:
 					base.charReader.EmitEndIf();
 					break;
-				case 540:
+				case 394:
 					base.identifierReader.TranslateDeferred(valueStack[reducedTop - 2]);
 					break;
-				case 541:
+				case 380:
 					base.identifierReader.TranslateCommand(valueStack[reducedTop]);
 					base.charReader.EmitExpressionStatement();
 					break;
-				case 542:
+				case 381:
 					base.charReader.EmitGotoUnsupported(valueStack[reducedTop].Name);
 					break;
-				case 545:
+				case 374:
 					base.charReader.EmitStatementText();
 					break;
-				case 549:
+				case 400:
 					base.charReader.EmitIf();
 					break;
-				case 550:
+				case 401:
 					base.charReader.EmitElse();
 					break;
-				case 555:
+				case 403:
 					base.charReader.EmitSwitchEnd(true);
 					break;
-				case 556:
+				case 402:
 					base.charReader.EmitSwitchEnd(false);
 					break;
-				case 557:
+				case 404:
 					base.charReader.EmitSwitchStart();
 					break;
-				case 561:
-				case 567:
+				case 408:
+				case 414:
 					base.charReader.EmitCaseBreak();
 					break;
-				case 562:
+				case 409:
 					base.charReader.EmitCaseLabels();
 					break;
-				case 563:
+				case 410:
 					base.charReader.ClearExpressionStack();
 					break;
-				case 564:
+				case 411:
 					base.charReader.ReduceExpressionStack();
 					break;
-				case 568:
+				case 415:
 					base.charReader.EmitDefaultCase();
 					break;
-				case 569:
+				case 416:
 					base.charReader.EmitDoWhileEnd();
 					break;
-				case 570:
+				case 417:
 					base.charReader.EmitDoStart();
 					break;
-				case 571:
+				case 418:
 					base.charReader.EmitWhileEnd();
 					break;
-				case 572:
+				case 419:
 					base.charReader.EmitWhileStart();
 					break;
-				case 573:
+				case 422:
 					base.charReader.EmitFor(valueStack[reducedTop - 2], valueStack[reducedTop]);
 					break;
-				case 574:
-				case 577:
+				case 420:
+				case 421:
 					base.charReader.EmitForEnd();
 					break;
-				case 575:
+				case 424:
 					lookahead.IsResolved = true;
 					break;
-				case 576:
+				case 425:
 					lookahead.IsResolved = false;
 					break;
-				case 578:
+				case 426:
 					base.charReader.EmitForEach(valueStack[reducedTop - 2]);
 					break;
-				case 580:
+				case 427:
 					base.identifierReader.PopStackLevel();
 					break;
-				case 581:
+				case 428:
 					base.identifierReader.FlushPending();
 					break;
-				case 584:
-				case 585:
+				case 430:
+				case 10585:
 					base.identifierReader.PushTempAfterRoot();
 					break;
-				case 586:
+				case 429:
 					base.identifierReader.PushTemp();
 					break;
-				case 587:
+				case 382:
 					base.charReader.EmitBaseCall(false);
 					break;
-				case 589:
+				case 433:
 					base.charReader.EmitTryStart();
 					break;
-				case 590:
+				case 431:
 					base.charReader.EmitEndBlock();
 					break;
-				case 591:
+				case 432:
 					base.charReader.EmitTryEnd();
 					break;
-				case 592:
+				case 434:
 					base.charReader.EmitFinallyStart();
 					break;
-				case 593:
+				case 435:
 					base.charReader.EmitCatchStart();
 					break;
-				case 600:
-				case 602:
+				case 443:
+				case 439:
+				case 440:
 					base.charReader.EmitCatchEnd();
 					break;
-				case 601:
+				case 446:
 					base.charReader.EmitCatchAll();
 					break;
-				case 603:
+				case 445:
 					base.charReader.EmitTypedCatch(valueStack[reducedTop]);
 					break;
-				case 604:
+				case 444:
 					base.charReader.EmitNamedCatch(valueStack[reducedTop - 2], valueStack[reducedTop]);
 					break;
-				case 608:
+				case 447:
 					base.charReader.EmitThrow(false);
 					break;
-				case 609:
-				case 610:
+				case 448:
+				case 449:
 					base.charReader.EmitThrow(true);
 					break;
-				case 618:
+				case 494:
 					lookahead = valueStack[reducedTop];
 					// The value is shared with the stack entry, so the prefixed name also shows up
 					// in valueStack[reducedTop].
 					lookahead.Name = "_INHERITED_." + valueStack[reducedTop].Name;
 					base.charReader.MarkConstructorPending();
 					break;
-				case 621:
+				case 359:
+				case 495:
 					stringReader.EmitParenthesized();
 					lookahead.IsLocked = true;
 					lookahead.IsRequired = true;
 					break;
-				case 626:
+				case 501:
 					lookahead.IsResolved = true;
 					lookahead.IsPrivate = true;
 					lookahead.IsHidden = false;
 					break;
-				case 634:
+				case 506:
 					stringReader.EmitStackItem(2);
 					break;
-				case 635:
+				case 507:
 					stringReader.EmitStackItem(3);
 					break;
-				case 637:
+				case 452:
 					lookahead.Name = ">";
 					break;
-				case 638:
+				case 453:
 					lookahead.Name = "<";
 					break;
-				case 639:
+				case 454:
 					lookahead.Name = "L";
 					break;
-				case 640:
+				case 455:
 					lookahead.Name = "G";
 					break;
-				case 641:
+				case 456:
 					lookahead.Name = "N";
 					break;
-				case 642:
+				case 457:
 					lookahead.Name = "I";
 					break;
-				case 643:
+				case 458:
 					lookahead.Name = "S";
 					break;
-				case 644:
+				case 459:
 					lookahead.Name = "=";
 					break;
-				case 645:
+				case 460:
 					lookahead.Name = "+";
 					break;
-				case 646:
+				case 461:
 					lookahead.Name = "-";
 					break;
-				case 647:
+				case 462:
 					lookahead.Name = "O";
 					break;
-				case 648:
+				case 463:
 					lookahead.Name = "X";
 					break;
-				case 649:
+				case 464:
 					lookahead.Name = "*";
 					break;
-				case 650:
+				case 465:
 					lookahead.Name = "/";
 					break;
-				case 651:
+				case 466:
 					lookahead.Name = "D";
 					break;
-				case 652:
+				case 467:
 					lookahead.Name = "M";
 					break;
-				case 653:
+				case 468:
 					lookahead.Name = "A";
 					break;
-				case 654:
+				case 469:
 					lookahead.Name = "H";
 					break;
-				case 655:
+				case 470:
 					lookahead.Name = "R";
 					break;
-				case 656:
+				case 471:
 					lookahead.Name = "B";
 					break;
-				case 664:
+				case 484:
 					base.charReader.EmitArrayInitializer();
 					break;
-				case 675:
+				case 477:
 					stringReader.EmitValue(valueStack[reducedTop]);
 					break;
-				case 685:
+				case 10685:
 					base.charReader.EmitAttribute(valueStack[reducedTop - 3], valueStack[reducedTop - 2], valueStack[reducedTop - 1]);
 					break;
-				case 686:
+				case 10686:
 					base.charReader.EmitAttribute(valueStack[reducedTop - 2], valueStack[reducedTop - 1], null);
 					break;
-				case 687:
+				case 10687:
 					lookahead = base.charReader.BuildLabelExpression(valueStack[reducedTop - 1]);
 					break;
-				case 690:
-				case 696:
-				case 703:
+				case 10690:
+				case 10696:
+				case 10703:
 					lookahead = base.charReader.JoinExpressions(valueStack[reducedTop - 2], valueStack[reducedTop]);
 					break;
-				case 691:
+				case 10691:
 					lookahead = base.charReader.ConcatExpressions(valueStack[reducedTop - 1], valueStack[reducedTop]);
 					break;
-				case 693:
-				case 698:
-				case 705:
+				case 10693:
+				case 10698:
+				case 10705:
 					lookahead = new TypeDetails();
 					break;
-				case 694:
+				case 10694:
 					lookahead = base.charReader.WrapParenthesized(valueStack[reducedTop - 1]);
 					break;
-				case 700:
+				case 10700:
 					lookahead = base.charReader.AppendArgument(null);
 					break;
-				case 701:
+				case 10701:
 					lookahead = base.charReader.AppendArgument(valueStack[reducedTop - 2]);
 					break;
-				case 704:
+				case 10704:
 					lookahead = base.charReader.BuildAssignmentExpression(valueStack[reducedTop - 2]);
 					break;
-				case 706:
+				case 10706:
 					lookahead = valueStack[reducedTop];
 					lookahead.Name = ", ";
 					break;
-				case 708:
+				case 125:
 					base.builder.PushCount(0);
 					break;
-				case 709:
+				case 126:
 					base.builder.PushCount(base.builder.PopCount());
 					break;
-				case 723:
+				case 423:
 					lookahead = valueStack[reducedTop - 1];
 					break;
-				case 725:
+				case 509:
 					lookahead = base.builder.ComposeQualifiedName(valueStack[reducedTop - 2], valueStack[reducedTop]);
 					break;
-				case 726:
+				case 10726:
 					base.builder.FinishProcedureBody();
 					break;
-				case 727:
+				case 10727:
 					base.builder.BeginExportedRoutine();
 					break;
 				}
