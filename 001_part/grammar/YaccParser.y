@@ -129,6 +129,7 @@ decl_section	: label_section
 		| var_section
 		| routine_impl
 		| exports_section
+		| error ';'
 		;
 
 label_section	: LABEL label_list ';'
@@ -545,7 +546,7 @@ param_ids	: param_id { /*513*/ }
 param_id	: IDENT { /*515*/ }
 		;
 
-param_type	: type_ref { /*334*/ }
+param_type	: type_ref
 		| ARRAY OF type_ref { /*516*/ }
 		| ARRAY OF CONST
 		;
@@ -719,6 +720,7 @@ unlabeled_stmt	: simple_stmt { /*525*/ }
 		| raise_stmt
 		| ASM
 		| INLINEPAREN inline_list ')' { /*483*/ }
+		| error
 		;
 
 simple_stmt	: designator ASSIGN expression { /*540*/ }

@@ -574,22 +574,22 @@ public partial class YaccParser : ParseSession
 					base.builder.FinishClassHeader(valueStack[reducedTop - 1]);
 					break;
 				case 9:
-				case 245:
-				case 182:
-				case 277:
-					context.Formatter.PushIndex(0);
-					break;
-				case 10:
 				case 246:
 				case 183:
 				case 278:
-					context.Formatter.PushIndex(context.Formatter.PopIndex());
+					context.Formatter.PushIndex(0);
 					break;
-				case 11:
-				case 95:
+				case 10:
 				case 247:
 				case 184:
 				case 279:
+					context.Formatter.PushIndex(context.Formatter.PopIndex());
+					break;
+				case 11:
+				case 96:
+				case 248:
+				case 185:
+				case 280:
 					base.builder.RegisterTypeArgument(valueStack[reducedTop]);
 					break;
 				case 26:
@@ -612,54 +612,54 @@ public partial class YaccParser : ParseSession
 				case 36:
 					base.builder.BeginFinalizationSection();
 					break;
-				case 80:
-				case 75:
+				case 81:
+				case 76:
 					base.builder.DeclareInlineConstant(valueStack[reducedTop - 2]);
 					break;
 				case 48:
-				case 250:
 				case 251:
-				case 200:
-				case 49:
+				case 252:
 				case 201:
+				case 49:
+				case 202:
 					base.builder.EndDeclarationScope();
 					break;
-				case 76:
+				case 77:
 					base.builder.DeclareConstant(valueStack[reducedTop - 4]);
 					break;
-				case 338:
-				case 340:
-				case 342:
-				case 451:
-				case 473:
+				case 339:
+				case 341:
+				case 343:
+				case 453:
 				case 475:
+				case 477:
 					stringReader.EmitBinary(valueStack[reducedTop - 1]);
 					break;
-				case 343:
-				case 476:
+				case 344:
+				case 478:
 					base.identifierReader.TranslateCommand(valueStack[reducedTop]);
 					break;
-				case 344:
+				case 345:
 				case 10131:
-				case 480:
+				case 482:
 				case 10666:
 					stringReader.EmitNull();
 					break;
-				case 345:
-				case 481:
+				case 346:
+				case 483:
 					stringReader.EmitNot();
 					break;
-				case 346:
-				case 482:
+				case 347:
+				case 484:
 					stringReader.EmitSign(valueStack[reducedTop - 1]);
 					break;
-				case 351:
+				case 352:
 					base.charReader.EmitNestedBlock();
 					break;
-				case 356:
-				case 358:
-				case 61:
+				case 357:
+				case 359:
 				case 62:
+				case 63:
 				case 10183:
 				case 10201:
 				case 10202:
@@ -668,9 +668,9 @@ public partial class YaccParser : ParseSession
 				case 10606:
 				case 10613:
 				case 10614:
-				case 492:
-				case 493:
-				case 496:
+				case 494:
+				case 495:
+				case 498:
 				case 10624:
 				case 10689:
 				case 10692:
@@ -678,158 +678,158 @@ public partial class YaccParser : ParseSession
 				case 10697:
 				case 10699:
 				case 10702:
-				case 508:
+				case 510:
 				case 10724:
 					// These pass-through rules take the last symbol's value, not the first, as
 					// their result.
 					lookahead = valueStack[reducedTop];
 					break;
-				case 357:
-				case 490:
+				case 358:
+				case 492:
 					lookahead = base.identifierReader.MergeCallChain(valueStack[reducedTop - 1], valueStack[reducedTop]);
 					break;
-				case 360:
-				case 497:
+				case 361:
+				case 499:
 					// Assigning to lookahead.Name or to its flags here changes the copied first
 					// value, never the stored stack entry. Cases that assign a stack entry to
 					// lookahead share that entry, so their changes also affect the stack.
 					lookahead.IsResolved = true;
 					lookahead.IsHidden = true;
 					break;
-				case 361:
-				case 498:
-				case 499:
+				case 362:
+				case 500:
+				case 501:
 					lookahead.IsResolved = true;
 					lookahead.IsHidden = false;
 					break;
-				case 363:
-				case 352:
-				case 10150:
-				case 332:
-				case 334:
-				case 140:
-				case 503:
-				case 485:
-					context.Converter.PushOperandCount(0);
-					break;
 				case 364:
 				case 353:
-				case 10151:
+				case 10150:
 				case 333:
 				case 335:
 				case 141:
-				case 504:
-				case 486:
+				case 505:
+				case 487:
+					context.Converter.PushOperandCount(0);
+					break;
+				case 365:
+				case 354:
+				case 10151:
+				case 334:
+				case 336:
+				case 142:
+				case 506:
+				case 488:
 					context.Converter.PushOperandCount(context.Converter.PopOperandCount());
 					break;
-				case 350:
-				case 502:
-				case 483:
+				case 351:
+				case 504:
+				case 485:
 					base.charReader.DiscardExpressionUnless(false);
 					break;
 				case 10149:
 					base.charReader.DiscardExpressionUnless(true);
 					break;
-				case 355:
-				case 413:
-				case 488:
+				case 356:
+				case 415:
+				case 490:
 					base.charReader.EmitRangeCaseLabel();
 					break;
-				case 347:
+				case 348:
 					stringReader.EmitNumber(valueStack[reducedTop]);
 					break;
-				case 348:
-				case 478:
+				case 349:
+				case 480:
 					stringReader.EmitBool(true);
 					break;
-				case 349:
-				case 479:
+				case 350:
+				case 481:
 					stringReader.EmitBool(false);
 					break;
-				case 366:
+				case 367:
 					// The attribute form with three parts reads the three symbols before the last.
 					// The two-part form in the next case passes null for the third part.
 					lookahead.Name = "+";
 					break;
-				case 367:
+				case 368:
 					lookahead.Name = "-";
 					break;
-				case 328:
+				case 329:
 					base.charReader.EmitEmptyBlock();
 					break;
-				case 329:
+				case 330:
 					base.charReader.EmitBlockWrap();
 					break;
-				case 330:
 				case 331:
+				case 332:
 					base.charReader.EmitCompoundBlock();
 					break;
-				case 93:
 				case 94:
+				case 95:
 					// parseMode -1 marks the end of an implementation part. Cases 260-268, 373 and
 					// 380 set it to 1 or 2 for the builder's declaration handling.
 					base.builder.parseMode = -1;
 					base.builder.EndImplementation();
 					break;
-				case 96:
+				case 97:
 					base.builder.BeginImplementation(valueStack[reducedTop - 1]);
 					break;
-				case 164:
 				case 165:
+				case 166:
+				case 322:
+				case 10334:
+				case 282:
 				case 321:
-				case 280:
-				case 281:
-				case 320:
 					base.builder.PopValue();
 					break;
-				case 67:
 				case 68:
+				case 69:
 					lookahead = new TypeDetails();
 					lookahead.IsResolved = false;
 					base.charReader.DiscardExpressions(1);
 					break;
-				case 118:
 				case 119:
-				case 138:
+				case 120:
 				case 139:
-				case 144:
+				case 140:
+				case 145:
 					lookahead = new TypeDetails();
 					lookahead.IsResolved = false;
 					break;
-				case 136:
-				case 145:
+				case 137:
+				case 146:
 					lookahead = new TypeDetails();
 					lookahead.IsResolved = false;
 					base.builder.PushSystemType();
 					break;
-				case 121:
+				case 122:
 					base.builder.ApplyArgumentsToTop();
 					break;
 				case 10188:
 					base.charReader.DiscardExpression();
 					break;
-				case 130:
+				case 131:
 					base.builder.PushSystemType();
 					base.charReader.SwapTopTwoExpressions();
 					break;
+				case 136:
 				case 135:
-				case 134:
 					base.builder.PushSystemType();
 					base.charReader.DiscardExpression();
 					break;
-				case 131:
+				case 132:
 					base.builder.PushSystemType();
 					break;
-				case 122:
+				case 123:
 					base.builder.LookupType(valueStack[reducedTop].Name);
 					break;
-				case 129:
+				case 130:
 					base.builder.LookupPointerType(valueStack[reducedTop].Name);
 					break;
 				case 10199:
 					base.charReader.AssignVariableValue(valueStack[reducedTop - 2]);
 					break;
-				case 137:
+				case 138:
 					lookahead = new TypeDetails();
 					lookahead.IsResolved = true;
 					lookahead.IsHidden = true;
@@ -837,131 +837,131 @@ public partial class YaccParser : ParseSession
 				case 10209:
 					base.builder.DropCountedValues();
 					break;
-				case 175:
+				case 176:
 					base.builder.DeclareUnitSymbolWithComment();
 					break;
-				case 173:
 				case 174:
+				case 175:
 					base.builder.PopRecordMarker();
 					break;
-				case 127:
+				case 128:
 					base.charReader.DiscardExpressions(1);
 					break;
-				case 128:
+				case 129:
 					base.builder.DiscardLookup("file");
 					break;
-				case 124:
+				case 125:
 					base.builder.LookupType("File");
 					break;
-				case 123:
+				case 124:
 					base.builder.LookupType("String");
 					break;
-				case 259:
 				case 260:
-				case 258:
+				case 261:
+				case 259:
 					base.builder.BeginConversion(valueStack[reducedTop], false);
 					break;
-				case 157:
 				case 158:
 				case 159:
 				case 160:
-				case 167:
-				case 169:
+				case 161:
+				case 168:
+				case 170:
 					base.builder.parseMode = 1;
 					break;
 				case 10274:
 				case 10375:
 					base.builder.PopAnonymousValues();
 					break;
-				case 215:
+				case 216:
 					base.builder.ClearRoutine();
 					break;
-				case 199:
-				case 181:
+				case 200:
+				case 182:
 					base.builder.BuildConstantValue();
 					break;
-				case 216:
 				case 217:
+				case 218:
 					base.builder.RegisterTypeArgument(valueStack[reducedTop]);
 					base.builder.BeginInheritedCall();
 					break;
-				case 225:
 				case 226:
+				case 227:
 					base.builder.SetPropertyIndex(valueStack[reducedTop - 1]);
 					break;
-				case 230:
+				case 231:
 					base.builder.OnNoOpStart();
 					break;
-				case 228:
+				case 229:
 					base.builder.SetCallingConvention();
 					break;
-				case 231:
+				case 232:
 					base.builder.OnNoOpEnd();
 					break;
-				case 229:
+				case 230:
 					base.builder.OnNoOpStatement();
 					break;
-				case 232:
+				case 233:
 					base.builder.OnNoOpClose();
 					break;
-				case 227:
+				case 228:
 					base.builder.SetPropertyDefaultValue();
 					break;
-				case 224:
+				case 225:
 					base.builder.AttachDestructor(valueStack[reducedTop].Name);
 					break;
-				case 223:
+				case 224:
 					base.builder.OnNoOpLabel(valueStack[reducedTop].Name);
 					break;
-				case 170:
+				case 171:
 				case 10380:
 					base.builder.parseMode = 2;
 					break;
-				case 239:
+				case 240:
 					base.builder.DeclareStaticVariables(valueStack[reducedTop - 2]);
 					break;
-				case 240:
-					base.builder.DeclareStaticVariables(valueStack[reducedTop - 3]);
-					break;
 				case 241:
-					base.charReader.DiscardExpression();
-					base.builder.DeclareStaticVariables(valueStack[reducedTop - 1]);
+					base.builder.DeclareStaticVariables(valueStack[reducedTop - 3]);
 					break;
 				case 242:
 					base.charReader.DiscardExpression();
-					base.builder.DeclareStaticVariables(valueStack[reducedTop]);
+					base.builder.DeclareStaticVariables(valueStack[reducedTop - 1]);
 					break;
 				case 243:
+					base.charReader.DiscardExpression();
+					base.builder.DeclareStaticVariables(valueStack[reducedTop]);
+					break;
+				case 244:
 					lookahead = valueStack[reducedTop];
 					base.builder.PopValue();
 					break;
-				case 172:
+				case 173:
 					base.charReader.DiscardTopExpression();
 					break;
-				case 248:
 				case 249:
+				case 250:
 				case 10413:
 				case 10414:
 					base.builder.FinishImplementationUnit();
 					break;
-				case 261:
 				case 262:
+				case 263:
 					base.builder.BeginConversion(valueStack[reducedTop], true);
 					break;
-				case 323:
+				case 324:
 					base.builder.MarkInteropImport();
 					break;
-				case 324:
+				case 325:
 					base.builder.MarkInteropImportWithName();
 					break;
-				case 325:
 				case 326:
+				case 327:
 					base.builder.MarkInteropImportWithOrdinal();
 					break;
-				case 393:
+				case 394:
 					base.charReader.EmitUnsupportedInline();
 					break;
-				case 397:
+				case 399:
 					base.charReader.EmitDivision();
 					break;
 				case 10488:
@@ -970,250 +970,250 @@ public partial class YaccParser : ParseSession
 				case 15:
 					base.charReader.EmitEntryPointStatement();
 					break;
-				case 268:
-				case 274:
+				case 269:
+				case 275:
 					base.builder.AssignFieldValues(valueStack[reducedTop].IsVisible);
 					break;
-				case 269:
 				case 270:
+				case 271:
 					base.builder.DiscardArgumentsFirst();
 					break;
-				case 271:
 				case 272:
 				case 273:
+				case 274:
 					base.builder.DiscardArgumentsSecond();
-					break;
-				case 275:
-					lookahead = new TypeDetails();
-					lookahead.IsVisible = true;
 					break;
 				case 276:
 					lookahead = new TypeDetails();
+					lookahead.IsVisible = true;
+					break;
+				case 277:
+					lookahead = new TypeDetails();
 					lookahead.IsVisible = false;
 					break;
-				case 377:
 				case 378:
+				case 379:
 					base.charReader.EmitLabel(valueStack[reducedTop - 1]);
 					break;
-				case 379:
+				case 380:
 					base.charReader.EmitExpressionStatement();
 					break;
-				case 398:
-				case 399:
+				case 400:
+				case 401:
 					base.charReader.EmitEndIf();
 					break;
-				case 394:
+				case 396:
 					base.identifierReader.TranslateDeferred(valueStack[reducedTop - 2]);
 					break;
-				case 380:
+				case 381:
 					base.identifierReader.TranslateCommand(valueStack[reducedTop]);
 					base.charReader.EmitExpressionStatement();
 					break;
-				case 381:
+				case 382:
 					base.charReader.EmitGotoUnsupported(valueStack[reducedTop].Name);
 					break;
-				case 374:
+				case 375:
 					base.charReader.EmitStatementText();
 					break;
-				case 400:
+				case 402:
 					base.charReader.EmitIf();
 					break;
-				case 401:
+				case 403:
 					base.charReader.EmitElse();
 					break;
-				case 403:
+				case 405:
 					base.charReader.EmitSwitchEnd(true);
 					break;
-				case 402:
+				case 404:
 					base.charReader.EmitSwitchEnd(false);
 					break;
-				case 404:
+				case 406:
 					base.charReader.EmitSwitchStart();
 					break;
-				case 408:
-				case 414:
+				case 410:
+				case 416:
 					base.charReader.EmitCaseBreak();
 					break;
-				case 409:
+				case 411:
 					base.charReader.EmitCaseLabels();
 					break;
-				case 410:
+				case 412:
 					base.charReader.ClearExpressionStack();
 					break;
-				case 411:
+				case 413:
 					base.charReader.ReduceExpressionStack();
 					break;
-				case 415:
+				case 417:
 					base.charReader.EmitDefaultCase();
 					break;
-				case 416:
+				case 418:
 					base.charReader.EmitDoWhileEnd();
 					break;
-				case 417:
+				case 419:
 					base.charReader.EmitDoStart();
 					break;
-				case 418:
+				case 420:
 					base.charReader.EmitWhileEnd();
 					break;
-				case 419:
+				case 421:
 					base.charReader.EmitWhileStart();
 					break;
-				case 422:
+				case 424:
 					base.charReader.EmitFor(valueStack[reducedTop - 2], valueStack[reducedTop]);
 					break;
-				case 420:
-				case 421:
+				case 422:
+				case 423:
 					base.charReader.EmitForEnd();
 					break;
-				case 424:
+				case 426:
 					lookahead.IsResolved = true;
 					break;
-				case 425:
+				case 427:
 					lookahead.IsResolved = false;
 					break;
-				case 426:
+				case 428:
 					base.charReader.EmitForEach(valueStack[reducedTop - 2]);
 					break;
-				case 427:
+				case 429:
 					base.identifierReader.PopStackLevel();
 					break;
-				case 428:
+				case 430:
 					base.identifierReader.FlushPending();
 					break;
-				case 430:
+				case 432:
 				case 10585:
 					base.identifierReader.PushTempAfterRoot();
 					break;
-				case 429:
+				case 431:
 					base.identifierReader.PushTemp();
 					break;
-				case 382:
+				case 383:
 					base.charReader.EmitBaseCall(false);
 					break;
-				case 433:
+				case 435:
 					base.charReader.EmitTryStart();
 					break;
-				case 431:
+				case 433:
 					base.charReader.EmitEndBlock();
 					break;
-				case 432:
+				case 434:
 					base.charReader.EmitTryEnd();
 					break;
-				case 434:
+				case 436:
 					base.charReader.EmitFinallyStart();
 					break;
-				case 435:
+				case 437:
 					base.charReader.EmitCatchStart();
 					break;
-				case 443:
-				case 439:
-				case 440:
+				case 445:
+				case 441:
+				case 442:
 					base.charReader.EmitCatchEnd();
 					break;
-				case 446:
+				case 448:
 					base.charReader.EmitCatchAll();
 					break;
-				case 445:
+				case 447:
 					base.charReader.EmitTypedCatch(valueStack[reducedTop]);
 					break;
-				case 444:
+				case 446:
 					base.charReader.EmitNamedCatch(valueStack[reducedTop - 2], valueStack[reducedTop]);
 					break;
-				case 447:
+				case 449:
 					base.charReader.EmitThrow(false);
 					break;
-				case 448:
-				case 449:
+				case 450:
+				case 451:
 					base.charReader.EmitThrow(true);
 					break;
-				case 494:
+				case 496:
 					lookahead = valueStack[reducedTop];
 					// The value is shared with the stack entry, so the prefixed name also shows up
 					// in valueStack[reducedTop].
 					lookahead.Name = "_INHERITED_." + valueStack[reducedTop].Name;
 					base.charReader.MarkConstructorPending();
 					break;
-				case 359:
-				case 495:
+				case 360:
+				case 497:
 					stringReader.EmitParenthesized();
 					lookahead.IsLocked = true;
 					lookahead.IsRequired = true;
 					break;
-				case 501:
+				case 503:
 					lookahead.IsResolved = true;
 					lookahead.IsPrivate = true;
 					lookahead.IsHidden = false;
 					break;
-				case 506:
+				case 508:
 					stringReader.EmitStackItem(2);
 					break;
-				case 507:
+				case 509:
 					stringReader.EmitStackItem(3);
 					break;
-				case 452:
+				case 454:
 					lookahead.Name = ">";
 					break;
-				case 453:
+				case 455:
 					lookahead.Name = "<";
 					break;
-				case 454:
+				case 456:
 					lookahead.Name = "L";
 					break;
-				case 455:
+				case 457:
 					lookahead.Name = "G";
 					break;
-				case 456:
+				case 458:
 					lookahead.Name = "N";
 					break;
-				case 457:
+				case 459:
 					lookahead.Name = "I";
 					break;
-				case 458:
+				case 460:
 					lookahead.Name = "S";
 					break;
-				case 459:
+				case 461:
 					lookahead.Name = "=";
 					break;
-				case 460:
+				case 462:
 					lookahead.Name = "+";
 					break;
-				case 461:
+				case 463:
 					lookahead.Name = "-";
 					break;
-				case 462:
+				case 464:
 					lookahead.Name = "O";
 					break;
-				case 463:
+				case 465:
 					lookahead.Name = "X";
 					break;
-				case 464:
+				case 466:
 					lookahead.Name = "*";
 					break;
-				case 465:
+				case 467:
 					lookahead.Name = "/";
 					break;
-				case 466:
+				case 468:
 					lookahead.Name = "D";
 					break;
-				case 467:
+				case 469:
 					lookahead.Name = "M";
 					break;
-				case 468:
+				case 470:
 					lookahead.Name = "A";
 					break;
-				case 469:
+				case 471:
 					lookahead.Name = "H";
 					break;
-				case 470:
+				case 472:
 					lookahead.Name = "R";
 					break;
-				case 471:
+				case 473:
 					lookahead.Name = "B";
 					break;
-				case 484:
+				case 486:
 					base.charReader.EmitArrayInitializer();
 					break;
-				case 477:
+				case 479:
 					stringReader.EmitValue(valueStack[reducedTop]);
 					break;
 				case 10685:
@@ -1254,16 +1254,16 @@ public partial class YaccParser : ParseSession
 					lookahead = valueStack[reducedTop];
 					lookahead.Name = ", ";
 					break;
-				case 125:
+				case 126:
 					base.builder.PushCount(0);
 					break;
-				case 126:
+				case 127:
 					base.builder.PushCount(base.builder.PopCount());
 					break;
-				case 423:
+				case 425:
 					lookahead = valueStack[reducedTop - 1];
 					break;
-				case 509:
+				case 511:
 					lookahead = base.builder.ComposeQualifiedName(valueStack[reducedTop - 2], valueStack[reducedTop]);
 					break;
 				case 10726:
