@@ -412,246 +412,246 @@ while (true)
 		{
 		case 1:builder.EndUnitScope();
 			break;
-		case 6:preprocessor.ConditionalsEnabled = true;
+		case 13:preprocessor.ConditionalsEnabled = true;
 			break;
-		case 7:builder.BeginPackage(values[valueBase - 1]);
+		case 14:builder.BeginPackage(values[valueBase - 1]);
 			break;
-		case 8:preprocessor.ConditionalsEnabled = false;
+		case 12:preprocessor.ConditionalsEnabled = false;
 			break;
-		case 11:builder.ProcessUsesClauses();
+		case 16:builder.ProcessUsesClauses();
 			break;
-		case 13:builder.ProcessUsesClauses();
+		case 18:builder.ProcessUsesClauses();
 			break;
-		case 15:builder.BeginLibrary(values[valueBase - 1]);
+		case 11:builder.BeginLibrary(values[valueBase - 1]);
 			break;
-		case 20:preprocessor.ExpectingDirective = false;
+		case 66:preprocessor.ExpectingDirective = false;
 			break;
-		case 21:preprocessor.ExpectingDirective = true;
+		case 65:preprocessor.ExpectingDirective = true;
 			break;
-		case 36:builder.BeginProgram(values[valueBase - 2],true);
+		case 7:builder.BeginProgram(values[valueBase - 2],true);
 			break;
-		case 37:builder.BeginProgram(values[valueBase - 1],false);
+		case 8:builder.BeginProgram(values[valueBase - 1],false);
 			break;
-		case 40:context.Formatter.PushIndex(0);
+		case 41:context.Formatter.PushIndex(0);
 			break;
 		// Popping and pushing the same index keeps the formatter's index stack balanced at this
 		// point in the grammar without changing its value.
-		case 41:context.Formatter.PushIndex(context.Formatter.PopIndex());
+		case 42:context.Formatter.PushIndex(context.Formatter.PopIndex());
 			break;
-		case 42:builder.RegisterTypeArgument(values[valueBase]);
+		case 43:builder.RegisterTypeArgument(values[valueBase]);
 			break;
-		case 49:builder.ProcessUsesClauses();
+		case 33:builder.ProcessUsesClauses();
 			break;
-		case 50:context.Formatter.PushIndex(context.Formatter.PopIndex());
+		case 35:context.Formatter.PushIndex(context.Formatter.PopIndex());
 			break;
-		case 51:context.Formatter.PushIndex(0);
+		case 34:context.Formatter.PushIndex(0);
 			break;
-		case 52:builder.RegisterTypeArgument(values[valueBase]);
+		case 36:builder.RegisterTypeArgument(values[valueBase]);
 			break;
-		case 54:builder.ProcessUsesClauses();
+		case 31:builder.ProcessUsesClauses();
 			break;
-		case 55:context.Formatter.PushIndex(context.Formatter.PopIndex());
+		case 38:context.Formatter.PushIndex(context.Formatter.PopIndex());
 			break;
-		case 56:context.Formatter.PushIndex(0);
+		case 37:context.Formatter.PushIndex(0);
 			break;
-		case 57:builder.RegisterTypeArgument(values[valueBase]);
+		case 39:builder.RegisterTypeArgument(values[valueBase]);
 			break;
-		case 58:builder.RegisterTypePair(values[valueBase - 2],values[valueBase]);
+		case 40:builder.RegisterTypePair(values[valueBase - 2],values[valueBase]);
 			break;
-		case 60:builder.BeginUnit(values[valueBase - 1]);
+		case 20:builder.BeginUnit(values[valueBase - 1]);
 			break;
-		case 61:builder.BeginUnit(values[valueBase - 2]);
+		case 21:builder.BeginUnit(values[valueBase - 2]);
 			break;
-		case 112:builder.CloseFrame();preprocessor.ExpectingDirective = false;
+		case 315:builder.CloseFrame();preprocessor.ExpectingDirective = false;
 			break;
 		// Rules 177 and 178 push a skip state of false and 179 pushes true; a rule elsewhere is
 		// expected to pop it, so the pushes stay paired with later pops.
-		case 177:builder.parseMode = -1;builder.ResetDeclarationState();preprocessor.PushSkipState(false);
+		case 109:builder.parseMode = -1;builder.ResetDeclarationState();preprocessor.PushSkipState(false);
 			break;
-		case 178:builder.parseMode = -1;builder.ResetDeclarationState();preprocessor.PushSkipState(false);
+		case 110:builder.parseMode = -1;builder.ResetDeclarationState();preprocessor.PushSkipState(false);
 			break;
-		case 179:builder.BeginTypeDeclaration(values[valueBase - 1]);preprocessor.PushSkipState(true);
+		case 111:builder.BeginTypeDeclaration(values[valueBase - 1]);preprocessor.PushSkipState(true);
 			break;
-		case 214:builder.parseMode = 1;builder.pendingKind = 5;builder.BeginRecord();
+		case 146:builder.parseMode = 1;builder.pendingKind = 5;builder.BeginRecord();
 			break;
-		case 215:builder.PushCurrentSymbol();
+		case 145:builder.PushCurrentSymbol();
 			break;
-		case 234:preprocessor.ExpectingDirective = false;
+		case 335:preprocessor.ExpectingDirective = false;
 			break;
-		case 235:preprocessor.ExpectingDirective = false;
+		case 337:preprocessor.ExpectingDirective = false;
 			break;
 		// Sets token to -1 when the preprocessor reports it has inserted a ';', so the parser
 		// rereads from the adjusted input stream.
-		case 236:if (preprocessor.InsertToken(';'))
+		case 336:if (preprocessor.InsertToken(';'))
 			{
 			token = - 1;
 			}
 			break;
-		case 237:if (preprocessor.TryReadDirective())
+		case 328:if (preprocessor.TryReadDirective())
 			{
 			token = - 1;
 			}
 			break;
-		case 250:builder.LoadSymbolDeclaration(values[valueBase],3);
+		case 251:builder.LoadSymbolDeclaration(values[valueBase],3);
 			break;
-		case 253:builder.LoadSymbolDeclaration(values[valueBase],4);
+		case 252:builder.LoadSymbolDeclaration(values[valueBase],4);
 			break;
-		case 263:builder.parseMode = 1;builder.pendingKind = 1;builder.BeginClassBody();
+		case 161:builder.parseMode = 1;builder.pendingKind = 1;builder.BeginClassBody();
 			break;
-		case 264:builder.parseMode = 1;builder.pendingKind = 1;builder.BeginClassBody();
+		case 163:builder.parseMode = 1;builder.pendingKind = 1;builder.BeginClassBody();
 			break;
-		case 265:builder.parseMode = 1;builder.pendingKind = 2;builder.BeginClassBody();
+		case 172:builder.parseMode = 1;builder.pendingKind = 2;builder.BeginClassBody();
 			break;
-		case 266:builder.parseMode = 1;builder.pendingKind = 2;builder.BeginClassBody();
+		case 173:builder.parseMode = 1;builder.pendingKind = 2;builder.BeginClassBody();
 			break;
-		case 270:builder.parseMode = 1;builder.pendingKind = 1;builder.BeginClassBody();
+		case 169:builder.parseMode = 1;builder.pendingKind = 1;builder.BeginClassBody();
 			break;
-		case 271:builder.parseMode = 1;builder.pendingKind = 5;builder.BeginRecord();
+		case 147:builder.parseMode = 1;builder.pendingKind = 5;builder.BeginRecord();
 			break;
-		case 278:builder.ApplyRecordVisibility(NameToken);
+		case 165:builder.ApplyRecordVisibility(NameToken);
 			break;
-		case 279:builder.ApplyRecordVisibility(LiteralToken);
+		case 166:builder.ApplyRecordVisibility(LiteralToken);
 			break;
-		case 280:builder.Visibility = (8);
+		case 197:builder.Visibility = (8);
 			break;
-		case 281:builder.Visibility = (1);
+		case 198:builder.Visibility = (1);
 			break;
-		case 282:builder.Visibility = (4);
+		case 199:builder.Visibility = (4);
 			break;
-		case 283:builder.Visibility = (4);
+		case 200:builder.Visibility = (4);
 			break;
-		case 284:builder.Visibility = (2);
+		case 201:builder.Visibility = (2);
 			break;
-		case 285:builder.Visibility = (2);
+		case 202:builder.Visibility = (2);
 			break;
-		case 286:builder.Visibility = (16);
+		case 203:builder.Visibility = (16);
 			break;
-		case 298:preprocessor.ExpectingSpecifier = false;
+		case 212:preprocessor.ExpectingSpecifier = false;
 			break;
-		case 300:if (preprocessor.EnsureToken(';'))
+		case 211:if (preprocessor.EnsureToken(';'))
 			{
 			token = - 1;
 			}
 			break;
-		case 301:if (preprocessor.EnsureToken(';'))
+		case 204:if (preprocessor.EnsureToken(';'))
 			{
 			token = - 1;
 			}
 			break;
-		case 305:builder.CloseFrame();preprocessor.ExpectingDirective = false;
+		case 188:builder.CloseFrame();preprocessor.ExpectingDirective = false;
 			break;
-		case 313:if (preprocessor.TryReadDirective())
+		case 208:if (preprocessor.TryReadDirective())
 			{
 			token = - 1;
 			}
 			break;
-		case 318:if (preprocessor.TryReadDirective())
+		case 314:if (preprocessor.TryReadDirective())
 			{
 			token = - 1;
 			}
 			break;
-		case 326:if (preprocessor.TryReadSpecifier())
+		case 210:if (preprocessor.TryReadSpecifier())
 			{
 			token = - 1;
 			}
 			break;
-		case 379:builder.parseMode = 2;builder.pendingKind = 3;builder.BeginClassBody();
+		case 176:builder.parseMode = 2;builder.pendingKind = 3;builder.BeginClassBody();
 			break;
-		case 386:builder.parseMode = 2;builder.pendingKind = 3;builder.BeginClassBody();
+		case 177:builder.parseMode = 2;builder.pendingKind = 3;builder.BeginClassBody();
 			break;
-		case 389:builder.CloseFrame();preprocessor.ExpectingDirective = false;
+		case 182:builder.CloseFrame();preprocessor.ExpectingDirective = false;
 			break;
-		case 392:preprocessor.ExpectingDirective = false;
+		case 159:preprocessor.ExpectingDirective = false;
 			break;
-		case 393:builder.BindMethodImplementation(values[valueBase - 2],values[valueBase]);
+		case 206:builder.BindMethodImplementation(values[valueBase - 2],values[valueBase]);
 			break;
-		case 394:builder.BindMethodImplementation(values[valueBase - 2],values[valueBase]);
+		case 207:builder.BindMethodImplementation(values[valueBase - 2],values[valueBase]);
 			break;
-		case 413:builder.CompleteFrameAndContinue();
+		case 316:builder.CompleteFrameAndContinue();
 			break;
-		case 414:builder.CompleteFrameAndContinue();
+		case 318:builder.CompleteFrameAndContinue();
 			break;
-		case 420:builder.CompleteFrameAndContinue();
+		case 317:builder.CompleteFrameAndContinue();
 			break;
-		case 421:builder.CompleteFrameAndContinue();
+		case 319:builder.CompleteFrameAndContinue();
 			break;
-		case 422:preprocessor.ExpectingDirective = false;
+		case 324:preprocessor.ExpectingDirective = false;
 			break;
-		case 423:preprocessor.ExpectingDirective = false;
+		case 325:preprocessor.ExpectingDirective = false;
 			break;
 		// When the frame is aborted, the lookahead is dropped so the next token is read again
 		// after the builder has acted.
-		case 424:if (builder.ShouldAbortFrame(preprocessor))
+		case 321:if (builder.ShouldAbortFrame(preprocessor))
 			{
 			token = - 1;
 			}
 			break;
-		case 425:if (builder.ShouldAbortFrame(preprocessor))
+		case 323:if (builder.ShouldAbortFrame(preprocessor))
 			{
 			token = - 1;
 			}
 			break;
-		case 430:if (preprocessor.TryReadDirective())
+		case 320:if (preprocessor.TryReadDirective())
 			{
 			token = - 1;
 			}
 			break;
-		case 435:builder.LoadSymbolDeclaration(values[valueBase],2);
+		case 250:builder.LoadSymbolDeclaration(values[valueBase],2);
 			break;
-		case 438:builder.LoadSymbolDeclaration(values[valueBase],1);
+		case 249:builder.LoadSymbolDeclaration(values[valueBase],1);
 			break;
-		case 439:builder.LoadSymbolDeclaration(values[valueBase],5);
+		case 253:builder.LoadSymbolDeclaration(values[valueBase],5);
 			break;
-		case 440:if (preprocessor.TryReadDirective())
+		case 322:if (preprocessor.TryReadDirective())
 			{
 			token = - 1;
 			}
 			break;
-		case 461:builder.MarkFrameBreak();
+		case 277:builder.MarkFrameBreak();
 			break;
-		case 465:builder.MarkFrameReturned();
+		case 278:builder.MarkFrameReturned();
 			break;
-		case 466:builder.MarkFrameContinue();
+		case 279:builder.MarkFrameContinue();
 			break;
-		case 490:builder.MarkFrameRaised();
+		case 280:builder.MarkFrameRaised();
 			break;
-		case 494:builder.MarkFrameExited();
+		case 281:builder.MarkFrameExited();
 			break;
-		case 553:preprocessor.IsInterfaceSection = false;
+		case 384:preprocessor.IsInterfaceSection = false;
 			break;
-		case 606:preprocessor.IsInterfaceSection = true;
+		case 383:preprocessor.IsInterfaceSection = true;
 			break;
-		case 680:charReader.Diagnostics();
+		case 341:charReader.Diagnostics();
 			break;
-		case 708:context.Formatter.PushCount(0);
+		case 234:context.Formatter.PushCount(0);
 			break;
-		case 709:context.Formatter.PushCount(context.Formatter.PopCount());
+		case 235:context.Formatter.PushCount(context.Formatter.PopCount());
 			break;
-		case 711:builder.SetTypeAncestor(values[valueBase]);
+		case 237:builder.SetTypeAncestor(values[valueBase]);
 			break;
 		// Synthesised result values; "class" and "struct" become the name handed up to the
 		// enclosing rule.
-		case 712:lookahead = new TypeDetails();lookahead.Name = "class";
+		case 240:lookahead = new TypeDetails();lookahead.Name = "class";
 			break;
-		case 713:lookahead = new TypeDetails();lookahead.Name = "struct";
+		case 241:lookahead = new TypeDetails();lookahead.Name = "struct";
 			break;
-		case 714:lookahead = values[valueBase];
+		case 242:lookahead = values[valueBase];
 			break;
-		case 715:context.Formatter.PushIndex(0);
+		case 244:context.Formatter.PushIndex(0);
 			break;
-		case 716:context.Formatter.PushIndex(context.Formatter.PopIndex());
+		case 245:context.Formatter.PushIndex(context.Formatter.PopIndex());
 			break;
-		case 717:builder.RegisterTypeArgument(values[valueBase]);
+		case 246:builder.RegisterTypeArgument(values[valueBase]);
 			break;
-		case 718:lookahead = values[valueBase];
+		case 231:lookahead = values[valueBase];
 			break;
 		// Marks the passed-on value itself rather than a copy, so the flag stays visible to anyone
 		// who holds values[valueBase - 1].
-		case 719:lookahead = values[valueBase - 1];lookahead.IsPrivate = true;
+		case 232:lookahead = values[valueBase - 1];lookahead.IsPrivate = true;
 			break;
-		case 720:lookahead = values[valueBase];
+		case 247:lookahead = values[valueBase];
 			break;
-		case 721:lookahead = builder.ComposeGenericTypeName(values[valueBase - 2],values[valueBase]);
+		case 248:lookahead = builder.ComposeGenericTypeName(values[valueBase - 2],values[valueBase]);
 			break;
 		}
 		}

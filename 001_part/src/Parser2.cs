@@ -382,124 +382,124 @@ public partial class Parser2 : ParseSession
             base.builder.EndUnitScope();
             break;
           }
-          case 7:
+          case 6:
           {
             base.builder.FinishObjectHeader(valueStack[ reduceTop-1 ]);
             break;
           }
-          case 14:
+          case 9:
           {
             base.builder.FinishDispatchHeader(valueStack[ reduceTop-1 ]);
             break;
           }
-          case 34:
+          case 12:
           {
             base.builder.FinishClassHeader(valueStack[ reduceTop-2 ]);
             break;
           }
-          case 35:
+          case 13:
           {
             base.builder.FinishClassHeader(valueStack[ reduceTop-1 ]);
             break;
           }
-          case 58:
+          case 16:
           {
             base.builder.FinishInterfaceHeader(valueStack[ reduceTop-1 ]);
             break;
           }
-          case 59:
+          case 17:
           {
             base.builder.FinishInterfaceHeader(valueStack[ reduceTop-2 ]);
             break;
           }
-          case 97:
+          case 68:
           {
             base.builder.DeclareSymbolValue(valueStack[ reduceTop-2 ],false);
             break;
           }
-          case 110:
+          case 40:
           {
             base.builder.AbandonFrame();
             break;
           }
-          case 117:
+          case 73:
           {
             base.builder.DeclareSymbolValue(valueStack[ reduceTop-2 ],false);
             break;
           }
-          case 118:
+          case 74:
           {
             base.builder.DeclareSymbolValue(valueStack[ reduceTop-4 ],true);
             break;
           }
-          case 136:
+          case 84:
           {
             lookahead = valueStack[reduceTop];
             break;
           }
-          case 137:
+          case 75:
           {
             lookahead = valueStack[reduceTop];
             break;
           }
-          case 174:
+          case 87:
           {
             base.builder.parseMode = -1;
             base.builder.CompleteTypeStatement();
             break;
           }
-          case 175:
+          case 88:
           {
             base.builder.parseMode = -1;
             base.builder.CompleteTypeStatement();
             break;
           }
-          case 176:
+          case 92:
           {
             base.builder.CompleteTypeHeritage(valueStack[ reduceTop-1 ]);
             break;
           }
-          case 184:
+          case 94:
           {
             base.builder.MarkAsDeferredAccess();
             break;
           }
-          case 186:
+          case 100:
           {
             base.builder.ApplyArgumentsToTop();
             break;
           }
-          case 188:
+          case 114:
           {
             base.builder.LookupType("Integer");
             break;
           }
-          case 189:
+          case 120:
           {
             base.builder.BeginEnumeration();
             break;
           }
-          case 190:
+          case 121:
           {
             base.builder.BeginEnumType(valueStack[ reduceTop-1 ]);
             break;
           }
-          case 191:
+          case 122:
           {
             base.builder.BeginEnumDefault();
             break;
           }
-          case 192:
+          case 128:
           {
             base.builder.LookupType(valueStack[ reduceTop].Name);
             break;
           }
-          case 193:
+          case 101:
           {
             base.builder.LookupPointerType(valueStack[ reduceTop].Name);
             break;
           }
-          case 194:
+          case 123:
           {
             
             // Operand counters are pushed at the start of a list and the count is popped and
@@ -507,107 +507,107 @@ public partial class Parser2 : ParseSession
             context.Formatter.PushIndex(1);
             break;
           }
-          case 195:
+          case 124:
           {
             
             context.Formatter.PushIndex(context.Formatter.PopIndex());
             break;
           }
-          case 196:
+          case 125:
           {
             base.builder.RegisterTypeArgument(valueStack[ reduceTop]);
             break;
           }
-          case 198:
+          case 127:
           {
             base.builder.RegisterTypeArgument(valueStack[ reduceTop-2]);
             break;
           }
-          case 199:
+          case 169:
           {
             base.builder.FinishTypeReference();
             break;
           }
-          case 206:
+          case 107:
           {
             base.builder.FinishValue(true);
             break;
           }
-          case 207:
+          case 108:
           {
             base.builder.FinishValue(false);
             break;
           }
-          case 209:
+          case 133:
           {
             base.builder.argumentCounter.PushIndex(0 );
             break;
           }
-          case 210:
+          case 134:
           {
             // These rules pass table values as visibility arguments; their meaning comes from the
             // field lists, not the names.
             base.builder.argumentCounter.PushIndex(base.builder.argumentCounter.PopIndex());
             break;
           }
-          case 211:
+          case 135:
           {
             
             base.builder.DeclareUnitSymbol();
             break;
           }
-          case 212:
+          case 136:
           {
             
             base.builder.PushRecordMarker();
             break;
           }
-          case 227:
+          case 105:
           {
             base.builder.FinishEnumDeclaration();
             break;
           }
-          case 228:
+          case 103:
           {
             base.builder.LookupType("file");
             break;
           }
-          case 229:
+          case 110:
           {
             base.builder.LookupType("File");
             break;
           }
-          case 230:
+          case 102:
           {
             base.builder.LookupType("string",1);
             break;
           }
-          case 238:
+          case 161:
           {
             base.builder.AssignResultValue();
             break;
           }
-          case 239:
+          case 162:
           {
             base.builder.AssignResultValue();
             break;
           }
-          case 240:
+          case 163:
           {
             base.builder.BeginAnonymousScope(false);
             break;
           }
-          case 241:
+          case 164:
           {
             base.builder.BeginAnonymousScope(true);
             break;
           }
-          case 245:
+          case 247:
           {
             base.builder.MarkSymbolPublic();
             break;
           }
-          case 246:
+          case 262:
           {
             base.builder.BeginProcedureParse(valueStack[ reduceTop],false);
             break;
@@ -617,137 +617,137 @@ public partial class Parser2 : ParseSession
             base.builder.MarkSymbolPublic();
             break;
           }
-          case 249:
+          case 263:
           {
             base.builder.BeginProcedureParse(valueStack[ reduceTop],false);
             break;
           }
-          case 259:
+          case 170:
           {
             base.builder.parseMode = 1;
             break;
           }
-          case 260:
+          case 171:
           {
             base.builder.parseMode = 1;
             break;
           }
-          case 261:
+          case 174:
           {
             base.builder.parseMode = 1;
             break;
           }
-          case 262:
+          case 172:
           {
             base.builder.parseMode = 1;
             break;
           }
-          case 268:
+          case 173:
           {
             base.builder.parseMode = 1;
             break;
           }
-          case 269:
+          case 175:
           {
             base.builder.parseMode = 1;
             break;
           }
-          case 273:
+          case 176:
           {
             base.builder.PopFieldsIntoScope();
             break;
           }
-          case 277:
+          case 186:
           {
             base.builder.Visibility = 8;
             break;
           }
-          case 278:
+          case 187:
           {
             base.builder.Visibility = 1;
             break;
           }
-          case 279:
+          case 188:
           {
             base.builder.Visibility = 4;
             break;
           }
-          case 280:
+          case 189:
           {
             base.builder.Visibility = 4;
             break;
           }
-          case 281:
+          case 190:
           {
             base.builder.Visibility = 2;
             break;
           }
-          case 282:
+          case 191:
           {
             base.builder.Visibility = 2;
             break;
           }
-          case 283:
+          case 192:
           {
             base.builder.Visibility = 16;
             break;
           }
-          case 294:
+          case 182:
           {
             base.builder.EnableExportFlag();
             break;
           }
-          case 295:
+          case 211:
           {
             base.builder.FinishRoutine();
             break;
           }
-          case 296:
+          case 193:
           {
             base.builder.CompleteVarDeclaration();
             break;
           }
-          case 297:
+          case 155:
           {
             base.builder.CompleteVarDeclaration();
             break;
           }
-          case 298:
+          case 194:
           {
             context.Formatter.PushIndex(0);
             break;
           }
-          case 299:
+          case 195:
           {
             context.Formatter.PushIndex(context.Formatter.PopIndex());
             break;
           }
-          case 300:
+          case 196:
           {
             base.builder.RegisterTypeArgument(valueStack[ reduceTop]);
             break;
           }
-          case 302:
+          case 197:
           {
             base.builder.AbandonFrame();
             break;
           }
-          case 303:
+          case 333:
           {
             base.builder.AbandonFrame();
             break;
           }
-          case 305:
+          case 334:
           {
             base.builder.AbandonFrame();
             break;
           }
-          case 306:
+          case 198:
           {
             base.builder.AbandonFrame();
             break;
           }
-          case 321:
+          case 212:
           {
             base.builder.RegisterTypeArgument(valueStack[ reduceTop]);
             base.builder.BeginPropertyDeclaration();
@@ -755,294 +755,294 @@ public partial class Parser2 : ParseSession
             // them.
             break;
           }
-          case 322:
+          case 213:
           {
             base.builder.RegisterTypeArgument(valueStack[ reduceTop]);
             base.builder.BeginRoutine();
             break;
           }
-          case 323:
+          case 243:
           {
             base.builder.MarkRoutineThis();
             break;
           }
-          case 324:
+          case 214:
           {
             base.builder.MarkRoutineStatic();
             break;
           }
-          case 325:
+          case 215:
           {
             base.builder.SetRoutineBody();
             break;
           }
-          case 326:
+          case 217:
           {
             base.builder.SetRoutineBody();
             break;
           }
-          case 334:
+          case 221:
           {
             base.builder.AttachParameters();
             break;
           }
-          case 338:
+          case 225:
           {
             context.Formatter.PushIndex(0);
             break;
           }
-          case 339:
+          case 226:
           {
             context.Formatter.PushIndex(context.Formatter.PopIndex());
             break;
           }
-          case 340:
+          case 227:
           {
             base.builder.RegisterTypeArgument(valueStack[ reduceTop]);
             break;
           }
-          case 358:
+          case 230:
           {
             base.builder.SetPropertyWriter(valueStack[ reduceTop].Name);
             break;
           }
-          case 359:
+          case 231:
           {
             base.builder.SetPropertyReader(valueStack[ reduceTop].Name);
             break;
           }
-          case 373:
+          case 201:
           {
             base.builder.parseMode = 2;
             break;
           }
-          case 375:
+          case 204:
           {
             base.builder.PopFieldsIntoScope();
             break;
           }
-          case 380:
+          case 202:
           {
             base.builder.parseMode = 2;
             break;
           }
-          case 394:
+          case 353:
           {
             base.builder.CompleteConstDeclarations();
             break;
           }
-          case 396:
+          case 354:
           {
             context.Formatter.PushIndex(0);
             break;
           }
-          case 397:
+          case 355:
           {
             context.Formatter.PushIndex(context.Formatter.PopIndex());
             break;
           }
-          case 398:
+          case 356:
           {
             base.builder.RegisterTypeArgument(valueStack[ reduceTop]);
             break;
           }
-          case 406:
+          case 335:
           {
             base.builder.FinishImplementationSection();
             break;
           }
-          case 407:
+          case 336:
           {
             base.builder.FinishImplementationSection();
             break;
           }
-          case 413:
+          case 337:
           {
             base.builder.FinishImplementationSection();
             break;
           }
-          case 414:
+          case 338:
           {
             base.builder.FinishImplementationSection();
             break;
           }
-          case 422:
+          case 249:
           {
             base.builder.MarkSymbolPublic();
             break;
           }
-          case 423:
+          case 261:
           {
             base.builder.BeginProcedureParse(valueStack[ reduceTop],false);
             break;
           }
-          case 425:
+          case 250:
           {
             base.builder.MarkSymbolPublic();
             break;
           }
-          case 426:
+          case 264:
           {
             base.builder.BeginProcedureParse(valueStack[ reduceTop],true);
             break;
           }
-          case 427:
+          case 265:
           {
             base.builder.BeginProcedureParse(valueStack[ reduceTop],true);
             break;
           }
-          case 428:
+          case 258:
           {
             base.builder.AssignResultValue();
             break;
           }
-          case 429:
+          case 259:
           {
             base.builder.AssignResultValue();
             break;
           }
-          case 430:
+          case 260:
           {
             base.builder.DeclareResultSymbol();
             break;
           }
-          case 498:
+          case 274:
           {
             base.builder.AddFieldsForward(ErrorRecoveryState);
             break;
           }
-          case 499:
+          case 275:
           {
             base.builder.AddFieldsWithVisibility(ErrorRecoveryValue);
             break;
           }
-          case 500:
+          case 276:
           {
             base.builder.AddFieldsWithVisibility(TableValueAC);
             break;
           }
-          case 501:
+          case 277:
           {
             base.builder.AddFieldsFromEmpty(ErrorRecoveryValue);
             break;
           }
-          case 502:
+          case 278:
           {
             base.builder.AddFieldsFromEmpty(TableValueAC);
             break;
           }
-          case 505:
+          case 279:
           {
             base.builder.AddFieldsFromEmpty(ValueSlot);
             break;
           }
-          case 506:
+          case 280:
           {
             base.builder.AddFieldsForward(ValueSlot);
             break;
           }
-          case 510:
+          case 272:
           {
             lookahead.IsVisible = true;
             break;
           }
-          case 511:
+          case 273:
           {
             lookahead.IsVisible = false;
             break;
           }
-          case 512:
+          case 281:
           {
             context.Formatter.PushIndex(0);
             break;
           }
-          case 513:
+          case 282:
           {
             context.Formatter.PushIndex(context.Formatter.PopIndex());
             break;
           }
-          case 514:
+          case 283:
           {
             base.builder.RegisterTypeArgument(valueStack[ reduceTop]);
             break;
           }
-          case 518:
+          case 286:
           {
             base.builder.FinishValue(false);
             break;
           }
-          case 519:
+          case 287:
           {
             base.builder.PushMarkedValue();
             break;
           }
-          case 582:
+          case 406:
           {
             base.builder.PopValue();
             break;
           }
-          case 583:
+          case 405:
           {
             base.builder.CompleteConstDeclarations();
             break;
           }
-          case 584:
+          case 408:
           {
             base.builder.LookupType(valueStack[ reduceTop].Name);
             break;
           }
-          case 585:
+          case 407:
           {
             base.builder.RegisterTypeArgument(valueStack[ reduceTop]);
             context.Formatter.PushIndex(0);
             break;
           }
-          case 604:
+          case 447:
           {
             base.builder.DropValues();
             break;
           }
-          case 662:
+          case 362:
           {
             base.charReader.Diagnostics();
             break;
           }
-          case 686:
+          case 131:
           {
             base.builder.PushCount(0 );
             break;
           }
-          case 687:
+          case 132:
           {
             base.builder.PushCount(base.builder.PopCount());
             break;
           }
-          case 700:
+          case 464:
           {
             lookahead = valueStack[reduceTop];
             break;
           }
-          case 701:
+          case 446:
           {
             lookahead = valueStack[reduceTop-1];
             break;
           }
-          case 702:
+          case 129:
           {
             lookahead = valueStack[reduceTop];
             break;
           }
-          case 703:
+          case 465:
           {
             lookahead = base.builder.ComposeQualifiedName(valueStack[reduceTop-2],valueStack[reduceTop]);
             break;
           }
-          case 704:
+          case 157:
           {
             base.builder.EndCallFrame();
             break;
           }
-          case 705:
+          case 156:
           {
             base.builder.BeginCallFrame();
             break;
