@@ -211,7 +211,8 @@ type_decls	: type_decl
 
 type_decl	: type_head type_def ';' { /*175*/ }
 		| type_head type_def dir_list ';' { /*176*/ }
-		| type_head TYPE type_def ';' { /*300*/ }
+		| type_head TYPE type_def ';'
+		| ';'
 		;
 
 type_head	: type_name '=' { /*177*/ }
@@ -263,7 +264,10 @@ gen_args	: type_ref { /*708*/ }
 		| gen_args ',' type_ref { /*709*/ }
 		;
 
-string_type	: STRING '[' const_expr ']' { /*228*/ }
+string_type	: string_kw '[' const_expr ']' { /*228*/ }
+		;
+
+string_kw	: STRING { /*231*/ }
 		;
 
 file_type	: FILE OF type_ref { /*229*/ }
@@ -368,10 +372,10 @@ record_kw	: RECORD { /*212*/ }
 
 field_list	:
 		| field_decls
-		| field_decls ';'
 		;
 
 field_decls	: field_decl
+		| field_decls ';'
 		| field_decls ';' field_decl
 		;
 
@@ -473,6 +477,7 @@ var_section	: VAR var_decls
 
 var_decls	: var_decl ';'
 		| var_decls var_decl ';'
+		| var_decls ';'
 		;
 
 var_decl	: var_ids ':' type_def '=' typed_const { /*390*/ }

@@ -574,22 +574,21 @@ public partial class YaccParser : ParseSession
 					base.builder.FinishClassHeader(valueStack[reducedTop - 1]);
 					break;
 				case 9:
-				case 246:
-				case 183:
-				case 278:
+				case 249:
+				case 185:
+				case 281:
 					context.Formatter.PushIndex(0);
 					break;
 				case 10:
-				case 247:
-				case 184:
-				case 279:
+				case 250:
+				case 186:
+				case 282:
 					context.Formatter.PushIndex(context.Formatter.PopIndex());
 					break;
 				case 11:
-				case 96:
-				case 248:
-				case 185:
-				case 280:
+				case 251:
+				case 187:
+				case 283:
 					base.builder.RegisterTypeArgument(valueStack[reducedTop]);
 					break;
 				case 26:
@@ -617,47 +616,47 @@ public partial class YaccParser : ParseSession
 					base.builder.DeclareInlineConstant(valueStack[reducedTop - 2]);
 					break;
 				case 48:
-				case 251:
-				case 252:
-				case 201:
+				case 254:
+				case 255:
+				case 203:
 				case 49:
-				case 202:
+				case 204:
 					base.builder.EndDeclarationScope();
 					break;
 				case 77:
 					base.builder.DeclareConstant(valueStack[reducedTop - 4]);
 					break;
-				case 339:
-				case 341:
-				case 343:
-				case 453:
-				case 475:
-				case 477:
+				case 342:
+				case 344:
+				case 346:
+				case 456:
+				case 478:
+				case 480:
 					stringReader.EmitBinary(valueStack[reducedTop - 1]);
 					break;
-				case 344:
-				case 478:
+				case 347:
+				case 481:
 					base.identifierReader.TranslateCommand(valueStack[reducedTop]);
 					break;
-				case 345:
+				case 348:
 				case 10131:
-				case 482:
+				case 485:
 				case 10666:
 					stringReader.EmitNull();
 					break;
-				case 346:
-				case 483:
+				case 349:
+				case 486:
 					stringReader.EmitNot();
 					break;
-				case 347:
-				case 484:
+				case 350:
+				case 487:
 					stringReader.EmitSign(valueStack[reducedTop - 1]);
 					break;
-				case 352:
+				case 355:
 					base.charReader.EmitNestedBlock();
 					break;
-				case 357:
-				case 359:
+				case 360:
+				case 362:
 				case 62:
 				case 63:
 				case 10183:
@@ -668,9 +667,9 @@ public partial class YaccParser : ParseSession
 				case 10606:
 				case 10613:
 				case 10614:
-				case 494:
-				case 495:
+				case 497:
 				case 498:
+				case 501:
 				case 10624:
 				case 10689:
 				case 10692:
@@ -678,90 +677,90 @@ public partial class YaccParser : ParseSession
 				case 10697:
 				case 10699:
 				case 10702:
-				case 510:
+				case 513:
 				case 10724:
 					// These pass-through rules take the last symbol's value, not the first, as
 					// their result.
 					lookahead = valueStack[reducedTop];
 					break;
-				case 358:
-				case 492:
+				case 361:
+				case 495:
 					lookahead = base.identifierReader.MergeCallChain(valueStack[reducedTop - 1], valueStack[reducedTop]);
 					break;
-				case 361:
-				case 499:
+				case 364:
+				case 502:
 					// Assigning to lookahead.Name or to its flags here changes the copied first
 					// value, never the stored stack entry. Cases that assign a stack entry to
 					// lookahead share that entry, so their changes also affect the stack.
 					lookahead.IsResolved = true;
 					lookahead.IsHidden = true;
 					break;
-				case 362:
-				case 500:
-				case 501:
+				case 365:
+				case 503:
+				case 504:
 					lookahead.IsResolved = true;
 					lookahead.IsHidden = false;
 					break;
-				case 364:
-				case 353:
+				case 367:
+				case 356:
 				case 10150:
-				case 333:
-				case 335:
-				case 141:
-				case 505:
-				case 487:
+				case 336:
+				case 338:
+				case 143:
+				case 508:
+				case 490:
 					context.Converter.PushOperandCount(0);
 					break;
-				case 365:
-				case 354:
+				case 368:
+				case 357:
 				case 10151:
-				case 334:
-				case 336:
-				case 142:
-				case 506:
-				case 488:
+				case 337:
+				case 339:
+				case 144:
+				case 509:
+				case 491:
 					context.Converter.PushOperandCount(context.Converter.PopOperandCount());
 					break;
-				case 351:
-				case 504:
-				case 485:
+				case 354:
+				case 507:
+				case 488:
 					base.charReader.DiscardExpressionUnless(false);
 					break;
 				case 10149:
 					base.charReader.DiscardExpressionUnless(true);
 					break;
-				case 356:
-				case 415:
-				case 490:
+				case 359:
+				case 418:
+				case 493:
 					base.charReader.EmitRangeCaseLabel();
 					break;
-				case 348:
+				case 351:
 					stringReader.EmitNumber(valueStack[reducedTop]);
 					break;
-				case 349:
-				case 480:
+				case 352:
+				case 483:
 					stringReader.EmitBool(true);
 					break;
-				case 350:
-				case 481:
+				case 353:
+				case 484:
 					stringReader.EmitBool(false);
 					break;
-				case 367:
+				case 370:
 					// The attribute form with three parts reads the three symbols before the last.
 					// The two-part form in the next case passes null for the third part.
 					lookahead.Name = "+";
 					break;
-				case 368:
+				case 371:
 					lookahead.Name = "-";
 					break;
-				case 329:
+				case 332:
 					base.charReader.EmitEmptyBlock();
 					break;
-				case 330:
+				case 333:
 					base.charReader.EmitBlockWrap();
 					break;
-				case 331:
-				case 332:
+				case 334:
+				case 335:
 					base.charReader.EmitCompoundBlock();
 					break;
 				case 94:
@@ -771,15 +770,15 @@ public partial class YaccParser : ParseSession
 					base.builder.parseMode = -1;
 					base.builder.EndImplementation();
 					break;
-				case 97:
+				case 98:
 					base.builder.BeginImplementation(valueStack[reducedTop - 1]);
 					break;
-				case 165:
-				case 166:
-				case 322:
+				case 167:
+				case 168:
+				case 325:
 				case 10334:
-				case 282:
-				case 321:
+				case 285:
+				case 324:
 					base.builder.PopValue();
 					break;
 				case 68:
@@ -788,48 +787,48 @@ public partial class YaccParser : ParseSession
 					lookahead.IsResolved = false;
 					base.charReader.DiscardExpressions(1);
 					break;
-				case 119:
 				case 120:
-				case 139:
-				case 140:
-				case 145:
+				case 121:
+				case 141:
+				case 142:
+				case 147:
 					lookahead = new TypeDetails();
 					lookahead.IsResolved = false;
 					break;
-				case 137:
-				case 146:
+				case 139:
+				case 148:
 					lookahead = new TypeDetails();
 					lookahead.IsResolved = false;
 					base.builder.PushSystemType();
 					break;
-				case 122:
+				case 123:
 					base.builder.ApplyArgumentsToTop();
 					break;
 				case 10188:
 					base.charReader.DiscardExpression();
 					break;
-				case 131:
+				case 133:
 					base.builder.PushSystemType();
 					base.charReader.SwapTopTwoExpressions();
 					break;
-				case 136:
-				case 135:
+				case 138:
+				case 137:
 					base.builder.PushSystemType();
 					base.charReader.DiscardExpression();
 					break;
-				case 132:
+				case 134:
 					base.builder.PushSystemType();
 					break;
-				case 123:
+				case 124:
 					base.builder.LookupType(valueStack[reducedTop].Name);
 					break;
-				case 130:
+				case 132:
 					base.builder.LookupPointerType(valueStack[reducedTop].Name);
 					break;
 				case 10199:
 					base.charReader.AssignVariableValue(valueStack[reducedTop - 2]);
 					break;
-				case 138:
+				case 140:
 					lookahead = new TypeDetails();
 					lookahead.IsResolved = true;
 					lookahead.IsHidden = true;
@@ -837,131 +836,132 @@ public partial class YaccParser : ParseSession
 				case 10209:
 					base.builder.DropCountedValues();
 					break;
-				case 176:
+				case 178:
 					base.builder.DeclareUnitSymbolWithComment();
 					break;
-				case 174:
-				case 175:
+				case 176:
+				case 177:
 					base.builder.PopRecordMarker();
 					break;
-				case 128:
+				case 129:
 					base.charReader.DiscardExpressions(1);
 					break;
-				case 129:
+				case 131:
 					base.builder.DiscardLookup("file");
 					break;
-				case 125:
+				case 126:
 					base.builder.LookupType("File");
 					break;
-				case 124:
+				case 125:
+				case 130:
 					base.builder.LookupType("String");
 					break;
-				case 260:
-				case 261:
-				case 259:
+				case 263:
+				case 264:
+				case 262:
 					base.builder.BeginConversion(valueStack[reducedTop], false);
 					break;
-				case 158:
-				case 159:
 				case 160:
 				case 161:
-				case 168:
+				case 162:
+				case 163:
 				case 170:
+				case 172:
 					base.builder.parseMode = 1;
 					break;
 				case 10274:
 				case 10375:
 					base.builder.PopAnonymousValues();
 					break;
-				case 216:
+				case 218:
 					base.builder.ClearRoutine();
 					break;
-				case 200:
-				case 182:
+				case 202:
+				case 184:
 					base.builder.BuildConstantValue();
 					break;
-				case 217:
-				case 218:
+				case 219:
+				case 220:
 					base.builder.RegisterTypeArgument(valueStack[reducedTop]);
 					base.builder.BeginInheritedCall();
 					break;
-				case 226:
-				case 227:
+				case 228:
+				case 229:
 					base.builder.SetPropertyIndex(valueStack[reducedTop - 1]);
 					break;
-				case 231:
+				case 233:
 					base.builder.OnNoOpStart();
 					break;
-				case 229:
+				case 231:
 					base.builder.SetCallingConvention();
 					break;
-				case 232:
+				case 234:
 					base.builder.OnNoOpEnd();
 					break;
-				case 230:
+				case 232:
 					base.builder.OnNoOpStatement();
 					break;
-				case 233:
+				case 235:
 					base.builder.OnNoOpClose();
 					break;
-				case 228:
+				case 230:
 					base.builder.SetPropertyDefaultValue();
 					break;
-				case 225:
+				case 227:
 					base.builder.AttachDestructor(valueStack[reducedTop].Name);
 					break;
-				case 224:
+				case 226:
 					base.builder.OnNoOpLabel(valueStack[reducedTop].Name);
 					break;
-				case 171:
+				case 173:
 				case 10380:
 					base.builder.parseMode = 2;
 					break;
-				case 240:
+				case 243:
 					base.builder.DeclareStaticVariables(valueStack[reducedTop - 2]);
 					break;
-				case 241:
+				case 244:
 					base.builder.DeclareStaticVariables(valueStack[reducedTop - 3]);
 					break;
-				case 242:
+				case 245:
 					base.charReader.DiscardExpression();
 					base.builder.DeclareStaticVariables(valueStack[reducedTop - 1]);
 					break;
-				case 243:
+				case 246:
 					base.charReader.DiscardExpression();
 					base.builder.DeclareStaticVariables(valueStack[reducedTop]);
 					break;
-				case 244:
+				case 247:
 					lookahead = valueStack[reducedTop];
 					base.builder.PopValue();
 					break;
-				case 173:
+				case 175:
 					base.charReader.DiscardTopExpression();
 					break;
-				case 249:
-				case 250:
+				case 252:
+				case 253:
 				case 10413:
 				case 10414:
 					base.builder.FinishImplementationUnit();
 					break;
-				case 262:
-				case 263:
+				case 265:
+				case 266:
 					base.builder.BeginConversion(valueStack[reducedTop], true);
 					break;
-				case 324:
+				case 327:
 					base.builder.MarkInteropImport();
 					break;
-				case 325:
+				case 328:
 					base.builder.MarkInteropImportWithName();
 					break;
-				case 326:
-				case 327:
+				case 329:
+				case 330:
 					base.builder.MarkInteropImportWithOrdinal();
 					break;
-				case 394:
+				case 397:
 					base.charReader.EmitUnsupportedInline();
 					break;
-				case 399:
+				case 402:
 					base.charReader.EmitDivision();
 					break;
 				case 10488:
@@ -970,250 +970,250 @@ public partial class YaccParser : ParseSession
 				case 15:
 					base.charReader.EmitEntryPointStatement();
 					break;
-				case 269:
-				case 275:
+				case 272:
+				case 278:
 					base.builder.AssignFieldValues(valueStack[reducedTop].IsVisible);
 					break;
-				case 270:
-				case 271:
-					base.builder.DiscardArgumentsFirst();
-					break;
-				case 272:
 				case 273:
 				case 274:
+					base.builder.DiscardArgumentsFirst();
+					break;
+				case 275:
+				case 276:
+				case 277:
 					base.builder.DiscardArgumentsSecond();
 					break;
-				case 276:
+				case 279:
 					lookahead = new TypeDetails();
 					lookahead.IsVisible = true;
 					break;
-				case 277:
+				case 280:
 					lookahead = new TypeDetails();
 					lookahead.IsVisible = false;
 					break;
-				case 378:
-				case 379:
+				case 381:
+				case 382:
 					base.charReader.EmitLabel(valueStack[reducedTop - 1]);
 					break;
-				case 380:
+				case 383:
 					base.charReader.EmitExpressionStatement();
 					break;
-				case 400:
-				case 401:
+				case 403:
+				case 404:
 					base.charReader.EmitEndIf();
 					break;
-				case 396:
+				case 399:
 					base.identifierReader.TranslateDeferred(valueStack[reducedTop - 2]);
 					break;
-				case 381:
+				case 384:
 					base.identifierReader.TranslateCommand(valueStack[reducedTop]);
 					base.charReader.EmitExpressionStatement();
 					break;
-				case 382:
+				case 385:
 					base.charReader.EmitGotoUnsupported(valueStack[reducedTop].Name);
 					break;
-				case 375:
+				case 378:
 					base.charReader.EmitStatementText();
 					break;
-				case 402:
+				case 405:
 					base.charReader.EmitIf();
 					break;
-				case 403:
+				case 406:
 					base.charReader.EmitElse();
 					break;
-				case 405:
+				case 408:
 					base.charReader.EmitSwitchEnd(true);
 					break;
-				case 404:
+				case 407:
 					base.charReader.EmitSwitchEnd(false);
 					break;
-				case 406:
+				case 409:
 					base.charReader.EmitSwitchStart();
 					break;
-				case 410:
-				case 416:
+				case 413:
+				case 419:
 					base.charReader.EmitCaseBreak();
 					break;
-				case 411:
+				case 414:
 					base.charReader.EmitCaseLabels();
 					break;
-				case 412:
+				case 415:
 					base.charReader.ClearExpressionStack();
 					break;
-				case 413:
+				case 416:
 					base.charReader.ReduceExpressionStack();
 					break;
-				case 417:
+				case 420:
 					base.charReader.EmitDefaultCase();
 					break;
-				case 418:
+				case 421:
 					base.charReader.EmitDoWhileEnd();
 					break;
-				case 419:
+				case 422:
 					base.charReader.EmitDoStart();
 					break;
-				case 420:
+				case 423:
 					base.charReader.EmitWhileEnd();
 					break;
-				case 421:
+				case 424:
 					base.charReader.EmitWhileStart();
 					break;
-				case 424:
+				case 427:
 					base.charReader.EmitFor(valueStack[reducedTop - 2], valueStack[reducedTop]);
 					break;
-				case 422:
-				case 423:
+				case 425:
+				case 426:
 					base.charReader.EmitForEnd();
 					break;
-				case 426:
+				case 429:
 					lookahead.IsResolved = true;
 					break;
-				case 427:
+				case 430:
 					lookahead.IsResolved = false;
 					break;
-				case 428:
+				case 431:
 					base.charReader.EmitForEach(valueStack[reducedTop - 2]);
 					break;
-				case 429:
+				case 432:
 					base.identifierReader.PopStackLevel();
 					break;
-				case 430:
+				case 433:
 					base.identifierReader.FlushPending();
 					break;
-				case 432:
+				case 435:
 				case 10585:
 					base.identifierReader.PushTempAfterRoot();
 					break;
-				case 431:
+				case 434:
 					base.identifierReader.PushTemp();
 					break;
-				case 383:
+				case 386:
 					base.charReader.EmitBaseCall(false);
 					break;
-				case 435:
+				case 438:
 					base.charReader.EmitTryStart();
 					break;
-				case 433:
+				case 436:
 					base.charReader.EmitEndBlock();
 					break;
-				case 434:
+				case 437:
 					base.charReader.EmitTryEnd();
 					break;
-				case 436:
+				case 439:
 					base.charReader.EmitFinallyStart();
 					break;
-				case 437:
+				case 440:
 					base.charReader.EmitCatchStart();
 					break;
+				case 448:
+				case 444:
 				case 445:
-				case 441:
-				case 442:
 					base.charReader.EmitCatchEnd();
 					break;
-				case 448:
+				case 451:
 					base.charReader.EmitCatchAll();
 					break;
-				case 447:
+				case 450:
 					base.charReader.EmitTypedCatch(valueStack[reducedTop]);
 					break;
-				case 446:
+				case 449:
 					base.charReader.EmitNamedCatch(valueStack[reducedTop - 2], valueStack[reducedTop]);
 					break;
-				case 449:
+				case 452:
 					base.charReader.EmitThrow(false);
 					break;
-				case 450:
-				case 451:
+				case 453:
+				case 454:
 					base.charReader.EmitThrow(true);
 					break;
-				case 496:
+				case 499:
 					lookahead = valueStack[reducedTop];
 					// The value is shared with the stack entry, so the prefixed name also shows up
 					// in valueStack[reducedTop].
 					lookahead.Name = "_INHERITED_." + valueStack[reducedTop].Name;
 					base.charReader.MarkConstructorPending();
 					break;
-				case 360:
-				case 497:
+				case 363:
+				case 500:
 					stringReader.EmitParenthesized();
 					lookahead.IsLocked = true;
 					lookahead.IsRequired = true;
 					break;
-				case 503:
+				case 506:
 					lookahead.IsResolved = true;
 					lookahead.IsPrivate = true;
 					lookahead.IsHidden = false;
 					break;
-				case 508:
+				case 511:
 					stringReader.EmitStackItem(2);
 					break;
-				case 509:
+				case 512:
 					stringReader.EmitStackItem(3);
 					break;
-				case 454:
+				case 457:
 					lookahead.Name = ">";
 					break;
-				case 455:
+				case 458:
 					lookahead.Name = "<";
 					break;
-				case 456:
+				case 459:
 					lookahead.Name = "L";
 					break;
-				case 457:
+				case 460:
 					lookahead.Name = "G";
 					break;
-				case 458:
+				case 461:
 					lookahead.Name = "N";
 					break;
-				case 459:
+				case 462:
 					lookahead.Name = "I";
 					break;
-				case 460:
+				case 463:
 					lookahead.Name = "S";
 					break;
-				case 461:
+				case 464:
 					lookahead.Name = "=";
 					break;
-				case 462:
+				case 465:
 					lookahead.Name = "+";
 					break;
-				case 463:
+				case 466:
 					lookahead.Name = "-";
 					break;
-				case 464:
+				case 467:
 					lookahead.Name = "O";
 					break;
-				case 465:
+				case 468:
 					lookahead.Name = "X";
 					break;
-				case 466:
+				case 469:
 					lookahead.Name = "*";
 					break;
-				case 467:
+				case 470:
 					lookahead.Name = "/";
 					break;
-				case 468:
+				case 471:
 					lookahead.Name = "D";
 					break;
-				case 469:
+				case 472:
 					lookahead.Name = "M";
 					break;
-				case 470:
+				case 473:
 					lookahead.Name = "A";
 					break;
-				case 471:
+				case 474:
 					lookahead.Name = "H";
 					break;
-				case 472:
+				case 475:
 					lookahead.Name = "R";
 					break;
-				case 473:
+				case 476:
 					lookahead.Name = "B";
 					break;
-				case 486:
+				case 489:
 					base.charReader.EmitArrayInitializer();
 					break;
-				case 479:
+				case 482:
 					stringReader.EmitValue(valueStack[reducedTop]);
 					break;
 				case 10685:
@@ -1254,16 +1254,16 @@ public partial class YaccParser : ParseSession
 					lookahead = valueStack[reducedTop];
 					lookahead.Name = ", ";
 					break;
-				case 126:
+				case 127:
 					base.builder.PushCount(0);
 					break;
-				case 127:
+				case 128:
 					base.builder.PushCount(base.builder.PopCount());
 					break;
-				case 425:
+				case 428:
 					lookahead = valueStack[reducedTop - 1];
 					break;
-				case 511:
+				case 514:
 					lookahead = base.builder.ComposeQualifiedName(valueStack[reducedTop - 2], valueStack[reducedTop]);
 					break;
 				case 10726:
