@@ -102,14 +102,13 @@ const_expr	: expr				{ /*A136*/ }
 
 /* types */
 type_decls	: type_decl | type_decls type_decl ;
-type_decl	: type_head type_rhs type_end	{ /*A174*/ }
-		| type_head TYPE type type_end	{ /*A175*/ }
+type_decl	: type_head type_rhs hints_opt ';'	{ /*A174*/ }
+		| type_head TYPE type hints_opt ';'	{ /*A175*/ }
 		;
-type_end	: ';' | directive type_end | ';' directive type_end ;
 type_head	: IDENT '='			{ /*A176*/ }
 		;
 type_rhs	: type_np
-		| proc_sig of_object_opt	{ /*A184*/ }
+		| proc_type
 		| class_type
 		| intf_type
 		;
@@ -134,7 +133,7 @@ simple_type	: type_id
 		| subrange
 		| enum_type
 		;
-subrange	: sub_low DOTDOT const_expr	{ /*A188*/ }
+subrange	: sub_low DOTDOT simple_expr	{ /*A188*/ }
 		;
 sub_low		: qual_ident | NUMBER | STRINGCONST | '-' NUMBER | '-' qual_ident ;
 enum_type	: '(' enum_list ')'		{ /*A189*/ }
@@ -174,9 +173,15 @@ vfield_items	: rec_field | vfield_items ';' rec_field ;
 rec_field	: field_ids ':' type		{ /*A297*/ }
 		;
 
-/* procedural types */
-proc_type	: proc_sig { /*A705*/ } of_object_opt	{ /*A704*/ }
+/* procedural types: MarkAsDeferredAccess leaves the signature's scope and pushes its type. Phase 0
+   took the ';' before the first calling convention away and put one back after the last one's
+   ';' (Parser.y, proc_type_tail), so each convention comes with its ';' and the declaration's own
+   ';' follows them */
+proc_type	: proc_head | proc_head proc_dirs ;
+proc_head	: any_sig of_object_opt	{ /*A184*/ }
 		;
+any_sig		: proc_sig | REFERENCE TO proc_sig ;
+proc_dirs	: call_conv ';' | proc_dirs call_conv ';' ;
 of_object_opt	: | OF OBJECT ;
 proc_sig	: proc_kw formal_params_opt
 		| func_kw formal_params ':' type_id	{ /*A238*/ }
@@ -330,12 +335,13 @@ param_type	: type_id
 		| ARRAY OF CONST		{ /*A519*/ }
 		;
 hdirs		: | hdirs directive | hdirs ';' directive ;
-directive	: ABSTRACT | ASSEMBLER | CDECL | DYNAMIC | EXPORT | FAR | FINAL | FORWARD | INLINE
-		| LOCAL | NEAR | OVERLOAD | OVERRIDE | PASCAL | REGISTER | REINTRODUCE | SAFECALL
-		| STATIC | STDCALL | VARARGS | VIRTUAL | WINAPI | DELAYED | UNSAFE | hint
+directive	: ABSTRACT | ASSEMBLER | DYNAMIC | EXPORT | FINAL | FORWARD | INLINE
+		| LOCAL | OVERLOAD | OVERRIDE | REINTRODUCE
+		| STATIC | VIRTUAL | DELAYED | UNSAFE | hint | call_conv
 		| MESSAGE const_expr | DISPID const_expr
 		| EXTERNAL ext_opts | EXTERNAL const_expr ext_opts
 		;
+call_conv	: CDECL | FAR | NEAR | PASCAL | REGISTER | SAFECALL | STDCALL | VARARGS | WINAPI ;
 ext_opts	: | ext_opts NAME const_expr | ext_opts INDEX const_expr | ext_opts DELAYED ;
 hints_opt	: | hints ;
 hints		: hint | hints hint ;
@@ -426,22 +432,33 @@ on_type		: qual_ident			{ /*A584*/ }
 
 /* expressions */
 expr_list	: expr | expr_list ',' expr ;
-expr		: designator
+/* relational operators only on top, so that the '=' after a subrange (const X: 1..5 = 3) ends it */
+expr		: simple_expr
+		| expr '=' expr | expr NE expr | expr '<' expr | expr '>' expr | expr LE expr
+		| expr GE expr | expr IN expr | expr IS expr
+		;
+simple_expr	: designator
 		| NUMBER
 		| STRINGCONST
 		| NIL
 		| TRUE
 		| FALSE
 		| set_value
-		| NOT expr
-		| '-' expr %prec UNARY
-		| '+' expr %prec UNARY
-		| '@' expr %prec UNARY
-		| expr '=' expr | expr NE expr | expr '<' expr | expr '>' expr | expr LE expr
-		| expr GE expr | expr IN expr | expr IS expr | expr AS expr
-		| expr '+' expr | expr '-' expr | expr OR expr | expr XOR expr
-		| expr '*' expr | expr '/' expr | expr DIV expr | expr MOD expr | expr AND expr
-		| expr SHL expr | expr SHR expr
+		| anon_method
+		| NOT simple_expr
+		| '-' simple_expr %prec UNARY
+		| '+' simple_expr %prec UNARY
+		| '@' simple_expr %prec UNARY
+		| simple_expr AS simple_expr
+		| simple_expr '+' simple_expr | simple_expr '-' simple_expr | simple_expr OR simple_expr
+		| simple_expr XOR simple_expr
+		| simple_expr '*' simple_expr | simple_expr '/' simple_expr | simple_expr DIV simple_expr
+		| simple_expr MOD simple_expr | simple_expr AND simple_expr
+		| simple_expr SHL simple_expr | simple_expr SHR simple_expr
+		;
+/* an anonymous method: its signature opened a scope (BeginAnonymousScope), its body gets an emitter
+   of its own (BeginCallFrame), and the scope is left after it (EndCallFrame) */
+anon_method	: proc_sig { /*A705*/ } decls_local compound	{ /*A704*/ }
 		;
 designator	: IDENT
 		| INHERITED

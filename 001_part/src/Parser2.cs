@@ -454,52 +454,52 @@ public partial class Parser2 : ParseSession
             base.builder.CompleteTypeStatement();
             break;
           }
-          case 92:
+          case 89:
           {
             base.builder.CompleteTypeHeritage(valueStack[ reduceTop-1 ]);
             break;
           }
-          case 94:
+          case 155:
           {
             base.builder.MarkAsDeferredAccess();
             break;
           }
-          case 100:
+          case 97:
           {
             base.builder.ApplyArgumentsToTop();
             break;
           }
-          case 114:
+          case 111:
           {
             base.builder.LookupType("Integer");
             break;
           }
-          case 120:
+          case 117:
           {
             base.builder.BeginEnumeration();
             break;
           }
-          case 121:
+          case 118:
           {
             base.builder.BeginEnumType(valueStack[ reduceTop-1 ]);
             break;
           }
-          case 122:
+          case 119:
           {
             base.builder.BeginEnumDefault();
             break;
           }
-          case 128:
+          case 125:
           {
             base.builder.LookupType(valueStack[ reduceTop].Name);
             break;
           }
-          case 101:
+          case 98:
           {
             base.builder.LookupPointerType(valueStack[ reduceTop].Name);
             break;
           }
-          case 123:
+          case 120:
           {
             
             // Operand counters are pushed at the start of a list and the count is popped and
@@ -507,134 +507,119 @@ public partial class Parser2 : ParseSession
             context.Formatter.PushIndex(1);
             break;
           }
-          case 124:
+          case 121:
           {
             
             context.Formatter.PushIndex(context.Formatter.PopIndex());
             break;
           }
-          case 125:
+          case 122:
           {
             base.builder.RegisterTypeArgument(valueStack[ reduceTop]);
             break;
           }
-          case 127:
+          case 124:
           {
             base.builder.RegisterTypeArgument(valueStack[ reduceTop-2]);
             break;
           }
-          case 169:
+          case 171:
           {
             base.builder.FinishTypeReference();
             break;
           }
-          case 107:
+          case 104:
           {
             base.builder.FinishValue(true);
             break;
           }
-          case 108:
+          case 105:
           {
             base.builder.FinishValue(false);
             break;
           }
-          case 133:
+          case 130:
           {
             base.builder.argumentCounter.PushIndex(0 );
             break;
           }
-          case 134:
+          case 131:
           {
             // These rules pass table values as visibility arguments; their meaning comes from the
             // field lists, not the names.
             base.builder.argumentCounter.PushIndex(base.builder.argumentCounter.PopIndex());
             break;
           }
-          case 135:
+          case 132:
           {
             
             base.builder.DeclareUnitSymbol();
             break;
           }
-          case 136:
+          case 133:
           {
             
             base.builder.PushRecordMarker();
             break;
           }
-          case 105:
+          case 102:
           {
             base.builder.FinishEnumDeclaration();
             break;
           }
-          case 103:
+          case 100:
           {
             base.builder.LookupType("file");
             break;
           }
-          case 110:
+          case 107:
           {
             base.builder.LookupType("File");
             break;
           }
-          case 102:
+          case 99:
           {
             base.builder.LookupType("string",1);
             break;
           }
-          case 161:
-          {
-            base.builder.AssignResultValue();
-            break;
-          }
-          case 162:
-          {
-            base.builder.AssignResultValue();
-            break;
-          }
           case 163:
           {
-            base.builder.BeginAnonymousScope(false);
+            base.builder.AssignResultValue();
             break;
           }
           case 164:
           {
+            base.builder.AssignResultValue();
+            break;
+          }
+          case 165:
+          {
+            base.builder.BeginAnonymousScope(false);
+            break;
+          }
+          case 166:
+          {
             base.builder.BeginAnonymousScope(true);
             break;
           }
-          case 247:
+          case 249:
           {
             base.builder.MarkSymbolPublic();
             break;
           }
-          case 262:
+          case 264:
           {
             base.builder.BeginProcedureParse(valueStack[ reduceTop],false);
             break;
           }
-          case 248:
+          case 250:
           {
             base.builder.MarkSymbolPublic();
             break;
           }
-          case 263:
+          case 265:
           {
             base.builder.BeginProcedureParse(valueStack[ reduceTop],false);
-            break;
-          }
-          case 170:
-          {
-            base.builder.parseMode = 1;
-            break;
-          }
-          case 171:
-          {
-            base.builder.parseMode = 1;
-            break;
-          }
-          case 174:
-          {
-            base.builder.parseMode = 1;
             break;
           }
           case 172:
@@ -647,107 +632,122 @@ public partial class Parser2 : ParseSession
             base.builder.parseMode = 1;
             break;
           }
+          case 176:
+          {
+            base.builder.parseMode = 1;
+            break;
+          }
+          case 174:
+          {
+            base.builder.parseMode = 1;
+            break;
+          }
           case 175:
           {
             base.builder.parseMode = 1;
             break;
           }
-          case 176:
+          case 177:
+          {
+            base.builder.parseMode = 1;
+            break;
+          }
+          case 178:
           {
             base.builder.PopFieldsIntoScope();
             break;
           }
-          case 186:
+          case 188:
           {
             base.builder.Visibility = 8;
             break;
           }
-          case 187:
+          case 189:
           {
             base.builder.Visibility = 1;
             break;
           }
-          case 188:
-          {
-            base.builder.Visibility = 4;
-            break;
-          }
-          case 189:
-          {
-            base.builder.Visibility = 4;
-            break;
-          }
           case 190:
           {
-            base.builder.Visibility = 2;
+            base.builder.Visibility = 4;
             break;
           }
           case 191:
           {
-            base.builder.Visibility = 2;
+            base.builder.Visibility = 4;
             break;
           }
           case 192:
           {
-            base.builder.Visibility = 16;
-            break;
-          }
-          case 182:
-          {
-            base.builder.EnableExportFlag();
-            break;
-          }
-          case 211:
-          {
-            base.builder.FinishRoutine();
+            base.builder.Visibility = 2;
             break;
           }
           case 193:
           {
-            base.builder.CompleteVarDeclaration();
-            break;
-          }
-          case 155:
-          {
-            base.builder.CompleteVarDeclaration();
+            base.builder.Visibility = 2;
             break;
           }
           case 194:
           {
-            context.Formatter.PushIndex(0);
+            base.builder.Visibility = 16;
+            break;
+          }
+          case 184:
+          {
+            base.builder.EnableExportFlag();
+            break;
+          }
+          case 213:
+          {
+            base.builder.FinishRoutine();
             break;
           }
           case 195:
           {
-            context.Formatter.PushIndex(context.Formatter.PopIndex());
+            base.builder.CompleteVarDeclaration();
+            break;
+          }
+          case 152:
+          {
+            base.builder.CompleteVarDeclaration();
             break;
           }
           case 196:
           {
-            base.builder.RegisterTypeArgument(valueStack[ reduceTop]);
+            context.Formatter.PushIndex(0);
             break;
           }
           case 197:
           {
-            base.builder.AbandonFrame();
-            break;
-          }
-          case 333:
-          {
-            base.builder.AbandonFrame();
-            break;
-          }
-          case 334:
-          {
-            base.builder.AbandonFrame();
+            context.Formatter.PushIndex(context.Formatter.PopIndex());
             break;
           }
           case 198:
           {
+            base.builder.RegisterTypeArgument(valueStack[ reduceTop]);
+            break;
+          }
+          case 199:
+          {
             base.builder.AbandonFrame();
             break;
           }
-          case 212:
+          case 336:
+          {
+            base.builder.AbandonFrame();
+            break;
+          }
+          case 337:
+          {
+            base.builder.AbandonFrame();
+            break;
+          }
+          case 200:
+          {
+            base.builder.AbandonFrame();
+            break;
+          }
+          case 214:
           {
             base.builder.RegisterTypeArgument(valueStack[ reduceTop]);
             base.builder.BeginPropertyDeclaration();
@@ -755,25 +755,20 @@ public partial class Parser2 : ParseSession
             // them.
             break;
           }
-          case 213:
+          case 215:
           {
             base.builder.RegisterTypeArgument(valueStack[ reduceTop]);
             base.builder.BeginRoutine();
             break;
           }
-          case 243:
+          case 245:
           {
             base.builder.MarkRoutineThis();
             break;
           }
-          case 214:
+          case 216:
           {
             base.builder.MarkRoutineStatic();
-            break;
-          }
-          case 215:
-          {
-            base.builder.SetRoutineBody();
             break;
           }
           case 217:
@@ -781,84 +776,74 @@ public partial class Parser2 : ParseSession
             base.builder.SetRoutineBody();
             break;
           }
-          case 221:
+          case 219:
+          {
+            base.builder.SetRoutineBody();
+            break;
+          }
+          case 223:
           {
             base.builder.AttachParameters();
             break;
           }
-          case 225:
+          case 227:
           {
             context.Formatter.PushIndex(0);
             break;
           }
-          case 226:
+          case 228:
           {
             context.Formatter.PushIndex(context.Formatter.PopIndex());
             break;
           }
-          case 227:
+          case 229:
           {
             base.builder.RegisterTypeArgument(valueStack[ reduceTop]);
             break;
           }
-          case 230:
+          case 232:
           {
             base.builder.SetPropertyWriter(valueStack[ reduceTop].Name);
             break;
           }
-          case 231:
+          case 233:
           {
             base.builder.SetPropertyReader(valueStack[ reduceTop].Name);
             break;
           }
-          case 201:
+          case 203:
           {
             base.builder.parseMode = 2;
             break;
           }
-          case 204:
+          case 206:
           {
             base.builder.PopFieldsIntoScope();
             break;
           }
-          case 202:
+          case 204:
           {
             base.builder.parseMode = 2;
             break;
           }
-          case 353:
+          case 356:
           {
             base.builder.CompleteConstDeclarations();
             break;
           }
-          case 354:
+          case 357:
           {
             context.Formatter.PushIndex(0);
             break;
           }
-          case 355:
+          case 358:
           {
             context.Formatter.PushIndex(context.Formatter.PopIndex());
             break;
           }
-          case 356:
+          case 359:
           {
             base.builder.RegisterTypeArgument(valueStack[ reduceTop]);
-            break;
-          }
-          case 335:
-          {
-            base.builder.FinishImplementationSection();
-            break;
-          }
-          case 336:
-          {
-            base.builder.FinishImplementationSection();
-            break;
-          }
-          case 337:
-          {
-            base.builder.FinishImplementationSection();
             break;
           }
           case 338:
@@ -866,183 +851,198 @@ public partial class Parser2 : ParseSession
             base.builder.FinishImplementationSection();
             break;
           }
-          case 249:
+          case 339:
+          {
+            base.builder.FinishImplementationSection();
+            break;
+          }
+          case 340:
+          {
+            base.builder.FinishImplementationSection();
+            break;
+          }
+          case 341:
+          {
+            base.builder.FinishImplementationSection();
+            break;
+          }
+          case 251:
           {
             base.builder.MarkSymbolPublic();
             break;
           }
-          case 261:
+          case 263:
           {
             base.builder.BeginProcedureParse(valueStack[ reduceTop],false);
             break;
           }
-          case 250:
+          case 252:
           {
             base.builder.MarkSymbolPublic();
             break;
           }
-          case 264:
+          case 266:
           {
             base.builder.BeginProcedureParse(valueStack[ reduceTop],true);
             break;
           }
-          case 265:
+          case 267:
           {
             base.builder.BeginProcedureParse(valueStack[ reduceTop],true);
-            break;
-          }
-          case 258:
-          {
-            base.builder.AssignResultValue();
-            break;
-          }
-          case 259:
-          {
-            base.builder.AssignResultValue();
             break;
           }
           case 260:
           {
+            base.builder.AssignResultValue();
+            break;
+          }
+          case 261:
+          {
+            base.builder.AssignResultValue();
+            break;
+          }
+          case 262:
+          {
             base.builder.DeclareResultSymbol();
-            break;
-          }
-          case 274:
-          {
-            base.builder.AddFieldsForward(ErrorRecoveryState);
-            break;
-          }
-          case 275:
-          {
-            base.builder.AddFieldsWithVisibility(ErrorRecoveryValue);
             break;
           }
           case 276:
           {
-            base.builder.AddFieldsWithVisibility(TableValueAC);
+            base.builder.AddFieldsForward(ErrorRecoveryState);
             break;
           }
           case 277:
           {
-            base.builder.AddFieldsFromEmpty(ErrorRecoveryValue);
+            base.builder.AddFieldsWithVisibility(ErrorRecoveryValue);
             break;
           }
           case 278:
           {
-            base.builder.AddFieldsFromEmpty(TableValueAC);
+            base.builder.AddFieldsWithVisibility(TableValueAC);
             break;
           }
           case 279:
           {
-            base.builder.AddFieldsFromEmpty(ValueSlot);
+            base.builder.AddFieldsFromEmpty(ErrorRecoveryValue);
             break;
           }
           case 280:
           {
-            base.builder.AddFieldsForward(ValueSlot);
-            break;
-          }
-          case 272:
-          {
-            lookahead.IsVisible = true;
-            break;
-          }
-          case 273:
-          {
-            lookahead.IsVisible = false;
+            base.builder.AddFieldsFromEmpty(TableValueAC);
             break;
           }
           case 281:
           {
-            context.Formatter.PushIndex(0);
+            base.builder.AddFieldsFromEmpty(ValueSlot);
             break;
           }
           case 282:
           {
-            context.Formatter.PushIndex(context.Formatter.PopIndex());
+            base.builder.AddFieldsForward(ValueSlot);
+            break;
+          }
+          case 274:
+          {
+            lookahead.IsVisible = true;
+            break;
+          }
+          case 275:
+          {
+            lookahead.IsVisible = false;
             break;
           }
           case 283:
           {
+            context.Formatter.PushIndex(0);
+            break;
+          }
+          case 284:
+          {
+            context.Formatter.PushIndex(context.Formatter.PopIndex());
+            break;
+          }
+          case 285:
+          {
             base.builder.RegisterTypeArgument(valueStack[ reduceTop]);
             break;
           }
-          case 286:
+          case 288:
           {
             base.builder.FinishValue(false);
             break;
           }
-          case 287:
+          case 289:
           {
             base.builder.PushMarkedValue();
             break;
           }
-          case 406:
+          case 409:
           {
             base.builder.PopValue();
             break;
           }
-          case 405:
+          case 408:
           {
             base.builder.CompleteConstDeclarations();
             break;
           }
-          case 408:
+          case 411:
           {
             base.builder.LookupType(valueStack[ reduceTop].Name);
             break;
           }
-          case 407:
+          case 410:
           {
             base.builder.RegisterTypeArgument(valueStack[ reduceTop]);
             context.Formatter.PushIndex(0);
             break;
           }
-          case 447:
+          case 454:
           {
             base.builder.DropValues();
             break;
           }
-          case 362:
+          case 365:
           {
             base.charReader.Diagnostics();
             break;
           }
-          case 131:
+          case 128:
           {
             base.builder.PushCount(0 );
             break;
           }
-          case 132:
+          case 129:
           {
             base.builder.PushCount(base.builder.PopCount());
             break;
           }
-          case 464:
+          case 471:
           {
             lookahead = valueStack[reduceTop];
             break;
           }
-          case 446:
+          case 453:
           {
             lookahead = valueStack[reduceTop-1];
             break;
           }
-          case 129:
+          case 126:
           {
             lookahead = valueStack[reduceTop];
             break;
           }
-          case 465:
+          case 472:
           {
             lookahead = base.builder.ComposeQualifiedName(valueStack[reduceTop-2],valueStack[reduceTop]);
             break;
           }
-          case 157:
+          case 448:
           {
             base.builder.EndCallFrame();
             break;
           }
-          case 156:
+          case 447:
           {
             base.builder.BeginCallFrame();
             break;
