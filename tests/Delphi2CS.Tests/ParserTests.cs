@@ -4,7 +4,9 @@ using Xunit;
 
 // Phase 0 (Parser, run by UnitConverter.Load) on a small project: the program, a form unit and a
 // plain unit with an include file and an {$IFDEF} block parse and declare their symbols; a unit
-// with a syntax error gets it reported with its line.
+// with a syntax error gets it reported with its line. Phase 1 (Parser2, run by
+// UnitConverter.Analyze) then records the types of fields, properties, variables, constants,
+// parameters, results and locals; a type name it cannot resolve is reported with its line.
 [Collection("program folder")]
 public class ParserTests
 {
@@ -62,6 +64,58 @@ public class ParserTests
         Record error = (Record)broken.Messages.Records[0];
         Assert.StartsWith("Syntax Error", error.Title);
         Assert.Equal(11, error.Id);
+        Directory.Delete(dir, true);
+    }
+
+    [Fact]
+    public void AnalyzeRecordsMembersSignaturesAndFields()
+    {
+        string dir;
+        ProjectConverter project = Load("project1.dpr", out dir);
+        UnitConverter form = (UnitConverter)project.FindUnit(Path.Combine(dir, "unit1.pas"));
+        UnitConverter utils = (UnitConverter)project.FindUnit(Path.Combine(dir, "utils.pas"));
+        form.Analyze();
+        utils.Analyze();
+
+        SymbolEntry form1 = Find(form.TypeContext.GlobalScope.FirstChild, "TForm1");
+        Assert.Equal("int", Find(form1.FirstChild, "FCount").dataType.Name);
+        Assert.Equal("String", Find(form1.FirstChild, "FName").dataType.Name);
+        SymbolEntry count = Find(form1.FirstChild, "Count");
+        Assert.Equal("int", count.dataType.Name);
+        Assert.Equal(1, count.visibility);  // public
+        Assert.Equal("String", Find(form1.FirstChild, "GetTitle").dataType.Name);
+        SymbolEntry setCount = Find(form1.FirstChild, "SetCount");
+        Assert.Equal("Value", ((SymbolEntry)setCount.arguments[0]).qualifiedName);
+        Assert.Equal("int", ((SymbolEntry)setCount.arguments[0]).dataType.Name);
+        Assert.Equal("int", Find(Find(form1.FirstChild, "Button1Click").FirstChild, "i").dataType.Name);
+
+        SymbolEntry decls = utils.TypeContext.GlobalScope.FirstChild;
+        Assert.Equal("int", Find(Find(decls, "TShape").FirstChild, "Kind").dataType.Name);  // variant tag
+        Assert.Equal("int", Find(decls, "Level").dataType.Name);  // const Level: 1..5 = 3
+        Assert.Equal("int", Find(decls, "Counter").dataType.Name);
+        Assert.Equal("TPoint2", Find(decls, "Points").dataType.Name);
+        // procedure(Value: Integer); stdcall; : the variable's type is the signature
+        SymbolEntry callback = Find(decls, "Callback").dataType.owner;
+        Assert.Equal("int", ((SymbolEntry)callback.arguments[0]).dataType.Name);
+        SymbolEntry add = Find(decls, "AddNumbers");
+        Assert.Equal("int", add.dataType.Name);
+        Assert.Equal(2, add.arguments.Count);
+        Assert.Equal("TPoint2", Find(Find(decls, "Distance").FirstChild, "P").dataType.Name);
+        Directory.Delete(dir, true);
+    }
+
+    [Fact]
+    public void UnresolvedTypeIsReportedWithItsLine()
+    {
+        string dir;
+        ProjectConverter project = Load("unknown.pas", out dir);
+        UnitConverter unit = (UnitConverter)project.FindUnit(Path.Combine(dir, "unknown.pas"));
+        Assert.Equal(0, unit.Messages.Count);
+        unit.Analyze();
+        Record warning = (Record)unit.Messages.Records[0];
+        Assert.Equal("Unsupported class 'TMissingThing'.", warning.Title);
+        Assert.Equal(7, warning.Id);
+        Assert.Equal("int", Find(unit.TypeContext.GlobalScope.FirstChild, "Count").dataType.Name);
         Directory.Delete(dir, true);
     }
 }

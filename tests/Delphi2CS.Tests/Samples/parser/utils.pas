@@ -8,6 +8,7 @@ const
   MaxItems = 100;
   Greeting: string = 'Hello';
   Primes: array[0..3] of Integer = (2, 3, 5, 7);
+  Level: 1..5 = 3;
 
 type
   TColorKind = (ckRed, ckGreen, ckBlue);
@@ -28,6 +29,7 @@ type
 var
   Counter: Integer;
   Points: array of TPoint2;
+  Callback: procedure(Value: Integer); stdcall;
 
 function AddNumbers(A, B: Integer): Integer;
 procedure ResetCounter;

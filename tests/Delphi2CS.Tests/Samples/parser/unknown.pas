@@ -1,0 +1,11 @@
+unit Unknown;
+
+interface
+
+var
+  Count: Integer;
+  Thing: TMissingThing;
+
+implementation
+
+end.
