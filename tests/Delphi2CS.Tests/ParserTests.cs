@@ -79,11 +79,11 @@ public class ParserTests
 
         SymbolEntry form1 = Find(form.TypeContext.GlobalScope.FirstChild, "TForm1");
         Assert.Equal("int", Find(form1.FirstChild, "FCount").dataType.Name);
-        Assert.Equal("String", Find(form1.FirstChild, "FName").dataType.Name);
+        Assert.Equal("string", Find(form1.FirstChild, "FName").dataType.Name);
         SymbolEntry count = Find(form1.FirstChild, "Count");
         Assert.Equal("int", count.dataType.Name);
         Assert.Equal(1, count.visibility);  // public
-        Assert.Equal("String", Find(form1.FirstChild, "GetTitle").dataType.Name);
+        Assert.Equal("string", Find(form1.FirstChild, "GetTitle").dataType.Name);
         SymbolEntry setCount = Find(form1.FirstChild, "SetCount");
         Assert.Equal("Value", ((SymbolEntry)setCount.arguments[0]).qualifiedName);
         Assert.Equal("int", ((SymbolEntry)setCount.arguments[0]).dataType.Name);
