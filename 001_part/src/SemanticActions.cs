@@ -2319,7 +2319,8 @@ void CompleteAliasDeclaration()
 
         if (S.ParentScope.binder != null)
         {
-            unit.TakeComment(); //just in case...
+            string comment = unit.TakeComment(); //just in case...
+            if (comment != null) S.suffix = comment;
             S.ParentScope.binder.AddField(S);
         }
         else
