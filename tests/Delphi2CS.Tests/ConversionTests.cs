@@ -159,6 +159,26 @@ public class ConversionTests
         text.Append("end\n");
     }
 
+    // Writes Form as a binary .dfm at path and returns it as text.
+    static string WriteForm(string path)
+    {
+        StringBuilder text = new StringBuilder();
+        MemoryStream data = new MemoryStream();
+        BinaryWriter bin = new BinaryWriter(data);
+        bin.Write(Encoding.ASCII.GetBytes("TPF0"));
+        Write(Form, text, bin);
+        using (BinaryWriter dfm = new BinaryWriter(File.Create(path)))
+        {
+            // The resource header a binary .dfm starts with: RT_RCDATA, name, flags, size.
+            dfm.Write(new byte[] { 0xFF, 0x0A, 0x00 });
+            dfm.Write(Encoding.ASCII.GetBytes("TFORM1\0"));
+            dfm.Write((short)0x1030);
+            dfm.Write((int)data.Length);
+            dfm.Write(data.ToArray());
+        }
+        return text.ToString();
+    }
+
     static void Str(BinaryWriter bin, string s)
     {
         bin.Write((byte)s.Length);
@@ -200,21 +220,7 @@ public class ConversionTests
     public void BinaryAndTextFormsGiveTheSameDesignerCode(int version)
     {
         string textDir = NewFolder(), binDir = NewFolder();
-        StringBuilder text = new StringBuilder();
-        MemoryStream data = new MemoryStream();
-        BinaryWriter bin = new BinaryWriter(data);
-        bin.Write(Encoding.ASCII.GetBytes("TPF0"));
-        Write(Form, text, bin);
-        File.WriteAllText(textDir + "main.dfm", text.ToString());
-        using (BinaryWriter dfm = new BinaryWriter(File.Create(binDir + "main.dfm")))
-        {
-            // The resource header a binary .dfm starts with: RT_RCDATA, name, flags, size.
-            dfm.Write(new byte[] { 0xFF, 0x0A, 0x00 });
-            dfm.Write(Encoding.ASCII.GetBytes("TFORM1\0"));
-            dfm.Write((short)0x1030);
-            dfm.Write((int)data.Length);
-            dfm.Write(data.ToArray());
-        }
+        File.WriteAllText(textDir + "main.dfm", WriteForm(binDir + "main.dfm"));
         foreach (string dir in new string[] { textDir, binDir })
             File.WriteAllText(dir + "main.pas", "unit main;\nend.\n");
         TypeRegistry.LoadAssemblies(new ConverterForm());
@@ -235,5 +241,42 @@ public class ConversionTests
             "this.ListBox1.Items.AddRange(new object[] {", "this.Timer1.Interval = 500;",
             "this.Timer1.Tick += new System.EventHandler(this.Timer1Timer);" })
             Assert.Contains(line, fromText);
+    }
+
+    // The sample project (Samples/conversion: a .dpr, a form with a text .dfm, a form whose .dfm
+    // is written here in binary, a plain unit with an include file, a .res) converted as the
+    // Convert button runs it: every output is written and the C# compiles.
+    [Fact]
+    public void SampleProjectConvertsToCSharpThatCompiles()
+    {
+        string dir = NewFolder(), output = dir + "out" + Path.DirectorySeparatorChar;
+        foreach (string f in Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Samples", "conversion")))
+            File.Copy(f, dir + Path.GetFileName(f));
+        WriteForm(dir + "second.dfm");
+        TypeRegistry.LoadAssemblies(new ConverterForm());
+        TrialChecker.trialStatus = 100;
+        ConversionProgressForm progress = new ConversionProgressForm(null);
+        new ProjectConverter(dir + "demo.dpr", output, progress).RunConversion();
+
+        Assert.Equal("Done ", progress.titleLabel.Text);
+        Assert.Equal("Close", progress.cancelButton.Text);
+        Assert.True(progress.progressBar.Maximum > 0 && progress.progressBar.Value == progress.progressBar.Maximum);
+        Assert.Contains("Converting second.dfm", File.ReadAllText(AppPaths.lh + "debug.log"));
+        Assert.True(File.Exists(output + "demo.csproj") && File.Exists(output + "_delphi2cs.htm"));
+        Assert.True(File.Exists(output + "delphi2cs" + Path.DirectorySeparatorChar + "service.css"));
+        string first = File.ReadAllText(output + "first.cs"), calc = File.ReadAllText(output + "calc.cs");
+        Assert.Contains("MessageBox.Show(\"Again?\", Application.ProductName, System.Windows.Forms.MessageBoxButtons.YesNo", first);
+        Assert.Contains("== System.Windows.Forms.DialogResult.Yes", first);
+        Assert.Contains("catch(FormatException E)", calc);
+        Assert.Contains("result = N * Factor;", calc);
+        Assert.Contains("this.Button1.Click += new System.EventHandler(this.Button1Click);", File.ReadAllText(output + "first.Designer.cs"));
+        Assert.Contains("this.Timer1.Tick += new System.EventHandler(this.Timer1Timer);", File.ReadAllText(output + "second.Designer.cs"));
+
+        System.CodeDom.Compiler.CompilerParameters options = new System.CodeDom.Compiler.CompilerParameters(
+            new string[] { "System.dll", "System.Windows.Forms.dll", "System.Drawing.dll" }, dir + "demo.dll");
+        System.CodeDom.Compiler.CompilerResults built = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromFile(
+            options, Directory.GetFiles(output, "*.cs"));
+        foreach (System.CodeDom.Compiler.CompilerError e in built.Errors)
+            Assert.True(e.IsWarning, e.ToString());
     }
 }
