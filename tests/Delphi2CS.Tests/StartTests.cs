@@ -76,6 +76,19 @@ public class StartTests
             Assert.True(ConfigLoader.TargetsLegacyRuntime);
             Assert.True(File.Exists(config + ".bak"));
             Assert.Equal("MessageBox.Show", ConfigLoader.TranslateName("showmessage"));
+
+            // The next conversion writes the prefixed field and the rule's call.
+            string dir = Path.Combine(Path.GetTempPath(), "d2cs-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(dir + "u.pas", "unit u;\ninterface\ntype\n  TA = class\n  private\n    FCount: Integer;\n" +
+                "    procedure Run;\n  end;\nimplementation\nprocedure TA.Run;\nbegin\n  FCount := 1;\n  ShowMessage('Hi');\nend;\nend.\n");
+            TypeRegistry.LoadAssemblies(new ConverterForm());
+            TrialChecker.trialStatus = 100;
+            new ProjectConverter(dir + "u.pas", dir + "out", new ConversionProgressForm(null)).RunConversion();
+            string unit = File.ReadAllText(dir + "out" + Path.DirectorySeparatorChar + "u.cs");
+            Assert.Contains("private int m_FCount", unit);
+            Assert.Contains("m_FCount = 1;", unit);
+            Assert.Contains("MessageBox.Show(\"Hi\");", unit);
         }
         finally
         {
