@@ -1227,7 +1227,6 @@ public class UnitConverter : IConversionHost
 			{
 				localFileInfo.Directory.Create();
 			}
-			ReportCreating();
 
 			FileStream fs = localFileInfo.Open( FileMode.Create, FileAccess.ReadWrite, FileShare.Read );
 			StreamWriter sw = new StreamWriter( fs, Encoding.Default );
@@ -1272,6 +1271,7 @@ public class UnitConverter : IConversionHost
 			}
 
 			this.project.IncludedFiles.Add( this.outputPath );
+			ReportCreating();
 
 			if( this.ResourceFile != null )
 			{
