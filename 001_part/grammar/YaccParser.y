@@ -619,8 +619,11 @@ typed_const	: const_expr
 		| '(' rec_consts ';' ')' { /*167*/ }
 		;
 
-tc_list		: typed_const ',' typed_const { /*164*/ }
+tc_list		: typed_const ',' tc_second typed_const { /*165*/ }
 		| tc_list ',' typed_const { /*165*/ }
+		;
+
+tc_second	: { /*164*/ }
 		;
 
 rec_consts	: rec_const { /*168*/ }

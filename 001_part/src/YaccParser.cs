@@ -626,37 +626,37 @@ public partial class YaccParser : ParseSession
 				case 77:
 					base.builder.DeclareConstant(valueStack[reducedTop - 4]);
 					break;
-				case 342:
-				case 344:
-				case 346:
-				case 456:
-				case 478:
-				case 480:
+				case 343:
+				case 345:
+				case 347:
+				case 457:
+				case 479:
+				case 481:
 					stringReader.EmitBinary(valueStack[reducedTop - 1]);
 					break;
-				case 347:
-				case 481:
+				case 348:
+				case 482:
 					base.identifierReader.TranslateCommand(valueStack[reducedTop]);
 					break;
-				case 348:
+				case 349:
 				case 10131:
-				case 485:
+				case 486:
 				case 10666:
 					stringReader.EmitNull();
 					break;
-				case 349:
-				case 486:
-					stringReader.EmitNot();
-					break;
 				case 350:
 				case 487:
+					stringReader.EmitNot();
+					break;
+				case 351:
+				case 488:
 					stringReader.EmitSign(valueStack[reducedTop - 1]);
 					break;
-				case 355:
+				case 356:
 					base.charReader.EmitNestedBlock();
 					break;
-				case 360:
-				case 362:
+				case 361:
+				case 363:
 				case 62:
 				case 63:
 				case 10183:
@@ -667,9 +667,9 @@ public partial class YaccParser : ParseSession
 				case 10606:
 				case 10613:
 				case 10614:
-				case 497:
 				case 498:
-				case 501:
+				case 499:
+				case 502:
 				case 10624:
 				case 10689:
 				case 10692:
@@ -677,80 +677,81 @@ public partial class YaccParser : ParseSession
 				case 10697:
 				case 10699:
 				case 10702:
-				case 513:
+				case 514:
 				case 10724:
 					// These pass-through rules take the last symbol's value, not the first, as
 					// their result.
 					lookahead = valueStack[reducedTop];
 					break;
-				case 361:
-				case 495:
+				case 362:
+				case 496:
 					lookahead = base.identifierReader.MergeCallChain(valueStack[reducedTop - 1], valueStack[reducedTop]);
 					break;
-				case 364:
-				case 502:
+				case 365:
+				case 503:
 					// Assigning to lookahead.Name or to its flags here changes the copied first
 					// value, never the stored stack entry. Cases that assign a stack entry to
 					// lookahead share that entry, so their changes also affect the stack.
 					lookahead.IsResolved = true;
 					lookahead.IsHidden = true;
 					break;
-				case 365:
-				case 503:
+				case 366:
 				case 504:
+				case 505:
 					lookahead.IsResolved = true;
 					lookahead.IsHidden = false;
 					break;
-				case 367:
-				case 356:
-				case 10150:
-				case 336:
-				case 338:
-				case 143:
-				case 508:
-				case 490:
-					context.Converter.PushOperandCount(0);
-					break;
 				case 368:
 				case 357:
-				case 10151:
-				case 337:
+				case 10150:
+				case 338:
 				case 339:
-				case 144:
+				case 143:
 				case 509:
 				case 491:
+					context.Converter.PushOperandCount(0);
+					break;
+				case 369:
+				case 358:
+				case 10151:
+				case 336:
+				case 337:
+				case 340:
+				case 144:
+				case 510:
+				case 492:
 					context.Converter.PushOperandCount(context.Converter.PopOperandCount());
 					break;
-				case 354:
-				case 507:
-				case 488:
+				case 355:
+				case 508:
+				case 489:
 					base.charReader.DiscardExpressionUnless(false);
 					break;
 				case 10149:
 					base.charReader.DiscardExpressionUnless(true);
 					break;
-				case 359:
-				case 418:
-				case 493:
+				case 360:
+				case 419:
+				case 494:
 					base.charReader.EmitRangeCaseLabel();
 					break;
-				case 351:
-					stringReader.EmitNumber(valueStack[reducedTop]);
-					break;
 				case 352:
-				case 483:
-					stringReader.EmitBool(true);
+					stringReader.EmitNumber(valueStack[reducedTop]);
 					break;
 				case 353:
 				case 484:
+					stringReader.EmitBool(true);
+					break;
+				case 354:
+				case 485:
 					stringReader.EmitBool(false);
 					break;
-				case 370:
+				case 371:
 					// The attribute form with three parts reads the three symbols before the last.
 					// The two-part form in the next case passes null for the third part.
 					lookahead.Name = "+";
 					break;
-				case 371:
+				case 372:
 					lookahead.Name = "-";
 					break;
 				case 332:
@@ -958,10 +959,10 @@ public partial class YaccParser : ParseSession
 				case 330:
 					base.builder.MarkInteropImportWithOrdinal();
 					break;
-				case 397:
+				case 398:
 					base.charReader.EmitUnsupportedInline();
 					break;
-				case 402:
+				case 403:
 					base.charReader.EmitDivision();
 					break;
 				case 10488:
@@ -991,229 +992,229 @@ public partial class YaccParser : ParseSession
 					lookahead = new TypeDetails();
 					lookahead.IsVisible = false;
 					break;
-				case 381:
 				case 382:
+				case 383:
 					base.charReader.EmitLabel(valueStack[reducedTop - 1]);
 					break;
-				case 383:
+				case 384:
 					base.charReader.EmitExpressionStatement();
 					break;
-				case 403:
 				case 404:
+				case 405:
 					base.charReader.EmitEndIf();
 					break;
-				case 399:
+				case 400:
 					base.identifierReader.TranslateDeferred(valueStack[reducedTop - 2]);
 					break;
-				case 384:
+				case 385:
 					base.identifierReader.TranslateCommand(valueStack[reducedTop]);
 					base.charReader.EmitExpressionStatement();
 					break;
-				case 385:
+				case 386:
 					base.charReader.EmitGotoUnsupported(valueStack[reducedTop].Name);
 					break;
-				case 378:
+				case 379:
 					base.charReader.EmitStatementText();
 					break;
-				case 405:
+				case 406:
 					base.charReader.EmitIf();
 					break;
-				case 406:
+				case 407:
 					base.charReader.EmitElse();
 					break;
-				case 408:
+				case 409:
 					base.charReader.EmitSwitchEnd(true);
 					break;
-				case 407:
+				case 408:
 					base.charReader.EmitSwitchEnd(false);
 					break;
-				case 409:
+				case 410:
 					base.charReader.EmitSwitchStart();
 					break;
-				case 413:
-				case 419:
+				case 414:
+				case 420:
 					base.charReader.EmitCaseBreak();
 					break;
-				case 414:
+				case 415:
 					base.charReader.EmitCaseLabels();
 					break;
-				case 415:
+				case 416:
 					base.charReader.ClearExpressionStack();
 					break;
-				case 416:
+				case 417:
 					base.charReader.ReduceExpressionStack();
 					break;
-				case 420:
+				case 421:
 					base.charReader.EmitDefaultCase();
 					break;
-				case 421:
+				case 422:
 					base.charReader.EmitDoWhileEnd();
 					break;
-				case 422:
+				case 423:
 					base.charReader.EmitDoStart();
 					break;
-				case 423:
+				case 424:
 					base.charReader.EmitWhileEnd();
 					break;
-				case 424:
+				case 425:
 					base.charReader.EmitWhileStart();
 					break;
-				case 427:
+				case 428:
 					base.charReader.EmitFor(valueStack[reducedTop - 2], valueStack[reducedTop]);
 					break;
-				case 425:
 				case 426:
+				case 427:
 					base.charReader.EmitForEnd();
 					break;
-				case 429:
+				case 430:
 					lookahead.IsResolved = true;
 					break;
-				case 430:
+				case 431:
 					lookahead.IsResolved = false;
 					break;
-				case 431:
+				case 432:
 					base.charReader.EmitForEach(valueStack[reducedTop - 2]);
 					break;
-				case 432:
+				case 433:
 					base.identifierReader.PopStackLevel();
 					break;
-				case 433:
+				case 434:
 					base.identifierReader.FlushPending();
 					break;
-				case 435:
+				case 436:
 				case 10585:
 					base.identifierReader.PushTempAfterRoot();
 					break;
-				case 434:
+				case 435:
 					base.identifierReader.PushTemp();
 					break;
-				case 386:
+				case 387:
 					base.charReader.EmitBaseCall(false);
 					break;
-				case 438:
+				case 439:
 					base.charReader.EmitTryStart();
 					break;
-				case 436:
+				case 437:
 					base.charReader.EmitEndBlock();
 					break;
-				case 437:
+				case 438:
 					base.charReader.EmitTryEnd();
 					break;
-				case 439:
+				case 440:
 					base.charReader.EmitFinallyStart();
 					break;
-				case 440:
+				case 441:
 					base.charReader.EmitCatchStart();
 					break;
-				case 448:
-				case 444:
+				case 449:
 				case 445:
+				case 446:
 					base.charReader.EmitCatchEnd();
 					break;
-				case 451:
+				case 452:
 					base.charReader.EmitCatchAll();
 					break;
-				case 450:
+				case 451:
 					base.charReader.EmitTypedCatch(valueStack[reducedTop]);
 					break;
-				case 449:
+				case 450:
 					base.charReader.EmitNamedCatch(valueStack[reducedTop - 2], valueStack[reducedTop]);
 					break;
-				case 452:
+				case 453:
 					base.charReader.EmitThrow(false);
 					break;
-				case 453:
 				case 454:
+				case 455:
 					base.charReader.EmitThrow(true);
 					break;
-				case 499:
+				case 500:
 					lookahead = valueStack[reducedTop];
 					// The value is shared with the stack entry, so the prefixed name also shows up
 					// in valueStack[reducedTop].
 					lookahead.Name = "_INHERITED_." + valueStack[reducedTop].Name;
 					base.charReader.MarkConstructorPending();
 					break;
-				case 363:
-				case 500:
+				case 364:
+				case 501:
 					stringReader.EmitParenthesized();
 					lookahead.IsLocked = true;
 					lookahead.IsRequired = true;
 					break;
-				case 506:
+				case 507:
 					lookahead.IsResolved = true;
 					lookahead.IsPrivate = true;
 					lookahead.IsHidden = false;
 					break;
-				case 511:
+				case 512:
 					stringReader.EmitStackItem(2);
 					break;
-				case 512:
+				case 513:
 					stringReader.EmitStackItem(3);
 					break;
-				case 457:
+				case 458:
 					lookahead.Name = ">";
 					break;
-				case 458:
+				case 459:
 					lookahead.Name = "<";
 					break;
-				case 459:
+				case 460:
 					lookahead.Name = "L";
 					break;
-				case 460:
+				case 461:
 					lookahead.Name = "G";
 					break;
-				case 461:
+				case 462:
 					lookahead.Name = "N";
 					break;
-				case 462:
+				case 463:
 					lookahead.Name = "I";
 					break;
-				case 463:
+				case 464:
 					lookahead.Name = "S";
 					break;
-				case 464:
+				case 465:
 					lookahead.Name = "=";
 					break;
-				case 465:
+				case 466:
 					lookahead.Name = "+";
 					break;
-				case 466:
+				case 467:
 					lookahead.Name = "-";
 					break;
-				case 467:
+				case 468:
 					lookahead.Name = "O";
 					break;
-				case 468:
+				case 469:
 					lookahead.Name = "X";
 					break;
-				case 469:
+				case 470:
 					lookahead.Name = "*";
 					break;
-				case 470:
+				case 471:
 					lookahead.Name = "/";
 					break;
-				case 471:
+				case 472:
 					lookahead.Name = "D";
 					break;
-				case 472:
+				case 473:
 					lookahead.Name = "M";
 					break;
-				case 473:
+				case 474:
 					lookahead.Name = "A";
 					break;
-				case 474:
+				case 475:
 					lookahead.Name = "H";
 					break;
-				case 475:
+				case 476:
 					lookahead.Name = "R";
 					break;
-				case 476:
+				case 477:
 					lookahead.Name = "B";
 					break;
-				case 489:
+				case 490:
 					base.charReader.EmitArrayInitializer();
 					break;
-				case 482:
+				case 483:
 					stringReader.EmitValue(valueStack[reducedTop]);
 					break;
 				case 10685:
@@ -1260,10 +1261,10 @@ public partial class YaccParser : ParseSession
 				case 128:
 					base.builder.PushCount(base.builder.PopCount());
 					break;
-				case 428:
+				case 429:
 					lookahead = valueStack[reducedTop - 1];
 					break;
-				case 514:
+				case 515:
 					lookahead = base.builder.ComposeQualifiedName(valueStack[reducedTop - 2], valueStack[reducedTop]);
 					break;
 				case 10726:

@@ -269,6 +269,7 @@ public class ConversionTests
         Assert.Contains("== System.Windows.Forms.DialogResult.Yes", first);
         Assert.Contains("catch(FormatException E)", calc);
         Assert.Contains("result = N * Factor;", calc);
+        Assert.Contains("int[] Primes = {2, 3, 5};", calc);
         Assert.Contains("this.Button1.Click += new System.EventHandler(this.Button1Click);", File.ReadAllText(output + "first.Designer.cs"));
         Assert.Contains("this.Timer1.Tick += new System.EventHandler(this.Timer1Timer);", File.ReadAllText(output + "second.Designer.cs"));
 
