@@ -255,6 +255,7 @@ public class ConversionTests
         WriteForm(dir + "second.dfm");
         TypeRegistry.LoadAssemblies(new ConverterForm());
         TrialChecker.trialStatus = 100;
+        TypeRegistry.Initialize();  // as ConverterForm.RunConversion begins
         ConversionProgressForm progress = new ConversionProgressForm(null);
         new ProjectConverter(dir + "demo.dpr", output, progress).RunConversion();
 
