@@ -377,9 +377,9 @@ local_ids	: local_id			{ /*A396*/ }
 local_id	: IDENT				{ /*A398*/ }
 		;
 var_decls	: var_decl | var_decls var_decl ;
-var_decl	: field_decl hints_opt ';'
-		| field_decl hints_opt '=' typed_const ';'
-		| field_decl ABSOLUTE const_expr ';'
+var_decl	: local_decl hints_opt ';'
+		| local_decl hints_opt '=' typed_const ';'
+		| local_decl ABSOLUTE const_expr ';'
 		;
 
 /* statements */
