@@ -36,7 +36,7 @@ public class ConversionTests
 
     static string Convert(string input, string output)
     {
-        TypeRegistry.LoadAssemblies(new ConverterForm());
+        TypeRegistry.LoadAssemblies(Started.Window);
         TrialChecker.trialStatus = 100;
         new ProjectConverter(input, output, new ConversionProgressForm(null)).RunConversion();
         return File.ReadAllText(AppPaths.lh + "debug.log");
@@ -223,7 +223,7 @@ public class ConversionTests
         File.WriteAllText(textDir + "main.dfm", WriteForm(binDir + "main.dfm"));
         foreach (string dir in new string[] { textDir, binDir })
             File.WriteAllText(dir + "main.pas", "unit main;\nend.\n");
-        TypeRegistry.LoadAssemblies(new ConverterForm());
+        TypeRegistry.LoadAssemblies(Started.Window);
         TrialChecker.trialStatus = 100;
 
         string fromText = null, fromBinary = null;
@@ -253,7 +253,7 @@ public class ConversionTests
         foreach (string f in Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Samples", "conversion")))
             File.Copy(f, dir + Path.GetFileName(f));
         WriteForm(dir + "second.dfm");
-        TypeRegistry.LoadAssemblies(new ConverterForm());
+        TypeRegistry.LoadAssemblies(Started.Window);
         TrialChecker.trialStatus = 100;
         TypeRegistry.Initialize();  // as ConverterForm.RunConversion begins
         ConversionProgressForm progress = new ConversionProgressForm(null);

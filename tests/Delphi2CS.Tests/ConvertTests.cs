@@ -16,7 +16,7 @@ public class ConvertTests
         Directory.CreateDirectory(dir);
         for (int i = 0; i < files.Length; i += 2)
             File.WriteAllText(Path.Combine(dir, files[i]), files[i + 1]);
-        TypeRegistry.LoadAssemblies(new ConverterForm());
+        TypeRegistry.LoadAssemblies(Started.Window);
         TrialChecker.trialStatus = 100;
         new ProjectConverter(Path.Combine(dir, main), Path.Combine(dir, "out"), new ConversionProgressForm(null)).RunConversion();
         return dir;

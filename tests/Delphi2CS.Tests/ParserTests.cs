@@ -17,7 +17,7 @@ public class ParserTests
         Directory.CreateDirectory(dir);
         foreach (string f in Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Samples", "parser")))
             File.Copy(f, Path.Combine(dir, Path.GetFileName(f)));
-        TypeRegistry.LoadAssemblies(new ConverterForm());
+        TypeRegistry.LoadAssemblies(Started.Window);
         TrialChecker.trialStatus = 100;
         ProjectConverter project = new ProjectConverter(Path.Combine(dir, dpr), Path.Combine(dir, "out"), new ConversionProgressForm(null));
         new UnitConverter(project, Path.Combine(dir, dpr)).Load();

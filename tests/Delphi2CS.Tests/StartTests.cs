@@ -16,7 +16,8 @@ public class StartTests
     [Fact]
     public void FormLoadLoadsTypesAndShowsTheTrialExpiredWithoutATrialFile()
     {
-        ConverterForm form = new ConverterForm();
+        ConverterForm form = Started.Window;
+        form.EvalStatusPanel.Text = "";
         TypeRegistry.LoadAssemblies(form);
         Assert.False(File.Exists(AppPaths.WorkDir + "Delphi2CS.dat"));
         Assert.NotEqual(100, TrialChecker.trialStatus);
@@ -42,7 +43,8 @@ public class StartTests
         }
         try
         {
-            ConverterForm form = new ConverterForm();
+            ConverterForm form = Started.Window;
+            form.EvalStatusPanel.Text = "";
             TrialChecker.A();
             Assert.False(TrialChecker.CheckTrial(form));
             Assert.Equal(" Expired", form.EvalStatusPanel.Text);
@@ -82,7 +84,7 @@ public class StartTests
             Directory.CreateDirectory(dir);
             File.WriteAllText(dir + "u.pas", "unit u;\ninterface\ntype\n  TA = class\n  private\n    FCount: Integer;\n" +
                 "    procedure Run;\n  end;\nimplementation\nprocedure TA.Run;\nbegin\n  FCount := 1;\n  ShowMessage('Hi');\nend;\nend.\n");
-            TypeRegistry.LoadAssemblies(new ConverterForm());
+            TypeRegistry.LoadAssemblies(Started.Window);
             TrialChecker.trialStatus = 100;
             new ProjectConverter(dir + "u.pas", dir + "out", new ConversionProgressForm(null)).RunConversion();
             string unit = File.ReadAllText(dir + "out" + Path.DirectorySeparatorChar + "u.cs");
