@@ -96,14 +96,15 @@ public class AboutForm : Form
 		ResumeLayout(false);
 	}
 	/// <summary>
-	/// Hides instead of closing, so the same instance can be shown again.
+	/// Ends the dialog by its result, which hides it without disposing it, so the same instance
+	/// can be shown again.
 	/// </summary>
 	private void OnFormClick(Object sender, System.EventArgs e)
 	{
-		Hide();
+		DialogResult = DialogResult.Cancel;
 	}
 	private void OnFormLostFocus(Object sender, System.EventArgs e)
 	{
-		Hide();
+		DialogResult = DialogResult.Cancel;
 	}
 }

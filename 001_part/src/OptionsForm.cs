@@ -987,8 +987,8 @@ public class OptionsForm : System.Windows.Forms.Form
 
     private void bnNo_Click(object sender, System.EventArgs e)
     {
-        // Cancel discards changes by disposing the form without writing anything.
-        this.Dispose(true);
+        // Cancel discards changes by closing the form without writing anything.
+        this.Close();
     }
 
     /// <summary>

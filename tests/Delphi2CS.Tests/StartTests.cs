@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Windows.Forms;
 using Xunit;
 
 // Form load, the trial check in front of Convert, and Options writing what a conversion reads.
@@ -98,6 +100,33 @@ public class StartTests
             File.WriteAllText(rules, oldRules);
             ConfigLoader.LoadConfig();
         }
+    }
+
+    // About ends by a click on the box and Options by Cancel; after each the window answers again,
+    // and About can be shown a second time.
+    [Fact]
+    public void AboutAndOptionsCancelLeaveTheWindowEnabled()
+    {
+        ConverterForm form = Started.Window;
+        form.Show();
+        for (int i = 0; i < 2; i++)
+        {
+            WhenShown(delegate { Call(Field<AboutForm>(form, "aboutForm"), "OnFormClick"); });
+            Call(form, "AboutMenuItem_Click");
+            Assert.True(form.Enabled);
+        }
+        WhenShown(delegate { Call(Application.OpenForms.OfType<OptionsForm>().First(), "bnNo_Click"); });
+        Call(form, "OptionsMenuItem_Click");
+        Assert.True(form.Enabled);
+        form.Hide();
+    }
+
+    static void WhenShown(Action action)
+    {
+        Timer timer = new Timer();
+        timer.Interval = 300;
+        timer.Tick += delegate { timer.Stop(); action(); };
+        timer.Start();
     }
 
     static T Field<T>(object target, string name)
