@@ -155,6 +155,7 @@ intf_decl
 	: const_section
 	| type_section
 	| var_section
+	| attribute
 	| intf_routine
 	;
 
@@ -167,6 +168,7 @@ impl_decl
 	: const_section
 	| type_section
 	| var_section
+	| attribute
 	| label_section
 	| exports_section
 	| routine_decl
@@ -297,6 +299,7 @@ type_decl
 		{ /* builder.parseMode = -1; builder.ResetDeclarationState(); preprocessor.PushSkipState(false)*/ }
 	| type_decl_head TYPE type_spec ';'
 		{ /* builder.parseMode = -1; builder.ResetDeclarationState(); preprocessor.PushSkipState(false)*/ }
+	| attribute
 	;
 
 type_decl_head
@@ -459,6 +462,7 @@ intf_members
 intf_member
 	: member_head			{ /* builder.CloseFrame(); preprocessor.ExpectingDirective = false*/ }
 	| property_decl
+	| attribute
 	;
 
 /* members of classes, objects and records */
@@ -469,6 +473,7 @@ members
 
 member
 	: visibility
+	| attribute
 	| field_decl
 	| class_opt member_head		{ /* builder.CloseFrame(); preprocessor.ExpectingDirective = false*/ }
 	| class_opt property_decl
@@ -744,6 +749,59 @@ block
 	| impl_decls ASM
 	;
 
+/* an anonymous method, in an expression */
+anon_method
+	: PROCEDURE params_opt block
+	| FUNCTION params_opt ':' named_type block
+	;
+
+/* attributes before a declaration or a member: [Name], [Name(args)], [A, B], [assembly: Name];
+   the arguments are expressions, then Name := expression */
+attribute
+	: '[' attr_items ']'
+	| '[' IDENT ':' attr_items ']'
+	;
+
+attr_items
+	: attr_item
+	| attr_items ',' attr_item
+	;
+
+attr_item
+	: attr_name attr_args
+	;
+
+attr_name
+	: IDENT
+	| attr_name DOT IDENT
+	;
+
+attr_args
+	: /* empty */
+	| '(' ')'
+	| '(' attr_values ')'
+	;
+
+attr_values
+	: attr_positional
+	| attr_named_list
+	| attr_positional ',' attr_named_list
+	;
+
+attr_positional
+	: expr
+	| attr_positional ',' expr
+	;
+
+attr_named_list
+	: attr_named
+	| attr_named_list ',' attr_named
+	;
+
+attr_named
+	: IDENT ASSIGN expr
+	;
+
 /* procedural types: directives after them take the ';' of the declaration, which is put back */
 proc_type
 	: proc_type_head { /* if (preprocessor.TryReadDirective()) token = -1*/ } proc_type_tail
@@ -910,6 +968,7 @@ factor
 	| '[' ']'
 	| '[' set_items ']'
 	| STRING '(' expr ')'
+	| anon_method
 	;
 
 set_items

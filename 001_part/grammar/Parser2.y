@@ -55,11 +55,13 @@ plain_ids	: IDENT | plain_ids ',' IDENT ;
 interface_part	: INTERFACE uses_opt intf_decls ;
 intf_decls	: | intf_decls intf_decl ;
 intf_decl	: decl_section
+		| attribute
 		| routine_heading hdirs ';'	{ /*A110*/ }
 		;
 implementation_part : IMPLEMENTATION uses_opt decls ;
 decls		: | decls decl ;
 decl		: decl_section
+		| attribute
 		| routine_impl
 		| forward_routine
 		| EXPORTS export_items ';'
@@ -101,12 +103,22 @@ const_expr	: expr				{ /*A136*/ }
 		;
 
 /* types */
-type_decls	: type_decl | type_decls type_decl ;
+type_decls	: type_decl | type_decls type_decl | attribute | type_decls attribute ;
 type_decl	: type_head type_rhs hints_opt ';'	{ /*A174*/ }
 		| type_head TYPE type hints_opt ';'	{ /*A175*/ }
 		;
-type_head	: IDENT '='			{ /*A176*/ }
+type_head	: gen_name '='			{ /*A176*/ }
 		;
+/* a declared name with its type parameters, <T; K, V: class>; its value is the name's */
+gen_name	: IDENT
+		| IDENT gen_part
+		;
+gen_part	: GENERICLT gen_groups GENERICGT ;
+gen_groups	: gen_group | gen_groups ';' gen_group ;
+gen_group	: gen_ids | gen_ids ':' gen_constraints ;
+gen_ids		: IDENT | gen_ids ',' IDENT ;
+gen_constraints	: gen_constraint | gen_constraints ',' gen_constraint ;
+gen_constraint	: qual_ident | CLASS | RECORD | CONSTRUCTOR ;
 type_rhs	: type_np
 		| proc_type
 		| class_type
@@ -150,6 +162,10 @@ enum_value	: IDENT '=' const_expr		{ /*A198*/ }
 		;
 type_id		: type_name			{ /*A192*/ }
 		;
+/* a type named in a heading: a result, a parameter or a property type */
+type_ref	: type_id
+		| type_id GENERICLT type_list GENERICGT	{ /*A186*/ }
+		;
 type_name	: qual_ident			{ /*A702*/ }
 		| STRING
 		;
@@ -184,8 +200,8 @@ any_sig		: proc_sig | REFERENCE TO proc_sig ;
 proc_dirs	: call_conv ';' | proc_dirs call_conv ';' ;
 of_object_opt	: | OF OBJECT ;
 proc_sig	: proc_kw formal_params_opt
-		| func_kw formal_params ':' type_id	{ /*A238*/ }
-		| func_kw ':' type_id		{ /*A239*/ }
+		| func_kw formal_params ':' type_ref	{ /*A238*/ }
+		| func_kw ':' type_ref		{ /*A239*/ }
 		;
 proc_kw		: PROCEDURE			{ /*A240*/ }
 		;
@@ -210,6 +226,7 @@ class_heritage	: '(' type_list ')'		{ /*A273*/ }
 		;
 members		: member | members member ;
 member		: visibility
+		| attribute
 		| field_decl ';'
 		| field_decl hints ';'
 		| CLASS VAR			{ /*A294*/ }
@@ -245,7 +262,7 @@ intf_heritage_opt : | '(' type_list ')'		{ /*A375*/ }
 		;
 guid_opt	: | '[' const_expr ']' ;
 intf_members	: | intf_members intf_member ;
-intf_member	: method_decl | property_decl ;
+intf_member	: method_decl | property_decl | attribute ;
 
 /* properties */
 property_decl	: prop_head prop_body prop_end	{ /*A295*/ }
@@ -254,8 +271,8 @@ prop_head	: PROPERTY IDENT		{ /*A321*/ }
 		| CLASS PROPERTY IDENT		{ /*A322*/ }
 		;
 prop_body	: prop_specs			{ /*A324*/ }
-		| '[' prop_params ']' ':' type_id { /*A325*/ } prop_specs
-		| ':' type_id { /*A326*/ } prop_specs
+		| '[' prop_params ']' ':' type_ref { /*A325*/ } prop_specs
+		| ':' type_ref { /*A326*/ } prop_specs
 		;
 prop_params	: prop_param | prop_params ';' prop_param ;
 prop_param	: prop_ids ':' type_id		{ /*A334*/ }
@@ -297,18 +314,20 @@ plain_heading	: proc_heading | func_heading | ctor_heading | dtor_heading ;
 proc_heading	: proc_start formal_params_opt ;
 ctor_heading	: ctor_start formal_params_opt ;
 dtor_heading	: dtor_start formal_params_opt ;
-func_heading	: func_start formal_params ':' type_id	{ /*A428*/ }
-		| func_start ':' type_id	{ /*A429*/ }
+func_heading	: func_start formal_params ':' type_ref	{ /*A428*/ }
+		| func_start ':' type_ref	{ /*A429*/ }
 		| func_start formal_params_opt	{ /*A430*/ }
 		;
-proc_start	: PROCEDURE qual_ident		{ /*A423*/ }
+proc_start	: PROCEDURE routine_name	{ /*A423*/ }
 		;
-ctor_start	: CONSTRUCTOR qual_ident	{ /*A246*/ }
+ctor_start	: CONSTRUCTOR routine_name	{ /*A246*/ }
 		;
-dtor_start	: DESTRUCTOR qual_ident		{ /*A249*/ }
+dtor_start	: DESTRUCTOR routine_name	{ /*A249*/ }
 		;
-func_start	: FUNCTION qual_ident		{ /*A426*/ }
-		| OPERATOR qual_ident		{ /*A427*/ }
+func_start	: FUNCTION routine_name	{ /*A426*/ }
+		| OPERATOR routine_name	{ /*A427*/ }
+		;
+routine_name	: gen_name | routine_name DOT gen_name	{ /*A703*/ }
 		;
 formal_params_opt : | formal_params ;
 formal_params	: '(' ')' | '(' params ')' ;
@@ -329,7 +348,7 @@ param_ids	: param_id			{ /*A512*/ }
 		;
 param_id	: IDENT				{ /*A514*/ }
 		;
-param_type	: type_id
+param_type	: type_ref
 		| file_kw
 		| ARRAY OF type_id		{ /*A518*/ }
 		| ARRAY OF CONST		{ /*A519*/ }
@@ -357,6 +376,7 @@ nested_impl	: routine_heading hdirs ';' decls_local compound ';'	{ /*A413*/ }
 		;
 decls_local	: | decls_local decl_local ;
 decl_local	: CONST const_decls
+		| attribute
 		| RESOURCESTRING res_decls
 		| TYPE type_decls
 		| VAR local_vars
@@ -477,6 +497,17 @@ arg		: expr | expr ':' expr | expr ':' expr ':' expr ;
 set_value	: '[' ']' | '[' set_items ']' ;
 set_items	: set_item | set_items ',' set_item ;
 set_item	: expr | expr DOTDOT expr ;
+/* attributes: [Name], [Name(args)], [A, B], [assembly: Name]; the arguments are expressions, then
+   Name := expression */
+attribute	: '[' attr_items ']' | '[' IDENT ':' attr_items ']' ;
+attr_items	: attr_item | attr_items ',' attr_item ;
+attr_item	: attr_name attr_args ;
+attr_name	: IDENT | attr_name DOT IDENT ;
+attr_args	: | '(' ')' | '(' attr_values ')' ;
+attr_values	: attr_positional | attr_named_list | attr_positional ',' attr_named_list ;
+attr_positional	: expr | attr_positional ',' expr ;
+attr_named_list	: attr_named | attr_named_list ',' attr_named ;
+attr_named	: IDENT ASSIGN expr ;
 qual_ident	: IDENT				{ /*A700*/ }
 		| qual_ident DOT IDENT		{ /*A703*/ }
 		;

@@ -117,6 +117,7 @@ int_decl	: const_section
 		| var_section
 		| routine_head dir_seq { /*111*/ }
 		| routine_head dir_seq nobody_dir dir_seq { /*305*/ }
+		| attribute
 		;
 
 decl_sections	:
@@ -129,6 +130,7 @@ decl_section	: label_section
 		| var_section
 		| routine_impl
 		| exports_section
+		| attribute
 		| error ';'
 		;
 
@@ -213,22 +215,34 @@ type_decl	: type_head type_def ';' { /*175*/ }
 		| type_head type_def dir_list ';' { /*176*/ }
 		| type_head TYPE type_def ';'
 		| ';'
+		| attribute
 		;
 
-type_head	: type_name '=' { /*177*/ }
+type_head	: gen_name '=' { /*177*/ }
 		;
 
-type_name	: IDENT
-		| IDENT GENERICLT gen_params GENERICGT
+/* a declared name with its type parameters, <T; K, V: class>; its value is the name's */
+gen_name	: IDENT { /*722*/ }
+		| IDENT gen_part { /*723*/ }
 		;
 
-gen_params	: gen_param
-		| gen_params ',' gen_param
-		| gen_params ';' gen_param
+gen_part	: GENERICLT gen_groups GENERICGT
 		;
 
-gen_param	: IDENT
-		| IDENT ':' gen_constraint
+gen_groups	: gen_group
+		| gen_groups ';' gen_group
+		;
+
+gen_group	: gen_ids
+		| gen_ids ':' gen_constraints
+		;
+
+gen_ids		: IDENT
+		| gen_ids ',' IDENT
+		;
+
+gen_constraints	: gen_constraint
+		| gen_constraints ',' gen_constraint
 		;
 
 gen_constraint	: qualident
@@ -247,8 +261,15 @@ type_def	: type_ref
 		| pointer_type
 		| proc_type
 		| struct_type
-		| PACKED struct_type { /*182*/ }
+		| PACKED packed_struct { /*182*/ }
+		| PACKED set_type { /*183*/ }
 		| PACKED array_type { /*184*/ }
+		;
+
+/* "packed object" has its own keyword rule */
+packed_struct	: class_type
+		| record_type
+		| interface_type
 		;
 
 type_ref	: simple_type_ref
@@ -279,15 +300,20 @@ pointer_type	: '^' qualident { /*194*/ }
 subrange_type	: const_simple DOTDOT const_simple { /*189*/ }
 		;
 
-enum_type	: '(' enum_list ')' { /*191*/ }
+enum_type	: '(' enum_list ')' { /*190*/ }
+		| '(' IDENT ')' { /*191*/ }
+		| '(' enum_value ')' { /*192*/ }
 		;
 
-enum_list	: enum_item
+enum_list	: enum_item ',' enum_item
 		| enum_list ',' enum_item
 		;
 
-enum_item	: IDENT { /*192*/ }
-		| IDENT '=' const_expr { /*190*/ }
+enum_item	: IDENT
+		| enum_value
+		;
+
+enum_value	: IDENT '=' const_expr { /*199*/ }
 		;
 
 set_type	: SET OF type_def { /*185*/ }
@@ -339,24 +365,25 @@ heritage_opt	:
 		| heritage
 		;
 
-heritage	: '(' heritage_list ')'
-		;
-
-heritage_list	: type_ref { /*178*/ }
-		| heritage_list ',' type_ref { /*179*/ }
+heritage	: '(' gen_args ')' { /*274*/ }
 		;
 
 object_type	: object_kw heritage_opt members END
 		;
 
 object_kw	: OBJECT { /*267*/ }
+		| PACKED OBJECT { /*268*/ }
 		;
 
-interface_type	: intf_kw heritage_opt guid_opt class_body
+interface_type	: intf_kw intf_heritage_opt guid_opt class_body
 		;
 
-intf_kw		: INTERFACE { /*268*/ }
-		| DISPINTERFACE { /*373*/ }
+intf_kw		: INTERFACE { /*373*/ }
+		| DISPINTERFACE { /*380*/ }
+		;
+
+intf_heritage_opt :
+		| '(' gen_args ')' { /*375*/ }
 		;
 
 guid_opt	:
@@ -417,6 +444,7 @@ class_body	:
 		;
 
 member		: visibility
+		| attribute
 		| field_ids ':' type_def hints_opt ';' { /*296*/ }
 		| routine_head dir_seq { /*303*/ }
 		| routine_head '=' qualident ';' { /*306*/ }
@@ -445,8 +473,22 @@ prop_head	: PROPERTY IDENT { /*321*/ }
 		;
 
 prop_iface	:
-		| ':' type_ref
-		| '[' param_list ']' ':' type_ref
+		| ':' type_ref { /*178*/ }
+		| '[' prop_params ']' ':' type_ref { /*179*/ }
+		;
+
+prop_params	: prop_param
+		| prop_params ';' prop_param
+		;
+
+prop_param	: prop_ids ':' type_ref { /*334*/ }
+		| CONST prop_ids ':' type_ref { /*334*/ }
+		| VAR prop_ids ':' type_ref { /*334*/ }
+		| OUT prop_ids ':' type_ref { /*334*/ }
+		;
+
+prop_ids	: IDENT
+		| prop_ids ',' IDENT
 		;
 
 prop_specs	:
@@ -499,8 +541,28 @@ var_id		: IDENT { /*300*/ }
 
 /* routines */
 
-routine_impl	: routine_head dir_seq decl_sections BEGIN stmt_list END ';' { /*406*/ }
-		| routine_head dir_seq decl_sections ASM ';' { /*407*/ }
+routine_impl	: routine_head dir_seq local_sections BEGIN stmt_list END ';' { /*406*/ }
+		| routine_head dir_seq local_sections ASM ';' { /*407*/ }
+		| routine_head dir_seq nobody_dir dir_seq { /*302*/ }
+		| routine_head dir_seq nobody_dir { /*302*/ }
+		;
+
+/* the declarations of a routine; a routine declared in them is nested */
+local_sections	:
+		| local_sections local_section
+		;
+
+local_section	: label_section
+		| const_section
+		| type_section
+		| var_section
+		| nested_impl
+		| attribute
+		| error ';'
+		;
+
+nested_impl	: routine_head dir_seq local_sections BEGIN stmt_list END ';' { /*413*/ }
+		| routine_head dir_seq local_sections ASM ';' { /*414*/ }
 		| routine_head dir_seq nobody_dir dir_seq { /*302*/ }
 		| routine_head dir_seq nobody_dir { /*302*/ }
 		;
@@ -513,13 +575,17 @@ routine_head	: proc_name params_opt
 		| CLASS func_name params_opt
 		;
 
-proc_name	: PROCEDURE qualident { /*423*/ }
-		| CONSTRUCTOR qualident { /*247*/ }
-		| DESTRUCTOR qualident { /*250*/ }
+proc_name	: PROCEDURE routine_name { /*423*/ }
+		| CONSTRUCTOR routine_name { /*247*/ }
+		| DESTRUCTOR routine_name { /*250*/ }
 		;
 
-func_name	: FUNCTION qualident { /*426*/ }
-		| OPERATOR qualident { /*427*/ }
+func_name	: FUNCTION routine_name { /*426*/ }
+		| OPERATOR routine_name { /*427*/ }
+		;
+
+routine_name	: gen_name { /*724*/ }
+		| routine_name DOT gen_name { /*725*/ }
 		;
 
 params_opt	:
@@ -849,8 +915,14 @@ handlers	: handler
 handler		: on_head DO statement { /*600*/ }
 		;
 
-on_head		: ON IDENT ':' qualident { /*604*/ }
-		| ON qualident { /*603*/ }
+on_head		: ON on_var ':' on_type { /*604*/ }
+		| ON on_type { /*603*/ }
+		;
+
+on_type		: qualident { /*605*/ }
+		;
+
+on_var		: IDENT { /*606*/ }
 		;
 
 catch_all	: ELSE { /*601*/ }
@@ -910,6 +982,16 @@ factor		: designator { /*661*/ }
 		| sign factor { /*668*/ }
 		| '[' ']' { /*669*/ }
 		| '[' set_elems ']' { /*664*/ }
+		| anon_method
+		;
+
+/* an anonymous method: its body goes to the emitter phase 1 made for it, and the whole is handed
+   back as a delegate */
+anon_method	: anon_head local_sections BEGIN stmt_list END { /*726*/ }
+		;
+
+anon_head	: PROCEDURE params_opt { /*727*/ }
+		| FUNCTION params_opt ':' type_ref { /*727*/ }
 		;
 
 set_elems	: set_elem { /*671*/ }
@@ -920,11 +1002,11 @@ set_elem	: expression
 		| expression DOTDOT expression { /*674*/ }
 		;
 
-designator	: desig_root
+designator	: desig_root { /*613*/ }
 		| designator desig_part { /*620*/ }
 		;
 
-desig_root	: IDENT
+desig_root	: IDENT { /*614*/ }
 		| STRING { /*617*/ }
 		| FILE { /*619*/ }
 		| INHERITED IDENT { /*618*/ }
@@ -935,7 +1017,7 @@ desig_part	: DOT IDENT { /*623*/ }
 		| '[' expr_list ']' { /*622*/ }
 		| '(' arg_empty ')' { /*625*/ }
 		| '(' expr_list ')' { /*625*/ }
-		| '^'
+		| '^' { /*624*/ }
 		| GENERICLT gen_args GENERICGT { /*626*/ }
 		;
 
@@ -949,6 +1031,47 @@ expr_list	: arg { /*629*/ }
 arg		: expression
 		| expression ':' expression { /*634*/ }
 		| expression ':' expression ':' expression { /*635*/ }
+		;
+
+/* ---- attributes: [Name], [Name(args)], [A, B], [assembly: Name]; an argument is an expression or
+   Name := expression. EmitAttribute keeps the text for the next member's comment ---- */
+
+attribute	: '[' attr_target attr_item attr_more ']' { /*685*/ }
+		| '[' attr_item attr_more ']' { /*686*/ }
+		;
+
+attr_target	: IDENT ':' { /*687*/ }
+		;
+
+attr_more	: { /*693*/ }
+		| attr_more ',' attr_item { /*690*/ }
+		;
+
+attr_item	: attr_name attr_args { /*691*/ }
+		;
+
+attr_name	: qualident { /*689*/ }
+		;
+
+attr_args	: { /*698*/ }
+		| '(' ')' { /*705*/ }
+		| '(' attr_values ')' { /*694*/ }
+		;
+
+attr_values	: attr_positional { /*692*/ }
+		| attr_named_list { /*695*/ }
+		| attr_positional ',' attr_named_list { /*696*/ }
+		;
+
+attr_positional	: expression { /*700*/ }
+		| attr_positional ',' expression { /*701*/ }
+		;
+
+attr_named_list	: attr_named { /*697*/ }
+		| attr_named_list ',' attr_named { /*703*/ }
+		;
+
+attr_named	: IDENT ASSIGN expression { /*704*/ }
 		;
 
 qualident	: IDENT { /*722*/ }

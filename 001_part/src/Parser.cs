@@ -424,9 +424,9 @@ while (true)
 			break;
 		case 11:builder.BeginLibrary(values[valueBase - 1]);
 			break;
-		case 66:preprocessor.ExpectingDirective = false;
+		case 68:preprocessor.ExpectingDirective = false;
 			break;
-		case 65:preprocessor.ExpectingDirective = true;
+		case 67:preprocessor.ExpectingDirective = true;
 			break;
 		case 7:builder.BeginProgram(values[valueBase - 2],true);
 			break;
@@ -462,196 +462,196 @@ while (true)
 			break;
 		case 21:builder.BeginUnit(values[valueBase - 2]);
 			break;
-		case 315:builder.CloseFrame();preprocessor.ExpectingDirective = false;
+		case 320:builder.CloseFrame();preprocessor.ExpectingDirective = false;
 			break;
 		// Rules 177 and 178 push a skip state of false and 179 pushes true; a rule elsewhere is
 		// expected to pop it, so the pushes stay paired with later pops.
-		case 109:builder.parseMode = -1;builder.ResetDeclarationState();preprocessor.PushSkipState(false);
+		case 111:builder.parseMode = -1;builder.ResetDeclarationState();preprocessor.PushSkipState(false);
 			break;
-		case 110:builder.parseMode = -1;builder.ResetDeclarationState();preprocessor.PushSkipState(false);
+		case 112:builder.parseMode = -1;builder.ResetDeclarationState();preprocessor.PushSkipState(false);
 			break;
-		case 111:builder.BeginTypeDeclaration(values[valueBase - 1]);preprocessor.PushSkipState(true);
+		case 114:builder.BeginTypeDeclaration(values[valueBase - 1]);preprocessor.PushSkipState(true);
 			break;
-		case 146:builder.parseMode = 1;builder.pendingKind = 5;builder.BeginRecord();
+		case 149:builder.parseMode = 1;builder.pendingKind = 5;builder.BeginRecord();
 			break;
-		case 145:builder.PushCurrentSymbol();
+		case 148:builder.PushCurrentSymbol();
 			break;
-		case 335:preprocessor.ExpectingDirective = false;
+		case 360:preprocessor.ExpectingDirective = false;
 			break;
-		case 337:preprocessor.ExpectingDirective = false;
+		case 362:preprocessor.ExpectingDirective = false;
 			break;
 		// Sets token to -1 when the preprocessor reports it has inserted a ';', so the parser
 		// rereads from the adjusted input stream.
-		case 336:if (preprocessor.InsertToken(';'))
+		case 361:if (preprocessor.InsertToken(';'))
 			{
 			token = - 1;
 			}
 			break;
-		case 328:if (preprocessor.TryReadDirective())
+		case 353:if (preprocessor.TryReadDirective())
 			{
 			token = - 1;
 			}
 			break;
-		case 251:builder.LoadSymbolDeclaration(values[valueBase],3);
+		case 256:builder.LoadSymbolDeclaration(values[valueBase],3);
 			break;
-		case 252:builder.LoadSymbolDeclaration(values[valueBase],4);
+		case 257:builder.LoadSymbolDeclaration(values[valueBase],4);
 			break;
-		case 161:builder.parseMode = 1;builder.pendingKind = 1;builder.BeginClassBody();
+		case 164:builder.parseMode = 1;builder.pendingKind = 1;builder.BeginClassBody();
 			break;
-		case 163:builder.parseMode = 1;builder.pendingKind = 1;builder.BeginClassBody();
+		case 166:builder.parseMode = 1;builder.pendingKind = 1;builder.BeginClassBody();
 			break;
-		case 172:builder.parseMode = 1;builder.pendingKind = 2;builder.BeginClassBody();
+		case 175:builder.parseMode = 1;builder.pendingKind = 2;builder.BeginClassBody();
 			break;
-		case 173:builder.parseMode = 1;builder.pendingKind = 2;builder.BeginClassBody();
+		case 176:builder.parseMode = 1;builder.pendingKind = 2;builder.BeginClassBody();
 			break;
-		case 169:builder.parseMode = 1;builder.pendingKind = 1;builder.BeginClassBody();
+		case 172:builder.parseMode = 1;builder.pendingKind = 1;builder.BeginClassBody();
 			break;
-		case 147:builder.parseMode = 1;builder.pendingKind = 5;builder.BeginRecord();
+		case 150:builder.parseMode = 1;builder.pendingKind = 5;builder.BeginRecord();
 			break;
-		case 165:builder.ApplyRecordVisibility(NameToken);
+		case 168:builder.ApplyRecordVisibility(NameToken);
 			break;
-		case 166:builder.ApplyRecordVisibility(LiteralToken);
+		case 169:builder.ApplyRecordVisibility(LiteralToken);
 			break;
-		case 197:builder.Visibility = (8);
+		case 202:builder.Visibility = (8);
 			break;
-		case 198:builder.Visibility = (1);
+		case 203:builder.Visibility = (1);
 			break;
-		case 199:builder.Visibility = (4);
+		case 204:builder.Visibility = (4);
 			break;
-		case 200:builder.Visibility = (4);
+		case 205:builder.Visibility = (4);
 			break;
-		case 201:builder.Visibility = (2);
+		case 206:builder.Visibility = (2);
 			break;
-		case 202:builder.Visibility = (2);
+		case 207:builder.Visibility = (2);
 			break;
-		case 203:builder.Visibility = (16);
+		case 208:builder.Visibility = (16);
 			break;
-		case 212:preprocessor.ExpectingSpecifier = false;
+		case 217:preprocessor.ExpectingSpecifier = false;
 			break;
-		case 211:if (preprocessor.EnsureToken(';'))
+		case 216:if (preprocessor.EnsureToken(';'))
 			{
 			token = - 1;
 			}
 			break;
-		case 204:if (preprocessor.EnsureToken(';'))
+		case 209:if (preprocessor.EnsureToken(';'))
 			{
 			token = - 1;
 			}
 			break;
-		case 188:builder.CloseFrame();preprocessor.ExpectingDirective = false;
+		case 193:builder.CloseFrame();preprocessor.ExpectingDirective = false;
 			break;
-		case 208:if (preprocessor.TryReadDirective())
+		case 213:if (preprocessor.TryReadDirective())
 			{
 			token = - 1;
 			}
 			break;
-		case 314:if (preprocessor.TryReadDirective())
+		case 319:if (preprocessor.TryReadDirective())
 			{
 			token = - 1;
 			}
 			break;
-		case 210:if (preprocessor.TryReadSpecifier())
+		case 215:if (preprocessor.TryReadSpecifier())
 			{
 			token = - 1;
 			}
 			break;
-		case 176:builder.parseMode = 2;builder.pendingKind = 3;builder.BeginClassBody();
+		case 179:builder.parseMode = 2;builder.pendingKind = 3;builder.BeginClassBody();
 			break;
-		case 177:builder.parseMode = 2;builder.pendingKind = 3;builder.BeginClassBody();
+		case 180:builder.parseMode = 2;builder.pendingKind = 3;builder.BeginClassBody();
 			break;
-		case 182:builder.CloseFrame();preprocessor.ExpectingDirective = false;
+		case 185:builder.CloseFrame();preprocessor.ExpectingDirective = false;
 			break;
-		case 159:preprocessor.ExpectingDirective = false;
+		case 162:preprocessor.ExpectingDirective = false;
 			break;
-		case 206:builder.BindMethodImplementation(values[valueBase - 2],values[valueBase]);
+		case 211:builder.BindMethodImplementation(values[valueBase - 2],values[valueBase]);
 			break;
-		case 207:builder.BindMethodImplementation(values[valueBase - 2],values[valueBase]);
+		case 212:builder.BindMethodImplementation(values[valueBase - 2],values[valueBase]);
 			break;
-		case 316:builder.CompleteFrameAndContinue();
+		case 321:builder.CompleteFrameAndContinue();
 			break;
-		case 318:builder.CompleteFrameAndContinue();
+		case 323:builder.CompleteFrameAndContinue();
 			break;
-		case 317:builder.CompleteFrameAndContinue();
+		case 322:builder.CompleteFrameAndContinue();
 			break;
-		case 319:builder.CompleteFrameAndContinue();
+		case 324:builder.CompleteFrameAndContinue();
 			break;
-		case 324:preprocessor.ExpectingDirective = false;
+		case 329:preprocessor.ExpectingDirective = false;
 			break;
-		case 325:preprocessor.ExpectingDirective = false;
+		case 330:preprocessor.ExpectingDirective = false;
 			break;
 		// When the frame is aborted, the lookahead is dropped so the next token is read again
 		// after the builder has acted.
-		case 321:if (builder.ShouldAbortFrame(preprocessor))
+		case 326:if (builder.ShouldAbortFrame(preprocessor))
 			{
 			token = - 1;
 			}
 			break;
-		case 323:if (builder.ShouldAbortFrame(preprocessor))
+		case 328:if (builder.ShouldAbortFrame(preprocessor))
 			{
 			token = - 1;
 			}
 			break;
-		case 320:if (preprocessor.TryReadDirective())
+		case 325:if (preprocessor.TryReadDirective())
 			{
 			token = - 1;
 			}
 			break;
-		case 250:builder.LoadSymbolDeclaration(values[valueBase],2);
+		case 255:builder.LoadSymbolDeclaration(values[valueBase],2);
 			break;
-		case 249:builder.LoadSymbolDeclaration(values[valueBase],1);
+		case 254:builder.LoadSymbolDeclaration(values[valueBase],1);
 			break;
-		case 253:builder.LoadSymbolDeclaration(values[valueBase],5);
+		case 258:builder.LoadSymbolDeclaration(values[valueBase],5);
 			break;
-		case 322:if (preprocessor.TryReadDirective())
+		case 327:if (preprocessor.TryReadDirective())
 			{
 			token = - 1;
 			}
 			break;
-		case 277:builder.MarkFrameBreak();
+		case 282:builder.MarkFrameBreak();
 			break;
-		case 278:builder.MarkFrameReturned();
+		case 283:builder.MarkFrameReturned();
 			break;
-		case 279:builder.MarkFrameContinue();
+		case 284:builder.MarkFrameContinue();
 			break;
-		case 280:builder.MarkFrameRaised();
+		case 285:builder.MarkFrameRaised();
 			break;
-		case 281:builder.MarkFrameExited();
+		case 286:builder.MarkFrameExited();
 			break;
-		case 384:preprocessor.IsInterfaceSection = false;
+		case 409:preprocessor.IsInterfaceSection = false;
 			break;
-		case 383:preprocessor.IsInterfaceSection = true;
+		case 408:preprocessor.IsInterfaceSection = true;
 			break;
-		case 341:charReader.Diagnostics();
+		case 366:charReader.Diagnostics();
 			break;
-		case 234:context.Formatter.PushCount(0);
+		case 239:context.Formatter.PushCount(0);
 			break;
-		case 235:context.Formatter.PushCount(context.Formatter.PopCount());
+		case 240:context.Formatter.PushCount(context.Formatter.PopCount());
 			break;
-		case 237:builder.SetTypeAncestor(values[valueBase]);
+		case 242:builder.SetTypeAncestor(values[valueBase]);
 			break;
 		// Synthesised result values; "class" and "struct" become the name handed up to the
 		// enclosing rule.
-		case 240:lookahead = new TypeDetails();lookahead.Name = "class";
+		case 245:lookahead = new TypeDetails();lookahead.Name = "class";
 			break;
-		case 241:lookahead = new TypeDetails();lookahead.Name = "struct";
-			break;
-		case 242:lookahead = values[valueBase];
-			break;
-		case 244:context.Formatter.PushIndex(0);
-			break;
-		case 245:context.Formatter.PushIndex(context.Formatter.PopIndex());
-			break;
-		case 246:builder.RegisterTypeArgument(values[valueBase]);
-			break;
-		case 231:lookahead = values[valueBase];
-			break;
-		// Marks the passed-on value itself rather than a copy, so the flag stays visible to anyone
-		// who holds values[valueBase - 1].
-		case 232:lookahead = values[valueBase - 1];lookahead.IsPrivate = true;
+		case 246:lookahead = new TypeDetails();lookahead.Name = "struct";
 			break;
 		case 247:lookahead = values[valueBase];
 			break;
-		case 248:lookahead = builder.ComposeGenericTypeName(values[valueBase - 2],values[valueBase]);
+		case 249:context.Formatter.PushIndex(0);
+			break;
+		case 250:context.Formatter.PushIndex(context.Formatter.PopIndex());
+			break;
+		case 251:builder.RegisterTypeArgument(values[valueBase]);
+			break;
+		case 236:lookahead = values[valueBase];
+			break;
+		// Marks the passed-on value itself rather than a copy, so the flag stays visible to anyone
+		// who holds values[valueBase - 1].
+		case 237:lookahead = values[valueBase - 1];lookahead.IsPrivate = true;
+			break;
+		case 252:lookahead = values[valueBase];
+			break;
+		case 253:lookahead = builder.ComposeGenericTypeName(values[valueBase - 2],values[valueBase]);
 			break;
 		}
 		}

@@ -412,94 +412,95 @@ public partial class Parser2 : ParseSession
             base.builder.FinishInterfaceHeader(valueStack[ reduceTop-2 ]);
             break;
           }
-          case 68:
+          case 70:
           {
             base.builder.DeclareSymbolValue(valueStack[ reduceTop-2 ],false);
             break;
           }
-          case 40:
+          case 41:
           {
             base.builder.AbandonFrame();
             break;
           }
-          case 73:
+          case 75:
           {
             base.builder.DeclareSymbolValue(valueStack[ reduceTop-2 ],false);
             break;
           }
-          case 74:
+          case 76:
           {
             base.builder.DeclareSymbolValue(valueStack[ reduceTop-4 ],true);
             break;
           }
-          case 84:
+          case 86:
           {
             lookahead = valueStack[reduceTop];
             break;
           }
-          case 75:
+          case 77:
           {
             lookahead = valueStack[reduceTop];
             break;
           }
-          case 87:
+          case 91:
           {
             base.builder.parseMode = -1;
             base.builder.CompleteTypeStatement();
             break;
           }
-          case 88:
+          case 92:
           {
             base.builder.parseMode = -1;
             base.builder.CompleteTypeStatement();
             break;
           }
-          case 89:
+          case 93:
           {
             base.builder.CompleteTypeHeritage(valueStack[ reduceTop-1 ]);
             break;
           }
-          case 155:
+          case 176:
           {
             base.builder.MarkAsDeferredAccess();
             break;
           }
-          case 97:
+          case 116:
+          case 146:
           {
             base.builder.ApplyArgumentsToTop();
             break;
           }
-          case 111:
+          case 130:
           {
             base.builder.LookupType("Integer");
             break;
           }
-          case 117:
+          case 136:
           {
             base.builder.BeginEnumeration();
             break;
           }
-          case 118:
+          case 137:
           {
             base.builder.BeginEnumType(valueStack[ reduceTop-1 ]);
             break;
           }
-          case 119:
+          case 138:
           {
             base.builder.BeginEnumDefault();
             break;
           }
-          case 125:
+          case 144:
           {
             base.builder.LookupType(valueStack[ reduceTop].Name);
             break;
           }
-          case 98:
+          case 117:
           {
             base.builder.LookupPointerType(valueStack[ reduceTop].Name);
             break;
           }
-          case 120:
+          case 139:
           {
             
             // Operand counters are pushed at the start of a list and the count is popped and
@@ -507,247 +508,247 @@ public partial class Parser2 : ParseSession
             context.Formatter.PushIndex(1);
             break;
           }
-          case 121:
+          case 140:
           {
             
             context.Formatter.PushIndex(context.Formatter.PopIndex());
             break;
           }
-          case 122:
+          case 141:
           {
             base.builder.RegisterTypeArgument(valueStack[ reduceTop]);
             break;
           }
-          case 124:
+          case 143:
           {
             base.builder.RegisterTypeArgument(valueStack[ reduceTop-2]);
             break;
           }
-          case 171:
+          case 192:
           {
             base.builder.FinishTypeReference();
             break;
           }
-          case 104:
+          case 123:
           {
             base.builder.FinishValue(true);
             break;
           }
-          case 105:
+          case 124:
           {
             base.builder.FinishValue(false);
             break;
           }
-          case 130:
+          case 151:
           {
             base.builder.argumentCounter.PushIndex(0 );
             break;
           }
-          case 131:
+          case 152:
           {
             // These rules pass table values as visibility arguments; their meaning comes from the
             // field lists, not the names.
             base.builder.argumentCounter.PushIndex(base.builder.argumentCounter.PopIndex());
             break;
           }
-          case 132:
+          case 153:
           {
             
             base.builder.DeclareUnitSymbol();
             break;
           }
-          case 133:
+          case 154:
           {
             
             base.builder.PushRecordMarker();
             break;
           }
-          case 102:
+          case 121:
           {
             base.builder.FinishEnumDeclaration();
             break;
           }
-          case 100:
+          case 119:
           {
             base.builder.LookupType("file");
             break;
           }
-          case 107:
+          case 126:
           {
             base.builder.LookupType("File");
             break;
           }
-          case 99:
+          case 118:
           {
             base.builder.LookupType("string",1);
             break;
           }
-          case 163:
+          case 184:
           {
             base.builder.AssignResultValue();
             break;
           }
-          case 164:
+          case 185:
           {
             base.builder.AssignResultValue();
             break;
           }
-          case 165:
+          case 186:
           {
             base.builder.BeginAnonymousScope(false);
             break;
           }
-          case 166:
+          case 187:
           {
             base.builder.BeginAnonymousScope(true);
             break;
           }
-          case 249:
+          case 272:
           {
             base.builder.MarkSymbolPublic();
             break;
           }
-          case 264:
+          case 287:
           {
             base.builder.BeginProcedureParse(valueStack[ reduceTop],false);
             break;
           }
-          case 250:
+          case 273:
           {
             base.builder.MarkSymbolPublic();
             break;
           }
-          case 265:
+          case 288:
           {
             base.builder.BeginProcedureParse(valueStack[ reduceTop],false);
-            break;
-          }
-          case 172:
-          {
-            base.builder.parseMode = 1;
-            break;
-          }
-          case 173:
-          {
-            base.builder.parseMode = 1;
-            break;
-          }
-          case 176:
-          {
-            base.builder.parseMode = 1;
-            break;
-          }
-          case 174:
-          {
-            base.builder.parseMode = 1;
-            break;
-          }
-          case 175:
-          {
-            base.builder.parseMode = 1;
-            break;
-          }
-          case 177:
-          {
-            base.builder.parseMode = 1;
-            break;
-          }
-          case 178:
-          {
-            base.builder.PopFieldsIntoScope();
-            break;
-          }
-          case 188:
-          {
-            base.builder.Visibility = 8;
-            break;
-          }
-          case 189:
-          {
-            base.builder.Visibility = 1;
-            break;
-          }
-          case 190:
-          {
-            base.builder.Visibility = 4;
-            break;
-          }
-          case 191:
-          {
-            base.builder.Visibility = 4;
-            break;
-          }
-          case 192:
-          {
-            base.builder.Visibility = 2;
             break;
           }
           case 193:
           {
-            base.builder.Visibility = 2;
+            base.builder.parseMode = 1;
             break;
           }
           case 194:
           {
-            base.builder.Visibility = 16;
-            break;
-          }
-          case 184:
-          {
-            base.builder.EnableExportFlag();
-            break;
-          }
-          case 213:
-          {
-            base.builder.FinishRoutine();
-            break;
-          }
-          case 195:
-          {
-            base.builder.CompleteVarDeclaration();
-            break;
-          }
-          case 152:
-          {
-            base.builder.CompleteVarDeclaration();
-            break;
-          }
-          case 196:
-          {
-            context.Formatter.PushIndex(0);
+            base.builder.parseMode = 1;
             break;
           }
           case 197:
           {
-            context.Formatter.PushIndex(context.Formatter.PopIndex());
+            base.builder.parseMode = 1;
+            break;
+          }
+          case 195:
+          {
+            base.builder.parseMode = 1;
+            break;
+          }
+          case 196:
+          {
+            base.builder.parseMode = 1;
             break;
           }
           case 198:
           {
-            base.builder.RegisterTypeArgument(valueStack[ reduceTop]);
+            base.builder.parseMode = 1;
             break;
           }
           case 199:
           {
-            base.builder.AbandonFrame();
+            base.builder.PopFieldsIntoScope();
             break;
           }
-          case 336:
+          case 210:
           {
-            base.builder.AbandonFrame();
+            base.builder.Visibility = 8;
             break;
           }
-          case 337:
+          case 211:
           {
-            base.builder.AbandonFrame();
+            base.builder.Visibility = 1;
             break;
           }
-          case 200:
+          case 212:
           {
-            base.builder.AbandonFrame();
+            base.builder.Visibility = 4;
+            break;
+          }
+          case 213:
+          {
+            base.builder.Visibility = 4;
             break;
           }
           case 214:
+          {
+            base.builder.Visibility = 2;
+            break;
+          }
+          case 215:
+          {
+            base.builder.Visibility = 2;
+            break;
+          }
+          case 216:
+          {
+            base.builder.Visibility = 16;
+            break;
+          }
+          case 206:
+          {
+            base.builder.EnableExportFlag();
+            break;
+          }
+          case 236:
+          {
+            base.builder.FinishRoutine();
+            break;
+          }
+          case 217:
+          {
+            base.builder.CompleteVarDeclaration();
+            break;
+          }
+          case 173:
+          {
+            base.builder.CompleteVarDeclaration();
+            break;
+          }
+          case 218:
+          {
+            context.Formatter.PushIndex(0);
+            break;
+          }
+          case 219:
+          {
+            context.Formatter.PushIndex(context.Formatter.PopIndex());
+            break;
+          }
+          case 220:
+          {
+            base.builder.RegisterTypeArgument(valueStack[ reduceTop]);
+            break;
+          }
+          case 221:
+          {
+            base.builder.AbandonFrame();
+            break;
+          }
+          case 361:
+          {
+            base.builder.AbandonFrame();
+            break;
+          }
+          case 362:
+          {
+            base.builder.AbandonFrame();
+            break;
+          }
+          case 222:
+          {
+            base.builder.AbandonFrame();
+            break;
+          }
+          case 237:
           {
             base.builder.RegisterTypeArgument(valueStack[ reduceTop]);
             base.builder.BeginPropertyDeclaration();
@@ -755,294 +756,295 @@ public partial class Parser2 : ParseSession
             // them.
             break;
           }
-          case 215:
+          case 238:
           {
             base.builder.RegisterTypeArgument(valueStack[ reduceTop]);
             base.builder.BeginRoutine();
             break;
           }
-          case 245:
+          case 268:
           {
             base.builder.MarkRoutineThis();
             break;
           }
-          case 216:
+          case 239:
           {
             base.builder.MarkRoutineStatic();
             break;
           }
-          case 217:
+          case 240:
           {
             base.builder.SetRoutineBody();
             break;
           }
-          case 219:
+          case 242:
           {
             base.builder.SetRoutineBody();
             break;
           }
-          case 223:
+          case 246:
           {
             base.builder.AttachParameters();
             break;
           }
-          case 227:
+          case 250:
           {
             context.Formatter.PushIndex(0);
-            break;
-          }
-          case 228:
-          {
-            context.Formatter.PushIndex(context.Formatter.PopIndex());
-            break;
-          }
-          case 229:
-          {
-            base.builder.RegisterTypeArgument(valueStack[ reduceTop]);
-            break;
-          }
-          case 232:
-          {
-            base.builder.SetPropertyWriter(valueStack[ reduceTop].Name);
-            break;
-          }
-          case 233:
-          {
-            base.builder.SetPropertyReader(valueStack[ reduceTop].Name);
-            break;
-          }
-          case 203:
-          {
-            base.builder.parseMode = 2;
-            break;
-          }
-          case 206:
-          {
-            base.builder.PopFieldsIntoScope();
-            break;
-          }
-          case 204:
-          {
-            base.builder.parseMode = 2;
-            break;
-          }
-          case 356:
-          {
-            base.builder.CompleteConstDeclarations();
-            break;
-          }
-          case 357:
-          {
-            context.Formatter.PushIndex(0);
-            break;
-          }
-          case 358:
-          {
-            context.Formatter.PushIndex(context.Formatter.PopIndex());
-            break;
-          }
-          case 359:
-          {
-            base.builder.RegisterTypeArgument(valueStack[ reduceTop]);
-            break;
-          }
-          case 338:
-          {
-            base.builder.FinishImplementationSection();
-            break;
-          }
-          case 339:
-          {
-            base.builder.FinishImplementationSection();
-            break;
-          }
-          case 340:
-          {
-            base.builder.FinishImplementationSection();
-            break;
-          }
-          case 341:
-          {
-            base.builder.FinishImplementationSection();
             break;
           }
           case 251:
           {
-            base.builder.MarkSymbolPublic();
-            break;
-          }
-          case 263:
-          {
-            base.builder.BeginProcedureParse(valueStack[ reduceTop],false);
+            context.Formatter.PushIndex(context.Formatter.PopIndex());
             break;
           }
           case 252:
           {
-            base.builder.MarkSymbolPublic();
-            break;
-          }
-          case 266:
-          {
-            base.builder.BeginProcedureParse(valueStack[ reduceTop],true);
-            break;
-          }
-          case 267:
-          {
-            base.builder.BeginProcedureParse(valueStack[ reduceTop],true);
-            break;
-          }
-          case 260:
-          {
-            base.builder.AssignResultValue();
-            break;
-          }
-          case 261:
-          {
-            base.builder.AssignResultValue();
-            break;
-          }
-          case 262:
-          {
-            base.builder.DeclareResultSymbol();
-            break;
-          }
-          case 276:
-          {
-            base.builder.AddFieldsForward(ErrorRecoveryState);
-            break;
-          }
-          case 277:
-          {
-            base.builder.AddFieldsWithVisibility(ErrorRecoveryValue);
-            break;
-          }
-          case 278:
-          {
-            base.builder.AddFieldsWithVisibility(TableValueAC);
-            break;
-          }
-          case 279:
-          {
-            base.builder.AddFieldsFromEmpty(ErrorRecoveryValue);
-            break;
-          }
-          case 280:
-          {
-            base.builder.AddFieldsFromEmpty(TableValueAC);
-            break;
-          }
-          case 281:
-          {
-            base.builder.AddFieldsFromEmpty(ValueSlot);
-            break;
-          }
-          case 282:
-          {
-            base.builder.AddFieldsForward(ValueSlot);
-            break;
-          }
-          case 274:
-          {
-            lookahead.IsVisible = true;
-            break;
-          }
-          case 275:
-          {
-            lookahead.IsVisible = false;
-            break;
-          }
-          case 283:
-          {
-            context.Formatter.PushIndex(0);
-            break;
-          }
-          case 284:
-          {
-            context.Formatter.PushIndex(context.Formatter.PopIndex());
-            break;
-          }
-          case 285:
-          {
             base.builder.RegisterTypeArgument(valueStack[ reduceTop]);
             break;
           }
-          case 288:
+          case 255:
           {
-            base.builder.FinishValue(false);
+            base.builder.SetPropertyWriter(valueStack[ reduceTop].Name);
             break;
           }
-          case 289:
+          case 256:
           {
-            base.builder.PushMarkedValue();
+            base.builder.SetPropertyReader(valueStack[ reduceTop].Name);
             break;
           }
-          case 409:
+          case 225:
           {
-            base.builder.PopValue();
+            base.builder.parseMode = 2;
             break;
           }
-          case 408:
+          case 228:
+          {
+            base.builder.PopFieldsIntoScope();
+            break;
+          }
+          case 226:
+          {
+            base.builder.parseMode = 2;
+            break;
+          }
+          case 382:
           {
             base.builder.CompleteConstDeclarations();
             break;
           }
-          case 411:
+          case 383:
+          {
+            context.Formatter.PushIndex(0);
+            break;
+          }
+          case 384:
+          {
+            context.Formatter.PushIndex(context.Formatter.PopIndex());
+            break;
+          }
+          case 385:
+          {
+            base.builder.RegisterTypeArgument(valueStack[ reduceTop]);
+            break;
+          }
+          case 363:
+          {
+            base.builder.FinishImplementationSection();
+            break;
+          }
+          case 364:
+          {
+            base.builder.FinishImplementationSection();
+            break;
+          }
+          case 365:
+          {
+            base.builder.FinishImplementationSection();
+            break;
+          }
+          case 366:
+          {
+            base.builder.FinishImplementationSection();
+            break;
+          }
+          case 274:
+          {
+            base.builder.MarkSymbolPublic();
+            break;
+          }
+          case 286:
+          {
+            base.builder.BeginProcedureParse(valueStack[ reduceTop],false);
+            break;
+          }
+          case 275:
+          {
+            base.builder.MarkSymbolPublic();
+            break;
+          }
+          case 289:
+          {
+            base.builder.BeginProcedureParse(valueStack[ reduceTop],true);
+            break;
+          }
+          case 290:
+          {
+            base.builder.BeginProcedureParse(valueStack[ reduceTop],true);
+            break;
+          }
+          case 283:
+          {
+            base.builder.AssignResultValue();
+            break;
+          }
+          case 284:
+          {
+            base.builder.AssignResultValue();
+            break;
+          }
+          case 285:
+          {
+            base.builder.DeclareResultSymbol();
+            break;
+          }
+          case 301:
+          {
+            base.builder.AddFieldsForward(ErrorRecoveryState);
+            break;
+          }
+          case 302:
+          {
+            base.builder.AddFieldsWithVisibility(ErrorRecoveryValue);
+            break;
+          }
+          case 303:
+          {
+            base.builder.AddFieldsWithVisibility(TableValueAC);
+            break;
+          }
+          case 304:
+          {
+            base.builder.AddFieldsFromEmpty(ErrorRecoveryValue);
+            break;
+          }
+          case 305:
+          {
+            base.builder.AddFieldsFromEmpty(TableValueAC);
+            break;
+          }
+          case 306:
+          {
+            base.builder.AddFieldsFromEmpty(ValueSlot);
+            break;
+          }
+          case 307:
+          {
+            base.builder.AddFieldsForward(ValueSlot);
+            break;
+          }
+          case 299:
+          {
+            lookahead.IsVisible = true;
+            break;
+          }
+          case 300:
+          {
+            lookahead.IsVisible = false;
+            break;
+          }
+          case 308:
+          {
+            context.Formatter.PushIndex(0);
+            break;
+          }
+          case 309:
+          {
+            context.Formatter.PushIndex(context.Formatter.PopIndex());
+            break;
+          }
+          case 310:
+          {
+            base.builder.RegisterTypeArgument(valueStack[ reduceTop]);
+            break;
+          }
+          case 313:
+          {
+            base.builder.FinishValue(false);
+            break;
+          }
+          case 314:
+          {
+            base.builder.PushMarkedValue();
+            break;
+          }
+          case 435:
+          {
+            base.builder.PopValue();
+            break;
+          }
+          case 434:
+          {
+            base.builder.CompleteConstDeclarations();
+            break;
+          }
+          case 437:
           {
             base.builder.LookupType(valueStack[ reduceTop].Name);
             break;
           }
-          case 410:
+          case 436:
           {
             base.builder.RegisterTypeArgument(valueStack[ reduceTop]);
             context.Formatter.PushIndex(0);
             break;
           }
-          case 454:
+          case 480:
           {
             base.builder.DropValues();
             break;
           }
-          case 365:
+          case 391:
           {
             base.charReader.Diagnostics();
             break;
           }
-          case 128:
+          case 149:
           {
             base.builder.PushCount(0 );
             break;
           }
-          case 129:
+          case 150:
           {
             base.builder.PushCount(base.builder.PopCount());
             break;
           }
-          case 471:
+          case 515:
           {
             lookahead = valueStack[reduceTop];
             break;
           }
-          case 453:
+          case 479:
           {
             lookahead = valueStack[reduceTop-1];
             break;
           }
-          case 126:
+          case 147:
           {
             lookahead = valueStack[reduceTop];
             break;
           }
-          case 472:
+          case 292:
+          case 516:
           {
             lookahead = base.builder.ComposeQualifiedName(valueStack[reduceTop-2],valueStack[reduceTop]);
             break;
           }
-          case 448:
+          case 474:
           {
             base.builder.EndCallFrame();
             break;
           }
-          case 447:
+          case 473:
           {
             base.builder.BeginCallFrame();
             break;

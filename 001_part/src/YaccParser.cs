@@ -574,21 +574,21 @@ public partial class YaccParser : ParseSession
 					base.builder.FinishClassHeader(valueStack[reducedTop - 1]);
 					break;
 				case 9:
-				case 249:
-				case 185:
-				case 281:
+				case 273:
+				case 200:
+				case 320:
 					context.Formatter.PushIndex(0);
 					break;
 				case 10:
-				case 250:
-				case 186:
-				case 282:
+				case 274:
+				case 201:
+				case 321:
 					context.Formatter.PushIndex(context.Formatter.PopIndex());
 					break;
 				case 11:
-				case 251:
-				case 187:
-				case 283:
+				case 275:
+				case 202:
+				case 322:
 					base.builder.RegisterTypeArgument(valueStack[reducedTop]);
 					break;
 				case 26:
@@ -611,225 +611,231 @@ public partial class YaccParser : ParseSession
 				case 36:
 					base.builder.BeginFinalizationSection();
 					break;
-				case 81:
-				case 76:
+				case 83:
+				case 78:
 					base.builder.DeclareInlineConstant(valueStack[reducedTop - 2]);
 					break;
 				case 48:
-				case 254:
-				case 255:
-				case 203:
+				case 278:
+				case 279:
+				case 291:
+				case 292:
+				case 219:
 				case 49:
-				case 204:
+				case 220:
 					base.builder.EndDeclarationScope();
 					break;
-				case 77:
+				case 79:
 					base.builder.DeclareConstant(valueStack[reducedTop - 4]);
 					break;
-				case 343:
-				case 345:
-				case 347:
-				case 457:
-				case 479:
-				case 481:
+				case 382:
+				case 384:
+				case 386:
+				case 498:
+				case 520:
+				case 522:
 					stringReader.EmitBinary(valueStack[reducedTop - 1]);
 					break;
-				case 348:
-				case 482:
+				case 387:
+				case 523:
 					base.identifierReader.TranslateCommand(valueStack[reducedTop]);
 					break;
-				case 349:
+				case 388:
 				case 10131:
-				case 486:
+				case 527:
 				case 10666:
 					stringReader.EmitNull();
 					break;
-				case 350:
-				case 487:
+				case 389:
+				case 528:
 					stringReader.EmitNot();
 					break;
-				case 351:
-				case 488:
+				case 390:
+				case 529:
 					stringReader.EmitSign(valueStack[reducedTop - 1]);
 					break;
-				case 356:
+				case 395:
 					base.charReader.EmitNestedBlock();
 					break;
-				case 361:
-				case 363:
-				case 62:
-				case 63:
-				case 10183:
+				case 400:
+				case 402:
+				case 64:
+				case 65:
+				case 128:
 				case 10201:
 				case 10202:
 				case 10203:
-				case 10605:
-				case 10606:
-				case 10613:
-				case 10614:
-				case 498:
-				case 499:
-				case 502:
-				case 10624:
-				case 10689:
-				case 10692:
-				case 10695:
-				case 10697:
+				case 491:
+				case 492:
+				case 540:
+				case 542:
+				case 543:
+				case 544:
+				case 547:
+				case 551:
+				case 565:
+				case 569:
+				case 570:
+				case 574:
 				case 10699:
 				case 10702:
-				case 514:
-				case 10724:
+				case 102:
+				case 577:
+				case 304:
 					// These pass-through rules take the last symbol's value, not the first, as
 					// their result.
 					lookahead = valueStack[reducedTop];
 					break;
-				case 362:
-				case 496:
+				case 401:
+				case 541:
 					lookahead = base.identifierReader.MergeCallChain(valueStack[reducedTop - 1], valueStack[reducedTop]);
 					break;
-				case 365:
-				case 503:
+				case 404:
+				case 548:
 					// Assigning to lookahead.Name or to its flags here changes the copied first
 					// value, never the stored stack entry. Cases that assign a stack entry to
 					// lookahead share that entry, so their changes also affect the stack.
 					lookahead.IsResolved = true;
 					lookahead.IsHidden = true;
 					break;
-				case 366:
-				case 504:
-				case 505:
+				case 405:
+				case 549:
+				case 550:
 					lookahead.IsResolved = true;
 					lookahead.IsHidden = false;
 					break;
-				case 368:
-				case 357:
+				case 407:
+				case 396:
 				case 10150:
-				case 338:
-				case 339:
-				case 143:
-				case 509:
-				case 491:
+				case 377:
+				case 378:
+				case 157:
+				case 554:
+				case 536:
 					context.Converter.PushOperandCount(0);
 					break;
-				case 369:
-				case 358:
+				case 408:
+				case 397:
 				case 10151:
-				case 336:
-				case 337:
-				case 340:
-				case 144:
-				case 510:
-				case 492:
+				case 375:
+				case 376:
+				case 379:
+				case 158:
+				case 555:
+				case 537:
 					context.Converter.PushOperandCount(context.Converter.PopOperandCount());
 					break;
-				case 355:
-				case 508:
-				case 489:
+				case 394:
+				case 553:
+				case 530:
 					base.charReader.DiscardExpressionUnless(false);
 					break;
 				case 10149:
 					base.charReader.DiscardExpressionUnless(true);
 					break;
-				case 360:
-				case 419:
-				case 494:
+				case 399:
+				case 458:
+				case 539:
 					base.charReader.EmitRangeCaseLabel();
 					break;
-				case 352:
+				case 391:
 					stringReader.EmitNumber(valueStack[reducedTop]);
 					break;
-				case 353:
-				case 484:
+				case 392:
+				case 525:
 					stringReader.EmitBool(true);
 					break;
-				case 354:
-				case 485:
+				case 393:
+				case 526:
 					stringReader.EmitBool(false);
 					break;
-				case 371:
+				case 410:
 					// The attribute form with three parts reads the three symbols before the last.
 					// The two-part form in the next case passes null for the third part.
 					lookahead.Name = "+";
 					break;
-				case 372:
+				case 411:
 					lookahead.Name = "-";
 					break;
-				case 332:
+				case 371:
 					base.charReader.EmitEmptyBlock();
 					break;
-				case 333:
+				case 372:
 					base.charReader.EmitBlockWrap();
 					break;
-				case 334:
-				case 335:
+				case 373:
+				case 374:
 					base.charReader.EmitCompoundBlock();
 					break;
-				case 94:
-				case 95:
+				case 96:
+				case 97:
 					// parseMode -1 marks the end of an implementation part. Cases 260-268, 373 and
 					// 380 set it to 1 or 2 for the builder's declaration handling.
 					base.builder.parseMode = -1;
 					base.builder.EndImplementation();
 					break;
-				case 98:
+				case 101:
 					base.builder.BeginImplementation(valueStack[reducedTop - 1]);
 					break;
-				case 167:
-				case 168:
-				case 325:
-				case 10334:
-				case 285:
+				case 238:
+				case 239:
+				case 364:
+				case 242:
+				case 243:
+				case 244:
+				case 245:
 				case 324:
+				case 363:
 					base.builder.PopValue();
 					break;
-				case 68:
-				case 69:
+				case 70:
+				case 71:
 					lookahead = new TypeDetails();
 					lookahead.IsResolved = false;
 					base.charReader.DiscardExpressions(1);
 					break;
-				case 120:
-				case 121:
-				case 141:
-				case 142:
-				case 147:
+				case 127:
+				case 129:
+				case 155:
+				case 156:
+				case 161:
 					lookahead = new TypeDetails();
 					lookahead.IsResolved = false;
 					break;
-				case 139:
-				case 148:
+				case 153:
+				case 162:
 					lookahead = new TypeDetails();
 					lookahead.IsResolved = false;
 					base.builder.PushSystemType();
 					break;
-				case 123:
+				case 134:
 					base.builder.ApplyArgumentsToTop();
 					break;
 				case 10188:
 					base.charReader.DiscardExpression();
 					break;
-				case 133:
+				case 144:
 					base.builder.PushSystemType();
 					base.charReader.SwapTopTwoExpressions();
 					break;
-				case 138:
-				case 137:
+				case 145:
+				case 147:
 					base.builder.PushSystemType();
 					base.charReader.DiscardExpression();
 					break;
-				case 134:
+				case 146:
 					base.builder.PushSystemType();
 					break;
-				case 124:
+				case 135:
 					base.builder.LookupType(valueStack[reducedTop].Name);
 					break;
-				case 132:
+				case 143:
 					base.builder.LookupPointerType(valueStack[reducedTop].Name);
 					break;
-				case 10199:
+				case 152:
 					base.charReader.AssignVariableValue(valueStack[reducedTop - 2]);
 					break;
-				case 140:
+				case 154:
 					lookahead = new TypeDetails();
 					lookahead.IsResolved = true;
 					lookahead.IsHidden = true;
@@ -837,132 +843,132 @@ public partial class YaccParser : ParseSession
 				case 10209:
 					base.builder.DropCountedValues();
 					break;
-				case 178:
+				case 193:
 					base.builder.DeclareUnitSymbolWithComment();
 					break;
-				case 176:
-				case 177:
+				case 191:
+				case 192:
 					base.builder.PopRecordMarker();
 					break;
-				case 129:
+				case 140:
 					base.charReader.DiscardExpressions(1);
 					break;
-				case 131:
+				case 142:
 					base.builder.DiscardLookup("file");
 					break;
-				case 126:
+				case 137:
 					base.builder.LookupType("File");
 					break;
-				case 125:
-				case 130:
+				case 136:
+				case 141:
 					base.builder.LookupType("String");
 					break;
-				case 263:
-				case 264:
-				case 262:
+				case 300:
+				case 301:
+				case 299:
 					base.builder.BeginConversion(valueStack[reducedTop], false);
 					break;
-				case 160:
-				case 161:
-				case 162:
-				case 163:
-				case 170:
-				case 172:
+				case 174:
+				case 175:
+				case 176:
+				case 177:
+				case 182:
+				case 183:
 					base.builder.parseMode = 1;
 					break;
-				case 10274:
-				case 10375:
+				case 180:
+				case 188:
 					base.builder.PopAnonymousValues();
 					break;
-				case 218:
+				case 234:
 					base.builder.ClearRoutine();
 					break;
-				case 202:
-				case 184:
+				case 218:
+				case 199:
 					base.builder.BuildConstantValue();
 					break;
-				case 219:
-				case 220:
+				case 235:
+				case 236:
 					base.builder.RegisterTypeArgument(valueStack[reducedTop]);
 					base.builder.BeginInheritedCall();
 					break;
-				case 228:
-				case 229:
+				case 252:
+				case 253:
 					base.builder.SetPropertyIndex(valueStack[reducedTop - 1]);
 					break;
-				case 233:
+				case 257:
 					base.builder.OnNoOpStart();
 					break;
-				case 231:
+				case 255:
 					base.builder.SetCallingConvention();
 					break;
-				case 234:
+				case 258:
 					base.builder.OnNoOpEnd();
 					break;
-				case 232:
+				case 256:
 					base.builder.OnNoOpStatement();
 					break;
-				case 235:
+				case 259:
 					base.builder.OnNoOpClose();
 					break;
-				case 230:
+				case 254:
 					base.builder.SetPropertyDefaultValue();
 					break;
-				case 227:
+				case 251:
 					base.builder.AttachDestructor(valueStack[reducedTop].Name);
 					break;
-				case 226:
+				case 250:
 					base.builder.OnNoOpLabel(valueStack[reducedTop].Name);
 					break;
-				case 173:
-				case 10380:
+				case 185:
+				case 186:
 					base.builder.parseMode = 2;
 					break;
-				case 243:
+				case 267:
 					base.builder.DeclareStaticVariables(valueStack[reducedTop - 2]);
 					break;
-				case 244:
+				case 268:
 					base.builder.DeclareStaticVariables(valueStack[reducedTop - 3]);
 					break;
-				case 245:
+				case 269:
 					base.charReader.DiscardExpression();
 					base.builder.DeclareStaticVariables(valueStack[reducedTop - 1]);
 					break;
-				case 246:
+				case 270:
 					base.charReader.DiscardExpression();
 					base.builder.DeclareStaticVariables(valueStack[reducedTop]);
 					break;
-				case 247:
+				case 271:
 					lookahead = valueStack[reducedTop];
 					base.builder.PopValue();
 					break;
-				case 175:
+				case 190:
 					base.charReader.DiscardTopExpression();
 					break;
-				case 252:
-				case 253:
-				case 10413:
-				case 10414:
+				case 276:
+				case 277:
+				case 289:
+				case 290:
 					base.builder.FinishImplementationUnit();
 					break;
-				case 265:
-				case 266:
+				case 302:
+				case 303:
 					base.builder.BeginConversion(valueStack[reducedTop], true);
 					break;
-				case 327:
+				case 366:
 					base.builder.MarkInteropImport();
 					break;
-				case 328:
+				case 367:
 					base.builder.MarkInteropImportWithName();
 					break;
-				case 329:
-				case 330:
+				case 368:
+				case 369:
 					base.builder.MarkInteropImportWithOrdinal();
 					break;
-				case 398:
+				case 437:
 					base.charReader.EmitUnsupportedInline();
 					break;
-				case 403:
+				case 442:
 					base.charReader.EmitDivision();
 					break;
 				case 10488:
@@ -971,306 +977,309 @@ public partial class YaccParser : ParseSession
 				case 15:
 					base.charReader.EmitEntryPointStatement();
 					break;
-				case 272:
-				case 278:
+				case 311:
+				case 317:
 					base.builder.AssignFieldValues(valueStack[reducedTop].IsVisible);
 					break;
-				case 273:
-				case 274:
+				case 312:
+				case 313:
 					base.builder.DiscardArgumentsFirst();
 					break;
-				case 275:
-				case 276:
-				case 277:
+				case 314:
+				case 315:
+				case 316:
 					base.builder.DiscardArgumentsSecond();
 					break;
-				case 279:
+				case 318:
 					lookahead = new TypeDetails();
 					lookahead.IsVisible = true;
 					break;
-				case 280:
+				case 319:
 					lookahead = new TypeDetails();
 					lookahead.IsVisible = false;
 					break;
-				case 382:
-				case 383:
+				case 421:
+				case 422:
 					base.charReader.EmitLabel(valueStack[reducedTop - 1]);
 					break;
-				case 384:
+				case 423:
 					base.charReader.EmitExpressionStatement();
 					break;
-				case 404:
-				case 405:
+				case 443:
+				case 444:
 					base.charReader.EmitEndIf();
 					break;
-				case 400:
+				case 439:
 					base.identifierReader.TranslateDeferred(valueStack[reducedTop - 2]);
 					break;
-				case 385:
+				case 424:
 					base.identifierReader.TranslateCommand(valueStack[reducedTop]);
 					base.charReader.EmitExpressionStatement();
 					break;
-				case 386:
+				case 425:
 					base.charReader.EmitGotoUnsupported(valueStack[reducedTop].Name);
 					break;
-				case 379:
+				case 418:
 					base.charReader.EmitStatementText();
 					break;
-				case 406:
+				case 445:
 					base.charReader.EmitIf();
 					break;
-				case 407:
+				case 446:
 					base.charReader.EmitElse();
 					break;
-				case 409:
+				case 448:
 					base.charReader.EmitSwitchEnd(true);
 					break;
-				case 408:
+				case 447:
 					base.charReader.EmitSwitchEnd(false);
 					break;
-				case 410:
+				case 449:
 					base.charReader.EmitSwitchStart();
 					break;
-				case 414:
-				case 420:
+				case 453:
+				case 459:
 					base.charReader.EmitCaseBreak();
 					break;
-				case 415:
+				case 454:
 					base.charReader.EmitCaseLabels();
 					break;
-				case 416:
+				case 455:
 					base.charReader.ClearExpressionStack();
 					break;
-				case 417:
+				case 456:
 					base.charReader.ReduceExpressionStack();
 					break;
-				case 421:
+				case 460:
 					base.charReader.EmitDefaultCase();
 					break;
-				case 422:
+				case 461:
 					base.charReader.EmitDoWhileEnd();
 					break;
-				case 423:
+				case 462:
 					base.charReader.EmitDoStart();
 					break;
-				case 424:
+				case 463:
 					base.charReader.EmitWhileEnd();
 					break;
-				case 425:
+				case 464:
 					base.charReader.EmitWhileStart();
 					break;
-				case 428:
+				case 467:
 					base.charReader.EmitFor(valueStack[reducedTop - 2], valueStack[reducedTop]);
 					break;
-				case 426:
-				case 427:
+				case 465:
+				case 466:
 					base.charReader.EmitForEnd();
 					break;
-				case 430:
+				case 469:
 					lookahead.IsResolved = true;
 					break;
-				case 431:
+				case 470:
 					lookahead.IsResolved = false;
 					break;
-				case 432:
+				case 471:
 					base.charReader.EmitForEach(valueStack[reducedTop - 2]);
 					break;
-				case 433:
+				case 472:
 					base.identifierReader.PopStackLevel();
 					break;
-				case 434:
+				case 473:
 					base.identifierReader.FlushPending();
 					break;
-				case 436:
+				case 475:
 				case 10585:
 					base.identifierReader.PushTempAfterRoot();
 					break;
-				case 435:
+				case 474:
 					base.identifierReader.PushTemp();
 					break;
-				case 387:
+				case 426:
 					base.charReader.EmitBaseCall(false);
 					break;
-				case 439:
+				case 478:
 					base.charReader.EmitTryStart();
 					break;
-				case 437:
+				case 476:
 					base.charReader.EmitEndBlock();
 					break;
-				case 438:
+				case 477:
 					base.charReader.EmitTryEnd();
 					break;
-				case 440:
+				case 479:
 					base.charReader.EmitFinallyStart();
 					break;
-				case 441:
+				case 480:
 					base.charReader.EmitCatchStart();
 					break;
-				case 449:
-				case 445:
-				case 446:
+				case 488:
+				case 484:
+				case 485:
 					base.charReader.EmitCatchEnd();
 					break;
-				case 452:
+				case 493:
 					base.charReader.EmitCatchAll();
 					break;
-				case 451:
+				case 490:
 					base.charReader.EmitTypedCatch(valueStack[reducedTop]);
 					break;
-				case 450:
+				case 489:
 					base.charReader.EmitNamedCatch(valueStack[reducedTop - 2], valueStack[reducedTop]);
 					break;
-				case 453:
+				case 494:
 					base.charReader.EmitThrow(false);
 					break;
-				case 454:
-				case 455:
+				case 495:
+				case 496:
 					base.charReader.EmitThrow(true);
 					break;
-				case 500:
+				case 545:
 					lookahead = valueStack[reducedTop];
 					// The value is shared with the stack entry, so the prefixed name also shows up
 					// in valueStack[reducedTop].
 					lookahead.Name = "_INHERITED_." + valueStack[reducedTop].Name;
 					base.charReader.MarkConstructorPending();
 					break;
-				case 364:
-				case 501:
+				case 403:
+				case 546:
 					stringReader.EmitParenthesized();
 					lookahead.IsLocked = true;
 					lookahead.IsRequired = true;
 					break;
-				case 507:
+				case 552:
 					lookahead.IsResolved = true;
 					lookahead.IsPrivate = true;
 					lookahead.IsHidden = false;
 					break;
-				case 512:
+				case 557:
 					stringReader.EmitStackItem(2);
 					break;
-				case 513:
+				case 558:
 					stringReader.EmitStackItem(3);
 					break;
-				case 458:
+				case 499:
 					lookahead.Name = ">";
 					break;
-				case 459:
+				case 500:
 					lookahead.Name = "<";
 					break;
-				case 460:
+				case 501:
 					lookahead.Name = "L";
 					break;
-				case 461:
+				case 502:
 					lookahead.Name = "G";
 					break;
-				case 462:
+				case 503:
 					lookahead.Name = "N";
 					break;
-				case 463:
+				case 504:
 					lookahead.Name = "I";
 					break;
-				case 464:
+				case 505:
 					lookahead.Name = "S";
 					break;
-				case 465:
+				case 506:
 					lookahead.Name = "=";
 					break;
-				case 466:
+				case 507:
 					lookahead.Name = "+";
 					break;
-				case 467:
+				case 508:
 					lookahead.Name = "-";
 					break;
-				case 468:
+				case 509:
 					lookahead.Name = "O";
 					break;
-				case 469:
+				case 510:
 					lookahead.Name = "X";
 					break;
-				case 470:
+				case 511:
 					lookahead.Name = "*";
 					break;
-				case 471:
+				case 512:
 					lookahead.Name = "/";
 					break;
-				case 472:
+				case 513:
 					lookahead.Name = "D";
 					break;
-				case 473:
+				case 514:
 					lookahead.Name = "M";
 					break;
-				case 474:
+				case 515:
 					lookahead.Name = "A";
 					break;
-				case 475:
+				case 516:
 					lookahead.Name = "H";
 					break;
-				case 476:
+				case 517:
 					lookahead.Name = "R";
 					break;
-				case 477:
+				case 518:
 					lookahead.Name = "B";
 					break;
-				case 490:
+				case 531:
 					base.charReader.EmitArrayInitializer();
 					break;
-				case 483:
+				case 524:
 					stringReader.EmitValue(valueStack[reducedTop]);
 					break;
-				case 10685:
+				case 559:
 					base.charReader.EmitAttribute(valueStack[reducedTop - 3], valueStack[reducedTop - 2], valueStack[reducedTop - 1]);
 					break;
-				case 10686:
+				case 560:
 					base.charReader.EmitAttribute(valueStack[reducedTop - 2], valueStack[reducedTop - 1], null);
 					break;
-				case 10687:
+				case 561:
 					lookahead = base.charReader.BuildLabelExpression(valueStack[reducedTop - 1]);
 					break;
-				case 10690:
-				case 10696:
-				case 10703:
+				case 563:
+				case 571:
+				case 575:
 					lookahead = base.charReader.JoinExpressions(valueStack[reducedTop - 2], valueStack[reducedTop]);
 					break;
-				case 10691:
+				case 564:
 					lookahead = base.charReader.ConcatExpressions(valueStack[reducedTop - 1], valueStack[reducedTop]);
 					break;
-				case 10693:
-				case 10698:
-				case 10705:
+				case 562:
+				case 566:
+				case 567:
 					lookahead = new TypeDetails();
 					break;
-				case 10694:
+				case 568:
 					lookahead = base.charReader.WrapParenthesized(valueStack[reducedTop - 1]);
 					break;
-				case 10700:
+				case 572:
 					lookahead = base.charReader.AppendArgument(null);
 					break;
-				case 10701:
+				case 573:
 					lookahead = base.charReader.AppendArgument(valueStack[reducedTop - 2]);
 					break;
-				case 10704:
+				case 576:
 					lookahead = base.charReader.BuildAssignmentExpression(valueStack[reducedTop - 2]);
 					break;
 				case 10706:
 					lookahead = valueStack[reducedTop];
 					lookahead.Name = ", ";
 					break;
-				case 127:
+				case 138:
 					base.builder.PushCount(0);
 					break;
-				case 128:
+				case 139:
 					base.builder.PushCount(base.builder.PopCount());
 					break;
-				case 429:
+				case 103:
+				case 468:
 					lookahead = valueStack[reducedTop - 1];
 					break;
-				case 515:
+				case 305:
+				case 578:
 					lookahead = base.builder.ComposeQualifiedName(valueStack[reducedTop - 2], valueStack[reducedTop]);
 					break;
-				case 10726:
+				case 533:
 					base.builder.FinishProcedureBody();
 					break;
-				case 10727:
+				case 534:
+				case 535:
 					base.builder.BeginExportedRoutine();
 					break;
 				}

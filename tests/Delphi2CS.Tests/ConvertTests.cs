@@ -7,7 +7,7 @@ using Xunit;
 [Collection("program folder")]
 public class ConvertTests
 {
-    const string Head = "unit sample;\r\n\r\ninterface\r\n\r\nuses SysUtils, StrUtils, Math, DateUtils, Dialogs, Classes;\r\n\r\n";
+    const string Head = "\r\nuses SysUtils, StrUtils, Math, DateUtils, Dialogs, Classes;\r\n\r\n";
 
     // Converts the given files (name -> Pascal text) of a lower-case folder; returns that folder.
     static string Convert(string main, params string[] files)
@@ -22,19 +22,24 @@ public class ConvertTests
         return dir;
     }
 
-    // The body of procedure P of a unit, as C#.
-    static string Body(string decls, string body)
+    // The C# of a unit given as its interface and implementation parts.
+    static string Unit(string name, string text)
     {
-        string dir = Convert("sample.pas", "sample.pas", Head + "procedure P;\r\n\r\nimplementation\r\n\r\n" + decls
-            + "procedure P;\r\n" + body + "\r\nend.\r\n");
+        string dir = Convert(name + ".pas", name + ".pas", "unit " + name + ";\r\ninterface\r\n" + text + "end.\r\n");
         try
         {
-            return File.ReadAllText(Path.Combine(dir, "out", "sample.cs"));
+            return File.ReadAllText(Path.Combine(dir, "out", name + ".cs"));
         }
         finally
         {
             Directory.Delete(dir, true);
         }
+    }
+
+    // The body of procedure P of a unit, as C#.
+    static string Body(string decls, string body)
+    {
+        return Unit("sample", Head + "procedure P;\r\n\r\nimplementation\r\n\r\n" + decls + "procedure P;\r\n" + body + "\r\n");
     }
 
     [Fact]
@@ -109,8 +114,9 @@ public class ConvertTests
     [Fact]
     public void SetsAndIn()
     {
-        string cs = Body("type\r\n  TKind = (kA, kB, kC);\r\n\r\nvar\r\n  K: TKind;\r\n  Ok: Boolean;\r\n\r\n",
+        string cs = Body("type\r\n  TKind = (kA, kB = 5, kC);\r\n\r\nvar\r\n  K: TKind;\r\n  Ok: Boolean;\r\n\r\n",
             "begin\r\n  Ok := K in [kA, kC];\r\nend;");
+        Assert.Contains("kB = 5,", cs);
         Assert.Contains("Ok = new ArrayList(new TKind[] {TKind.kA, TKind.kC}).Contains(K);", cs);
     }
 
@@ -127,6 +133,36 @@ public class ConvertTests
         Assert.Contains("N = DateTime.Now.Year;", cs);
         Assert.Contains("N ++;", cs);
         Assert.Contains("MessageBox.Show(S);", cs);
+    }
+
+    // Each unit converted alone: a generic class and its use, an anonymous method passed as an
+    // argument, and attributes (a type's, and a routine's with arguments).
+    [Fact]
+    public void GenericsAnonymousMethodsAndAttributes()
+    {
+        string gen = Unit("gen2", "uses SysUtils;\r\ntype\r\n  TBox<T> = class\r\n  private\r\n    FValue: T;\r\n  public\r\n"
+            + "    constructor Create(AValue: T);\r\n    property Value: T read FValue;\r\n  end;\r\nfunction UseBox: Integer;\r\n"
+            + "implementation\r\nconstructor TBox<T>.Create(AValue: T);\r\nbegin\r\n  FValue := AValue;\r\nend;\r\n"
+            + "function UseBox: Integer;\r\nvar\r\n  B: TBox<Integer>;\r\nbegin\r\n  B := TBox<Integer>.Create(5);\r\n  Result := B.Value;\r\nend;\r\n");
+        Assert.Contains("public class TBox<T>", gen);
+        Assert.Contains("private T FValue;", gen);
+        Assert.Contains("public T Value", gen);
+        Assert.Contains("public TBox(T AValue)\r\n        {\r\n            FValue = AValue;", gen);
+        Assert.Contains("public static int UseBox()", gen);
+        Assert.Contains("B = new TBox<int>(5);\r\n            result = B.Value;", gen);
+
+        string anon = Unit("anon", "type\r\n  TIntFunc = reference to function(X: Integer): Integer;\r\n"
+            + "function Twice(F: TIntFunc; V: Integer): Integer;\r\nfunction UseIt(K: Integer): Integer;\r\nimplementation\r\n"
+            + "function Twice(F: TIntFunc; V: Integer): Integer;\r\nbegin\r\n  Result := F(F(V));\r\nend;\r\n"
+            + "function UseIt(K: Integer): Integer;\r\nbegin\r\n  Result := Twice(function(X: Integer): Integer\r\n    begin\r\n"
+            + "      Result := X + K;\r\n    end, 1);\r\nend;\r\n");
+        Assert.Contains("result = Twice(delegate(int X) {\r\n                result = X + K;\r\n            }, 1);", anon);
+
+        string attr = Unit("attr2", "type\r\n  [Serializable]\r\n  TRec = record\r\n    A: Integer;\r\n  end;\r\n  TNamed = class\r\n"
+            + "  public\r\n    [Obsolete('use Title')]\r\n    function Name: string;\r\n  end;\r\nimplementation\r\n"
+            + "[Obsolete('old', True)]\r\nfunction TNamed.Name: string;\r\nbegin\r\n  Result := 'n';\r\nend;\r\n");
+        Assert.Contains("[Serializable]\r\n    public struct TRec", attr);
+        Assert.Contains("[Obsolete(\"old\", true)]\r\n        public string Name()", attr);
     }
 
     [Fact]
