@@ -1033,8 +1033,9 @@ arg		: expression
 		| expression ':' expression ':' expression { /*635*/ }
 		;
 
-/* ---- attributes: [Name], [Name(args)], [A, B], [assembly: Name]; an argument is an expression or
-   Name := expression. EmitAttribute keeps the text for the next member's comment ---- */
+/* ---- attributes: [Name], [Name(args)], [A, B], [assembly: Name]; the arguments are expressions,
+   then Name := expression. EmitAttribute keeps the text for the field, property, type or routine
+   body that takes it next ---- */
 
 attribute	: '[' attr_target attr_item attr_more ']' { /*685*/ }
 		| '[' attr_item attr_more ']' { /*686*/ }
