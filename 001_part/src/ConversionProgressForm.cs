@@ -192,6 +192,22 @@ public class ConversionProgressForm : System.Windows.Forms.Form	{
 	}
 
 	/// <summary>
+	/// The conversion runs on its own thread, so what it writes to the controls is done on the
+	/// dialog's thread, in the order written: queued there, or, with wait, done before this returns,
+	/// so that it can be read back at once. A dialog that has no window yet (a converter run on the
+	/// calling thread) is updated directly.
+	/// </summary>
+	public void UpdateControls( MethodInvoker update, bool wait ) {
+		if( ! InvokeRequired ) {
+			update();
+		} else if( wait ) {
+			Invoke( update );
+		} else {
+			BeginInvoke( update );
+		}
+	}
+
+	/// <summary>
 	/// Once the button reads "Close" the conversion has finished, so only the window is closed;
 	/// otherwise the owner's conversion is stopped first.
 	/// </summary>

@@ -559,7 +559,9 @@ public class ConverterForm : Form
 		progressForm = new ConversionProgressForm(this);
 		System.Threading.ThreadStart threadStart = new System.Threading.ThreadStart(RunConversion);
 		System.Threading.Thread conversionThread = new System.Threading.Thread(threadStart);
-		conversionThread.Start();
+		// The conversion starts once the dialog has its window, so that what it writes to the
+		// dialog goes through the dialog's thread (ConversionProgressForm.UpdateControls).
+		progressForm.Load += delegate { conversionThread.Start(); };
 		// This blocks until the progress window closes. The worker thread is stopped only after
 		// that.
 		progressForm.ShowDialog(this);

@@ -143,10 +143,13 @@ public class ProjectConverter
             {
                 if (!File.Exists(ProjectPath))
                 {
-                    MessageBox.Show(ConversionForm, "Cannot find project file: " + ProjectPath, "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
-                    ConversionForm.titleLabel.Text = "Cannot find project file: " + ProjectPath;
-                    ConversionForm.cancelButton.Text = "Close";
-                    ConversionForm.Cursor = Cursors.Default;
+                    ConversionForm.UpdateControls(delegate
+                    {
+                        MessageBox.Show(ConversionForm, "Cannot find project file: " + ProjectPath, "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                        ConversionForm.titleLabel.Text = "Cannot find project file: " + ProjectPath;
+                        ConversionForm.cancelButton.Text = "Close";
+                        ConversionForm.Cursor = Cursors.Default;
+                    }, true);
                     // Resets the static mode flag because it outlives this instance and would
                     // otherwise carry over into the next conversion.
                     IsDelphiNetMode = false;
@@ -167,7 +170,7 @@ public class ProjectConverter
                     mainUnit.Load();
                     // ProgressMaximum is only known after the main unit has discovered its
                     // dependencies, so the bar maximum is set here rather than up front.
-                    ConversionForm.progressBar.Maximum = ProgressMaximum;
+                    ConversionForm.UpdateControls(delegate { ConversionForm.progressBar.Maximum = ProgressMaximum; }, true);
                     if (units != null)
                     {
                         sortedUnitNames = new ArrayList();
@@ -234,14 +237,17 @@ public class ProjectConverter
         {
             this.LogLine(exception3.ToString());
         }
-        ConversionForm.titleLabel.Text = "Done ";
-        ConversionForm.cancelButton.Text = "Close";
-        // Fills the bar regardless of how far the passes got, so a failed run also shows as
-        // complete.
-        ConversionForm.progressBar.Value = ConversionForm.progressBar.Maximum;
-        ConversionForm.Cursor = Cursors.Default;
-        ConversionForm.reportButton.Enabled = true;
-        ConversionForm.Refresh();
+        ConversionForm.UpdateControls(delegate
+        {
+            ConversionForm.titleLabel.Text = "Done ";
+            ConversionForm.cancelButton.Text = "Close";
+            // Fills the bar regardless of how far the passes got, so a failed run also shows as
+            // complete.
+            ConversionForm.progressBar.Value = ConversionForm.progressBar.Maximum;
+            ConversionForm.Cursor = Cursors.Default;
+            ConversionForm.reportButton.Enabled = true;
+            ConversionForm.Refresh();
+        }, false);
         IsDelphiNetMode = false;
         activeProject = null;
         this.CloseLogWriter();
@@ -714,7 +720,7 @@ public class ProjectConverter
                         StreamWriter writer = info.CreateText();
                         writer.Write(builder.ToString());
                         writer.Close();
-                        ConversionForm.titleLabel.Text = "Creating " + Path.GetFileName(path);
+                        this.SetStatusText("Creating " + Path.GetFileName(path));
                         builder = null;
                     }
                     catch
@@ -863,7 +869,7 @@ public class ProjectConverter
                         StreamWriter writer = info.CreateText();
                         writer.Write(builder.ToString());
                         writer.Close();
-                        ConversionForm.titleLabel.Text = "Creating " + Path.GetFileName(path);
+                        this.SetStatusText("Creating " + Path.GetFileName(path));
                         builder = null;
                     }
                     catch
@@ -1008,7 +1014,7 @@ public class ProjectConverter
                         StreamWriter writer = info.CreateText();
                         writer.Write(builder.ToString());
                         writer.Close();
-                        ConversionForm.titleLabel.Text = "Creating " + Path.GetFileName(path);
+                        this.SetStatusText("Creating " + Path.GetFileName(path));
                         builder = null;
                     }
                     catch
@@ -1147,7 +1153,7 @@ public class ProjectConverter
                     StreamWriter writer = info.CreateText();
                     writer.Write(builder.ToString());
                     writer.Close();
-                    ConversionForm.titleLabel.Text = "Creating " + Path.GetFileName(path);
+                    this.SetStatusText("Creating " + Path.GetFileName(path));
                     builder = null;
                 }
                 catch
@@ -1181,7 +1187,7 @@ public class ProjectConverter
 
     public void SetStatusText(string text)
     {
-        ConversionForm.titleLabel.Text = text;
+        ConversionForm.UpdateControls(delegate { ConversionForm.titleLabel.Text = text; }, false);
     }
 
     /// <summary>

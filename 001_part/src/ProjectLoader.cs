@@ -186,7 +186,7 @@ public class ProjectLoader
         {
             if (converter.ConversionForm!=null) 
             {
-                converter.ConversionForm.titleLabel.Text="Loading "+projectFile;
+                converter.SetStatusText("Loading "+projectFile);
             }
             document=new System.Xml.XmlDocument();
             // No resolver is set, so external DTDs and entities are not fetched while loading.
@@ -287,7 +287,7 @@ public class ProjectLoader
         {
             if (converter.ConversionForm!=null) 
             {
-                converter.ConversionForm.titleLabel.Text="Loading "+projectFile;
+                converter.SetStatusText("Loading "+projectFile);
             }
             document=new System.Xml.XmlDocument();
             document.XmlResolver=null;

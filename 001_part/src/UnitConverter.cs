@@ -828,14 +828,14 @@ public class UnitConverter : IConversionHost
 
 	private void ReportLoading()
 	{
-		this.project.ConversionForm.titleLabel.Text = "Loading " + this.FileName;
+		this.project.ConversionForm.UpdateControls( delegate { this.project.ConversionForm.titleLabel.Text = "Loading " + this.FileName; }, true );
 		this.project.LogLine( this.project.ConversionForm.titleLabel.Text );
 		this.project.ProgressMaximum += 3;
 	}
 
 	public void SetStatus( string msg )
 	{
-		this.project.ConversionForm.titleLabel.Text = msg;
+		this.project.SetStatusText( msg );
 	}
 
 	/// <summary>
@@ -845,31 +845,31 @@ public class UnitConverter : IConversionHost
 	public void ReportStatus( string msg )
 	{
 		this.project.LogLine( msg );
-		this.project.ConversionForm.titleLabel.Text = msg;
+		this.project.SetStatusText( msg );
 	}
 
 	public void AdvanceStatus( string msg )
 	{
-		this.project.ConversionForm.titleLabel.Text = msg;
+		this.project.SetStatusText( msg );
 		this.project.ProgressMaximum += 2;
 	}
 
 	public void StepStatus( string msg )
 	{
-		this.project.ConversionForm.titleLabel.Text = msg;
+		this.project.SetStatusText( msg );
 		this.StepProgress();
 	}
 
 	private void ReportParsing()
 	{
-		this.project.ConversionForm.titleLabel.Text = "Parsing " + this.FileName;
+		this.project.ConversionForm.UpdateControls( delegate { this.project.ConversionForm.titleLabel.Text = "Parsing " + this.FileName; }, true );
 		this.project.LogLine( this.project.ConversionForm.titleLabel.Text );
 		this.StepProgress();
 	}
 
 	private void ReportConverting()
 	{
-		this.project.ConversionForm.titleLabel.Text = "Converting " + this.FileName;
+		this.project.ConversionForm.UpdateControls( delegate { this.project.ConversionForm.titleLabel.Text = "Converting " + this.FileName; }, true );
 		this.project.LogLine( this.project.ConversionForm.titleLabel.Text );
 		this.StepProgress();
 	}
@@ -877,19 +877,21 @@ public class UnitConverter : IConversionHost
 	private void StepProgress()
 	{
 		// The progress bar wraps back to 1 instead of passing its maximum.
-		if( this.project.ConversionForm.progressBar.Value + 1 > this.project.ConversionForm.progressBar.Maximum )
-		{
-			this.project.ConversionForm.progressBar.Value = 1;
-		}
-		else
-		{
-			this.project.ConversionForm.progressBar.Value = this.project.ConversionForm.progressBar.Value + 1;
-		}
+		this.project.ConversionForm.UpdateControls( delegate {
+			if( this.project.ConversionForm.progressBar.Value + 1 > this.project.ConversionForm.progressBar.Maximum )
+			{
+				this.project.ConversionForm.progressBar.Value = 1;
+			}
+			else
+			{
+				this.project.ConversionForm.progressBar.Value = this.project.ConversionForm.progressBar.Value + 1;
+			}
+		}, false );
 	}
 
 	private void ReportCreating()
 	{
-		this.project.ConversionForm.titleLabel.Text = "Creating " + this.OutputPathName;
+		this.project.ConversionForm.UpdateControls( delegate { this.project.ConversionForm.titleLabel.Text = "Creating " + this.OutputPathName; }, true );
 		this.StepProgress();
 		this.project.LogLine( this.project.ConversionForm.titleLabel.Text );
 	}

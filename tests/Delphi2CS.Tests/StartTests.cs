@@ -5,7 +5,8 @@ using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
-// Form load, the trial check in front of Convert, and Options writing what a conversion reads.
+// Form load, the trial check in front of Convert, Convert from the window, and Options writing what
+// a conversion reads.
 [Collection("program folder")]
 public class StartTests
 {
@@ -119,6 +120,74 @@ public class StartTests
         Call(form, "OptionsMenuItem_Click");
         Assert.True(form.Enabled);
         form.Hide();
+    }
+
+    // Convert from the window, behind the trial check: the conversion runs on its own thread while
+    // the progress dialog shows and writes to the dialog only on the dialog's thread. Cancel in the
+    // middle and Close at "Done" both leave the window answering, and Convert works again.
+    [Fact]
+    public void ConvertFromTheWindowCancelThenConvertAgain()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "d2cs-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
+        Directory.CreateDirectory(dir);
+        File.WriteAllText(dir + "p.dpr", "program p;\nuses\n  u1 in 'u1.pas', u2 in 'u2.pas', u3 in 'u3.pas';\nbegin\nend.\n");
+        for (int i = 1; i <= 3; i++)
+            File.WriteAllText(dir + "u" + i + ".pas", "unit u" + i + ";\ninterface\nfunction F(X: Integer): Integer;\n" +
+                "implementation\nfunction F(X: Integer): Integer;\nbegin\n  Result := X + 1;\nend;\nend.\n");
+        ConverterForm form = Started.Window;
+        Field<TextBox>(form, "projectPathTextBox").Text = dir + "p.dpr";
+        form.CsPathTextBox.Text = dir + "out";
+        form.Show();
+        TrialChecker.trialStatus = 100;
+        try
+        {
+            Assert.StartsWith("Cancel: ", ConvertFromTheWindow(form, true));
+            Assert.True(form.Enabled);
+            Assert.Equal("Close: Done ", ConvertFromTheWindow(form, false));
+            Assert.True(form.Enabled);
+        }
+        finally
+        {
+            form.Hide();
+        }
+        Assert.True(File.Exists(dir + "out" + Path.DirectorySeparatorChar + "u3.cs"));
+        Assert.Contains("Parsing u3.pas", File.ReadAllText(AppPaths.lh + "debug.log"));
+    }
+
+    // Clicks Convert and checks the progress dialog every 100 ms: its button is pressed at the
+    // first check when cancel is set, else once it reads "Close". While the dialog is up, a write
+    // to a control from another thread throws. Gives the button's and the status text at the press.
+    static string ConvertFromTheWindow(ConverterForm form, bool cancel)
+    {
+        string pressed = null;
+        int ticks = 0;
+        Timer timer = new Timer();
+        timer.Interval = 100;
+        timer.Tick += delegate
+        {
+            ConversionProgressForm dialog = Application.OpenForms.OfType<ConversionProgressForm>().FirstOrDefault();
+            if (dialog == null)
+                return;
+            Control.CheckForIllegalCrossThreadCalls = true;
+            if (cancel || dialog.cancelButton.Text == "Close" || ++ticks > 300)
+            {
+                timer.Stop();
+                Control.CheckForIllegalCrossThreadCalls = false;
+                pressed = dialog.cancelButton.Text + ": " + dialog.titleLabel.Text;
+                dialog.cancelButton.PerformClick();
+            }
+        };
+        timer.Start();
+        try
+        {
+            Call(form, "ConvertButton_Click");
+        }
+        finally
+        {
+            timer.Stop();
+            Control.CheckForIllegalCrossThreadCalls = false;
+        }
+        return pressed;
     }
 
     static void WhenShown(Action action)
