@@ -347,7 +347,7 @@ public class ClassGenerator : GeneratorBase {
             stringBuilder.Append(this.Symbol.suffix.Replace("U_K_N_O_W_N ", classIndent));
         stringBuilder.Append(this.indent);
         stringBuilder.Append("public ");
-        stringBuilder.Append("class ");
+        stringBuilder.Append(this.Kind == 4 ? "enum " : "class ");
         stringBuilder.Append(this.Symbol.qualifiedName);
         stringBuilder.Append("\r\n");
         stringBuilder.Append(classIndent).Append("{\r\n");
@@ -518,9 +518,9 @@ public class ClassGenerator : GeneratorBase {
                 ad = (TypeRef)this.Bases[index];
                 baseName = ad.ToFullString();
                 if (!baseName.Equals("Object")) {
-                    baseList += baseName;
-                    if (index != 0)
+                    if (baseList.Length > 0)
                         baseList += ", ";
+                    baseList += baseName;
                 }
             }
             if (baseList.Length > 0)
