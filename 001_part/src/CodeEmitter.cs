@@ -313,10 +313,6 @@ public class CodeEmitter {
     private string BuildAbstractMethod() {
         string indent = BaseIndent;
         string text = indent;
-        if (Member.suffix != null) {
-            string header = Member.suffix.Replace("U_K_N_O_W_N ", indent);
-            text = header + indent;
-        }
         // Depth 1 members are taken to be unit-level routines and emitted as static. The same rule
         // appears in Generate.
         if (Member.depth == 1) {
@@ -996,7 +992,7 @@ public class CodeEmitter {
         // note comment. Only when no CLR type is attached are the Pascal arguments emitted and
         // default-argument overloads appended.
         table[10, 0] = "equal";
-        table[10, 1] = "=";
+        table[10, 1] = "==";
         table[11, 0] = "notequal";
         table[11, 1] = "!=";
         table[12, 0] = "greaterthan";
