@@ -86,7 +86,7 @@ public class ColorNameMapper {
     values[50] = "cldefault";
     colorNames = values;
     values = new string[51];
-    values[0] = "System.Drawing.Color.None";
+    values[0] = "System.Drawing.Color.Empty";
     values[1] = "System.Drawing.Color.Aqua";
     values[2] = "System.Drawing.Color.Black";
     values[3] = "System.Drawing.Color.Blue";
