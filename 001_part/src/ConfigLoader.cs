@@ -300,6 +300,32 @@ public class ConfigLoader
 			MessageBox.Show(ex.Message);
 		}
 
+		// No version was set by Config.xml, so detect it as for a missing TONETVersion element.
+		if(targetVersion == 0)
+		{
+			targetVersion = Environment.Version.Major;
+			if(Environment.Version.Major >= 2)
+			{
+				if(ConfigLoader.HasVisualStudio10)
+				{
+					targetVersion = 4;
+				}
+				else if(ConfigLoader.HasVisualStudio9)
+				{
+					targetVersion = 3;
+				}
+				else
+				{
+					targetVersion = 2;
+				}
+				modernRuntime = true;
+			}
+			else
+			{
+				modernRuntime = false;
+			}
+		}
+
 		// Runs even when Config.xml is missing or fails to parse, so DynRules.xml rules are still
 		// loaded; for the same key they overwrite rules from the DynamicRules section of
 		// Config.xml.
