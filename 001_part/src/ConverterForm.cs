@@ -547,7 +547,7 @@ public class ConverterForm : Form
 			OutputPath = OutputPath + System.IO.Path.DirectorySeparatorChar;
 		}
 		string projectDirectory = System.IO.Path.GetDirectoryName(projectFileName).ToLower() + System.IO.Path.DirectorySeparatorChar;
-		string outputDirectory = System.IO.Path.GetDirectoryName(OutputPath).ToLower() + System.IO.Path.DirectorySeparatorChar;
+		string outputDirectory = (System.IO.Path.GetDirectoryName(OutputPath) ?? OutputPath.Substring(0, OutputPath.Length - 1)).ToLower() + System.IO.Path.DirectorySeparatorChar;
 		// Lowercasing both folders makes this test case-insensitive. It rejects an output folder
 		// that equals or contains the project folder: project C:\src\app\ with output C:\src\ is
 		// refused, while output C:\src\app\out\ is allowed.
