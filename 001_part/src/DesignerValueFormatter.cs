@@ -2,6 +2,7 @@ using System;
 
 using System.ComponentModel;
 using System.Runtime.InteropServices;
+using System.Text;
 
 using System.Reflection;
 using System.Windows.Forms;
@@ -18,8 +19,8 @@ public class DesignerValueFormatter
 	private const int VK_SEPARATOR = 0;
     [DllImport("user32.dll", EntryPoint="MapVirtualKey", CharSet=CharSet.Auto, SetLastError=true)]
    public static extern int MapVirtualKey(uint A, uint B );
-   [DllImport("user32.dll", EntryPoint="MapVirtualKey", CharSet=CharSet.Auto, SetLastError=true)]
-   public static extern int GetKeyNameText(long A, ref string B , int C); 
+   [DllImport("user32.dll", EntryPoint="GetKeyNameText", CharSet=CharSet.Auto, SetLastError=true)]
+   public static extern int GetKeyNameText(int A, StringBuilder B , int C); 
    
 	/// <summary>
 	/// Looks only at the last character, so an empty string throws IndexOutOfRangeException.
@@ -48,7 +49,7 @@ public class DesignerValueFormatter
     /// </summary>
     static string[] CURSOR_NAMES = 
         {"Cursors.Default", "Cursors.No", "Cursors.Arrow", "Cursors.Cross", "Cursors.IBeam", 
-         "Cursors.SizeNESW", "Cursors.SizeNE", "Cursors.SizeNWSE", "Cursors.SizeWE", 
+         "Cursors.SizeNESW", "Cursors.SizeNS", "Cursors.SizeNWSE", "Cursors.SizeWE", 
          "Cursors.UpArrow", "Cursors.WaitCursor", "Cursors.Arrow", "Cursors.Arrow",
          "Cursors.HSplit", "Cursors.VSplit", "Cursors.Arrow", "Cursors.WaitCursor", 
          "Cursors.No", "Cursors.AppStarting", "Cursors.Help", "Cursors.Hand", 
@@ -225,9 +226,9 @@ public class DesignerValueFormatter
         }
      
         string val = el.GetText() ;    
-	// Substring(1, Length - 1) removes only the leading character.
+	// Trim removes the leading and trailing quote characters.
 	if (val.StartsWith("\""))  // we need to remove the ""0x05"" and get 0x05
-	    val = val.Substring(1, val.Length-1);  // get rid of the first "
+	    val = val.Trim('"');  // get rid of the surrounding "
 
         try{
             if ( DesignerValueFormatter.HasNumericSuffix(val) )
@@ -658,7 +659,7 @@ public class DesignerValueFormatter
                     case TypeKind.M:
                     case TypeKind.N:  return toByteLiteral(text);
                     case TypeKind.Q:  return "(byte)" + toInt32Literal(text);
-                    case TypeKind.F:  return "(byte)" + boolToNumber(text);
+                    case TypeKind.F:  return "unchecked((byte)" + boolToNumber(text) + ")";
                     default:          return "Convert.ToByte(" + raw + ")";
                 }
             case TypeKind.F:
@@ -836,7 +837,7 @@ public class DesignerValueFormatter
             {
                 // Enum defaults are emitted as an int cast, so a value that has no member name
                 // still compiles.
-                arg = "(" + param.ParameterType.FullName + ")((int)" + param.DefaultValue + ")";
+                arg = "(" + param.ParameterType.FullName + ")((int)" + (param.IsOptional ? param.DefaultValue : 0) + ")";
             }
             else if ( param.IsOptional )
             {
@@ -903,8 +904,8 @@ public class DesignerValueFormatter
         // other values as their ToString text.
         if ( defaultValue == null )
             return null ;
-        if ( defaultValue.Equals("System.Reflection.Missing") )
-            defaultValue = null ;
+        if ( defaultValue is Missing )
+            return null ;
         if ( paramType.IsEnum && Enum.IsDefined( paramType, defaultValue )  )
         {
             return(paramType.FullName + "." + 
@@ -1107,15 +1108,13 @@ public class DesignerValueFormatter
     {
         int dwMsg; 
 
-        char[] data = new char[256];
-
-        string name = new string(data) ;
+        StringBuilder name = new StringBuilder(256) ;
         dwMsg = (int)MapVirtualKey( (uint)(A & 0xFF), 0) << 16;
 
         if (dwMsg != 0 )
         {
-            DesignerValueFormatter.GetKeyNameText(dwMsg, ref name, 256 );            
-            return name ;
+            DesignerValueFormatter.GetKeyNameText(dwMsg, name, 256 );            
+            return name.ToString() ;
         }
         return "" ;
     }
