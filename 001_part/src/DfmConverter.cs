@@ -108,18 +108,20 @@ using System.Text;
 		{
 			byte aByte ;
 			aByte = fetchByte() ;
-			// A high nibble of 0xF0 marks a prefix byte whose low nibble gives the object kind;
-			// without it the caller's default of Object stays.
+			// A high nibble of 0xF0 marks a prefix byte whose low nibble holds flags (1 inherited,
+			// 2 child position, 4 inline); without it the caller's default of Object stays.
 			if ((aByte & 0xF0) == 0xF0)
 			{
 				aByte = dfmfile.ReadByte() ;
-				bv = (ObjectPrefix)(aByte & 0x0F);
-				if(ObjectPrefix.Indexed == bv)
+				if((aByte & 0x02) != 0)
 				{
-					// An indexed object carries its position as a tagged integer right after the
-					// prefix byte.
+					// A child-position flag means the position follows as a tagged integer right
+					// after the prefix byte.
 					imgIndex = getInt();
 				}
+				if((aByte & 0x01) != 0) bv = ObjectPrefix.Inherited;
+				else if((aByte & 0x04) != 0) bv = ObjectPrefix.Inline;
+				else if((aByte & 0x02) != 0) bv = ObjectPrefix.Indexed;
 			}
 		}
 
@@ -457,16 +459,20 @@ using System.Text;
 					stw((getInt()).ToString());
 					break ;
 				case ValueTag.Extended :
-				case ValueTag.ExtendedAlt :
 					stw((ReadExtended()).ToString());
+					break ;
+				case ValueTag.ExtendedAlt :
+					getByte();
+					stw((dfmfile.ReadDouble()).ToString());
 					break ;
 				case ValueTag.Single:
 					stw((ReadSingle()).ToString() + "s");
 					break ;
 				case ValueTag.Double:
-					// Double values are printed scaled by 10000 with a "c" suffix, e.g. 1.5 is
-					// written as "15000c".
-					stw((ReadDouble() * 10000).ToString() + "c");
+					// Currency values are stored as a 64-bit integer scaled by 10000 and printed
+					// as that integer with a "c" suffix, e.g. 1.5 is written as "15000c".
+					getByte();
+					stw((dfmfile.ReadInt64()).ToString() + "c");
 					break ;
 				case ValueTag.Date:
 					stw((ReadDate()).ToString() + "d");
@@ -522,7 +528,7 @@ using System.Text;
 								curs += 1 ;
 								if((curs - begin) >= 64)	endOfLine = true;
 							}
-							if(endOfLine && (curs <= rl))
+							if(endOfLine && (curs < rl))
 							{
 								stw(" +");
 								CRLFln();
@@ -697,15 +703,14 @@ using System.Text;
 				{
 					throw new Exception("Invalid DFM Format");
 				}
-				for (int i = 0 ; i < header.Length ; i += 1)
+				for (int i = 3 ; i < header.Length ; i += 1)
 				{
 					aByte = header[i] ;
-					// The data starts after the first pair of zero bytes in the header. If the
-					// final byte read is zero, header[i + 1] goes past the end of the array and
-					// throws.
-					if (aByte == 0 && header[i + 1] == 0)
+					// The resource name starts at offset 3 and ends with a zero byte; a two-byte
+					// flags word and a four-byte size follow, then the data starts.
+					if (aByte == 0)
 					{
-						dataOffset = i + 2 ;
+						dataOffset = i + 7 ;
 						break ;
 					}
 				}
