@@ -213,7 +213,7 @@ public class DialogFunctions : IFunctionTranslator {
         // The dialog type is skipped here; only the text and the options token reach the call.
         arg.GetText();
         arg = arg.GetNext();
-        options = arg.GetText();
+        options = DialogFunctions.NormalizeButtons( arg.GetText());
         arg = arg.GetNext();
         arg.GetText();
         caption = "Application.ProductName";
