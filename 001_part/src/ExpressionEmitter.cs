@@ -239,8 +239,11 @@ public class ExpressionEmitter
 				return;
 
 			case '*':
-				// The product is always typed Int64, whatever the operand kinds.
-				v_bigtype = TypeKind.Int64;
+				// A floating product keeps its floating kind; any other product is typed Int64.
+				if (v_bigtype != TypeKind.Single && v_bigtype != TypeKind.Double && v_bigtype != TypeKind.Decimal)
+				{
+					v_bigtype = TypeKind.Int64;
+				}
 				result = r.GetText();
 				result += " * ";
 				result += r.GetNext().GetText();
