@@ -44,9 +44,9 @@ public class FontInfo : IEmitter
 			int nHeight=0;
 			nHeight = Convert.ToInt32(PropValue.ToString(), 10);
 			// Height is a negative pixel count; negate it and scale by 72/96 to get points. For
-			// example, -13 gives 13 * 72 / 96 = 9 with integer division, so the fraction is
-			// dropped.
-			Height = -nHeight * 72 / 96;
+			// example, -13 gives 13 * 72 / 96 = 9.75, which is rounded to the nearest whole
+			// point, 10.
+			Height = (int)Math.Round(-nHeight * 72 / 96.0, MidpointRounding.AwayFromZero);
 			return;
 		}
 		if (FName.Equals("charset"))
