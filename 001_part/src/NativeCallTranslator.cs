@@ -77,13 +77,13 @@ public class NativeCallTranslator : IFunctionTranslator
                 text = text + ", ";
                 node = node.GetNext();
                 text = text + node.GetText();
-                // A third argument is passed on as the overwrite flag only when exactly three
-                // arguments were popped.
+                // A third argument is passed on, negated, as the overwrite flag only when exactly
+                // three arguments were popped.
                 if (count == 3)
                 {
                     text = text + ", ";
                     node = node.GetNext();
-                    text = text + node.GetText();
+                    text = text + "!(" + node.GetText() + ")";
                 }
                 
                 text = text + ")";
