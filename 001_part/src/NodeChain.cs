@@ -171,7 +171,7 @@ public class NodeChain
     // The count stacks are always cleared.
     this.paramIncrCount.Clear();
     this.paramCount.Clear();
-    if(null != this.start)
+    if(null != this.LastItem)
     {
       this.start = null;
       this.LastItem = null;
