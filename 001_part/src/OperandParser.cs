@@ -360,7 +360,7 @@ using System.Text;
             if (c2 == '>')
               return Parser2.TableValueGF;
             if (c2 == '<')
-              return Parser2.TableValueIF;
+              return Parser2.TableValueHF;
             this.Unread();
             return c1;
           }
