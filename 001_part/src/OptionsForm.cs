@@ -1132,7 +1132,7 @@ public class OptionsForm : System.Windows.Forms.Form
             // checked, the VS 2003 branch below is never reached and the earlier value stays.
             if (this.rbVS2005.Checked)
             {
-                if (runtimeMajor >= 2)
+                if (runtimeMajor >= 2 && runtimeMajor < 3)
                 {
                     targetVersion = 0;
                 }
