@@ -336,7 +336,7 @@ public class ParseStack
     }
 
     strParamFinal = "";
-    for(int i = 0; i < oldies.Count + 1; i++)
+    while(oldies.Count > 0)
     {
       strParamFinal =  strParamFinal + oldies.Pop();
     }
@@ -639,6 +639,7 @@ public class ParseStack
       this.start = null;
       this.LastNode = null;
     }
+    this.LastNode = null;
 
   }
 
