@@ -233,9 +233,9 @@ public class PascalToCSharpTranslator : IFunctionTranslator
                     }
                     break;
                 case ApiFunctionId.Delete:
-                    result = arg.GetText() + ".Remove(";
+                    result = arg.GetText() + " = " + arg.GetText() + ".Remove(";
                     arg = arg.GetNext();
-                    result += arg.GetText();
+                    result += arg.GetText() + " - 1";
                     arg = arg.GetNext();
                     result += ", ";
                     result += arg.GetText();
@@ -682,8 +682,8 @@ public class PascalToCSharpTranslator : IFunctionTranslator
                     resultType = TypeRefs.DoubleType;
                     break;
                 case ApiFunctionId.Pos:
-                    // The operands swap places. Pos(sub, s) becomes s.IndexOf(sub).
-                    result = arg.GetNext().GetText() + ".IndexOf(" + arg.GetText() + ")";
+                    // The operands swap places. Pos(sub, s) becomes (s.IndexOf(sub) + 1).
+                    result = "(" + arg.GetNext().GetText() + ".IndexOf(" + arg.GetText() + ") + 1)";
                     resultType = TypeRefs.Int32Type;
                     break;
                 case ApiFunctionId.Pred:
@@ -691,11 +691,11 @@ public class PascalToCSharpTranslator : IFunctionTranslator
                     resultType = TypeRefs.Int32Type;
                     break;
                 case ApiFunctionId.Random:
-                    // With an argument, the argument is given to the Random constructor and the
+                    // With an argument, the argument is the exclusive upper bound and the
                     // result is an int. Without one, the result is a double.
                     if (hasArguments)
                     {
-                        result = "(new System.Random(" + arg.GetText() + ")).Next()";
+                        result = "(new System.Random()).Next(" + arg.GetText() + ")";
                         resultType = TypeRefs.Int32Type;
                         break;
                     }
@@ -917,7 +917,7 @@ public class PascalToCSharpTranslator : IFunctionTranslator
                     resultType = TypeRefs.Int32Type;
                     break;
                 case ApiFunctionId.Trunc:
-                    result = "Convert.ToInt64(";
+                    result = "(long)(";
                     result = result + arg.GetText() + ")";
                     resultType = TypeRefs.Int64Type;
                     break;
@@ -943,7 +943,7 @@ public class PascalToCSharpTranslator : IFunctionTranslator
                     break;
                 case ApiFunctionId.ParamCount:
                     resultType = TypeRefs.Int32Type;
-                    result = "Environment.GetCommandLineArgs().Length";
+                    result = "(Environment.GetCommandLineArgs().Length - 1)";
                     break;
                 case ApiFunctionId.ParamStr:
                     resultType = TypeRefs.StringType;

@@ -127,7 +127,7 @@ public class ConvertTests
             "begin\r\n  S := IntToStr(N) + UpperCase(S);\r\n  N := Pos('x', S) + Trunc(D);\r\n  S := LeftStr(S, 2);\r\n"
             + "  D := Max(1.5, Sqrt(16));\r\n  N := YearOf(Now);\r\n  Inc(N);\r\n  ShowMessage(S);\r\nend;");
         Assert.Contains("S = (N).ToString() + S.ToUpper();", cs);
-        Assert.Contains("N = S.IndexOf('x') + Convert.ToInt64(D);", cs);
+        Assert.Contains("N = (S.IndexOf('x') + 1) + (long)(D);", cs);
         Assert.Contains("S = S.Substring(0,2);", cs);
         Assert.Contains("D = Math.Max(1.5, Math.Sqrt(16.0));", cs);
         Assert.Contains("N = DateTime.Now.Year;", cs);
