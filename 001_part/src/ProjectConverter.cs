@@ -58,7 +58,7 @@ public class ProjectConverter
         // For a folder input with no trailing separator, this is the parent of that folder. For
         // example, "c:\src\app" gives "c:\src\". Paths are then lowercased so later string
         // comparisons against lowercased search paths do not depend on case.
-        SourceDirectory = Path.GetDirectoryName(projectPath);
+        SourceDirectory = Path.GetDirectoryName(ProjectPath);
         if (!SourceDirectory.EndsWith(Path.DirectorySeparatorChar.ToString()))
         {
             SourceDirectory = SourceDirectory + Path.DirectorySeparatorChar;
@@ -1164,8 +1164,8 @@ public class ProjectConverter
     }
 
     /// <summary>
-    /// Hashtable.Add throws on a duplicate name. Lookups in FindType lowercase the key, but the
-    /// name is stored as given here, so a mixed-case name will never be found.
+    /// Hashtable.Add throws on a duplicate name. Lookups in FindType lowercase the key, and the
+    /// name is stored lowercased here, so lookups do not depend on case.
     /// </summary>
     public void RegisterType(ProgramUnit programUnit)
     {
@@ -1173,7 +1173,7 @@ public class ProjectConverter
         {
             TypeRegistry = new Hashtable();
         }
-        TypeRegistry.Add(programUnit.Name, programUnit);
+        TypeRegistry.Add(programUnit.Name.ToLower(), programUnit);
     }
 
     public ProgramUnit FindType(string name)
@@ -1544,10 +1544,10 @@ public class ProjectConverter
         }
     }
     /// <summary>
-    /// Static, so the mode is shared across instances. It is reset to false after each run, and the
-    /// initial true value only applies before the first run.
+    /// Static, so the mode is shared across instances. It is reset to false after each run, which
+    /// matches its initial value, so every run starts from the same mode.
     /// </summary>
-    public static bool IsDelphiNetMode =true;
+    public static bool IsDelphiNetMode =false;
     public static bool VerboseLogging = false;
     public static UnitConverter ErrorReporter = null;
     private static bool conversionInProgress = false;
