@@ -71,11 +71,12 @@ public class ProjectFileReader
           //strip out this string as include name (ie. a Unit name)
           this.UsedUnits.Add(strFileName);
 
-          // The token after a unit name is always consumed. When it is "in", the next token is
+          // The token after a unit name is consumed only when it is "in"; the next token is then
           // taken as the file.
-          strIn = parser.ReadToken();
+          strIn = parser.PeekText();
           if(strIn.Equals("in"))
           {
+            parser.ReadToken();
             strFileName = parser.ReadToken();  
             this.InFiles.Add(strFileName);
           } 
