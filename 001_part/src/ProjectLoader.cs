@@ -55,8 +55,8 @@ public class ProjectLoader
     }
 
     /// <summary>
-    /// Exceptions are swallowed, so loadedReferences stays null if any reference fails to load
-    /// before GetNamespaceInfos runs.
+    /// A reference that fails to load is logged and skipped, and the remaining references are
+    /// still loaded before GetNamespaceInfos runs.
     /// </summary>
     public void LoadReferences()
     {
@@ -64,14 +64,23 @@ public class ProjectLoader
         {
             foreach(string referencePath in referencePaths)
             {
-                TypeRegistry.LoadAssemblyFile(referencePath,converter);
-                converter.LogLine("Loading :"+referencePath);
+                try
+                {
+                    TypeRegistry.LoadAssemblyFile(referencePath,converter);
+                    converter.LogLine("Loading :"+referencePath);
+                }
+                catch (Exception ex)
+                {
+                    converter.LogLine("Loading "+referencePath+" failured ");
+                    converter.LogLine(ex.ToString());
+                }
             }
             loadedReferences=TypeRegistry.GetNamespaceInfos();            
         }
-        catch
+        catch (Exception ex)
         {
-
+            converter.LogLine("Loading references failured ");
+            converter.LogLine(ex.ToString());
         }
     }
     /// <summary>
