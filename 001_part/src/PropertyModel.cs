@@ -286,7 +286,7 @@ public class PropertyModel
                                         if (rmt_get.sub != null)
                                         {
                                                 b.Append(bodyIndent);
-                                                b.Append(rmt_get.sub.BuildReturnCall(argumentList));
+                                                b.Append(rmt_get.sub.BuildReturnCall(indexArgument != null ? indexArgument : argumentList));
                                         }
                                         else
                                         {
@@ -336,7 +336,7 @@ public class PropertyModel
                                                 // The writer receives the index arguments followed
                                                 // by the assigned value. Parameters i and j give "i,
                                                 // j, value", and no parameters give "value".
-                                                string rep_params = argumentList;
+                                                string rep_params = indexArgument != null ? indexArgument : argumentList;
                                                 if (rep_params == null)
                                                 {
                                                         rep_params = "value";
