@@ -400,12 +400,12 @@ internal class ResourceCompiler {
 
       // Integer ids have a zero high word, so decoding one as an ANSI string would read an invalid
       // address. NameText is only meaningful for named resources.
-      if (lpszName != IntPtr.Zero) { MyResInfo.NameText = Marshal.PtrToStringAnsi(lpszName ); }
+      if ((lpszName.ToInt64() >> 16) != 0) { MyResInfo.NameText = Marshal.PtrToStringAnsi(lpszName ); }
       else { MyResInfo.NameText = null; }
 
       // TypeName follows the same rule as NameText: it is set only when the type is named rather
       // than numeric.
-      if (lpszType != IntPtr.Zero) { MyResInfo.TypeName = Marshal.PtrToStringAnsi(lpszType ); }
+      if ((lpszType.ToInt64() >> 16) != 0) { MyResInfo.TypeName = Marshal.PtrToStringAnsi(lpszType ); }
       else { MyResInfo.TypeName = null; }
 
       // The short key is boxed, so lookups must also use a short to hit the same entry.
@@ -724,13 +724,13 @@ internal class ResourceCompiler {
       BinaryWriter br;
       br=new BinaryWriter(ms);
       br.Write((Int16)0x4d42); // signature
-      // The size field is sLen+4, not sLen plus the 14-byte header. The offset field uses the same
-      // base of 4.
-      br.Write((Int32) sLen+4);     // file size
+      // The size field is sLen plus the 14-byte header. The offset field uses the same
+      // base of 14.
+      br.Write((Int32) sLen+14);     // file size
       br.Write((Int32)0);	  // reserved
       // The pixel offset counts the header and then the palette. Example: an 8-bit info header
-      // gives 4 + 1024 + 40.
-      br.Write((Int32) 4+GetPaletteSize(TempIp)+GetHeaderSize(TempIp)); // offset to start of image data in bytes
+      // gives 14 + 1024 + 40.
+      br.Write((Int32) 14+GetPaletteSize(TempIp)+GetHeaderSize(TempIp)); // offset to start of image data in bytes
       byte[] TempByteArray = new byte[sLen];
       Marshal.Copy(TempIp,TempByteArray,0,sLen);
       br.Write(TempByteArray);
@@ -1212,19 +1212,24 @@ internal class ResourceCompiler {
             throw new System.Exception("Unable to create temporary dll file: " + e.Message);
         }
 
-        // Both output streams are redirected but read only after the process exits. A large amount
-        // of output could fill the pipe before exit.
+        // Both output streams are redirected and drained while the process runs, so a large amount
+        // of output cannot fill the pipe before exit.
+        string errText = null;
+        Thread errReader = new Thread(delegate() { errText = proc.StandardError.ReadToEnd(); });
+        errReader.Start();
+        string outText = proc.StandardOutput.ReadToEnd();
+        errReader.Join();
         proc.WaitForExit() ;
 
         // A zero exit code means the dll exists. The returned token is what later deletes it.
         if(proc.ExitCode == 0 ) {
             return (new TempFile(dllFileName));
         }else{
-            string eightVC=proc.StandardError.ReadToEnd();
+            string eightVC=errText;
 
             ProjectConverter.ErrorReporter.Log("Error: " + eightVC);
 
-            eightVC=proc.StandardOutput.ReadToEnd();
+            eightVC=outText;
 
             ProjectConverter.ErrorReporter.Log("Output: " + eightVC);
 
