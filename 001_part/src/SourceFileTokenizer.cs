@@ -98,8 +98,18 @@ public class SourceFileTokenizer
 				// The word "reference" followed by TableValuePC is dropped from the output. The
 				// token before it becomes lastToken again, and the TableValuePC token is not
 				// added.
-				TokenCacheList.RemoveRange(TokenCacheList.Count - 1, 1);
-				this.lastToken = TokenCacheList.At(TokenCacheList.Count-1);
+				int refIndex = TokenCacheList.Count - 1;
+				while (!object.ReferenceEquals(TokenCacheList.At(refIndex), this.lastToken))
+				{
+					refIndex--;
+				}
+				TokenCacheList.RemoveRange(refIndex, 1);
+				int prevIndex = refIndex - 1;
+				while (prevIndex > 0 && TokenCacheList.At(prevIndex).Position == Parser2.TableValueRF)
+				{
+					prevIndex--;
+				}
+				this.lastToken = TokenCacheList.At(prevIndex);
 
 				
 			}
