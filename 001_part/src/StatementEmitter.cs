@@ -913,9 +913,9 @@ public class StatementEmitter
 		unitConverter.AppendLine(code); 
 		if (exceptionNames != null && exceptionNames.Count > 0)
 		{
-			// Restores the name on top of the stack, which is the one just closed, not the
-			// enclosing handler's.
-			currentExceptionName = (string)exceptionNames.Pop();
+			// Drops the name of the handler just closed and restores the enclosing handler's.
+			exceptionNames.Pop();
+			currentExceptionName = exceptionNames.Count > 0 ? (string)exceptionNames.Peek() : null;
 		}
 		else
 		{
@@ -954,6 +954,9 @@ public class StatementEmitter
 		string code = unitConverter.Indent + "catch {";
 
 		unitConverter.AppendLine( code);
+		// The catch-all has no variable; EmitCatchEnd at the end of the else part pops this entry.
+		exceptionNames.Push(null);
+		currentExceptionName = null;
 		unitConverter.IncreaseIndent();
 	}
 
@@ -1031,7 +1034,7 @@ public class StatementEmitter
 
 	public void EmitFieldAssignment(TypeDetails target, TypeDetails value)
 	{	// target is the name of the object, value is the name of the value.
-		string code = target.Name + " = " + value.Name;		 
+		string code = target.Name + " = " + value.Name + ";";		 
 		unitConverter.AppendLine(unitConverter.Indent + code);
 	}
 	
