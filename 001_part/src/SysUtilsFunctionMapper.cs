@@ -294,7 +294,7 @@ public class SysUtilsFunctionMapper : IFunctionTranslator
             case ApiFunctionIdExtended.CreateDirectory2:
                 dependency = TypeRefs.BoolType;
                 eas.AddAssemblyReference("System.IO", null);
-                result = "Directory.CreateDirectory(" + exparg.GetText() + ")";
+                result = "Directory.Exists(Directory.CreateDirectory(" + exparg.GetText() + ").FullName)";
                 break;
             case ApiFunctionIdExtended.TodayYear:
                 dependency = TypeRefs.Int32Type;
@@ -494,9 +494,9 @@ public class SysUtilsFunctionMapper : IFunctionTranslator
             case ApiFunctionIdExtended.IsReadOnlyFile:
                 dependency = TypeRefs.BoolType;
                 eas.AddAssemblyReference("System.IO", null);
-                // This tests the whole attribute value for equality with ReadOnly, so the result
-                // is true only when ReadOnly is the only attribute set.
-                result = "(File.GetAttributes(" + exparg.GetText() + ") ==  FileAttributes.ReadOnly)";
+                // This tests the ReadOnly bit of the attribute value, so the result is true
+                // whenever ReadOnly is set, whatever other attributes are present.
+                result = "((File.GetAttributes(" + exparg.GetText() + ") & FileAttributes.ReadOnly) == FileAttributes.ReadOnly)";
                 break;
             case ApiFunctionIdExtended.OpenFileStream:
                 eas.AddAssemblyReference("System.IO", null);
@@ -524,8 +524,8 @@ public class SysUtilsFunctionMapper : IFunctionTranslator
                 result = "Convert.ToString(" + exparg.GetText() + ")";
                 break;
             case ApiFunctionIdExtended.CreateDirectoryAlt:
-                dependency = TypeRefs.StringType;
-                result = "Directory.CreateDirectory(" + exparg.GetText() + ")";
+                dependency = TypeRefs.BoolType;
+                result = "Directory.Exists(Directory.CreateDirectory(" + exparg.GetText() + ").FullName)";
                 break;
             case ApiFunctionIdExtended.SetNull:
                 result = exparg.GetText() + " = null";
@@ -592,9 +592,9 @@ public class SysUtilsFunctionMapper : IFunctionTranslator
                 break;
             case ApiFunctionIdExtended.IsPathSeparator:
                 dependency = TypeRefs.BoolType;
-                // This compares the character at the given index with Path.PathSeparator, the
-                // character that separates entries in a path list, not the directory separator.
-                result = "(" + exparg.GetText() + "[" + exparg.GetNext().GetText() + "] == Path.PathSeparator)";
+                // This compares the character at the given index with Path.DirectorySeparatorChar,
+                // the directory separator.
+                result = "(" + exparg.GetText() + "[" + exparg.GetNext().GetText() + "] == Path.DirectorySeparatorChar)";
                 break;
             case ApiFunctionIdExtended.ToLowerPlain:
                 dependency = TypeRefs.StringType;
@@ -648,7 +648,7 @@ public class SysUtilsFunctionMapper : IFunctionTranslator
                 result = exparg.GetText() + " = null ";
                 break;
             case ApiFunctionIdExtended.CompareLowerPlain:
-                dependency = TypeRefs.BoolType;
+                dependency = TypeRefs.Int32Type;
                 result = exparg.GetText() + ".ToLower().CompareTo(" + exparg.GetNext().GetText() + ".ToLower())";
                 break;
             case ApiFunctionIdExtended.ReplaceText:
