@@ -312,11 +312,11 @@ public class TextScanner
             char c = (char)0;
             start = position;
             c = ReadChar();
-            while (c != '}')
+            while (c != '}' && c != '\0')
             {
                 c = ReadChar();
             }
-            return Source.Substring(start, ((position - 1) - start)).Trim();
+            return Source.Substring(start, (((c == '}') ? position - 1 : position) - start)).Trim();
         }
 
         /// <summary>
@@ -332,7 +332,7 @@ public class TextScanner
             c = ReadChar();
             if (c == '[')
             {
-                while (c != ']')
+                while (c != ']' && c != '\0')
                 {
                     c = ReadChar();
                 }
@@ -374,7 +374,7 @@ public class TextScanner
                     // Only a following '+' continues the chain; the '+' is consumed and whitespace
                     // skipped before the next piece.
                     suffix = PeekText();
-                    if (!suffix.Equals("+"))
+                    if (suffix == null || !suffix.Equals("+"))
                     {
                         break;
                     }
@@ -400,7 +400,7 @@ public class TextScanner
                     }
                     numprefix += str;
                     suffix = PeekText();
-                    if (!suffix.Equals("+"))
+                    if (suffix == null || !suffix.Equals("+"))
                     {
                         break;
                     }
@@ -414,7 +414,7 @@ public class TextScanner
             }
             else if (c == '[')
             {
-                while (c != ']')
+                while (c != ']' && c != '\0')
                 {
                     c = ReadChar();
                 }
@@ -425,7 +425,7 @@ public class TextScanner
             {
                 c = ReadChar();
             }
-            if (!IsBlank(c))
+            if (!IsBlank(c) && c != '\0')
             {
                 Unread();
             }
@@ -692,7 +692,7 @@ public class TextScanner
             if (c == '{')
             {
                 c = ReadChar();
-                while (c != '}')
+                while (c != '}' && c != '\0')
                 {
                     // Line breaks inside comments are counted here because the caller never sees
                     // them as tokens.
@@ -702,7 +702,7 @@ public class TextScanner
                     }
                     c = ReadChar();
                 }
-                if (c != '}')
+                if (c != '}' && c != '\0')
                 {
                     Unread();
                 }
@@ -824,7 +824,7 @@ public class TextScanner
             if (c == '{')
             {
                 c = ReadChar();
-                while (c != '}')
+                while (c != '}' && c != '\0')
                 {
                     if (c == '\n')
                     {
@@ -832,7 +832,7 @@ public class TextScanner
                     }
                     c = ReadChar();
                 }
-                if (c != '}')
+                if (c != '}' && c != '\0')
                 {
                     Unread();
                 }
