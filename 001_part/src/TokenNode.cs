@@ -47,8 +47,8 @@ public class TokenNode
   {
     get
     {
-      // Needs a descriptor. The text-only constructor does not set one.
-      return this.descriptor.SignatureCode;
+      // A node without a descriptor, such as one from the text-only constructor, uses the untyped type.
+      return this.GetDescriptor().SignatureCode;
     }
   }
 
@@ -90,7 +90,7 @@ public class TokenNode
   {
     // A zero value counts as not yet computed, so nodes of any kind other than F reparse their
     // text on each call. A parse failure leaves the value at 0.
-    if(this.NumericValue == 0d && this.descriptor.kind != TypeKind.F)
+    if(this.NumericValue == 0d && this.GetDataKind() != TypeKind.F)
     {
       try
       {
@@ -195,7 +195,7 @@ public class TokenNode
   public TokenNode Clone()
   {
     TokenNode copy = new TokenNode();
-    copy.descriptor = this.descriptor.Clone();
+    copy.descriptor = null == this.descriptor ? null : this.descriptor.Clone();
     copy.Declaration = this.Declaration;
     copy.IsNumeric = this.IsNumeric;
     copy.NumericValue = this.NumericValue;
