@@ -53,6 +53,7 @@ public class TypeDetails
 			copy.IsResolved = IsResolved;
 			copy.Namespace = Namespace;
 			copy.Kind = Kind;
+			copy.Path = Path;
 			copy.Order = Order;
 			copy.IsHidden = IsHidden;
 			copy.IsDefault = IsDefault;
