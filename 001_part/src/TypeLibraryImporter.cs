@@ -70,8 +70,9 @@ public class TypeLibraryImporter {
         if (currentOptions.OutputPath == null)
             currentOptions.OutputPath = Path.Combine(currentOptions.ReferenceDirectory, libName + ".dll");
 
-	if (!Directory.Exists(Path.GetDirectoryName(currentOptions.OutputPath))) {
-        Directory.CreateDirectory(Path.GetDirectoryName(currentOptions.OutputPath));
+	string outputDirectory = Path.GetDirectoryName(currentOptions.OutputPath);
+	if (!string.IsNullOrEmpty(outputDirectory) && !Directory.Exists(outputDirectory)) {
+        Directory.CreateDirectory(outputDirectory);
     }
 
 		// Convert typelib to an assembly.
@@ -136,8 +137,8 @@ public class TypeLibraryImporter {
 
         try {
             // The assembly is saved under the bare file name, relative to the working directory,
-            // and save errors are ignored; it is only added to the referenced files if the full
-            // path exists.
+            // and a save error is logged and yields null unless a file exists at the full path; it is
+            // only added to the referenced files if the full path exists.
             File.Delete(moduleFile); 
         }
         catch {
@@ -145,7 +146,11 @@ public class TypeLibraryImporter {
         try { 
             assembly.Save(moduleFile);
         }
-        catch {
+        catch (Exception ex) {
+            if (!File.Exists(fileName)) {
+                LogError("Error occurred while saving assembly: '" + moduleFile + "' " + ex.Message);
+                return null;
+            }
         }; 
 
         if (File.Exists(fileName)) { 
