@@ -1680,7 +1680,7 @@ public class UnitConverter : IConversionHost
 			}
 			else if( cs.kind == SymbolTable.KindClass )
 			{
-				if( cs.ParentScope.kind == SymbolTable.KindEnum || cs.dataType.IsEnumType() )
+				if( cs.ParentScope.kind == SymbolTable.KindEnum || ( cs.dataType != null && cs.dataType.IsEnumType() ) )
 				{
 					return cs.ParentScope.qualifiedName + "." + cs.qualifiedName;
 				}
