@@ -492,6 +492,7 @@ public partial class YaccParser : ParseSession
 					if (errorFlag == 0)
 					{
 						errorCount++;
+						ReportError("syntax error at line ", preprocessor.CurrentLine.ToString(), preprocessor);
 					}
 					errorFlag = 3;
 					// Pops states until one can shift the error token (ParserConstant140). The
