@@ -150,8 +150,7 @@ public struct ColumnDefinition {
             return Type.GetType("System.Boolean");
          case 12:
          case 14: // formatted memo
-            Type.GetType("System.String");
-            break;
+            return Type.GetType("System.String");
          case 13:
          case 15: //ole
          case 16: //graphic (ole)
