@@ -159,14 +159,14 @@ public class ConversionTests
         text.Append("end\n");
     }
 
-    // Writes Form as a binary .dfm at path and returns it as text.
-    static string WriteForm(string path)
+    // Writes form as a binary .dfm at path and returns it as text.
+    static string WriteForm(string path, object[] form)
     {
         StringBuilder text = new StringBuilder();
         MemoryStream data = new MemoryStream();
         BinaryWriter bin = new BinaryWriter(data);
         bin.Write(Encoding.ASCII.GetBytes("TPF0"));
-        Write(Form, text, bin);
+        Write(form, text, bin);
         using (BinaryWriter dfm = new BinaryWriter(File.Create(path)))
         {
             // The resource header a binary .dfm starts with: RT_RCDATA, name, flags, size.
@@ -220,7 +220,7 @@ public class ConversionTests
     public void BinaryAndTextFormsGiveTheSameDesignerCode(int version)
     {
         string textDir = NewFolder(), binDir = NewFolder();
-        File.WriteAllText(textDir + "main.dfm", WriteForm(binDir + "main.dfm"));
+        File.WriteAllText(textDir + "main.dfm", WriteForm(binDir + "main.dfm", Form));
         foreach (string dir in new string[] { textDir, binDir })
             File.WriteAllText(dir + "main.pas", "unit main;\nend.\n");
         TypeRegistry.LoadAssemblies(Started.Window);
@@ -243,6 +243,24 @@ public class ConversionTests
             Assert.Contains(line, fromText);
     }
 
+    // A binary form of under 256 bytes (the resource header's size then has a zero byte right
+    // after the name's), a caption of 64 characters (one full line of the form's text) and a
+    // font of height -13 (9.75 points, rounded to 10).
+    [Fact]
+    public void SmallBinaryFormConverts()
+    {
+        string dir = NewFolder();
+        WriteForm(dir + "main.dfm", new object[] { "TForm1", "Form1", new object[] { "Caption", "'" + new string('A', 64) + "'",
+            "Font.Height", -13, "Font.Name", "'Tahoma'" }, new object[0] });
+        File.WriteAllText(dir + "main.pas", "unit main;\nend.\n");
+        TypeRegistry.LoadAssemblies(Started.Window);
+        TrialChecker.trialStatus = 100;
+        string cs = null;
+        WithTarget(2, () => cs = ConvertForm(dir));
+        Assert.Contains("this.Text = \"" + new string('A', 64) + "\";", cs);
+        Assert.Contains("new System.Drawing.Font(\"Tahoma\", 10F,", cs);
+    }
+
     // The sample project (Samples/conversion: a .dpr, a form with a text .dfm, a form whose .dfm
     // is written here in binary, a plain unit with an include file, a .res) converted as the
     // Convert button runs it: every output is written and the C# compiles.
@@ -252,7 +270,7 @@ public class ConversionTests
         string dir = NewFolder(), output = dir + "out" + Path.DirectorySeparatorChar;
         foreach (string f in Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Samples", "conversion")))
             File.Copy(f, dir + Path.GetFileName(f));
-        WriteForm(dir + "second.dfm");
+        WriteForm(dir + "second.dfm", Form);
         TypeRegistry.LoadAssemblies(Started.Window);
         TrialChecker.trialStatus = 100;
         TypeRegistry.Initialize();  // as ConverterForm.RunConversion begins

@@ -101,12 +101,15 @@ public class ConvertTests
     {
         string cs = Body("type\r\n  EMine = class(Exception);\r\n\r\nvar\r\n  N: Integer;\r\n\r\n",
             "begin\r\n  try\r\n    N := 1;\r\n  finally\r\n    N := 2;\r\n  end;\r\n  try\r\n    raise EMine.Create('bad');\r\n"
-            + "  except\r\n    on E: EMine do\r\n      raise;\r\n  end;\r\n  try\r\n    N := 3;\r\n  except\r\n    N := 4;\r\n  end;\r\nend;");
+            + "  except\r\n    on E: EMine do\r\n      raise;\r\n  end;\r\n  try\r\n    N := 3;\r\n  except\r\n    N := 4;\r\n  end;\r\n"
+            + "  try\r\n    N := 5;\r\n  except\r\n    on E: EMine do\r\n    begin\r\n      try\r\n        N := 6;\r\n      except\r\n"
+            + "        on F: EMine do\r\n          N := 7;\r\n      end;\r\n      raise;\r\n    end;\r\n  end;\r\nend;");
         Assert.Contains("try {", cs);
         Assert.Contains("} finally {", cs);
         Assert.Contains("throw new EMine(\"bad\");", cs);
         Assert.Contains("catch(EMine E) {", cs);
         Assert.Contains("throw E;", cs);
+        Assert.DoesNotContain("throw F;", cs);
         Assert.Contains("catch {", cs);
         Assert.Equal(Count(cs, "{"), Count(cs, "}"));
     }
@@ -124,10 +127,11 @@ public class ConvertTests
     public void LibraryCallsGoThroughTheUnitTranslators()
     {
         string cs = Body("var\r\n  S: string;\r\n  N: Integer;\r\n  D: Double;\r\n\r\n",
-            "begin\r\n  S := IntToStr(N) + UpperCase(S);\r\n  N := Pos('x', S) + Trunc(D);\r\n  S := LeftStr(S, 2);\r\n"
+            "begin\r\n  S := IntToStr(N) + UpperCase(S);\r\n  N := Pos('x', S) + Trunc(D);\r\n  Delete(S, 2, 3);\r\n  S := LeftStr(S, 2);\r\n"
             + "  D := Max(1.5, Sqrt(16));\r\n  N := YearOf(Now);\r\n  Inc(N);\r\n  ShowMessage(S);\r\nend;");
         Assert.Contains("S = (N).ToString() + S.ToUpper();", cs);
         Assert.Contains("N = (S.IndexOf('x') + 1) + (long)(D);", cs);
+        Assert.Contains("S = S.Remove(2 - 1, 3);", cs);
         Assert.Contains("S = S.Substring(0,2);", cs);
         Assert.Contains("D = Math.Max(1.5, Math.Sqrt(16.0));", cs);
         Assert.Contains("N = DateTime.Now.Year;", cs);

@@ -65,6 +65,14 @@ public class ParserTests
         Assert.StartsWith("Syntax Error", error.Title);
         Assert.Equal(11, error.Id);
         Directory.Delete(dir, true);
+
+        // A unit that ends inside a { comment: the scanner stops at the end of the text.
+        System.Threading.Thread load = new System.Threading.Thread(() => project = Load("unclosed.pas", out dir));
+        load.IsBackground = true;
+        load.Start();
+        Assert.True(load.Join(30000));
+        error = (Record)((UnitConverter)project.FindUnit(Path.Combine(dir, "unclosed.pas"))).Messages.Records[0];
+        Assert.StartsWith("Syntax Error", error.Title);
     }
 
     [Fact]

@@ -1,0 +1,8 @@
+unit unclosed;
+
+interface
+
+implementation
+
+{ never closed
+end.
