@@ -3,9 +3,9 @@ using System.IO;
 using System.Collections;
 public class SymbolEntry {
 public SymbolEntry(string name){
-// Names for which AppPaths.K holds get a "__" prefix in the emitted name. originalName keeps the
+// Names for which AppPaths.IsCSharpKeyword holds get a "__" prefix in the emitted name. originalName keeps the
 // source spelling for lookups.
-if(AppPaths.K(name)){
+if(AppPaths.IsCSharpKeyword(name)){
 qualifiedName = "__" + name;
 }else{
 qualifiedName = name;
@@ -1207,7 +1207,7 @@ public class DataTypeMap {
 static Hashtable mappings = null;
 static void LoadMappings() {
 string path;
-path = AppPaths.lg + "DataType.xml";
+path = AppPaths.DefinitionsDirectory + "DataType.xml";
 try{
 if(File.Exists(path)){
 System.Xml.XmlDocument document;
@@ -1238,9 +1238,9 @@ mappings[entry.Attributes["d"].Value] = entry.Attributes["c"].Value;
 public static bool HasMapping(string typeName) {
 string key;
 key = typeName.ToLower();
-// The lower-cased key is overwritten, so the lookup uses AppPaths.A of the raw name. The
+// The lower-cased key is overwritten, so the lookup uses AppPaths.CSharpTypeName of the raw name. The
 // case-insensitive table still matches any case.
-key = AppPaths.A(typeName);
+key = AppPaths.CSharpTypeName(typeName);
 if(mappings == null){
 DataTypeMap.LoadMappings();
 }
@@ -1255,7 +1255,7 @@ return false;
 public static string MapName(string typeName) {
 string key;
 key = typeName.ToLower();
-key = AppPaths.A(typeName);
+key = AppPaths.CSharpTypeName(typeName);
 if(mappings == null){
 DataTypeMap.LoadMappings();
 }
@@ -1321,7 +1321,7 @@ return Lookup(typeName);
 return Lookup(type.Name);
 }
 static TypeRef Lookup(string typeName) {
-typeName = AppPaths.A(typeName);
+typeName = AppPaths.CSharpTypeName(typeName);
 // A leading '@', the C# verbatim-identifier marker, is dropped before mapping.
 if(typeName.StartsWith("@")){
 typeName = typeName.Substring(1);

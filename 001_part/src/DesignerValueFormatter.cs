@@ -28,7 +28,7 @@ public class DesignerValueFormatter
 	public static bool HasNumericSuffix(string s)
 	{
 		char c = s[s.Length-1] ;
-		return AppPaths.P(c) ;
+		return AppPaths.IsNumberTypeMarker(c) ;
 	}
 	/// <summary>
 	/// Drops a trailing suffix character if there is one, then rewrites the "&amp;h" hex prefix
@@ -768,7 +768,7 @@ public class DesignerValueFormatter
                     case TypeKind.M:
                     case TypeKind.N:  return "DateTime.FromOADate(" + raw + ")";
                     case TypeKind.F:  return "DateTime.FromOADate(" + boolToNumber(text) + ")";
-                    case TypeKind.Q:  return AppPaths.O() + "(" + raw + ")";
+                    case TypeKind.Q:  return AppPaths.DateTimeConversion() + "(" + raw + ")";
                 }
                 // A date target with a source not listed leaves the switch and returns raw.
                 break;

@@ -48,9 +48,9 @@ public class MigrationReportWriter
 		{
 			// Failures while copying the images and stylesheet are ignored. The report is still
 			// written, just without styling.
-			File.Copy(AppPaths.lg + "style/minus.gif", outputpath + "delphi2cs/minus.gif", true);
-			File.Copy(AppPaths.lg + "style/plus.gif", outputpath + "delphi2cs/plus.gif", true);
-			File.Copy(AppPaths.lg + "style/service.css", outputpath + "delphi2cs/service.css", true);
+			File.Copy(AppPaths.DefinitionsDirectory + "style/minus.gif", outputpath + "delphi2cs/minus.gif", true);
+			File.Copy(AppPaths.DefinitionsDirectory + "style/plus.gif", outputpath + "delphi2cs/plus.gif", true);
+			File.Copy(AppPaths.DefinitionsDirectory + "style/service.css", outputpath + "delphi2cs/service.css", true);
 
 		}
 		catch

@@ -388,10 +388,10 @@ using System.Text;
             if (ch == '^')
             {
               string s = this.PeekText();
-              if (AppPaths.Q(s))
+              if (AppPaths.IsControlCharName(s))
               {
                 s = this.ReadToken();
-                this.strbuf.Name = AppPaths.R(s);
+                this.strbuf.Name = AppPaths.ControlCharLiteral(s);
                 this.strbuf.Kind = TypeKind.E;
                 return Parser2.TableValueOF;
               }
@@ -410,7 +410,7 @@ using System.Text;
     private string SubString(string value_Renamed)
     {
       char c = value_Renamed[value_Renamed.Length - 1];
-      if (AppPaths.P(c))
+      if (AppPaths.IsNumberTypeMarker(c))
       {
         value_Renamed = value_Renamed.Substring(0, value_Renamed.Length - 1);
         if (c == '!')

@@ -1199,7 +1199,7 @@ public class ProjectConverter
         FileInfo info = null;
         try
         {
-            info = new FileInfo(AppPaths.lh + "debug.log");
+            info = new FileInfo(AppPaths.LogDirectory + "debug.log");
             if (info.Exists)
             {
                 info.Delete();
@@ -1210,7 +1210,7 @@ public class ProjectConverter
         {
             try
             {
-                info = new FileInfo(AppPaths.lj + "debug.log");
+                info = new FileInfo(AppPaths.LogFallbackDirectory + "debug.log");
                 if (info.Exists)
                 {
                     info.Delete();
@@ -1222,7 +1222,7 @@ public class ProjectConverter
                 logWriter = null;
             }
         }
-        this.LogLine(AppPaths.lj);
+        this.LogLine(AppPaths.LogFallbackDirectory);
         this.LogLine(DateTime.Now.ToString());
         this.LogLine(Environment.OSVersion.ToString());
         this.LogLine(Environment.Version.ToString());

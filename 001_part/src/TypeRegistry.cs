@@ -225,7 +225,7 @@ public class TypeRegistry
             category = category.Substring(index + 1);
         }
         string fullPath;
-        fullPath = AppPaths.lg + category + System.IO.Path.DirectorySeparatorChar + "unit.xml";
+        fullPath = AppPaths.DefinitionsDirectory + category + System.IO.Path.DirectorySeparatorChar + "unit.xml";
         // This is read as a unit, not a class, so no OBJECT rename is applied.
         GetDSFromFile(fullPath, unit, false);
         return unit;
@@ -286,7 +286,7 @@ public class TypeRegistry
             return;
         }
         string fullPath;
-        fullPath = AppPaths.lg + category + System.IO.Path.DirectorySeparatorChar + className + ".xml";
+        fullPath = AppPaths.DefinitionsDirectory + category + System.IO.Path.DirectorySeparatorChar + className + ".xml";
         // Extended definitions add their members into the same node as the file that names them.
         GetDSFromFile(fullPath, current, false);
     }
@@ -449,7 +449,7 @@ public class TypeRegistry
             category = category.Substring(index + 1);
         }
         string fullPath;
-        fullPath = AppPaths.lg + category + System.IO.Path.DirectorySeparatorChar + fileName + ".xml";
+        fullPath = AppPaths.DefinitionsDirectory + category + System.IO.Path.DirectorySeparatorChar + fileName + ".xml";
         GetDSFromFile(fullPath, current, true);
     }
 
@@ -569,9 +569,9 @@ public class TypeRegistry
         }
 
         // Every DLL in this folder is added without filtering.
-        if (Directory.Exists(AppPaths.lf))
+        if (Directory.Exists(AppPaths.AssembliesDirectory))
         {
-            string[] files = Directory.GetFiles(AppPaths.lf, "*.dll");
+            string[] files = Directory.GetFiles(AppPaths.AssembliesDirectory, "*.dll");
 
             for (int i = 0; i < files.Length; i++)
             {
@@ -603,7 +603,7 @@ public class TypeRegistry
 
         // Each subfolder name, lowercased, is a unit that has XML definitions. The "style" folder
         // is excluded.
-        string[] folders = Directory.GetDirectories(AppPaths.lg);
+        string[] folders = Directory.GetDirectories(AppPaths.DefinitionsDirectory);
         string folderName = null;
         UnitFolders = new ArrayList();
 
@@ -631,7 +631,7 @@ public class TypeRegistry
         ArrayList result;
         // For example, unit "Forms" reads lg + "forms" + separator + "_forms_.xml" (lower case,
         // like LoadUnit and LoadMemberFile).
-        string fullPath = AppPaths.lg + unitName.ToLower() + System.IO.Path.DirectorySeparatorChar + "_" + unitName.ToLower() + "_.xml";
+        string fullPath = AppPaths.DefinitionsDirectory + unitName.ToLower() + System.IO.Path.DirectorySeparatorChar + "_" + unitName.ToLower() + "_.xml";
 
         try
         {
@@ -692,7 +692,7 @@ public class TypeRegistry
             }
         }
 
-        string folder = AppPaths.lg + unitName.ToLower();
+        string folder = AppPaths.DefinitionsDirectory + unitName.ToLower();
 
         if (Directory.Exists(folder))
         {
@@ -972,7 +972,7 @@ public class TypeRegistry
 
             foreach (FieldInfo field in fields)
             {
-                map[field.Name] = AppPaths.A(field.FieldType.FullName);
+                map[field.Name] = AppPaths.CSharpTypeName(field.FieldType.FullName);
             }
 
             // The key is the map type's own full name, so it keeps the "+$map$" suffix that

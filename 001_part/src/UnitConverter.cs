@@ -583,7 +583,7 @@ public class UnitConverter : IConversionHost
 	{
 		if( this.typeMap.ContainsKey( s ) )
 		{
-			return AppPaths.A( (string)this.typeMap[s] );
+			return AppPaths.CSharpTypeName( (string)this.typeMap[s] );
 		}
 		return s;
 	}

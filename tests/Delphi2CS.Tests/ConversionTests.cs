@@ -39,7 +39,7 @@ public class ConversionTests
         TypeRegistry.LoadAssemblies(Started.Window);
         TrialChecker.trialStatus = 100;
         new ProjectConverter(input, output, new ConversionProgressForm(null)).RunConversion();
-        return File.ReadAllText(AppPaths.lh + "debug.log");
+        return File.ReadAllText(AppPaths.LogDirectory + "debug.log");
     }
 
     [Theory]
@@ -280,7 +280,7 @@ public class ConversionTests
         Assert.Equal("Done ", progress.titleLabel.Text);
         Assert.Equal("Close", progress.cancelButton.Text);
         Assert.True(progress.progressBar.Maximum > 0 && progress.progressBar.Value == progress.progressBar.Maximum);
-        Assert.Contains("Converting second.dfm", File.ReadAllText(AppPaths.lh + "debug.log"));
+        Assert.Contains("Converting second.dfm", File.ReadAllText(AppPaths.LogDirectory + "debug.log"));
         Assert.True(File.Exists(output + "demo.csproj") && File.Exists(output + "_delphi2cs.htm"));
         Assert.True(File.Exists(output + "delphi2cs" + Path.DirectorySeparatorChar + "service.css"));
         string first = File.ReadAllText(output + "first.cs"), calc = File.ReadAllText(output + "calc.cs");

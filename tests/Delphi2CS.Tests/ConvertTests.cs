@@ -178,7 +178,7 @@ public class ConvertTests
             "good.pas", "unit good;\r\n\r\ninterface\r\n\r\nprocedure Run;\r\n\r\nimplementation\r\n\r\nprocedure Run;\r\nbegin\r\n  Run;\r\nend;\r\n\r\nend.\r\n");
         try
         {
-            Assert.Contains("Syntax Error  : 9 : bad.pas", File.ReadAllText(AppPaths.lh + "debug.log"));
+            Assert.Contains("Syntax Error  : 9 : bad.pas", File.ReadAllText(AppPaths.LogDirectory + "debug.log"));
             Assert.False(File.Exists(Path.Combine(dir, "out", "bad.cs")));
             Assert.Contains("Run();", File.ReadAllText(Path.Combine(dir, "out", "good.cs")));
         }

@@ -151,7 +151,7 @@ public class StartTests
             form.Hide();
         }
         Assert.True(File.Exists(dir + "out" + Path.DirectorySeparatorChar + "u3.cs"));
-        Assert.Contains("Parsing u3.pas", File.ReadAllText(AppPaths.lh + "debug.log"));
+        Assert.Contains("Parsing u3.pas", File.ReadAllText(AppPaths.LogDirectory + "debug.log"));
     }
 
     // Clicks Convert and checks the progress dialog every 100 ms: its button is pressed at the
