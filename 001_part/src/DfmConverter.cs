@@ -20,21 +20,21 @@ using System.Text;
 			Int32 			 =  4,
 			Extended		 =  5,
 			ShortString		 =  6,
-			ShortText		 =  7,
+			Ident			 =  7,
 			False			 =  8,
 			True			 =  9,
-			Set				 = 10,
-			Strings			 = 11,
+			Binary			 = 10,
+			Set				 = 11,
 			LongText		 = 12,
 			Nil				 = 13,
 			ItemList		 = 14,
 			Single			 = 15,
-			Double			 = 16,
+			Currency		 = 16,
 			Date			 = 17,
 			WideText		 = 18,
 			Int64			 = 19,
 			Utf8Text		 = 20,
-			ExtendedAlt		 = 21
+			Double			 = 21
 		} ;
 
 		public enum ObjectPrefix : int
@@ -199,7 +199,7 @@ using System.Text;
 		} 
 
 		// Binary data as a text form writes it: upper-case hex digits, no separators
-		private string	outToPos(byte[]	data)
+		private string	toHexText(byte[]	data)
 		{
 			return BitConverter.ToString(data).Replace("-", "");
 		}
@@ -240,7 +240,7 @@ using System.Text;
 		public double ReadDouble()
 		{
 			ValueTag v = (ValueTag)fetchByte();
-			if(ValueTag.Double == v)
+			if(ValueTag.Currency == v)
 			{
 				getByte() ;
 				return dfmfile.ReadDouble();
@@ -268,7 +268,7 @@ using System.Text;
 
 			switch (vt)
 			{
-				case ValueTag.ShortText:
+				case ValueTag.Ident:
 					// Short text is a one-byte length followed by that many characters, so it is
 					// at most 255 long.
 					_size = dfmfile.ReadByte();
@@ -393,11 +393,10 @@ using System.Text;
 				return null;
 		}
 
-		private void getSet()									// Set                               
+		private void getBinary()									// Binary                               
 		{
 			int lineSize ;
 			byte[] _data;
-			string step_4 ;
 
 			getByte();
 			stw("{");
@@ -419,8 +418,7 @@ using System.Text;
 				else
 					lineSize = d;
 				_data = dfmfile.ReadBytes(lineSize) ;
-				step_4 = outToPos(_data);
-				stw(step_4);
+				stw(toHexText(_data));
 				d -= lineSize ;
 			}
 			tabs -= 1 ;
@@ -461,14 +459,14 @@ using System.Text;
 				case ValueTag.Extended :
 					stw((ReadExtended()).ToString());
 					break ;
-				case ValueTag.ExtendedAlt :
+				case ValueTag.Double :
 					getByte();
 					stw((dfmfile.ReadDouble()).ToString());
 					break ;
 				case ValueTag.Single:
 					stw((ReadSingle()).ToString() + "s");
 					break ;
-				case ValueTag.Double:
+				case ValueTag.Currency:
 					// Currency values are stored as a 64-bit integer scaled by 10000 and printed
 					// as that integer with a "c" suffix, e.g. 1.5 is written as "15000c".
 					getByte();
@@ -542,16 +540,16 @@ using System.Text;
 					}
 					break ;
 				case ValueTag.Null :
-				case ValueTag.ShortText :
+				case ValueTag.Ident :
 				case ValueTag.False :
 				case ValueTag.True :
 				case ValueTag.Nil :
 					stw(GetTrueFalseNull());
 					break ;
-				case ValueTag.Set :
-					getSet();
+				case ValueTag.Binary :
+					getBinary();
 					break ;
-				case ValueTag.Strings :
+				case ValueTag.Set :
 					getByte();
 					stw("[");
 					curs = 0 ;
