@@ -1104,7 +1104,7 @@ public class DesignerValueFormatter
     /// </summary>
     /// <param name="A">the integer to turn into key text</param>
     /// <returns>a string version of the int</returns>
-    private static string youVeBeenKnottedKeysDresden(int A)
+    private static string keyCodeToKeyName(int A)
     {
         int dwMsg; 
 
@@ -1158,7 +1158,7 @@ public class DesignerValueFormatter
             // Example: F1 (112) gives "F1" and F24 (135) gives "F24".
             value = "F" + (value_without_Attributes - 111);
         }else 
-            value = youVeBeenKnottedKeysDresden( A ) ;
+            value = keyCodeToKeyName( A ) ;
         
         string finalResult = "" ;
         // Modifiers are written only when a key name exists, in the order Ctrl, Shift, Alt.

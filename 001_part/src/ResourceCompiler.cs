@@ -1225,13 +1225,13 @@ internal class ResourceCompiler {
         if(proc.ExitCode == 0 ) {
             return (new TempFile(dllFileName));
         }else{
-            string eightVC=errText;
+            string linkerText=errText;
 
-            ProjectConverter.ErrorReporter.Log("Error: " + eightVC);
+            ProjectConverter.ErrorReporter.Log("Error: " + linkerText);
 
-            eightVC=outText;
+            linkerText=outText;
 
-            ProjectConverter.ErrorReporter.Log("Output: " + eightVC);
+            ProjectConverter.ErrorReporter.Log("Output: " + linkerText);
 
             // This distinguishes a missing input from a linker failure, so the error message
             // points at the real cause.
