@@ -150,23 +150,23 @@ public class PropertyModel
                 }
 
                 b.Append(" {\r\n");
-                SymbolEntry rmt_get = null;
+                SymbolEntry accessor = null;
                 // Because the accessors are emitted as bare "get;" and "set;", the generator's
                 // separate blocks for the reader and writer are removed so they are not also
                 // written out as methods.
                 if (getter != null)
                 {
             b.Append(indent + "  get;\r\n");
-            rmt_get = getter;
-                    if(rmt_get != null && rmt_get.sub != null)
-                        generator.RemoveBlock(rmt_get.sub);
+            accessor = getter;
+                    if(accessor != null && accessor.sub != null)
+                        generator.RemoveBlock(accessor.sub);
                 }
                 if (setter != null)
                 {
                         b.Append(indent + "  set;\r\n");
-                        rmt_get = setter;
-                    if(rmt_get != null && rmt_get.sub != null)
-                        generator.RemoveBlock(rmt_get.sub);
+                        accessor = setter;
+                    if(accessor != null && accessor.sub != null)
+                        generator.RemoveBlock(accessor.sub);
                 }
 
                 b.Append(indent + "}\r\n");
@@ -221,7 +221,7 @@ public class PropertyModel
                 string innerIndent = indent + "  ";
                 string bodyIndent = indent + "    ";
 
-                SymbolEntry rmt_get = null;
+                SymbolEntry accessor = null;
                 if (declaration.suffix != null)
                         b.Append(declaration.suffix.Replace("U_K_N_O_W_N ", indent));
                 b.Append(indent).Append(ModifierText.GetModifierText(declaration.visibility));
@@ -275,22 +275,22 @@ public class PropertyModel
                         // the parameter list.
                         if (getterName != null)
                         {
-                                rmt_get = getter;
-                                if (rmt_get != null)
+                                accessor = getter;
+                                if (accessor != null)
                                 {
                                         // When valueOverride is set, it replaces the reader's
                                         // prefix before the call is built.
                                         if (valueOverride != null)
-                                                rmt_get.prefix = valueOverride;
+                                                accessor.prefix = valueOverride;
                                         b.Append(innerIndent).Append("get {\r\n");
-                                        if (rmt_get.sub != null)
+                                        if (accessor.sub != null)
                                         {
                                                 b.Append(bodyIndent);
-                                                b.Append(rmt_get.sub.BuildReturnCall(indexArgument != null ? indexArgument : argumentList));
+                                                b.Append(accessor.sub.BuildReturnCall(indexArgument != null ? indexArgument : argumentList));
                                         }
                                         else
                                         {
-                                                b.Append(bodyIndent).Append("return ").Append(rmt_get.qualifiedName);
+                                                b.Append(bodyIndent).Append("return ").Append(accessor.qualifiedName);
                                                 if (indexArgument != null)
                                                         b.Append("[").Append(indexArgument).Append("];\r\n");
                                                 else if (argumentList != null)
@@ -327,11 +327,11 @@ public class PropertyModel
                         }
                         if (setterName != null)
                         {
-                                rmt_get = setter;
-                                if (rmt_get != null)
+                                accessor = setter;
+                                if (accessor != null)
                                 {
                                         b.Append(innerIndent).Append("set {\r\n");
-                                        if (rmt_get.sub != null)
+                                        if (accessor.sub != null)
                                         {
                                                 // The writer receives the index arguments followed
                                                 // by the assigned value. Parameters i and j give "i,
@@ -346,11 +346,11 @@ public class PropertyModel
                                                         rep_params = rep_params + ", value";
                                                 }
                                                 b.Append(bodyIndent);
-                                                b.Append(rmt_get.sub.BuildCall(rep_params));
+                                                b.Append(accessor.sub.BuildCall(rep_params));
                                         }
                                         else
                                         {
-                                                b.Append(bodyIndent).Append(rmt_get.qualifiedName);
+                                                b.Append(bodyIndent).Append(accessor.qualifiedName);
                                                 if (indexArgument != null)
                                                         b.Append("[").Append(indexArgument).Append("] = value;\r\n");
                                                 else if (argumentList != null)
@@ -403,7 +403,7 @@ public class PropertyModel
                 string innerIndent = indent + "  ";
                 string bodyIndent = indent + "    ";
 
-                SymbolEntry rmt_get = null;
+                SymbolEntry accessor = null;
                 b.Append(indent).Append(ModifierText.GetModifierText(declaration.visibility)).Append(DesignerValueFormatter.GetTypeExpression(declaration.dataType));
                 b.Append(" ");
         if (isIndexer) {
@@ -444,15 +444,15 @@ public class PropertyModel
                         {
                                 // The lookup starts at the first child of the declaration's parent
                                 // scope, so only members of the same scope are found.
-                                rmt_get = SymbolTable.FindNode(declaration.ParentScope.FirstChild, getterName);
-                                if (rmt_get != null)
+                                accessor = SymbolTable.FindNode(declaration.ParentScope.FirstChild, getterName);
+                                if (accessor != null)
                         {
                                         if (valueOverride != null)
-                                                rmt_get.prefix = valueOverride;
+                                                accessor.prefix = valueOverride;
                                         b.Append(innerIndent).Append("get {\r\n");
-                            if(rmt_get.sub != null)
+                            if(accessor.sub != null)
                             {
-                                            b.Append(bodyIndent).Append("return ").Append(rmt_get.qualifiedName);
+                                            b.Append(bodyIndent).Append("return ").Append(accessor.qualifiedName);
                                             if (indexArgument != null)
                                                     b.Append("(").Append(indexArgument).Append(");\r\n");
                                             else if (argumentList != null)
@@ -462,7 +462,7 @@ public class PropertyModel
                             }
                             else
                             {
-                                            b.Append(bodyIndent).Append("return ").Append(rmt_get.qualifiedName);
+                                            b.Append(bodyIndent).Append("return ").Append(accessor.qualifiedName);
                                             if (indexArgument != null)
                                                     b.Append("[").Append(indexArgument).Append("];\r\n");
                                             else if (argumentList != null)
@@ -472,7 +472,7 @@ public class PropertyModel
                             }
                                         b.Append(innerIndent).Append("}\r\n");
                                 }
-                                else if (rmt_get == null)
+                                else if (accessor == null)
                         {
                                         b.Append(innerIndent).Append("get {\r\n");
                                         b.Append(bodyIndent).Append("return ").Append(getterName);
@@ -487,13 +487,13 @@ public class PropertyModel
                         }
                         if (setterName != null)
                         {
-                                rmt_get = SymbolTable.FindNode(declaration.ParentScope.FirstChild, setterName);
-                                if (rmt_get != null)
+                                accessor = SymbolTable.FindNode(declaration.ParentScope.FirstChild, setterName);
+                                if (accessor != null)
                                 {
                                         b.Append(innerIndent).Append("set {\r\n");
-                                        if (rmt_get.sub != null)
+                                        if (accessor.sub != null)
                                         {
-                                                b.Append(bodyIndent).Append(rmt_get.qualifiedName);
+                                                b.Append(bodyIndent).Append(accessor.qualifiedName);
                                                 if (indexArgument != null)
                                                         b.Append("(").Append(indexArgument).Append(", value);\r\n");
                                                 else if (argumentList != null)
@@ -503,7 +503,7 @@ public class PropertyModel
                                         }
                                         else
                                         {
-                                                b.Append(bodyIndent).Append(rmt_get.qualifiedName);
+                                                b.Append(bodyIndent).Append(accessor.qualifiedName);
                                                 if (indexArgument != null)
                                                         b.Append("[").Append(indexArgument).Append("] = value;\r\n");
                                                 else if (argumentList != null)
@@ -513,7 +513,7 @@ public class PropertyModel
                                         }
                                         b.Append(innerIndent).Append("}\r\n");
                                 }
-                                else if (rmt_get == null)
+                                else if (accessor == null)
                         {
                                         b.Append(innerIndent).Append("set {\r\n");
                                         b.Append(bodyIndent).Append(setterName);

@@ -68,7 +68,7 @@ public class PropertyNode
         System.Text.StringBuilder b = new System.Text.StringBuilder();
         string innerIndent = indent + "  ";
 
-        SymbolEntry rmt_get = null;
+        SymbolEntry accessor = null;
         SymbolEntry declaration = property.declaration;
         b.Append(indent).Append(ModifierText.GetModifierText(declaration.visibility));
         b.Append(DesignerValueFormatter.GetTypeExpression(declaration.dataType));
@@ -117,23 +117,23 @@ public class PropertyNode
             b.Append(indent).Append("{\r\n");
             if(rm_get != null)
             {
-                rmt_get = rm_get;
-                if(rmt_get.sub != null)
+                accessor = rm_get;
+                if(accessor.sub != null)
                 {
                     b.Append(innerIndent).Append("get {\r\n");
-                    b.Append(rmt_get.sub.BuildStubBody());
-                    generator.RemoveBlock(rmt_get.sub);
+                    b.Append(accessor.sub.BuildStubBody());
+                    generator.RemoveBlock(accessor.sub);
                     b.Append(innerIndent).Append("}\r\n");
                 }
             }
             if (rm_set != null)
             {
-                rmt_get = rm_set;
-                if (rmt_get.sub != null)
+                accessor = rm_set;
+                if (accessor.sub != null)
                 {
                     b.Append(innerIndent).Append("set {\r\n");
-                    b.Append(rmt_get.sub.BuildStubBody());
-                    generator.RemoveBlock(rmt_get.sub);
+                    b.Append(accessor.sub.BuildStubBody());
+                    generator.RemoveBlock(accessor.sub);
                     b.Append(innerIndent).Append("}\r\n");
                 }
             }
