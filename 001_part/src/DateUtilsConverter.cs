@@ -82,8 +82,9 @@
 					resultType = TypeRefs.Int32Type;
 					break;
 				case DateFunction.DayOfTheWeek: operand = DesignerValueFormatter.FormatConvertedValue( argument, TypeKind.DateValue);
-					result = operand + ".DayOfWeek";
-					resultType = new TypeRef( "System.DayOfWeek");
+					// Monday is 1 and Sunday 7, where DayOfWeek counts from Sunday as 0.
+					result = "(((int)" + operand + ".DayOfWeek + 6) % 7 + 1)";
+					resultType = TypeRefs.Int32Type;
 					break;
 				case DateFunction.DayOfTheYear: operand = DesignerValueFormatter.FormatConvertedValue( argument, TypeKind.DateValue);
 					result = operand + ".DayOfYear";
@@ -277,7 +278,7 @@
 					resultType = TypeRefs.Int32Type;
 					break;
 				case DateFunction.MinuteOfTheDay: operand = DesignerValueFormatter.FormatConvertedValue( argument, TypeKind.DateValue);
-					result = operand + ".TimeOfDay.Minutes";
+					result = "(int)" + operand + ".TimeOfDay.TotalMinutes";
 					resultType = TypeRefs.Int32Type;
 					break;
 				case DateFunction.MonthOf:
@@ -312,14 +313,14 @@
 					resultType = TypeRefs.Int32Type;
 					break;
 				case DateFunction.SecondOfTheDay: operand = DesignerValueFormatter.FormatConvertedValue( argument, TypeKind.DateValue);
-					result = operand + ".TimeOfDay.Seconds";
+					result = "(int)" + operand + ".TimeOfDay.TotalSeconds";
 					resultType = TypeRefs.Int32Type;
 					break;
 				// Only hour, minute and second are copied; milliseconds of the operand are not
-				// carried over.
+				// carried over. The date part is 1/1/1, the smallest value DateTime accepts.
 				case DateFunction.TimeOf: 
 					operand = DesignerValueFormatter.FormatConvertedValue( argument, TypeKind.DateValue);
-					result = "new DateTime(0,0,0," +
+					result = "new DateTime(1,1,1," +
 						operand + ".Hour, " +
 						operand + ".Minute, " +
 						operand + ".Second)";

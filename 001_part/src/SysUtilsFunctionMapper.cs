@@ -345,8 +345,9 @@ public class SysUtilsFunctionMapper : IFunctionTranslator
                 dependency = TypeRefs.StringType;
                 break;
             case ApiFunctionIdExtended.DayOfWeekOf:
-                dependency = new TypeRef("System.DayOfWeek");
-                result = exparg.GetText() + ".DayOfWeek";
+                // Sunday is 1, where DayOfWeek counts from it as 0.
+                dependency = TypeRefs.Int32Type;
+                result = "((int)" + exparg.GetText() + ".DayOfWeek + 1)";
                 break;
             // The date is split across three statements. The first two are written straight to the
             // output through AddCode, and the last one, for the day, becomes the result text. So
