@@ -130,13 +130,17 @@ public class FunctionTranslator : IFunctionTranslator
                 break;
             case FunctionKind.F:
             case FunctionKind.G:
-            case FunctionKind.I:
-            case FunctionKind.J:
                 arg1 = getG.GetText();
                 // The first source argument is the value being looked up and the second is the
                 // array searched, so their order is swapped for Array.IndexOf.
                 arg = "Array.IndexOf("+getG.GetNext().GetText()+", "+arg1+")";
                 direction = TypeRefs.Int32Type;
+                break;
+            case FunctionKind.I:
+            case FunctionKind.J:
+                // AnsiMatchStr and AnsiMatchText tell whether the value is in the array.
+                arg = "(Array.IndexOf("+getG.GetNext().GetText()+", "+getG.GetText()+") != -1)";
+                direction = TypeRefs.BoolType;
                 break;
             case FunctionKind.H:
                 arg1 = getG.GetText();
@@ -196,10 +200,10 @@ public class FunctionTranslator : IFunctionTranslator
                 break;
             case FunctionKind.V:
                 arg1 = getG.GetText();
-                arg = "new String(("+arg1+").ToCharArray(), ";
+                arg = "new System.Text.StringBuilder().Insert(0, "+arg1+", ";
                 getG = getG.GetNext();
                 arg1 = getG.GetText();
-                arg = arg + arg1 + ")";
+                arg = arg + arg1 + ").ToString()";
                 direction = TypeRefs.StringType;
                 break;
             case FunctionKind.W:
@@ -246,12 +250,15 @@ public class FunctionTranslator : IFunctionTranslator
                 break;
             case FunctionKind.BB:
                 // The second source argument is the string searched and the first is the text
-                // sought, so their order is swapped; the third argument becomes the start index.
-                arg = getG.GetNext().GetText()+".IndexOf(";
-                arg = arg + getG.GetText() + ", ";
+                // sought, so their order is swapped; the third argument, when given, becomes the
+                // start index. Both positions count from 1.
+                arg = "(" + getG.GetNext().GetText()+".IndexOf(";
+                arg = arg + getG.GetText();
                 getG = getG.GetNext();
                 getG = getG.GetNext();
-                arg = arg + getG.GetText() + ")";
+                if (getG != null)
+                    arg = arg + ", " + getG.GetText() + " - 1";
+                arg = arg + ") + 1)";
                 direction = TypeRefs.Int32Type;
                 break;
             case FunctionKind.EB:
