@@ -293,9 +293,8 @@ public class FunctionTranslator2: IFunctionTranslator
       case MathFunctionKind.mfLnXP1: 
         {
           string argValue = DesignerValueFormatter.FormatConvertedValue(LParams, TypeKind.Single);
-          // Math.Log(a, b) takes the value first and the base second, so this calls Log with
-          // Math.E as the value and the argument as the base.
-          LFuncName = "Math.Log(Math.E, " + argValue + ")";
+          // The natural logarithm of 1 + x.
+          LFuncName = "Math.Log(1 + " + argValue + ")";
           LType = TypeRefs.DoubleType.Clone();
         }
       break;
@@ -315,10 +314,10 @@ public class FunctionTranslator2: IFunctionTranslator
         }
       break;
       case MathFunctionKind.mfLogN: 
-        // The arguments are copied in the order they appear in the source call, and Math.Log takes
-        // the value first and the base second, so LogN(2, 8) becomes Math.Log(2, 8) rather than 3.
+        // LogN takes the base first and Math.Log takes it second, so LogN(2, 8) becomes
+        // Math.Log(8, 2), which is 3.
         LFuncName = "Math.Log(" + 
-          LParams.GetText() + "  , " + LParams.GetNext().GetText() + ")";
+          LParams.GetNext().GetText() + ", " + LParams.GetText() + ")";
         LType = TypeRefs.DoubleType.Clone();
       break;
       case MathFunctionKind.mfMax: 
@@ -341,7 +340,7 @@ public class FunctionTranslator2: IFunctionTranslator
       break;
       case MathFunctionKind.mfMaxIntValue: 
         LType = TypeRefs.Int32Type.Clone();
-        LFuncName = "Int32.MaxValue";
+        LFuncName = "System.Linq.Enumerable.Max(" + LParams.GetText() + ")";
       break;
       case MathFunctionKind.mfMaxSingle: 
         LType = TypeRefs.SingleType.Clone();
@@ -357,18 +356,22 @@ public class FunctionTranslator2: IFunctionTranslator
       }
       break;
       case MathFunctionKind.mfMinComp: 
-      case MathFunctionKind.mfMinDouble: 
-      case MathFunctionKind.mfMinExtended: 
         LType = TypeRefs.DoubleType.Clone();
         LFuncName = "Double.MinValue";
       break;
+      // MinDouble, MinExtended and MinSingle are the smallest positive values.
+      case MathFunctionKind.mfMinDouble: 
+      case MathFunctionKind.mfMinExtended: 
+        LType = TypeRefs.DoubleType.Clone();
+        LFuncName = "Double.Epsilon";
+      break;
       case MathFunctionKind.mfMinIntValue: 
         LType = TypeRefs.Int32Type.Clone();
-        LFuncName = "Int32.MinValue";
+        LFuncName = "System.Linq.Enumerable.Min(" + LParams.GetText() + ")";
       break;
       case MathFunctionKind.mfMinSingle: 
         LType = TypeRefs.SingleType.Clone();
-        LFuncName = "Single.MinValue";
+        LFuncName = "Single.Epsilon";
       break;
       case MathFunctionKind.mfPower: 
         {
