@@ -55,9 +55,14 @@ public class DialogFunctions : IFunctionTranslator {
     case DialogKind.ShowMessagePos: {
         converter.AddAssemblyReference("System.Windows.Forms", null);
         code = "MessageBox.Show(";
-        // The message text becomes the only argument to MessageBox.Show. This holds for all three
-        // ShowMessage forms, so any format arguments or position that follow are dropped.
-        code += DesignerValueFormatter.FormatConvertedValue( arg,  TypeKind.String);
+        // The message text becomes the only argument to MessageBox.Show, so the position of
+        // ShowMessagePos is dropped. ShowMessageFmt keeps its arguments in a Format call.
+        if(kind == DialogKind.ShowMessageFmt) {
+          code += "Format(" + arg.GetText() + ", " + arg.GetNext().GetText() + ")";
+          converter.ReportNote( "Unsupported function or procedure: 'Format'");
+        } else {
+          code += DesignerValueFormatter.FormatConvertedValue( arg,  TypeKind.String);
+        }
         code += ")";
         resultType = new TypeRef("System.Windows.Forms.DialogResult");
       }
@@ -74,7 +79,9 @@ public class DialogFunctions : IFunctionTranslator {
         // argCount counts popped tokens, not source parameters, so a bracketed button set can add
         // to it. A count with no case below leaves code as the unclosed "MessageBox.Show(".
         switch(argCount) {
-        case 4: {
+        case 4:
+        // The default button of the five-argument form is dropped, as is the help context.
+        case 5: {
             text = DesignerValueFormatter.FormatConvertedValue( arg,  TypeKind.String);
             arg = arg.GetNext();
             dialogType = arg.GetText();
@@ -166,7 +173,9 @@ public class DialogFunctions : IFunctionTranslator {
         converter.AddAssemblyReference("System.Windows.Forms", null);
         code = "MessageBox.Show(";
         switch(argCount) {
-        case 6: {
+        case 6:
+        // The default button of the seven-argument form is dropped, as is the help context.
+        case 7: {
             text = DesignerValueFormatter.FormatConvertedValue( arg,  TypeKind.String);
             arg = arg.GetNext();
             dialogType = arg.GetText();
