@@ -609,8 +609,8 @@ return genericSuffix;
 }
 }
 /// <summary>
-/// The accessor key is lower-cased, but accessor names are compared case-sensitively, so only
-/// accessors with all-lowercase names can match. With no match the input comes back unchanged.
+/// The accessor key and the accessor names are compared lower-cased, so case does not matter.
+/// With no match the input comes back unchanged.
 /// </summary>
 public override string ResolvePropertyName(string accessorName) {
 System.Reflection.MethodInfo[] accessors;
@@ -623,7 +623,7 @@ foreach(System.Reflection.PropertyInfo property in properties){
 accessors = property.GetAccessors();
 if(accessors != null){
 foreach(System.Reflection.MethodInfo accessor in accessors){
-if(accessor.Name.Equals(key)){
+if(accessor.Name.ToLower().Equals(key)){
 return property.Name;
 }
 }
@@ -639,7 +639,7 @@ foreach(System.Reflection.PropertyInfo property in typeProperties){
 accessors = property.GetAccessors();
 if(accessors != null){
 foreach(System.Reflection.MethodInfo accessor in accessors){
-if(accessor.Name.Equals(key)){
+if(accessor.Name.ToLower().Equals(key)){
 return property.Name;
 }
 }
@@ -720,7 +720,7 @@ if(declaredTypes != null){
 for(int typeIndex = 0; typeIndex < declaredTypes.Length; typeIndex++){
 System.Reflection.EventInfo[] typeEvents = declaredTypes[typeIndex].GetEvents();
 for(int index = 0; index < typeEvents.Length; index++){
-if(eventName.Equals(typeEvents[index].Name.ToLower())){
+if(eventName.ToLower().Equals(typeEvents[index].Name.ToLower())){
 return typeEvents[index];
 }
 }
