@@ -98,9 +98,8 @@ public class ColorNameMapper {
     values[9] = "System.Drawing.Color.Lime";
     values[10] = "System.Drawing.Color.LightGray";
     values[11] = "System.Drawing.Color.Maroon";
-    // Not every target is a member of System.Drawing.Color; the mapped text is emitted as it
-    // stands.
-    values[12] = "System.Drawing.Color.MedGray";
+    // clMedGray has no named .NET colour, so it is given by its red, green and blue.
+    values[12] = "System.Drawing.Color.FromArgb(160, 160, 164)";
     values[13] = "System.Drawing.Color.MediumSeaGreen";
     values[14] = "System.Drawing.Color.Navy";
     values[15] = "System.Drawing.Color.Olive";
