@@ -929,10 +929,9 @@ public class ClassGenerator : GeneratorBase {
                 bc = this.FindAccessorProperty(rc.Member.originalName);
                 if (bc != null) {
                     rc.Member.isAbstract = bc.HasSetterNamed(rc.Member.originalName);
-                    // For an inherited property matched as a setter, the property type is first
-                    // taken from the setter's last argument, which holds the value. The
-                    // inherited-property assignment below then replaces it with the member's own
-                    // data type.
+                    // For an inherited property matched as a setter, the property type is taken
+                    // from the setter's last argument, which holds the value; for one matched as
+                    // a getter, the assignment below takes the getter's own data type.
                     if (rc.Member.isAbstract) {
                         // Reset is called before the argument is read, so the block is rebuilt in
                         // its setter form.
@@ -944,7 +943,7 @@ public class ClassGenerator : GeneratorBase {
                     }
                     rc.Member.isSealed = bc.HasGetterNamed(rc.Member.originalName);
                     rc.Member.modifiers = bc;
-                    if (bc.IsInherited)
+                    if (bc.IsInherited && !rc.Member.isAbstract)
                         bc.declaration.dataType = rc.Member.dataType.Clone();
                 }
             }
