@@ -2446,10 +2446,10 @@ void CompleteAliasDeclaration()
         if (comment != null) unit.AppendLine(comment.Replace("U_K_N_O_W_N ", unit.Indent));
         unit.DecreaseIndent(); //do the comments for the properties and globals
         unit.SetIndent("        ");
-        // pendingEmitter is dereferenced before the empty-stack check, so it must be set when this
-        // runs.
-        unit.CurrentBlock = pendingEmitter.Member; //reset the defining scope
+        // With no emitter open (a routine that BeginConversion did not find) there is nothing to
+        // finish.
         if (emitterStack.Count == 0) return;
+        unit.CurrentBlock = pendingEmitter.Member; //reset the defining scope
 
         pendingEmitter = null;
 
@@ -2496,6 +2496,7 @@ void CompleteAliasDeclaration()
                 SymbolEntry S = FindEnclosingClassScope(A.Member);
                 if ((S != null) && (S.binder != null))
                 {
+                    S.binder.SelectBlockBySymbol(A.Member);
                     pendingEmitter = S.binder.CurrentBlock; //need to fill this hole later on...
                     unit.TypeContext.SetCurrentScope(A.Member);
                     return;
@@ -2567,8 +2568,8 @@ void CompleteAliasDeclaration()
         string comment = unit.TakeComment();
         if (comment != null) unit.AppendLine(comment.Replace("U_K_N_O_W_N ", unit.Indent));
         unit.DecreaseIndent(); //do the comments for the properties and globals
-        unit.CurrentBlock = pendingEmitter.Member; //reset the defining scope
         if (emitterStack.Count == 0) return;
+        unit.CurrentBlock = pendingEmitter.Member; //reset the defining scope
 
         pendingEmitter = null;
         CodeEmitter A = (CodeEmitter)emitterStack.Pop();
