@@ -126,9 +126,12 @@ public class ConvertTests
     [Fact]
     public void LibraryCallsGoThroughTheUnitTranslators()
     {
-        string cs = Body("var\r\n  S: string;\r\n  N: Integer;\r\n  D: Double;\r\n\r\n",
+        string cs = Body("var\r\n  S: string;\r\n  N: Integer;\r\n  D: Double;\r\n  T: TDateTime;\r\n  A: array of Integer;\r\n  B: Boolean;\r\n\r\n",
             "begin\r\n  S := IntToStr(N) + UpperCase(S);\r\n  N := Pos('x', S) + Trunc(D);\r\n  Delete(S, 2, 3);\r\n  S := LeftStr(S, 2);\r\n"
-            + "  D := Max(1.5, Sqrt(16));\r\n  N := YearOf(Now);\r\n  Inc(N);\r\n  ShowMessage(S);\r\nend;");
+            + "  D := Max(1.5, Sqrt(16));\r\n  N := YearOf(Now);\r\n  Inc(N);\r\n  ShowMessage(S);\r\n"
+            + "  N := MinuteOfTheDay(T) + SecondOfTheDay(T) + DayOfTheWeek(T) + DayOfWeek(T);\r\n  T := TimeOf(T);\r\n"
+            + "  B := AnsiMatchStr(S, ['ab', 'cd']);\r\n  S := DupeString(S, 3);\r\n  N := PosEx('x', S) + MaxIntValue(A);\r\n"
+            + "  D := LnXP1(D) + LogN(2, D) + MinDouble;\r\n  ShowMessageFmt('%d', [N]);\r\n  MessageDlg('Hi', mtInformation, [mbYes], 0, mbYes);\r\nend;");
         Assert.Contains("S = (N).ToString() + S.ToUpper();", cs);
         Assert.Contains("N = (S.IndexOf('x') + 1) + (long)(D);", cs);
         Assert.Contains("S = S.Remove(2 - 1, 3);", cs);
@@ -137,6 +140,23 @@ public class ConvertTests
         Assert.Contains("N = DateTime.Now.Year;", cs);
         Assert.Contains("N ++;", cs);
         Assert.Contains("MessageBox.Show(S);", cs);
+        Assert.Contains("N = (int)T.TimeOfDay.TotalMinutes + (int)T.TimeOfDay.TotalSeconds + (((int)T.DayOfWeek + 6) % 7 + 1) + ((int)T.DayOfWeek + 1);", cs);
+        Assert.Contains("T = new DateTime(1,1,1,T.Hour, T.Minute, T.Second);", cs);
+        Assert.Contains("B = (Array.IndexOf(new string[] {\"ab\", \"cd\"}, S) != -1);", cs);
+        Assert.Contains("S = new System.Text.StringBuilder().Insert(0, S, 3).ToString();", cs);
+        Assert.Contains("N = (S.IndexOf('x') + 1) + System.Linq.Enumerable.Max(A);", cs);
+        Assert.Contains("D = Math.Log(1 + (float)D) + Math.Log(D, 2) + Double.Epsilon;", cs);
+        Assert.Contains("MessageBox.Show(Format(\"%d\", new int[] {N}));", cs);
+        Assert.Contains("MessageBox.Show(\"Hi\", Application.ProductName, System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Information);", cs);
+
+        // .NET members: a getter called by name is written as its property, and an event of a
+        // base interface is found.
+        string net = Unit("net", "uses System.Collections, System.ComponentModel;\r\n"
+            + "procedure P(L: ArrayList; V: IBindingListView; H: ListChangedEventHandler);\r\nimplementation\r\n"
+            + "procedure P(L: ArrayList; V: IBindingListView; H: ListChangedEventHandler);\r\nvar\r\n  N: Integer;\r\nbegin\r\n"
+            + "  N := L.get_Count;\r\n  Include(V.ListChanged, H);\r\nend;\r\n");
+        Assert.Contains("N = L.Count", net);
+        Assert.Contains("V.ListChanged += new System.ComponentModel.ListChangedEventHandler(H);", net);
     }
 
     // Each unit converted alone: a generic class and its use, an anonymous method passed as an
