@@ -265,7 +265,7 @@ public class TextScanner
             SkipBlanks();
             start = position;
             c = ReadChar();
-            while (IsDigitUpTo8(c))
+            while (IsDigit(c))
             {
                 c = ReadChar();
             }
